@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+	public class AssetBundleTestMonoBehaviour : MonoBehaviour
+	{
+		public string stringParam;
+		public int intParam;
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+using BehaviorDesigner;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+
+namespace BRIMELIN.BehaviorDesigner
+{
+    [TaskCategory("BRIMELIN")]
+    [TaskDescription("占領グループを設定する。")]
+    public class SetOccupiableObjectGroup : Action {
+        public SharedNpcNavigationGroup group;
+        public SharedNpcNavigationGroup targetVariable;
+
+        public override TaskStatus OnUpdate() {
+
+            targetVariable.SetValue(group.Value);
+
+            return TaskStatus.Success;
+        }
+    }
+
+}

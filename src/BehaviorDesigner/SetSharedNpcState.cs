@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+using BehaviorDesigner;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+
+namespace BRIMELIN.BehaviorDesigner
+{
+    [TaskCategory("BRIMELIN")]
+    [TaskDescription("Set AI State")]
+    public class SetSharedNpcState : Action {
+
+        public NpcState state;
+
+        public SharedNpcState sharedState;
+        
+        public override TaskStatus OnUpdate() {
+            sharedState.Value = state;
+
+
+            return TaskStatus.Success;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using BRIMELIN;
+using BRIMELIN.BehaviorDesigner;
+using UnityEngine;
+
+namespace BRIMELIN.BehaviorDesigner
+{
+	[TaskCategory("BRIMELIN")]
+	[TaskDescription("オーダー受取")]
+	public class TryTakeOrder : Conditional
+	{
+		public SharedOrderList orderList;
+
+		public TimeObject waitTime;
+
+		public override TaskStatus OnUpdate()
+		{
+			OrderList value = orderList.Value;
+			OrderContractor component = GetComponent<OrderContractor>();
+			if ((Object)component == (Object)null)
+			{
+				return TaskStatus.Failure;
+			}
+			long maxTranferCost = 0L;
+			if ((Object)waitTime != (Object)null)
+			{
+				maxTranferCost = waitTime.Time.Ticks;
+			}
+			if (component.TryTakeOrder(value, beMove: false, maxTranferCost))
+			{
+				return TaskStatus.Success;
+			}
+			return TaskStatus.Failure;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace BRIMELIN
+{
+    [Serializable]
+    public class CafeMenuSavedata : Savedata
+    {
+        public DishSavedata[] dishs;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    public class DialogueElementPlantInfo : DialogueElement
+    {
+        public PlantCondition condition;
+    }
+}

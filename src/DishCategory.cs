@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName = "BRIMELIN/Data/DishCategory")]
+    public class DishCategory : ImportableObjectBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName = "BRIMELIN/Data/Lists/DishCategoryList")]
+    public class DishCategoryList : ImportableObjectList<DishCategory>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+	[CreateAssetMenu(menuName = "BRIMELIN/Data/DishTemperature")]
+	public class DishTemperature : ImportableObjectBase 
+	{
+	}
+}

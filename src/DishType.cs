@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName ="BRIMELIN/Data/DishType")]
+    public class DishType : ImportableObjectBase
+    {
+    }
+}

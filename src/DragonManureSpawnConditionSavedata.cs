@@ -1,0 +1,10 @@
+using System;
+
+namespace BRIMELIN
+{
+    [Serializable]
+    public class DragonManureSpawnConditionSavedata : Savedata
+    {
+        public int count;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    public class EventAnimationResetter : MonoBehaviour
+    {
+        [SerializeField]
+        AnimatorOverrideController[] overrideControllers;
+        [SerializeField]
+        AnimationClip[] baseAnimations;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BRIMELIN {
+using UnityEngine;
+
+public class FaceAnimation : MonoBehaviour
+{
+}
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+namespace BRIMELIN {
+	[CreateAssetMenu(menuName = "BRIMELIN/Data/FoodstuffAddedValue")]
+	public class FoodstuffAddedValue : ImportableObjectBase {
+		public int addedValue;
+	}
+}

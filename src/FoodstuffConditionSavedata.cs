@@ -1,0 +1,10 @@
+namespace BRIMELIN
+{
+	[System.Serializable]
+	public class FoodstuffConditionSavedata : Savedata
+	{
+		public ProducedFoodstuffSavedata producedFoodstuff;
+		public int pickUpCount;
+		public bool obtained;
+	}
+}

@@ -1,0 +1,41 @@
+using Fungus;
+using UnityEngine;
+
+namespace BRIMELIN.FungusIntegration
+{
+    [CommandInfo("BRIMELIN/DailyConversation", "SpeakerIsStaff", "話者は店員か？")]
+    public class SpeakerIsStaff : Command
+    {
+        public BooleanData variable;
+
+        public override void OnEnter()
+        {
+            GameObject speaker = SingletonMonoBehaviour<ConversationSequencer>.Instance.GetSpeakerObject();
+
+            if (speaker == null)
+            {
+                variable.Value = false;
+                Continue();
+                return;
+            }
+
+            StaffEntity staff = speaker.GetComponent<StaffEntity>();
+            if (staff == null)
+            {
+                variable.Value = false;
+                Continue();
+                return;
+            }
+            variable.Value = true;
+            Continue();
+        }
+
+        public override string GetSummary()
+        {
+            if (variable.booleanRef == null)
+                return "Error: 変数の指定がありません。";
+
+            return variable.GetDescription();
+        }
+    }
+}

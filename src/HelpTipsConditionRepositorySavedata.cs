@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace BRIMELIN
+{
+	[System.Serializable]
+	public class HelpTipsConditionRepositorySavedata : Savedata
+	{
+		public List<HelpTipsConditionSavedata> tipsConditions;
+		public List<HelpTipsConditionSavedata> displayedTips;
+	}
+}

@@ -1,0 +1,9 @@
+namespace BRIMELIN
+{
+	[System.Serializable]
+	public class HelpTipsConditionSavedata : Savedata
+	{
+		public SavedataObjectReference tips;
+		public bool isDisplayed;
+	}
+}

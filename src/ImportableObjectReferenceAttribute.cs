@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+	public class ImportableObjectReferenceAttribute : PropertyAttribute
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+namespace BRIMELIN
+{
+	[Serializable]
+	public class ItemDataDragonManureSavedata : Savedata
+	{
+		public int count;
+	}
+}

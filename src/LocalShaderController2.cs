@@ -1,0 +1,7 @@
+using UnityEngine;
+using RaldaVo;
+
+[ExecuteInEditMode]
+public class LocalShaderController2 : MonoBehaviour {
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName = "BRIMELIN/NpcAI/QuestNpcList")]
+    public class QuestNpcList : ImportableObjectList<QuestNpc>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace BRIMELIN {
+  //レシピリスト
+  [CreateAssetMenu(menuName = "BRIMELIN/Data/Lists/RecipeList")]
+  public class RecipeList : ImportableObjectList<Recipe> {}
+}

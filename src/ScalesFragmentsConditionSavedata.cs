@@ -1,0 +1,10 @@
+using System;
+
+namespace BRIMELIN
+{
+    [Serializable]
+    public class ScalesFragmentsConditionSavedata : Savedata
+    {
+        public int fragments;
+    }
+}

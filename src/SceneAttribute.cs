@@ -1,0 +1,11 @@
+/*
+ * Marker attribute with no data, placed on serialized fields.
+ */
+using UnityEngine;
+
+namespace BRIMELIN
+{
+	public class SceneAttribute : PropertyAttribute
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    /// <summary>
+    /// 居候カスタマー
+    /// </summary>
+    public class SojournCustomer : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName = "BRIMELIN/Data/Lists/StaffList")]
+    public class StaffList : ImportableObjectList<Staff> { }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName = "BRIMELIN/Data/Lists/StaffOperationList")]
+    public class StaffOperationList : ImportableObjectList<StaffOperation> { }
+}

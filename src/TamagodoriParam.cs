@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu( menuName = "BRIMELIN/FieldAnimal/Data/TamagodoriParam" )]
+    public class TamagodoriParam : FieldAnimalParamBase
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BRIMELIN {
+	public abstract class TestReaction : MonoBehaviour {
+		protected virtual void Start() {}
+		public virtual void React() {}
+	}
+}

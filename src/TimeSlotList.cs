@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    [CreateAssetMenu(menuName = "BRIMELIN/Data/Lists/TimeSlotList")]
+    public class TimeSlotList : ImportableObjectList<TimeSlot>
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BRIMELIN
+{
+    public class TipsDialogueElement : DialogueElement
+    {
+        public string helpID = string.Empty;
+    }
+}

@@ -223,16 +223,16 @@ namespace BRIMELIN
             {
                 if (Weather.HasWeatherFlag(next, WeatherFlags.StrongWind))
                 {
-                    targetPlayerSeKey = isField ? SEPlayer.Key.kEnvironmentWeatherRainyStormyField : SEPlayer.Key.kEnvironmentWeatherRainyStormyCafe;
+                    targetPlayerSeKey = isField ? SEPlayer.Key.kEnvWeatherRainAndWind : SEPlayer.Key.kEnvWeatherRainAndWindCafe;
                 }
                 else
                 {
-                    targetPlayerSeKey = isField ? SEPlayer.Key.kEnvironmentWeatherRainyField : SEPlayer.Key.kEnvironmentWeatherRainyCafe;
+                    targetPlayerSeKey = isField ? SEPlayer.Key.kEnvWeatherRain : SEPlayer.Key.kEnvWeatherRainCafe;
                 }
             }
             else if (Weather.HasWeatherFlag(next, WeatherFlags.StrongWind))
             {
-                targetPlayerSeKey = isField ? SEPlayer.Key.kEnvironmentWeatherStormyField : SEPlayer.Key.kEnvironmentWeatherStormyCafe;
+                targetPlayerSeKey = isField ? SEPlayer.Key.kEnvWeatherWind : SEPlayer.Key.kEnvWeatherWindCafe;
             }
 
             // While paused the target becomes none, so any weather loop fades out.

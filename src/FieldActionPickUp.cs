@@ -761,7 +761,7 @@ namespace BRIMELIN
                 }
 
                 // アイテムを拾ったSE
-                var type = (test == false) ? SEPlayer.Key.kRecipeFragmentGet : SEPlayer.Key.kRecipeFragmentFilled;
+                var type = (test == false) ? SEPlayer.Key.kFieldRecipePiece : SEPlayer.Key.kFieldRecipeAll;
                 SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(SEPlayer.Channel.kStandard, type);
 
                 this.UpdateDisplay();

@@ -419,9 +419,9 @@ namespace BRIMELIN {
         private void FootSteps(bool isEnableVisualEffect, bool isEnableSoundEffect) {
             SEPlayer.FootStepCharaType charaType;
             if (SingletonMonoBehaviour<CharacterRollDefiner>.Instance.IsPlayerBoy) {
-                charaType = SEPlayer.FootStepCharaType.kBoy;
+                charaType = SEPlayer.FootStepCharaType.kChara01;
             } else {
-                charaType = SEPlayer.FootStepCharaType.kGirl;
+                charaType = SEPlayer.FootStepCharaType.kChara02;
             }
 
             bool isCheckWeather = (Weather.HasWeatherFlag(SingletonMonoBehaviour<Weather>.Instance.CurrentWeather, WeatherFlags.Rainy) && SceneSequencer.IsInField());

@@ -47,7 +47,7 @@ public class SaveThread : MonoBehaviour
 		
 		if(!thread.IsAlive)
 		{
-			thread.Abort();
+			thread.Join();
 			thread = null;
 			
 			inProcess = false;
@@ -58,7 +58,7 @@ public class SaveThread : MonoBehaviour
 	{
 		if(thread != null)
 		{
-			thread.Abort();
+			thread.Join();
 			thread = null;
 		}
 	}

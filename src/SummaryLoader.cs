@@ -63,7 +63,7 @@ namespace BRIMELIN
 			
 			if(!thread.IsAlive)
 			{
-				thread.Abort();
+				thread.Join();
 				thread = null;
 				
 				foreach(LoadedSummary loadedSummary in loadedSummaries)
@@ -97,7 +97,7 @@ namespace BRIMELIN
 		{
 			if(thread != null)
 			{
-				thread.Abort();
+				thread.Join();
 				thread = null;
 			}
 		}
@@ -150,7 +150,7 @@ namespace BRIMELIN
 			return Savedata.FromJson<SavedataSummary>(json);
 		}
 		
-		private string GetSavedataDirectory()
+		protected virtual string GetSavedataDirectory()
 		{
 			return Path.GetFullPath(Application.dataPath + "/../savedata/");
 		}

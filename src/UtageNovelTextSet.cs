@@ -1,4 +1,5 @@
 using HutongGames.PlayMaker;
+using UnityEngine;
 using Utage;
 using BRIMELIN;
 

@@ -21,7 +21,7 @@ namespace BRIMELIN
         public Data[] data;
         public WeatherType weather = WeatherType.Sunny;
 
-        public WeatherTransition( WeatherType weather, Data[] data )
+        public WeatherTransition( WeatherType weather, params Data[] data )
         {
             this.weather = weather;
             this.data = data;

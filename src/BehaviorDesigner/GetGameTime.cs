@@ -1,5 +1,6 @@
 using UnityEngine;
 using BehaviorDesigner.Runtime.Tasks;
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 using BehaviorDesigner.Runtime;
 using System;
 

@@ -3,6 +3,7 @@ using UnityEngine;
 using BehaviorDesigner;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
+using Action = BehaviorDesigner.Runtime.Tasks.Action;
 
 namespace BRIMELIN.BehaviorDesigner
 {

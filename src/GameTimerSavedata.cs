@@ -1,0 +1,9 @@
+namespace BRIMELIN
+{
+	[System.Serializable]
+	public class GameTimerSavedata : Savedata
+	{
+		public long gameDateTime;	// DateTime.Ticks
+		public long playDateTime;	// DateTime.Ticks
+	}
+}

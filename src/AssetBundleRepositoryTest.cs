@@ -109,7 +109,7 @@ namespace BRIMELIN
 						var instantiateObjectCheck = SingletonMonoBehaviour<AssetBundleRepository>.Instance.LoadAsync (spanwersName, true);
 						yield return instantiateObjectCheck.LoadWait ();
 						{
-							GameObject[] gameObjets = instantiateObjectCheck.AssetBundle.LoadAllAssets<GameObject> ();
+							gameObjets = instantiateObjectCheck.AssetBundle.LoadAllAssets<GameObject> ();
 							foreach (var g in gameObjets)
 							{
 								GameObject.Instantiate<GameObject>(g);

@@ -8,5 +8,5 @@ using UnityEngine;
 /// 初期セットを参照する.複数連結.
 /// </remarks>
 public class AttachmentList : ScriptableObject {
-	public Attachment[] attachments;
+	public BRIMELIN.Attachment[] attachments;
 }

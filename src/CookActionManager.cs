@@ -522,7 +522,7 @@ namespace BRIMELIN
 		/// <param name="notesMax">Notes max.</param>
 		private void LoadCSV( int notesMax )
 		{
-			TextAsset csv = this.resourcesLoader.LoadNoteCSV();
+			UnityEngine.TextAsset csv = this.resourcesLoader.LoadNoteCSV();
 			StringReader reader = new StringReader( csv.text );
 			
 			timing = new float[notesMax];

@@ -20,10 +20,10 @@ namespace BRIMELIN
 		/// リズムゲームに使われるテキストを取得する。
 		/// </summary>
 		/// <returns>リズムゲームに使われるテキスト。</returns>
-		public TextAsset LoadNoteCSV()
+		public UnityEngine.TextAsset LoadNoteCSV()
 		{
 			AssetBundleReference abr = SingletonMonoBehaviour<AssetBundleRepository>.Instance.Load( this.csvAssetBundleName, true );
-			TextAsset textAsset = abr.AssetBundle.LoadAsset<TextAsset>( Utility.GetAssetBundleAssetPath( this.csvAssetBundleName, GetCSVFileName(), "csv" ) );
+			UnityEngine.TextAsset textAsset = abr.AssetBundle.LoadAsset<UnityEngine.TextAsset>( Utility.GetAssetBundleAssetPath( this.csvAssetBundleName, GetCSVFileName(), "csv" ) );
 			abr.Dispose();
 
 			if( textAsset != null )
@@ -32,7 +32,7 @@ namespace BRIMELIN
 			}
 			
 			Debug.LogWarning( "Not found. Load default CSV instead." );
-			return Resources.Load( this.defaultCsvFile ) as TextAsset;
+			return Resources.Load( this.defaultCsvFile ) as UnityEngine.TextAsset;
 		}
 
 		/// <summary>

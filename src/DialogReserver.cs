@@ -12,7 +12,7 @@ namespace BRIMELIN
 
 		public static void EventSceneFinished()
 		{
-			SceneSequencer.OnFadeInFinished = (Action)Delegate.Combine(SceneSequencer.OnFadeInFinished, OnEventSceneFinished);
+			SceneSequencer.OnFadeInFinished += OnEventSceneFinished;
 		}
 
 		public static void ReserveDialog(DialogueManager.Timing timing)
@@ -22,7 +22,7 @@ namespace BRIMELIN
 			case DialogueManager.Timing.OnFadeInFinished:
 				if (!isReservedOnFadeInFinished)
 				{
-					SceneSequencer.OnFadeInFinished = (Action)Delegate.Combine(SceneSequencer.OnFadeInFinished, new Action(ReserveOnFadeInFinished));
+					SceneSequencer.OnFadeInFinished += new Action(ReserveOnFadeInFinished);
 					isReservedOnFadeInFinished = true;
 				}
 				break;
@@ -39,14 +39,14 @@ namespace BRIMELIN
 		private static void ReserveOnFadeInFinished()
 		{
 			isReservedOnFadeInFinished = false;
-			SceneSequencer.OnFadeInFinished = (Action)Delegate.Remove(SceneSequencer.OnFadeInFinished, new Action(ReserveOnFadeInFinished));
+			SceneSequencer.OnFadeInFinished -= new Action(ReserveOnFadeInFinished);
 			DialogueManager.Instance.CreateDialog();
 		}
 
 		private static void ReserveOnEventSceneFinished()
 		{
 			isReservedOnEventSceneFinished = false;
-			SceneSequencer.OnFadeInFinished = (Action)Delegate.Remove(SceneSequencer.OnFadeInFinished, OnEventSceneFinished);
+			SceneSequencer.OnFadeInFinished -= OnEventSceneFinished;
 			OnEventSceneFinished = (Action)Delegate.Remove(OnEventSceneFinished, new Action(ReserveOnEventSceneFinished));
 			DialogueManager.Instance.CreateDialog();
 		}

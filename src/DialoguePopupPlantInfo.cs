@@ -325,7 +325,7 @@ namespace BRIMELIN
 		    }
 		    else
 		    {
-                gauge.StartGaugeAnim( totalTime, prevElapsedTime, elapsedTime );
+                gauge.StartGaugeAnim( totalTime, prevElapsedTime, elapsedTime, 1.0f );
                 isPlayGaugeAnimation = true;
             }
 		}

@@ -483,21 +483,21 @@ namespace BRIMELIN {
 			if (playMaker) {
 				switch (phase) {
 					case DragonStatus.DragonPhase.Baby:
-						if (eatFeedback == DragonStatus.EatFeedback.Satisfied || eatFeedback == DragonStatus.EatFeedback.Joy) {
+						if (eatFeedback == DragonStatus.EatFeedback.Happy || eatFeedback == DragonStatus.EatFeedback.Joy) {
 							playMaker.Fsm.SetState("EmotionActionJoy");
 						} else {
 							playMaker.Fsm.SetState("StruggleAction");
 						}
 						break;
 					case DragonStatus.DragonPhase.Boy:
-						if (eatFeedback == DragonStatus.EatFeedback.Satisfied || eatFeedback == DragonStatus.EatFeedback.Joy) {
+						if (eatFeedback == DragonStatus.EatFeedback.Happy || eatFeedback == DragonStatus.EatFeedback.Joy) {
 							playMaker.Fsm.SetState("EmotionActionJoy");
 						} else {
 							playMaker.Fsm.SetState("EmotionActionAngry");
 						}
 						break;
 					case DragonStatus.DragonPhase.Young:
-						if (eatFeedback == DragonStatus.EatFeedback.Satisfied || eatFeedback == DragonStatus.EatFeedback.Joy) {
+						if (eatFeedback == DragonStatus.EatFeedback.Happy || eatFeedback == DragonStatus.EatFeedback.Joy) {
 							playMaker.Fsm.SetState("EmotionActionJoy");
 						} else if (eatFeedback == DragonStatus.EatFeedback.Discontent) {
 							playMaker.Fsm.SetState("EmotionActionSad");
@@ -506,7 +506,7 @@ namespace BRIMELIN {
 						}
 						break;
 					case DragonStatus.DragonPhase.Adult:
-						if (eatFeedback == DragonStatus.EatFeedback.Satisfied || eatFeedback == DragonStatus.EatFeedback.Joy) {
+						if (eatFeedback == DragonStatus.EatFeedback.Happy || eatFeedback == DragonStatus.EatFeedback.Joy) {
 							playMaker.Fsm.SetState("EmotionActionJoy");
 						} else if (eatFeedback == DragonStatus.EatFeedback.Discontent) {
 							playMaker.Fsm.SetState("EmotionActionSad");
@@ -518,7 +518,7 @@ namespace BRIMELIN {
 			} else {
 				switch (phase) {
 					case DragonStatus.DragonPhase.Young:
-						if (eatFeedback == DragonStatus.EatFeedback.Satisfied || eatFeedback == DragonStatus.EatFeedback.Joy) {
+						if (eatFeedback == DragonStatus.EatFeedback.Happy || eatFeedback == DragonStatus.EatFeedback.Joy) {
 							stateCoroutine = EventAction(DragonCharacterMovement.EventActionType.Joy);
 						} else if (eatFeedback == DragonStatus.EatFeedback.Discontent) {
 							stateCoroutine = EventAction(DragonCharacterMovement.EventActionType.Sad);
@@ -527,7 +527,7 @@ namespace BRIMELIN {
 						}
 						break;
 					case DragonStatus.DragonPhase.Adult:
-						if (eatFeedback == DragonStatus.EatFeedback.Satisfied || eatFeedback == DragonStatus.EatFeedback.Joy) {
+						if (eatFeedback == DragonStatus.EatFeedback.Happy || eatFeedback == DragonStatus.EatFeedback.Joy) {
 							stateCoroutine = EventAction(DragonCharacterMovement.EventActionType.Joy);
 						} else if (eatFeedback == DragonStatus.EatFeedback.Discontent) {
 							stateCoroutine = EventAction(DragonCharacterMovement.EventActionType.Sad);

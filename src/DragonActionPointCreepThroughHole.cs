@@ -84,7 +84,7 @@ namespace BRIMELIN
 			{
 				return false;
 			}
-			if (SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase != DragonStatus.DragonPhase.None && SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase != DragonStatus.DragonPhase.Boy)
+			if (SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase != DragonStatus.DragonPhase.Baby && SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase != DragonStatus.DragonPhase.Boy)
 			{
 				return false;
 			}

@@ -93,7 +93,7 @@ namespace BRIMELIN
 			{
 				return false;
 			}
-			if (SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase == DragonStatus.DragonPhase.None)
+			if (SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase == DragonStatus.DragonPhase.Baby)
 			{
 				return false;
 			}

@@ -45,7 +45,7 @@ namespace BRIMELIN
 				{
 					return;
 				}
-				if (SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase == DragonStatus.DragonPhase.None)
+				if (SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase == DragonStatus.DragonPhase.Baby)
 				{
 					return;
 				}

@@ -292,11 +292,11 @@ namespace BRIMELIN
 			{
 				if (isEventAnimationEndForce)
 				{
-					eventAnimationHelper.EventEnd(playDefaultAnimation:true, force:true);
+					eventAnimationHelper.EventEnd(force:true, blend:true);
 				}
 				else
 				{
-					eventAnimationHelper.EventEnd(playDefaultAnimation:false, force:true);
+					eventAnimationHelper.EventEnd(force:false, blend:true);
 				}
 
 				isRunningEventAnimation = false;
@@ -524,7 +524,7 @@ namespace BRIMELIN
 				case "DragonEmotionStruggle":
 					{
 						DragonStatus.DragonPhase phase = DragonStatus.Instance.CurrentDragonPhase;
-						if (phase == DragonStatus.DragonPhase.Egg)
+						if (phase == DragonStatus.DragonPhase.Baby)
 						{
 							SEPlayer.Instance.RandomVersionSE(audioSource, SEPlayer.Channel.kStandard, "DragonStruggle", 5);
 						}

@@ -42,7 +42,9 @@ namespace BRIMELIN
 				this.lookAtIK.solver.target = target;
 			}
 			float weight = (target != null) ? 1.0f : 0.0f;
-			this.lookAtIK.solver.IKPositionWeight = Mathf.MoveTowards(this.lookAtIK.solver.IKPositionWeight, weight, this.weightSpeed * Time.deltaTime);
+			float current = this.lookAtIK.solver.IKPositionWeight;
+			float step = this.weightSpeed * Time.deltaTime;
+			this.lookAtIK.solver.IKPositionWeight = (current < weight) ? Mathf.Min(current + step, weight) : Mathf.Max(current - step, weight);
 		}
 	}
 }

@@ -215,7 +215,7 @@ namespace BRIMELIN
                 this.previousName = this.currentName;
             }
             this.currentName = name;
-            string targetName = AnimationNameHelper.ToClipName(this.animationChanger, name, autoAddCharaPrefix: true);
+            string targetName = AnimationNameHelper.ToClipName(this.animationChanger, name);
             this.animationChanger.ChangeAnimation(targetName, force, blend, loop, isResetFace);
         }
 

@@ -47,7 +47,7 @@ namespace BRIMELIN
 				}
 				foreach (FieldInfo field in type.GetFields(flags))
 				{
-					bool serialized = (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), true);
+					bool serialized = (field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute), false)) || field.IsDefined(typeof(SerializeField), true);
 					if (serialized || includeNonSerialized)
 					{
 						field.SetValue(target, field.GetValue(original));

@@ -10,10 +10,10 @@ namespace BRIMELIN
 	public class FieldActionElevator : FieldAction
 	{
 		[SerializeField]
-		private int floorIndex;
+		private int floorIndex = 0;
 
 		[SerializeField]
-		private Transform warpPoint;
+		private Transform warpPoint = null;
 
 		private GameObject player;
 		private ElevatorManager elevatorManager;

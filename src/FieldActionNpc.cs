@@ -143,7 +143,7 @@ namespace BRIMELIN
             while (true)
             {
                 result = PlayableCafeWorks.Instance.GetCustomerInOrderResult(npcStateSubject);
-                if (result != PlayableCafeWorks.CustomerInOrderResult.Undone)
+                if (result != PlayableCafeWorks.CustomerInOrderResult.Wait)
                 {
                     break;
                 }

@@ -30,7 +30,7 @@ namespace BRIMELIN
 
 				if (nextScene == SingletonMonoBehaviour<SceneSequencer>.Instance.cafeDailyScene)
 				{
-					var timing = (scene != nextScene) ? DialogueManager.Timing.CutScene : DialogueManager.Timing.Instant;
+					var timing = (scene != nextScene) ? DialogueManager.Timing.OnEventSceneFinished : DialogueManager.Timing.NoWait;
 					OnEnterCafe(timing);
 				}
 				SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(SEPlayer.Channel.kStandard, SEPlayer.Key.kCafeDoorOpen);

@@ -29,9 +29,9 @@ namespace BRIMELIN
 		private const string SaveFileNameFormat = SaveFileNamePrefix + "{0:0000}.dat";
 
 		[SerializeField]
-		private SceneList loadAfterTransitionScene;		// ロード後に遷移するシーン
+		private SceneList loadAfterTransitionScene = null;		// ロード後に遷移するシーン
 		[SerializeField]
-		private string loadAfterPlayerStartPointName;	// ロード後のプレイヤー開始位置
+		private string loadAfterPlayerStartPointName = string.Empty;	// ロード後のプレイヤー開始位置
 
 		public Mode CurrentMode { get; set; }
 

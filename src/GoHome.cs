@@ -87,8 +87,8 @@ namespace BRIMELIN
             SceneList _next = (to == null) ? nextScene : to; // もし次のシーンが空（サブクエが発生しない）の場合は、次のシーンを入れる
 
             DialogueManager.Timing timing = _next == nextScene
-                    ? DialogueManager.Timing.Immediate
-                    : DialogueManager.Timing.EnqueueAfterFadeOut;
+                    ? DialogueManager.Timing.NoWait
+                    : DialogueManager.Timing.OnFadeInFinished;
 
             // 持っている食材を自動で食材BOXに入れる処理
             if (SingletonMonoBehaviour<StockFoodManager>.Instance.CheckPlayerItem())    // プレイヤーアイテムがあるか？

@@ -159,7 +159,7 @@ namespace BRIMELIN
 		{
 			if (!SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.IsChangeable(actionName, inputNo))
 			{
-				text.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+				this.text.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 				buttonBG.enabled = false;
 			}
 			string text = cInput.GetText(actionName, inputNo);

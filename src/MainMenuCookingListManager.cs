@@ -143,7 +143,7 @@ public class MainMenuCookingListManager : MonoBehaviour
                     playerDishList.UpdateListHorizontal();
                     SingletonMonoBehaviour< SEPlayer >.Instance.PlayOneShot( SEPlayer.Channel.kStandard , SEPlayer.Key.kMoveMenuCursor );
                 }
-                else if ( playerDishList.UpdateMouseOverlapCursorIndex( false ) )
+                else if ( playerDishList.UpdateMouseOverlapCursorIndex() )
                 {
                     SingletonMonoBehaviour< SEPlayer >.Instance.PlayOneShot( SEPlayer.Channel.kStandard , SEPlayer.Key.kMoveMenuCursor );
                 }

@@ -55,7 +55,7 @@ namespace BRIMELIN
             // リストの初期化
             this.itemFoodList.Initialize();
             // カテゴリの初期化
-            this.categoryChanger.ChangeCategoryFood(this.itemFoodList);
+            this.categoryChanger.ChangeCategoryFood(this.itemFoodList, 0);
 
         }
 

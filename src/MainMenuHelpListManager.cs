@@ -113,7 +113,7 @@ namespace BRIMELIN
             this.commonCanvas.MenuIcon.enabled = true;
             this.commonCanvas.MenuIcon.sprite = this.menuIcon;
             this.commonCanvas.MenuIcon.SetNativeSize();
-            this.sortText.SetNext();
+            this.sortText.SetNext(0);
             
             this.Initialize();
             this.UpdateInfo();

@@ -39,7 +39,7 @@ namespace BRIMELIN
 
 		void Start()
 		{
-			var licenseText = Resources.Load(licensePath) as TextAsset;
+			var licenseText = Resources.Load(licensePath) as UnityEngine.TextAsset;
 
 			text.text = licenseText.text;
 			Resources.UnloadAsset(licenseText);

@@ -23,7 +23,7 @@ namespace BRIMELIN
         }
 
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "CreateModel")]
-        public GameObject CreateModel(GameObject prefab, Vector3 pos, bool isLocal = true)
+        public GameObject CreateModel(GameObject prefab, Vector3 pos, bool isLocal = true, bool isDirectionFoward = true)
         {
             if (prefab == null)
             {
@@ -46,7 +46,7 @@ namespace BRIMELIN
                 model.transform.position = pos;
             }
 
-            model.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+            model.transform.localRotation = isDirectionFoward ? Quaternion.Euler(0f, 180f, 0f) : Quaternion.identity;
             model.transform.SetParent(gameObject.transform);
             Renderer[] renderer = model.GetComponentsInChildren<Renderer>();
             for (int i = 0; i < renderer.Length; i++)

@@ -75,7 +75,7 @@ namespace BRIMELIN
                 }
                 else if (food.Replacement != RecipeItemInfo.FoodReplacement.Secret)
                 {
-                    if (requiredFoodInfo.Type!= RequiredFoodInfo.FoodType.Required)
+                    if (requiredFoodInfo.Type!= FoodstuffSlot.SlotType.Free)
                     {
                         food.FoodImage.sprite = requiredFoodInfo.Slot.GetIcon();
                     }

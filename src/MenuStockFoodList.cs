@@ -66,7 +66,7 @@ namespace BRIMELIN
             }
             else if (InputHelper.GetButtonDown(InputAlias.Sort) == true)
             {
-                this.foodList.SortItems();
+                this.foodList.SortItems(1);
 
                 SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(
                     SEPlayer.Channel.kStandard,

@@ -109,7 +109,7 @@ namespace BRIMELIN
 
         private void SetFoodAlternative(ProducedFoodstuff food, int index)
         {
-            ItemDataFoodstuff foodItem = CookingService.GetCompatibleFoodItem(food);
+            ItemDataFoodstuff foodItem = CookingService.GetCompatibleFoodItem(food, false, 1);
             ProducedFoodstuff compatibleFood;
             if (foodItem != null)
             {
@@ -138,7 +138,7 @@ namespace BRIMELIN
 
             int foodCount = 0;
             ItemDataFoodstuff food2 = new ItemDataFoodstuff(food, 1);
-            ItemDataFoodstuff inventoryItem = ItemInventory.Instance.FindFoodstuff(food2);
+            ItemDataFoodstuff inventoryItem = ItemInventory.Instance.FindFoodstuff(food2, false);
             if (inventoryItem != null)
             {
                 foodCount = inventoryItem.Count;

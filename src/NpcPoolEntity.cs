@@ -55,11 +55,6 @@ namespace BRIMELIN
 			return null;
 		}
 
-		public bool Contains(Npc npc)
-		{
-			return this.npcs.Contains(npc);
-		}
-
 		/// <summary>
 		/// Number of NPCs in use whose current point lies in the given navigation scene.
 		/// </summary>

@@ -27,10 +27,6 @@ namespace BRIMELIN
 		{
 			this.Npc = this.GetComponent<Npc>();
 			this.OrderContractor = this.GetComponent<OrderContractor>();
-			if (this.Npc != null)
-			{
-				this.State = this.Npc.GetState();
-			}
 		}
 
 		private void OnEnable()
@@ -40,6 +36,11 @@ namespace BRIMELIN
 			{
 				works.RegistSubject(this);
 				this.registered = true;
+			}
+			// A pooled NPC is given its first state before it is enabled.
+			if (this.Npc != null && this.Npc.GetState() != this.State)
+			{
+				this.ChangeState(this.Npc.GetState());
 			}
 		}
 

@@ -2,9 +2,8 @@
  * Spawns pooled NPCs and puts them back, and resets the NPC world. A reset (on a new cafe morning,
  * after a story, or from the debug monitor) takes every NPC back to the start of its day:
  * quest NPCs and the lodger are taken out, every NPC drops its seat and order and pooled NPCs are
- * despawned (Npc.ResetGameTime), all orders are released, staff lose their trouble, and then the
- * quest NPCs and the lodger for the current progress are put back. CustomerSpawner refills the
- * customers afterwards.
+ * despawned (Npc.ResetGameTime), all orders are released, and then the quest NPCs and the lodger
+ * for the current progress are put back. CustomerSpawner refills the customers afterwards.
  */
 using UnityEngine;
 
@@ -54,10 +53,7 @@ namespace BRIMELIN
 			{
 				return;
 			}
-			if (!pool.GetPoolEntity().Contains(npc))
-			{
-				Debug.LogWarning("NpcSystem.Despawn: " + npc.name + " is not from pool " + pool.name);
-			}
+			// The NPC goes back to the pool it was taken from (Npc.SetPool); despawned, it is free again.
 			npc.OnDespawn();
 		}
 
@@ -151,11 +147,6 @@ namespace BRIMELIN
 				PlayableCafeWorks.Instance.ClearOrder();
 				PlayableCafeWorks.Instance.Status = PlayableCafeWorks.State.None;
 			}
-			if (StaffConditionRepository.Instance != null)
-			{
-				StaffConditionRepository.Instance.ResetGameTime();
-			}
-
 			this.OnQuestConversationAfter();
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -49,6 +50,13 @@ namespace BRIMELIN
 
 		protected void Start()
 		{
+			StartCoroutine(LoadOptionAfterStart());
+		}
+
+		// キーバインド等の初期化(各Start)が済んでから読み込んだ設定で上書きする
+		private IEnumerator LoadOptionAfterStart()
+		{
+			yield return null;
 			LoadOption();
 		}
 

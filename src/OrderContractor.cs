@@ -171,7 +171,7 @@ namespace BRIMELIN
             var order = FindOrder();
             if (order != null)
             {
-                if (checkOrderResult && order.result == Order.ResultType.Yet)
+                if (checkOrderResult && order.result == Order.OrderResult.Unconfirmed)
                 {
                     var npc = GetComponent<Npc>();
                     string stateName = "null";

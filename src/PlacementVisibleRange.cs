@@ -12,7 +12,7 @@ namespace BRIMELIN
 		public const int DistanceInsideNear = 0;
 
 		[SerializeField]
-		private Transform centerTransform;
+		private Transform centerTransform = null;
 
 		[SerializeField]
 		private float[] distances = new float[] { 10.0f, 60.0f };

@@ -184,7 +184,7 @@ namespace BRIMELIN
                 return;
             }
 
-            CafeStateUI.State state = lastOperation.success ? CafeStateUI.State.Success : CafeStateUI.State.Failed;
+            CafeStateUI.State state = lastOperation.success ? CafeStateUI.State.Success : CafeStateUI.State.Failure;
             if (state == CafeStateUI.State.Success)
             {
                 return;

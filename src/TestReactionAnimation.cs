@@ -27,7 +27,7 @@ namespace BRIMELIN {
 				return;
 			}
 			clipName = animations[index].name;
-			animationChanger.ChangeAnimation(clipName, isForceAnimation, isBlendAnimation, isLoopAnimation);
+			animationChanger.ChangeAnimation(clipName, isForceAnimation, isBlendAnimation, isLoopAnimation, true);
 		}
 	}
 }

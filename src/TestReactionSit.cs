@@ -65,7 +65,7 @@ namespace BRIMELIN {
 			state = (State)(((int)state + 1) % (int)State.Num);
 			var clipName = clipNames[(int)state];
 			if (clipName != string.Empty) {
-				animationChanger.ChangeAnimation(clipName, isForceAnimation, isBlendAnimation, isLoopAnimation);
+				animationChanger.ChangeAnimation(clipName, isForceAnimation, isBlendAnimation, isLoopAnimation, true);
 			}
 			
 		}

@@ -27,7 +27,7 @@ namespace BRIMELIN
             if (content.childCount > 0)
             { return; }
 
-            TextAsset textAsset = Resources.Load(textPath) as TextAsset;
+            UnityEngine.TextAsset textAsset = Resources.Load(textPath) as UnityEngine.TextAsset;
             using (StringReader reader = new StringReader(textAsset.text))
             {
                 string line = null;

@@ -18,17 +18,17 @@ namespace BRIMELIN
 		}
 
 		[SerializeField]
-		private Image fadeImage;					// 画面を覆う画像(色とアルファを反映)
+		private Image fadeImage = null;	// 画面を覆う画像(色とアルファを反映)
 		[SerializeField]
-		private TransitionDuration defaultDuration;	// 時間指定が無い時のフェード時間
+		private TransitionDuration defaultDuration = null;	// 時間指定が無い時のフェード時間
 		[SerializeField]
-		private float defaultSeconds = 0.5f;		// defaultDurationも無い時のフェード時間
+		private float defaultSeconds = 0.5f;	// defaultDurationも無い時のフェード時間
 		[SerializeField]
-		private GameObject loadingAnimation;		// ロード中の表示
+		private GameObject loadingAnimation = null;	// ロード中の表示
 		[SerializeField]
-		private GameObject loadingText;				// ロード中の文字
+		private GameObject loadingText = null;	// ロード中の文字
 		[SerializeField]
-		private Image progressBar;					// ロードの進捗(fillAmount)
+		private Image progressBar = null;	// ロードの進捗(fillAmount)
 
 		public bool finished = true;
 		public FadeMode fadeMode = FadeMode.FadeIn;

@@ -35,7 +35,7 @@ namespace BRIMELIN.BehaviorDesigner
 				characterCondition.LastAteTime = new GameTime (SingletonMonoBehaviour<GameTimer>.Instance.GameTime);
 				return TaskStatus.Success;
 			}
-			if (order.result == Order.OrderResult.None)
+			if (order.result == Order.OrderResult.Unconfirmed)
 			{
 				Debug.LogError ("オーダー結果が未確定");
 				return TaskStatus.Failure;

@@ -27,7 +27,7 @@ namespace BRIMELIN.BehaviorDesigner
 			{
 				maxTranferCost = waitTime.Time.Ticks;
 			}
-			if (component.TryTakeOrder(value, beMove: false, maxTranferCost))
+			if (component.TryTakeOrder(value, isPlayerTake: false, maxTranferCost))
 			{
 				return TaskStatus.Success;
 			}

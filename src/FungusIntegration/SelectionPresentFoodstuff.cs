@@ -23,7 +23,7 @@ namespace BRIMELIN.FungusIntegration
                 return;
             }
 
-            foreach (PresentFoodstuff foodStuff in character.PresentFoodstuffs)
+            foreach (BRIMELIN.PresentFoodstuff foodStuff in character.PresentFoodstuffs)
             {
                 if (!PresentRequirementEvaluator.MeetRequirement(foodStuff.requirement))
                     continue;

@@ -24,7 +24,7 @@ namespace BRIMELIN.FungusIntegration
             }
 
             var recipes = character.PresentRecipes;
-            foreach (PresentRecipe target in recipes)
+            foreach (BRIMELIN.PresentRecipe target in recipes)
             {
                 if (!SingletonMonoBehaviour<RecipeConditionRepository>.Instance.ExistLockFlagment(target.rewards))
                     continue;

@@ -68,38 +68,6 @@ namespace UnityEngine
 		}
 
 		public int length { get { return m_Curve.Length; } }
-		public Keyframe this[int index] { get { return m_Curve[index]; } }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-		public int AddKey(Keyframe key)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_Curve);
-			for (int i = 0; i < list.Count; i++)
-			{
-				if (list[i].time == key.time) return -1;
-			}
-			list.Add(key);
-			list.Sort((a, b) => a.time.CompareTo(b.time));
-			m_Curve = list.ToArray();
-			return list.IndexOf(key);
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
-		}
 
 		public float Evaluate(float time)
 		{

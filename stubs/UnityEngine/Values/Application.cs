@@ -40,7 +40,6 @@ namespace UnityEngine
 		static LogCallback registeredCallback;
 
 		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
 
 		/// <summary>Folder named by UNITY_DATA_PATH, else ./unity-data/Data; created on first use.</summary>
 		public static string dataPath
@@ -81,7 +80,6 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		/// <summary>English, or the SystemLanguage named by the UNITY_SYSTEM_LANGUAGE environment variable.</summary>
 		public static SystemLanguage systemLanguage
@@ -114,7 +112,6 @@ namespace UnityEngine
 			}
 			registered?.Invoke(condition, stackTrace, type);
 			logMessageReceived?.Invoke(condition, stackTrace, type);
-			logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
 		}
 	}
 }

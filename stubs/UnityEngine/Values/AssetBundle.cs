@@ -31,7 +31,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>Host side (not Unity API): put an asset into the bundle file at bundlePath under assetName
-		/// (Unity lists names as lower-case asset paths, e.g. "assets/ui/icon.png").</summary>
+		/// (Unity lists names as lower-case asset paths, e.g. "assets/ui/icon.png"). A name ending in ".unity"
+		/// with a null asset declares a scene of a scene bundle (see GetAllScenePaths).</summary>
 		public static void Register(string bundlePath, string assetName, Object asset)
 		{
 			lock (gate)
@@ -136,12 +137,24 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
+		static bool IsScene(Entry e) { return e.name.EndsWith(".unity", StringComparison.OrdinalIgnoreCase); }
+
 		public string[] GetAllAssetNames()
 		{
 			List<string> names = new List<string>();
 			foreach (Entry e in Entries())
 			{
-				if (!names.Contains(e.name)) names.Add(e.name);
+				if (!IsScene(e) && !names.Contains(e.name)) names.Add(e.name);
+			}
+			return names.ToArray();
+		}
+
+		public string[] GetAllScenePaths()
+		{
+			List<string> names = new List<string>();
+			foreach (Entry e in Entries())
+			{
+				if (IsScene(e) && !names.Contains(e.name)) names.Add(e.name);
 			}
 			return names.ToArray();
 		}

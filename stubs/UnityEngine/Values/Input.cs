@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Input): reads the scripted input that the host sets through
 // EngineInput. Down/Up edges are computed once per frame at the start of the frame.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -118,77 +117,12 @@ namespace UnityEngine
 				pendingUpButtons.Clear();
 			}
 		}
-
-		static Dictionary<string, KeyCode> keysByName;
-
-		/// <summary>Unity's key name ("a", "1", "left shift", "up", "[1]", "mouse 0", ...) to a KeyCode.</summary>
-		internal static bool TryKeyFromName(string name, out KeyCode key)
-		{
-			lock (gate)
-			{
-				if (keysByName == null)
-				{
-					keysByName = new Dictionary<string, KeyCode>(StringComparer.OrdinalIgnoreCase);
-					foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
-					{
-						keysByName[k.ToString()] = k;
-					}
-					foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
-					{
-						keysByName[KeyName(k)] = k;
-					}
-				}
-				return keysByName.TryGetValue(name ?? "", out key);
-			}
-		}
-
-		static string KeyName(KeyCode k)
-		{
-			int v = (int)k;
-			if (v >= (int)KeyCode.Alpha0 && v <= (int)KeyCode.Alpha9) return ((char)('0' + v - (int)KeyCode.Alpha0)).ToString();
-			if (v >= (int)KeyCode.Keypad0 && v <= (int)KeyCode.Keypad9) return "[" + (v - (int)KeyCode.Keypad0) + "]";
-			if (v >= (int)KeyCode.Mouse0 && v <= (int)KeyCode.Mouse6) return "mouse " + (v - (int)KeyCode.Mouse0);
-			if (v >= (int)KeyCode.JoystickButton0 && v <= (int)KeyCode.JoystickButton19) return "joystick button " + (v - (int)KeyCode.JoystickButton0);
-			if (v >= (int)KeyCode.Joystick1Button0 && v <= (int)KeyCode.Joystick8Button19)
-			{
-				int n = v - (int)KeyCode.Joystick1Button0;
-				return "joystick " + (n / 20 + 1) + " button " + (n % 20);
-			}
-			switch (k)
-			{
-				case KeyCode.UpArrow: return "up";
-				case KeyCode.DownArrow: return "down";
-				case KeyCode.LeftArrow: return "left";
-				case KeyCode.RightArrow: return "right";
-				case KeyCode.LeftShift: return "left shift";
-				case KeyCode.RightShift: return "right shift";
-				case KeyCode.LeftControl: return "left ctrl";
-				case KeyCode.RightControl: return "right ctrl";
-				case KeyCode.LeftAlt: return "left alt";
-				case KeyCode.RightAlt: return "right alt";
-				case KeyCode.LeftCommand: return "left cmd";
-				case KeyCode.RightCommand: return "right cmd";
-				case KeyCode.PageUp: return "page up";
-				case KeyCode.PageDown: return "page down";
-				case KeyCode.KeypadEnter: return "enter";
-				case KeyCode.CapsLock: return "caps lock";
-				case KeyCode.ScrollLock: return "scroll lock";
-				default: return k.ToString().ToLowerInvariant();
-			}
-		}
 	}
 
 	public static class Input
 	{
 		// Every query locks EngineInput.gate: that first touch runs EngineInput's static constructor,
 		// which hooks the frame start.
-		static KeyCode Key(string name)
-		{
-			KeyCode key;
-			if (!EngineInput.TryKeyFromName(name, out key)) throw new ArgumentException("Input Key named: " + name + " is unknown");
-			return key;
-		}
-
 		static bool Query(HashSet<KeyCode> set, KeyCode key)
 		{
 			lock (EngineInput.gate)
@@ -208,9 +142,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return Query(EngineInput.heldKeys, key); }
 		public static bool GetKeyDown(KeyCode key) { return Query(EngineInput.downKeys, key); }
 		public static bool GetKeyUp(KeyCode key) { return Query(EngineInput.upKeys, key); }
-		public static bool GetKey(string name) { return GetKey(Key(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Key(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Key(name)); }
 
 		public static bool GetButton(string buttonName) { return Query(EngineInput.heldButtons, buttonName); }
 		public static bool GetButtonDown(string buttonName) { return Query(EngineInput.downButtons, buttonName); }

@@ -23,52 +23,16 @@ namespace UnityEngine.Profiling
 
 namespace UnityEngine.Assertions
 {
-	public class AssertionException : Exception
-	{
-		public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage)
-		{
-		}
-	}
-
-	/// <summary>Failed assertions log an Assert message (Unity's default; raiseExceptions turns them into exceptions).</summary>
+	/// <summary>Failed assertions log an Assert message, as Unity does by default.</summary>
 	public static class Assert
 	{
-		public static bool raiseExceptions = false;
-
-		static void Fail(string message, string userMessage)
-		{
-			if (raiseExceptions) throw new AssertionException(message, userMessage);
-			Debug.Write(LogType.Assert, userMessage == null ? message : message + "\n" + userMessage, null);
-		}
-
 		public static void IsTrue(bool condition) { IsTrue(condition, null); }
 		public static void IsTrue(bool condition, string message)
 		{
-			if (!condition) Fail("Assertion failure. Value was False", message);
+			if (!condition) Debug.Write(LogType.Assert, "Assertion failure. Value was False" + (message == null ? "" : "\n" + message), null);
 		}
 
 		public static void IsFalse(bool condition) { IsFalse(condition, null); }
-		public static void IsFalse(bool condition, string message)
-		{
-			if (condition) Fail("Assertion failure. Value was True", message);
-		}
-
-		public static void AreEqual<T>(T expected, T actual) { AreEqual(expected, actual, null); }
-		public static void AreEqual<T>(T expected, T actual, string message)
-		{
-			if (!System.Collections.Generic.EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Assertion failure. Values are not equal.\nExpected: " + expected + " == " + actual, message);
-		}
-
-		public static void IsNull(Object value) { IsNull(value, null); }
-		public static void IsNull(Object value, string message)
-		{
-			if (value != null) Fail("Assertion failure. Value was not Null", message);
-		}
-
-		public static void IsNotNull(Object value) { IsNotNull(value, null); }
-		public static void IsNotNull(Object value, string message)
-		{
-			if (value == null) Fail("Assertion failure. Value was Null", message);
-		}
+		public static void IsFalse(bool condition, string message) { IsTrue(!condition, message); }
 	}
 }

@@ -15,52 +15,9 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		static readonly object gate = new object();
-		static int widthValue = 1920;
-		static int heightValue = 1080;
-		static bool fullScreenValue = true;
-
-		public static int width
-		{
-			get
-			{
-				lock (gate)
-				{
-					return widthValue;
-				}
-			}
-		}
-
-		public static int height
-		{
-			get
-			{
-				lock (gate)
-				{
-					return heightValue;
-				}
-			}
-		}
-
-		public static bool fullScreen
-		{
-			get
-			{
-				lock (gate)
-				{
-					return fullScreenValue;
-				}
-			}
-			set
-			{
-				lock (gate)
-				{
-					fullScreenValue = value;
-				}
-			}
-		}
-
-		public static float dpi { get { return 96f; } }
+		public static int width { get; private set; } = 1920;
+		public static int height { get; private set; } = 1080;
+		public static bool fullScreen { get; set; } = true;
 
 		public static Resolution currentResolution
 		{
@@ -83,12 +40,9 @@ namespace UnityEngine
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
-			lock (gate)
-			{
-				widthValue = width;
-				heightValue = height;
-				fullScreenValue = fullscreen;
-			}
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
@@ -107,17 +61,12 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static CursorLockMode lockState { get; set; }
-		public static bool visible { get; set; } = true;
 	}
 
 	public static class SystemInfo
 	{
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static int systemMemorySize { get { return 8192; } }
 		public static string deviceUniqueIdentifier { get { return "00000000000000000000000000000000"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string graphicsDeviceName { get { return "Stand-in"; } }
-		public static int graphicsMemorySize { get { return 1024; } }
 	}
 }

@@ -2,22 +2,14 @@
 // fog settings they are given; the singletons register themselves while enabled. Nothing is drawn.
 using UnityEngine;
 
-public class uSkyPro : MonoBehaviour
+/// <summary>The uSky components that publish themselves as <c>instance</c> while enabled.</summary>
+public abstract class uSkySingleton<T> : MonoBehaviour where T : uSkySingleton<T>
 {
-	public static uSkyPro instance { get; private set; }
-
-	public float Exposure = 1f;
-	public float MieScattering = 1f;
-	public float SunAnisotropyFactor = 0.76f;
-	public float SunSize = 1f;
-	public float StarIntensity = 1f;
-	public float OuterSpaceIntensity = 0.25f;
-	public float MoonSize = 1f;
-	public float GroundOffset;
+	public static T instance { get; private set; }
 
 	void OnEnable()
 	{
-		instance = this;
+		instance = (T)this;
 	}
 
 	void OnDisable()
@@ -29,73 +21,40 @@ public class uSkyPro : MonoBehaviour
 	}
 }
 
+public class uSkyPro : uSkySingleton<uSkyPro>
+{
+	public float Exposure = 1f;
+	public float MieScattering = 1f;
+	public float SunAnisotropyFactor = 0.76f;
+	public float SunSize = 1f;
+	public float StarIntensity = 1f;
+	public float OuterSpaceIntensity = 0.25f;
+	public float MoonSize = 1f;
+	public float GroundOffset;
+}
+
 namespace usky
 {
-	public class uSkyTimeline : MonoBehaviour
+	public class uSkyTimeline : uSkySingleton<uSkyTimeline>
 	{
-		public static uSkyTimeline instance { get; private set; }
-
 		// Hour of the day, 0 to 24.
 		public float Timeline = 12f;
 		public float SunDirection;
-
-		void OnEnable()
-		{
-			instance = this;
-		}
-
-		void OnDisable()
-		{
-			if (instance == this)
-			{
-				instance = null;
-			}
-		}
 	}
 
-	public class uSkySun : MonoBehaviour
+	public class uSkySun : uSkySingleton<uSkySun>
 	{
-		public static uSkySun instance { get; private set; }
-
 		public Light SunLight
 		{
 			get { return GetComponent<Light>(); }
 		}
-
-		void OnEnable()
-		{
-			instance = this;
-		}
-
-		void OnDisable()
-		{
-			if (instance == this)
-			{
-				instance = null;
-			}
-		}
 	}
 
-	public class uSkyMoon : MonoBehaviour
+	public class uSkyMoon : uSkySingleton<uSkyMoon>
 	{
-		public static uSkyMoon instance { get; private set; }
-
 		public Light MoonLight
 		{
 			get { return GetComponent<Light>(); }
-		}
-
-		void OnEnable()
-		{
-			instance = this;
-		}
-
-		void OnDisable()
-		{
-			if (instance == this)
-			{
-				instance = null;
-			}
 		}
 	}
 

@@ -56,5 +56,22 @@ namespace Game.Tests
 			Assert.Equal(1234567890123L, back.characterConditions[0].lastAteTime);
 			Assert.Equal("Window", back.characterConditions[0].arrangementName);
 		}
+
+		[Fact]
+		public void FrameAnimRotaterCoroutineWaitsWhileTimeScaleIsZero()
+		{
+			var rotater = Spawn<FrameAnimRotater>();
+			var rect = rotater.GetComponent<UnityEngine.UI.Image>().rectTransform;
+			EngineHost.Step();
+			float start = rect.localEulerAngles.z;
+
+			Time.timeScale = 0f;
+			EngineHost.Step(120);
+			Assert.Equal(start, rect.localEulerAngles.z);
+
+			Time.timeScale = 1f;
+			EngineHost.Step(40);
+			Assert.NotEqual(start, rect.localEulerAngles.z);
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -9,15 +10,29 @@ namespace Game.Tests
 {
 	public abstract class EngineTest : IDisposable
 	{
+		/// <summary>Exceptions the game's messages and coroutines threw (the loop logs them and carries on).</summary>
+		protected readonly List<string> Exceptions = new List<string>();
+
 		protected EngineTest()
 		{
 			EngineHost.Reset();
+			Application.logMessageReceived += this.OnLog;
 			EngineHost.LoadScene("Test");
 		}
 
 		public void Dispose()
 		{
+			Application.logMessageReceived -= this.OnLog;
 			EngineHost.Reset();
+			Assert.Empty(this.Exceptions);
+		}
+
+		void OnLog(string condition, string stackTrace, LogType type)
+		{
+			if (type == LogType.Exception)
+			{
+				this.Exceptions.Add(condition + "\n" + stackTrace);
+			}
 		}
 
 		protected static T Spawn<T>(string name = null) where T : Component

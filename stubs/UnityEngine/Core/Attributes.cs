@@ -73,7 +73,6 @@ namespace UnityEngine
 		public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
 	}
 
-
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, Inherited = true)]
 	public sealed class HideInInspector : Attribute
 	{
@@ -101,7 +100,6 @@ namespace UnityEngine
 	public sealed class ExecuteInEditMode : Attribute
 	{
 	}
-
 
 }
 

@@ -155,7 +155,6 @@ namespace UnityEngine
 			Coroutines.Stop(this, null, null, methodName);
 		}
 
-
 		public void Invoke(string methodName, float time)
 		{
 			Invokes.Add(this, methodName, time, -1f);
@@ -204,6 +203,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			SerializedDefaults.Fill(so);
 			Engine.StartScriptableObject(so);
 			return so;
 		}

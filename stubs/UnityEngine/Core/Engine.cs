@@ -238,6 +238,7 @@ namespace UnityEngine
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			SerializedDefaults.Fill(c);
 			AttachComponent(go, c);
 			RefreshComponent(c);
 			return c;
@@ -352,12 +353,17 @@ namespace UnityEngine
 			{
 				root.CollectInChildren(typeof(Component), true, all);
 			}
+			Dictionary<Component, int> position = new Dictionary<Component, int>();
+			for (int i = 0; i < all.Count; i++)
+			{
+				position[all[i]] = i;
+			}
 			List<Component> sorted = new List<Component>(all);
 			sorted.Sort((a, b) =>
 			{
 				int oa = Messages.For(a.GetType()).Order;
 				int ob = Messages.For(b.GetType()).Order;
-				return oa != ob ? oa.CompareTo(ob) : all.IndexOf(a).CompareTo(all.IndexOf(b));
+				return oa != ob ? oa.CompareTo(ob) : position[a].CompareTo(position[b]);
 			});
 			foreach (Component c in sorted)
 			{

@@ -151,7 +151,7 @@ namespace UnityEngine
 						continue;
 					}
 					object value = f.GetValue(source);
-					f.SetValue(target, CopyValue(value, map, stub, depth + 1));
+					f.SetValue(target, CopyValue(value, map, depth + 1));
 				}
 			}
 		}
@@ -161,18 +161,14 @@ namespace UnityEngine
 			return t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(GameObject) || t == typeof(ValueType);
 		}
 
-		/// <summary>Fields of the project's types follow Unity's rules (public or [SerializeField], of a serializable type); fields of the stand-ins' own types are all copied unless [NonSerialized], readonly or delegates.</summary>
+		/// <summary>Fields of the project's types follow Unity's rules (public or [SerializeField], of a serializable type, not [NonSerialized]); the stand-ins' own types count every such field as serialized whatever its access, so their settings travel with the copy while runtime state (sets, dictionaries, helper objects) starts fresh.</summary>
 		static bool IsCopied(FieldInfo f, bool stub)
 		{
 			if (f.IsStatic || f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType))
 			{
 				return false;
 			}
-			if (stub)
-			{
-				return true;
-			}
-			if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
+			if (!stub && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
 			{
 				return false;
 			}
@@ -204,7 +200,7 @@ namespace UnityEngine
 			return (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(IDictionary).IsAssignableFrom(t);
 		}
 
-		static object CopyValue(object value, Dictionary<object, object> map, bool stub, int depth)
+		static object CopyValue(object value, Dictionary<object, object> map, int depth)
 		{
 			if (value == null)
 			{
@@ -227,7 +223,7 @@ namespace UnityEngine
 				Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
 				for (int i = 0; i < array.Length; i++)
 				{
-					copy.SetValue(CopyValue(array.GetValue(i), map, stub, depth + 1), i);
+					copy.SetValue(CopyValue(array.GetValue(i), map, depth + 1), i);
 				}
 				return copy;
 			}
@@ -237,17 +233,7 @@ namespace UnityEngine
 				IList copy = (IList)Activator.CreateInstance(t);
 				foreach (object item in source)
 				{
-					copy.Add(CopyValue(item, map, stub, depth + 1));
-				}
-				return copy;
-			}
-			if (stub && value is IDictionary)
-			{
-				IDictionary source = (IDictionary)value;
-				IDictionary copy = (IDictionary)Activator.CreateInstance(t);
-				foreach (DictionaryEntry e in source)
-				{
-					copy[e.Key] = CopyValue(e.Value, map, stub, depth + 1);
+					copy.Add(CopyValue(item, map, depth + 1));
 				}
 				return copy;
 			}

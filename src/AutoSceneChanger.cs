@@ -23,6 +23,7 @@ namespace BRIMELIN
 
 		void Start()
 		{
+			StartCoroutine(ChangeScene());
 		}
 
 		private System.Collections.IEnumerator ChangeScene()

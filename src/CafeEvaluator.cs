@@ -277,7 +277,7 @@ public class CafeEvaluator : SingletonMonoBehaviour<CafeEvaluator>
         }
 
         dishInfos.Sort(
-            (a, b) => { return a.orderCount - b.orderCount; }
+            (a, b) => { return b.orderCount - a.orderCount; }
             );
 
         var orderRanking = CafeReputation.Instance.OrderRanking;
@@ -290,9 +290,9 @@ public class CafeEvaluator : SingletonMonoBehaviour<CafeEvaluator>
         dishInfos.Sort(
             (a, b) => {
                 if (a.satisfaction >= b.satisfaction) {
-                    return 1;
-                } else {
                     return -1;
+                } else {
+                    return 1;
                 }
             }
             );

@@ -76,6 +76,7 @@ namespace Game.Tests
 			public EvaluationList evaluations;
 			public NpcNotify served;
 			public GameTimer timer;
+			public PlayableCafeWorks works;
 		}
 
 		static NpcNavigationPoint Point(Cafe cafe, string name, Vector3 position, NpcNavigationGroup group = null)
@@ -93,6 +94,8 @@ namespace Game.Tests
 				seat.offset = Asset<SeatOffset>("offset");
 				seat.offset.height = 0.5f;
 				seat.offset.chairOffset = Asset<ChairOffset>("chair");
+				seat.conversationPoint = Point(cafe, name + "Talk", position + new Vector3(0, 0, -1));
+				seat.dishPoint = Point(cafe, name + "Dish", position + new Vector3(0, 1, 0));
 				p.option = seat;
 			}
 			cafe.area.navigatioPoints.Add(p);
@@ -171,6 +174,28 @@ namespace Game.Tests
 			cafe.waitServingList = OrderListOf("WaitServing");
 			cafe.waitCleanUpList = OrderListOf("WaitCleanUp");
 			cafe.served = Asset<NpcNotify>("Served");
+			var works = new GameObject("PlayableCafeWorks");
+			works.SetActive(false);
+			works.AddComponent<OrderContractor>();
+			cafe.works = works.AddComponent<PlayableCafeWorks>();
+			Set(cafe.works, "waitOrderList", cafe.waitOrderList);
+			Set(cafe.works, "waitCookingList", cafe.waitCookingList);
+			Set(cafe.works, "waitServingList", cafe.waitServingList);
+			Set(cafe.works, "waitCleanUpList", cafe.waitCleanUpList);
+			var tutorial = new PlayableCafeWorks.TutorialData();
+			tutorial.startTask = Asset<QuestTask>("TutorialStart");
+			tutorial.startTask.progress = 100;
+			tutorial.endTask = Asset<QuestTask>("TutorialEnd");
+			tutorial.endTask.progress = 200;
+			tutorial.eatingTask = Asset<QuestTask>("TutorialEating");
+			Set(cafe.works, "tutorial", tutorial);
+			works.SetActive(true);
+			var plate = Asset<Plate>("Plate");
+			plate.platePrefab = EngineHost.CreatePrefab("PlateModel");
+			cafe.cake.plate = plate;
+			cafe.cake.dishPrefab = EngineHost.CreatePrefab("CakeModel");
+			cafe.soup.plate = plate;
+			cafe.soup.dishPrefab = EngineHost.CreatePrefab("SoupModel");
 			return cafe;
 		}
 
@@ -189,6 +214,7 @@ namespace Game.Tests
 			prefab.AddComponent<Occupier>();
 			prefab.AddComponent<OrderContractor>();
 			prefab.AddComponent<ConversationActor>();
+			prefab.AddComponent<NpcStateSubject>();
 			foreach (var name in trees)
 			{
 				prefab.AddComponent<BehaviorTree>().BehaviorName = name;
@@ -245,6 +271,7 @@ namespace Game.Tests
 			public NpcState eat = Asset<NpcState>("CustomerEat");
 			public NpcState timeOut = Asset<NpcState>("CustomerTimeOut");
 			public NpcState leave = Asset<NpcState>("CustomerLeave");
+			public NpcState leftUnfed = Asset<NpcState>("CustomerLeftUnfed");
 		}
 
 		static CustomerStates CustomerTree(Cafe cafe, NpcPool pool, Npc npc)
@@ -283,12 +310,250 @@ namespace Game.Tests
 					new SetOrderResult { orderResult = Order.OrderResult.NotAteTimeOut },
 					new EvaluateOrder(),
 					new AddOrderHistory(),
-					new NpcMove { target = new SharedNpcNavigationPoint { Value = cafe.exit }, nextState = S(st.leave) }),
+					new NpcMove { target = new SharedNpcNavigationPoint { Value = cafe.exit }, nextState = S(st.leftUnfed) }),
 				When(st.leave,
 					new SetCustomerLeaveTime(),
+					new PushOrder { orderList = new SharedOrderList { Value = cafe.waitCleanUpList } },
 					new ClearOrder(),
+					new DespawnCustomer { pool = pool }),
+				When(st.leftUnfed,
+					new SetCustomerLeaveTime(),
+					new ReleaseOrder(),
 					new DespawnCustomer { pool = pool }));
 			return st;
+		}
+
+		/// <summary>Story progress, reputation, weather and lodger table the spawn rules read (as the Common scene holds them).</summary>
+		static void Progress(Cafe cafe, int mainProgress, float reputation)
+		{
+			var task = Asset<QuestTask>("Task");
+			task.progress = 0;
+			var main = Asset<Quest>("Main");
+			main.list.Add(task);
+			Make<QuestRepository>("QuestRepository", r => Set(r, "quests", new List<Quest> { main }));
+			Make<QuestConditionRepository>("QuestConditionRepository", r =>
+			{
+				Set(r, "questMain", main);
+			});
+			QuestConditionRepository.Instance.QuestMainCondition.progress = mainProgress;
+			Make<Weather>("Weather");
+			Make<CafeReputation>("CafeReputation").Reputation = reputation;
+			var standard = Asset<StandardReputationList>("StandardReputation");
+			standard.list.Add(new StandardReputation { mainQuestProgress = 0, reputation = 10 });
+			Make<CafeEvaluator>("CafeEvaluator", e => Set(e, "standardReputationList", standard));
+			var spans = Asset<SojournSpanList>("Sojourn");
+			spans.list = new List<SojournSpan>();
+			Make<SojournCustomerSpawner>("SojournCustomerSpawner", s => s.spanList = spans);
+			var spawner = CustomerSpawner.Instance;
+			spawner.cafeOrderableTime = Asset<TimeSlot>("Orderable");
+			spawner.cafeOrderableTime.startTime = new GameTime(TimeSpan.FromHours(9));
+			spawner.cafeOrderableTime.endTime = new GameTime(TimeSpan.FromHours(18));
+			spawner.spawnInterval = Asset<CustomerSpawnInterval>("Interval");
+			spawner.spawnInterval.sunny = Asset<TimeSlot>("SunnyInterval");
+			spawner.spawnInterval.sunny.startTime = new GameTime(TimeSpan.FromMinutes(20));
+			spawner.spawnInterval.sunny.endTime = new GameTime(TimeSpan.FromMinutes(30));
+		}
+
+		static Character Customer(Cafe cafe, string name, int questMainProgress)
+		{
+			var c = Asset<Character>(name);
+			c.customerType = Asset<CustomerType>("Regular");
+			c.customerType.spawnable = true;
+			c.spawnRequirement.questMainProgress = questMainProgress;
+			c.spawnRequirement.cafeArrivalTimes = new List<GameTime>();
+			c.characterHolder = EngineHost.CreatePrefab(name + "Model");
+			c.dailyConversationPrefab = EngineHost.CreatePrefab(name + "Talk");
+			return c;
+		}
+
+		/// <summary>A scene NPC standing at a point with one tree (the spawner, staff).</summary>
+		static Npc SceneNpc(string name, NpcNavigationPoint at, NpcState state, string tree, Task root, Action<GameObject> parts = null)
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			go.AddComponent<NavMeshAgent>().enabled = false;
+			if (parts != null)
+			{
+				parts(go);
+			}
+			var bt = go.AddComponent<BehaviorTree>();
+			bt.BehaviorName = tree;
+			bt.RootTask = root;
+			var npc = go.AddComponent<Npc>();
+			npc.startPoint = at;
+			npc.currentPoint = at;
+			npc.startState = state;
+			npc.state = state;
+			npc.startBehaviorTreeName = tree;
+			npc.currentBehaviorTreeName = tree;
+			go.SetActive(true);
+			return npc;
+		}
+
+		/// <summary>The kitchen and staff side of the cafe scene: staff conditions, operations, chef service, stock, producer.</summary>
+		sealed class Kitchen
+		{
+			public Staff waiter;
+			public Staff chef;
+			public StaffLevel levels;
+			public Dictionary<StaffOperation.Category, StaffOperation> success = new Dictionary<StaffOperation.Category, StaffOperation>();
+			public Dictionary<StaffOperation.Category, StaffOperation> failure = new Dictionary<StaffOperation.Category, StaffOperation>();
+			public NpcPool dishPool;
+		}
+
+		static Kitchen BuildKitchen(Cafe cafe)
+		{
+			var k = new Kitchen();
+			k.levels = Asset<StaffLevel>("Levels");
+			k.levels.list = new List<StaffStatusByLevel>();
+			for (int level = 1; level <= 5; level++)
+			{
+				k.levels.list.Add(new StaffStatusByLevel { level = level, requirementExperiences = (level - 1) * 100 });
+			}
+			k.waiter = StaffOf("Waiter", k.levels, cafe.waitOrderList, cafe.waitServingList, cafe.waitCleanUpList);
+			k.chef = StaffOf("Chef", k.levels, cafe.waitCookingList);
+			var staffs = Asset<StaffList>("Staffs");
+			staffs.list.Add(k.waiter);
+			staffs.list.Add(k.chef);
+			Make<StaffConditionRepository>("StaffConditionRepository", r =>
+			{
+				r.staffs = staffs;
+				r.chef = k.chef;
+			});
+			var operations = Asset<StaffOperationList>("Operations");
+			foreach (StaffOperation.Category category in new[] { StaffOperation.Category.Order, StaffOperation.Category.Cook, StaffOperation.Category.Serve })
+			{
+				var ok = Asset<StaffOperation>(category + "Done");
+				ok.success = true;
+				ok.category = category;
+				ok.time = new GameTime(TimeSpan.FromMinutes(5));
+				var bad = Asset<StaffOperation>(category + "Slip");
+				bad.category = category;
+				bad.occurrenceRate = 1f;
+				bad.addEvaluationPoints = -20;
+				bad.time = new GameTime(TimeSpan.FromMinutes(10));
+				operations.list.Add(ok);
+				operations.list.Add(bad);
+				k.success[category] = ok;
+				k.failure[category] = bad;
+			}
+			Make<StaffOperationEvaluator>("StaffOperationEvaluator", e => e.staffOperations = operations);
+			Make<CafeWorksStatus>("CafeWorksStatus", c =>
+			{
+				var data = Asset<MenuStaffConditionDataList>("StaffConditionData");
+				var calm = Asset<MenuStaffConditionData>("Calm");
+				calm.troubleCountUpper = 99;
+				Set(data, "staffConditionDataList", new[] { calm });
+				Set(c, "conditionDataList", data);
+			});
+			Make<CookingServiceChef>("CookingServiceChef");
+			Make<FoodstuffRepository>("FoodstuffRepository", r => Set(r, "foodstuffList", Asset<FoodstuffList>("Foodstuffs")));
+			Make<ItemInventory>("ItemInventory", i => Set(i, "foodstuffAddedValueList", Asset<FoodstuffAddedValueList>("AddedValues")));
+			var dishValues = Asset<DishAddedValueList>("DishAddedValues");
+			dishValues.list.Add(Asset<DishAddedValue>("Plain"));
+			Make<DishProducer>("DishProducer", d => Set(d, "dishAddedValueList", dishValues));
+			var recipes = Asset<RecipeList>("Recipes");
+			recipes.list.Add(cafe.cake);
+			recipes.list.Add(cafe.soup);
+			Make<RecipeRepository>("RecipeRepository", r => Set(r, "recipeList", recipes));
+			Make<RecipeConditionRepository>("RecipeConditionRepository", r => Set(r, "startUnlockedRecipes", new List<Recipe>()));
+
+			var dishPrefab = EngineHost.CreatePrefab("DishNpc");
+			dishPrefab.AddComponent<NavMeshAgent>().enabled = false;
+			dishPrefab.AddComponent<OrderContractor>();
+			dishPrefab.AddComponent<BehaviorTree>().BehaviorName = "Dish";
+			dishPrefab.AddComponent<Npc>();
+			k.dishPool = Asset<NpcPool>("DishPool");
+			k.dishPool.npcPrefab = dishPrefab;
+			k.dishPool.poolSize = 2;
+			return k;
+		}
+
+		static Staff StaffOf(string name, StaffLevel levels, params OrderList[] accepts)
+		{
+			var staff = Asset<Staff>(name);
+			staff.level = levels;
+			staff.acceptOrders = new List<OrderList>(accepts);
+			return staff;
+		}
+
+		static Npc StaffNpc(Cafe cafe, Staff staff, NpcState idle, Task root)
+		{
+			return SceneNpc(staff.name + "Npc", cafe.entrance, idle, "Staff", root, go =>
+			{
+				go.AddComponent<Occupier>();
+				go.AddComponent<OrderContractor>();
+				go.AddComponent<StaffEntity>().staff = staff;
+				go.AddComponent<NpcStateSubject>();
+			});
+		}
+
+		/// <summary>StaffGetOperationTime is internal to the game assembly; the tree asset creates it by type as the runtime does.</summary>
+		static Task OperationTime(SharedGameTime target)
+		{
+			var task = (Task)Activator.CreateInstance(typeof(StaffWaitOrder).Assembly.GetType("BRIMELIN.BehaviorDesigner.StaffGetOperationTime"), true);
+			Set(task, "targetVariable", target);
+			return task;
+		}
+
+		static StaffWaitOrder WaitOrder(NpcState idle)
+		{
+			return new StaffWaitOrder { timeOut = new SharedGameTime { Value = new GameTime(TimeSpan.FromHours(8)) }, timeOutState = S(idle) };
+		}
+
+		/// <summary>The waiter's tree: take orders at the customer's table, serve dishes, clear plates.</summary>
+		static Task WaiterTree(Cafe cafe, Kitchen k, NpcState idle)
+		{
+			var goTake = cafe.waitOrderList.nextStaffState = Asset<NpcState>("WaiterGoTake");
+			var serve = cafe.waitServingList.nextStaffState = Asset<NpcState>("WaiterServe");
+			var clean = cafe.waitCleanUpList.nextStaffState = Asset<NpcState>("WaiterClean");
+			var take = Asset<NpcState>("WaiterTake");
+			var talk = new SharedNpcNavigationPoint();
+			var time = new SharedGameTime { IsShared = true };
+			var customer = new SharedGameObject();
+			return Selector(
+				When(idle, WaitOrder(idle)),
+				When(goTake,
+					new GetOrderNavigatonPoint { type = GetOrderNavigatonPoint.ObjectType.ConversationPoint, result = talk },
+					new StaffMoveToReserveOrderPoint { target = talk, nextState = S(take), lostReserveOrderState = S(idle) }),
+				When(take,
+					new TryStaffTakeOrderFromReserve(),
+					new EvaluateStaffOperation { category = StaffOperation.Category.Order },
+					OperationTime(time),
+					new PushOrder { orderList = new SharedOrderList { Value = cafe.waitCookingList } },
+					new ClearOrder(),
+					new NpcWaitGameTime { waitGameTime = time, nextState = S(idle) }),
+				When(serve,
+					new TryStaffTakeOrderFromReserve(),
+					new EvaluateStaffOperation { category = StaffOperation.Category.Serve },
+					new SpawnOrderDish { dishPool = k.dishPool, dishPlateObj = EngineHost.CreatePrefab("DishPlate") },
+					new GetOrderObject { type = GetOrderObject.ObjectType.Customer, result = customer },
+					new NpcSentNotify { sentNotify = new SharedNpcNotify { Value = cafe.served }, targetNpc = customer },
+					new ClearOrder(),
+					WaitOrder(idle)),
+				When(clean,
+					new TryStaffTakeOrderFromReserve(),
+					new DespawnOrderDish { dishPool = k.dishPool },
+					new ReleaseOrder(),
+					WaitOrder(idle)));
+		}
+
+		/// <summary>The chef's tree: cook the orders of the kitchen list from stock.</summary>
+		static Task ChefTree(Cafe cafe, NpcState idle)
+		{
+			var cook = cafe.waitCookingList.nextStaffState = Asset<NpcState>("ChefCook");
+			var time = new SharedGameTime { IsShared = true };
+			return Selector(
+				When(idle, WaitOrder(idle)),
+				When(cook,
+					new TryStaffTakeOrderFromReserve(),
+					new EvaluateStaffOperation { category = StaffOperation.Category.Cook },
+					new DecisionServeDish(),
+					new StaffAddExperience { experience = new SharedInt { Value = 10 } },
+					OperationTime(time),
+					new PushOrder { orderList = new SharedOrderList { Value = cafe.waitServingList } },
+					new ClearOrder(),
+					new NpcWaitGameTime { waitGameTime = time, nextState = S(idle) }));
 		}
 
 		static List<Order> HistoryOf()
@@ -310,6 +575,355 @@ namespace Game.Tests
 			Assert.True(done(), "condition not reached in " + maxFrames + " frames" + (this.Exceptions.Count > 0 ? "; first exception: " + this.Exceptions[0] : ""));
 		}
 
+		// ---------------------------------------------------------------- J1 customers arrive
+
+		[Fact]
+		public void SpawnerTreeSpawnsOnlyCustomersWhoseProgressAndReputationAllowIt()
+		{
+			var cafe = BuildCafe(2);
+			var mia = Customer(cafe, "Mia", 0);
+			var later = Customer(cafe, "Later", 5);   // comes only from story progress 5 on
+			var characters = Asset<CharacterList>("Characters");
+			characters.list.Add(mia);
+			characters.list.Add(later);
+			Set(CharacterRepository.Instance, "characterList", characters);
+			CharacterConditionRepository.Instance.Initialize();
+			Progress(cafe, 1, 10f);
+			var pool = CustomerPool(2, "Customer");
+			var customerEnter = Asset<NpcState>("CustomerEnter");
+
+			var spawnState = Asset<NpcState>("Spawn");
+			var who = new SharedCharacter();
+			var interval = new SharedGameTime { IsShared = true };
+			SceneNpc("CustomerSpawnerNpc", cafe.entrance, spawnState, "Spawner", Selector(When(spawnState,
+				new ExistCustomerOccupiableCafeSeat(),
+				new NpcSpawnable { pool = pool },
+				new TryGetSpawnableCustomer { result = who },
+				new SpawnCustomer
+				{
+					customerCharacter = who,
+					spawnPoint = new SharedNpcNavigationPoint { Value = cafe.entrance },
+					behaviorTreeName = new SharedString { Value = "Customer" },
+					state = S(customerEnter),
+					pool = pool,
+					result = new SharedGameObject(),
+				},
+				new GetCustomerSpawnInterval { spawnInterval = CustomerSpawner.Instance.spawnInterval, result = interval },
+				new NpcWaitGameTime { waitGameTime = interval, nextState = S(spawnState) })));
+
+			StepUntil(() => mia.GetGameObject() != null);
+			var npc = mia.GetGameObject().GetComponent<Npc>();
+			Assert.Same(mia, npc.character);
+			Assert.Same(customerEnter, npc.state);
+			Assert.Equal(cafe.entrance.position, npc.transform.position);
+			Assert.InRange(interval.Value.Ticks, TimeSpan.FromMinutes(20).Ticks, TimeSpan.FromMinutes(30).Ticks);
+			EngineHost.Step(30);
+			Assert.Null(later.GetGameObject());
+			Assert.Equal(1, Pooled(pool).FindAll(n => !n.IsDespawned).Count);
+		}
+
+		// ---------------------------------------------------------------- J3 staff work
+
+		[Fact]
+		public void StaffTakeTheOrderTheChefCooksItTheWaiterServesAndClearsThePlate()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			cafe.timer.LocalTimeScale = 10f;   // ten game seconds a frame
+			var pool = CustomerPool(1, "Customer");
+			var customer = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, customer);
+			var waiterIdle = Asset<NpcState>("WaiterIdle");
+			var chefIdle = Asset<NpcState>("ChefIdle");
+			var waiter = StaffNpc(cafe, k.waiter, waiterIdle, WaiterTree(cafe, k, waiterIdle));
+			StaffNpc(cafe, k.chef, chefIdle, ChefTree(cafe, chefIdle));
+
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			StepUntil(() => !cafe.waitOrderList.Empty);
+			var order = OrderRepository.Instance.Find(customer.GetComponent<OrderContractor>().orderReference);
+
+			StepUntil(() => order.GetDishModel() != null);
+			Assert.Same(cafe.cake, order.serveDish.Recipe);
+			Assert.Equal(((Seat)cafe.seats[0].option).dishPoint.position, order.GetDishModel().transform.position);
+			var dishNpc = order.GetDishModel().GetComponent<Npc>();
+
+			StepUntil(() => customer.IsDespawned && OrderRepository.Instance.Find(order.ID) == null);
+			Assert.Equal(Order.OrderResult.AteDish, order.result);
+			Assert.True(dishNpc.IsDespawned);
+			Assert.Null(order.GetDishModel());
+			var status = CafeWorksStatus.Instance;
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { status.StaffOrderCount, status.StaffCookCount, status.StaffServeCount });
+			Assert.Equal(10, StaffConditionRepository.Instance.Find(k.chef).ExperiencePoint);
+			Assert.Equal(1, RecipeConditionRepository.Instance.Find(cafe.cake).ChefCookedCount);
+			Assert.Same(k.success[StaffOperation.Category.Serve], StaffConditionRepository.Instance.Find(k.waiter).LastOperation);
+		}
+
+		[Fact]
+		public void StaffFailsAnOperationOnADishAboveTheirLevelAndSucceedsOnceLevelledUp()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			k.waiter.operationSuccessRateForDishRank = 0.5f;
+			var condition = StaffConditionRepository.Instance.Find(k.waiter);
+			var evaluator = StaffOperationEvaluator.Instance;
+			var order = OrderRepository.Instance.CreateOrder();
+			order.orderDish = MenuDish(cafe.cake, cafe.sweet, 3);
+
+			// level 1 on a rank-3 dish: fail rate 0 + (3 - 1) * 0.5 = 1
+			Assert.Same(k.failure[StaffOperation.Category.Order], evaluator.Evaluate(k.waiter, StaffOperation.Category.Order, order));
+			Assert.Equal(-20, order.evaluatedStaffService);
+			Assert.Same(k.failure[StaffOperation.Category.Order], condition.LastOperation);
+			Assert.Equal(TimeSpan.FromMinutes(10).Ticks, condition.GetOperationTime().Ticks);
+
+			// level 5 on the same dish: 0 - (5 - 3) * 0.5 < 0
+			condition.SetLevel(5);
+			Assert.Same(k.success[StaffOperation.Category.Order], evaluator.Evaluate(k.waiter, StaffOperation.Category.Order, order));
+			Assert.Equal(-20, order.evaluatedStaffService);   // the worst service of the order is kept
+		}
+
+		// ---------------------------------------------------------------- J13 calm a troubled staff member
+
+		[Fact]
+		public void TalkingToATroubledChefResetsTheTroubleAndTheChefCooksAgain()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			var idle = Asset<NpcState>("ChefIdle");
+			var troubled = Asset<NpcState>("ChefTroubled");
+			k.chef.trobuleResetState = idle;
+			var root = (NpcStateSelector)ChefTree(cafe, idle);
+			root.AddChild(When(troubled,
+				new StaffInTrouble(),
+				new NpcWaitGameTime { waitGameTime = new SharedGameTime { Value = new GameTime(TimeSpan.FromHours(8)) }, nextState = S(troubled) }));
+			var condition = StaffConditionRepository.Instance.Find(k.chef);
+			condition.StartTrouble(cafe.timer.GameTime);
+			condition.DecisionOperation(k.failure[StaffOperation.Category.Cook]);
+			var chef = StaffNpc(cafe, k.chef, troubled, root);
+			var order = OrderRepository.Instance.CreateOrder();
+			order.orderDish = (Dish)cafe.cakeDish.Clone();
+			cafe.waitCookingList.Enqueue(order);
+			EngineHost.Step(30);
+			Assert.Same(troubled, chef.state);
+			Assert.Same(cafe.waitCookingList, order.orderList);
+
+			// the conversation's PlayMaker state calls StaffTroubleStop on the talked-to staff
+			var talk = Spawn<PlayMakerFSM>("StaffTroubleTalk");
+			talk.Fsm.AddState("Calm", new BRIMELIN.PlaymakerIntegration.StaffTroubleStop { target = new HutongGames.PlayMaker.FsmGameObject { Value = chef.gameObject } });
+			EngineHost.Step();
+			Assert.False(condition.InTrouble);
+			Assert.Equal(0f, condition.AddFailRate);
+			StepUntil(() => order.orderList == cafe.waitServingList);
+			Assert.Same(cafe.cake, order.serveDish.Recipe);
+		}
+
+		// ---------------------------------------------------------------- J19 notices
+
+		[Fact]
+		public void StaffFallingIntoTroubleWhileThePlayerIsAwayRaisesAPinchNotification()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			var calm = Asset<MenuStaffConditionData>("Calm");
+			calm.condition = MenuStaffWorksStatus.StaffWorkCondition.None;
+			var pinch = Asset<MenuStaffConditionData>("Pinch");
+			pinch.condition = MenuStaffWorksStatus.StaffWorkCondition.Impatient;
+			pinch.troubleCountLower = 1;
+			pinch.troubleCountUpper = 99;
+			var data = Asset<MenuStaffConditionDataList>("StaffConditionData");
+			Set(data, "staffConditionDataList", new[] { calm, pinch });
+			Set(CafeWorksStatus.Instance, "conditionDataList", data);
+			Set(CafeWorksStatus.Instance, "textReference", new LocalizedTextReference(Asset<LocalizedTextPath>("MenuTexts"), string.Empty));
+			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>("BuildInformation"));
+			Make<LocalizedTextRepository>("LocalizedTextRepository");
+			var dialogs = new GameObject("DialogueManager");
+			dialogs.SetActive(false);
+			Set(dialogs.AddComponent<DialogueCreator>(), "parent", dialogs.transform);
+			Set(dialogs.AddComponent<DialogueManager>(), "notificationDialog", EngineHost.CreatePrefab("NotificationDialog"));
+			dialogs.SetActive(true);
+			EngineHost.Step(5);
+			Assert.Equal(0, dialogs.transform.childCount);
+
+			StaffOperationEvaluator.Instance.troubleMode = StaffOperationEvaluator.TroubleMode.Alway;
+			var work = Asset<NpcState>("ChefWork");
+			StaffNpc(cafe, k.chef, work, Selector(When(work,
+				new StaffTryTransitionTrouble(),
+				new NpcWaitGameTime { waitGameTime = new SharedGameTime { Value = new GameTime(TimeSpan.FromHours(8)) }, nextState = S(work) })));
+			EngineHost.Step(5);
+			Assert.True(StaffConditionRepository.Instance.Find(k.chef).InTrouble);
+			Assert.Equal(1, dialogs.transform.childCount);
+			Assert.Equal("NotificationDialog(Clone)", dialogs.transform.GetChild(0).name);
+		}
+
+		// ---------------------------------------------------------------- J14 the lodger
+
+		[Fact]
+		public void LodgerSpawnedByTheNpcResetFollowsItsDailySchedule()
+		{
+			var cafe = BuildCafe(1);
+			Progress(cafe, 10, 10f);
+			var counterGroup = Asset<NpcNavigationGroup>("Counter");
+			var counter = Point(cafe, "Counter", new Vector3(-3, 0, 1), counterGroup);
+			var lodger = Customer(cafe, "Lodger", 0);
+			var characters = Asset<CharacterList>("Characters");
+			characters.list.Add(lodger);
+			Set(CharacterRepository.Instance, "characterList", characters);
+			CharacterConditionRepository.Instance.Initialize();
+
+			var plan = Asset<NpcState>("LodgerPlan");
+			var relax = Asset<NpcState>("LodgerRelax");
+			var sit = Asset<NpcState>("LodgerSit");
+			var schedule = Asset<NpcNavigationSchedule>("LodgerDay");
+			schedule.slots = new List<NpcNavigationScheduleSlot> { Slot(9, 12, relax, counterGroup), Slot(12, 18, sit, cafe.seatGroup) };
+			var sojourn = SojournCustomerSpawner.Instance;
+			sojourn.spanList.list.Add(new SojournSpan { questMainProgress = 5, character = lodger, navigationSchedule = schedule });
+			sojourn.spanList.list.Add(new SojournSpan { questMainProgress = 50 });
+			sojourn.pool = CustomerPool(1, "Sojourn");
+			sojourn.behaviorTreeName = "Sojourn";
+			sojourn.startPoint = cafe.entrance;
+			sojourn.startState = plan;
+			var npc = Pooled(sojourn.pool)[0];
+			var point = new SharedNpcNavigationPoint();
+			var next = new SharedNpcState();
+			var slot = new SharedTimeSlot();
+			var planning = When(plan,
+				new NpcEvaluateNavigationSchedule { schedule = new SharedNpcNavigationSchedule(), resultPoint = point, resultState = next },
+				new TryOccpuyNavigationPoint { navigationPoint = point },
+				new NpcMove { target = point, nextState = next, continueOccupy = true });
+			Task Stay(NpcState state) => When(state,
+				new NpcGetTimeSlotFromSchedule { state = state, result = slot },
+				new NpcWaitTimeSlot { timeSlot = slot, within = false, nextState = S(plan) });
+			Tree(npc, "Sojourn").RootTask = Selector(planning, (NpcStateSequence)Stay(relax), (NpcStateSequence)Stay(sit));
+
+			NpcSystem.Instance.StartNpcReset();
+			EngineHost.Step();
+			Assert.Same(npc, sojourn.SojournNpc);
+			Assert.Same(lodger, npc.character);
+			Assert.Same(schedule, npc.navigationSchedule);
+			StepUntil(() => npc.state == relax);
+			Assert.Same(counter, npc.currentPoint);
+			Assert.False(CustomerSpawner.Instance.ExistCustomerOccupiableCafeSeat());   // the lodger keeps a seat from the customers
+
+			cafe.timer.ResetGameTime(0, 12, 30, 0);
+			StepUntil(() => npc.state == sit);
+			Assert.Same(cafe.seats[0], npc.currentPoint);
+			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(counter));
+			Assert.True(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+		}
+
+		static NpcNavigationScheduleSlot Slot(int fromHour, int toHour, NpcState state, NpcNavigationGroup group)
+		{
+			var slot = Asset<NpcNavigationScheduleSlot>(state.name + "Slot");
+			slot.timeSlot = Asset<TimeSlot>(state.name + "Time");
+			slot.timeSlot.startTime = new GameTime(TimeSpan.FromHours(fromHour));
+			slot.timeSlot.endTime = new GameTime(TimeSpan.FromHours(toHour));
+			slot.state = state;
+			slot.groups = new List<OccupiableObjectGroupWeight> { new OccupiableObjectGroupWeight { group = group, weight = 1f } };
+			return slot;
+		}
+
+		// ---------------------------------------------------------------- J16 seats
+
+		[Fact]
+		public void CustomerWaitsWhileTheOnlySeatIsTakenAndSitsOnceItIsFreed()
+		{
+			var cafe = BuildCafe(1);
+			var pool = CustomerPool(1, "Customer");
+			var npc = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, npc);
+			var lodger = Spawn<Occupier>("Lodger");
+			var guest = Spawn<Occupier>("Guest");
+			Assert.True(OccupyService.TryOccupy(lodger, cafe.seats[0]));
+			Assert.False(OccupyService.TryOccupy(guest, cafe.seats[0]));
+
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			EngineHost.Step(60);
+			Assert.Same(st.enter, npc.state);
+			Assert.False(npc.GetComponent<Occupier>().Occupied);
+			Assert.Same(lodger, OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]).occupier);
+
+			OccupyService.Unoccupy(lodger);
+			StepUntil(() => npc.state == st.order);
+			Assert.Same(cafe.seats[0], npc.GetComponent<Occupier>().occupiablePoint);
+			Assert.Same(npc.GetComponent<Occupier>(), OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]).occupier);
+		}
+
+		[Fact]
+		public void OccupyingAnotherPointGivesBackTheOldOneAndTransferHandsTheSeatOver()
+		{
+			var cafe = BuildCafe(2);
+			var guest = Spawn<Occupier>("Guest");
+			var staff = Spawn<Occupier>("Staff");
+			var repository = OccupiablePointConditionRepository.Instance;
+			Assert.True(OccupyService.TryOccupy(guest, cafe.seats[0]));
+			Assert.True(OccupyService.TryOccupy(guest, cafe.seats[1]));
+			Assert.False(repository.Occupied(cafe.seats[0]));
+			Assert.False(OccupyService.TryOccupy(guest, cafe.entrance));   // a point in no group is not occupiable
+
+			var transfer = new TransfarOccupiedObject { from = new SharedGameObject(), to = new SharedGameObject { Value = staff.gameObject } };
+			var bt = guest.gameObject.AddComponent<BehaviorTree>();
+			bt.RootTask = transfer;
+			bt.EnableBehavior();
+			EngineHost.Step();
+			Assert.False(guest.Occupied);
+			Assert.Same(cafe.seats[1], staff.occupiablePoint);
+			Assert.Same(staff, repository.Find(cafe.seats[1]).occupier);
+		}
+
+		// ---------------------------------------------------------------- J15 movement
+
+		[Fact]
+		public void NpcWalksToTheDoorWarpsIntoTheUnloadedFieldAndFollowsTheLinkToItsTarget()
+		{
+			var cafe = BuildCafe(1);
+			var fieldScene = Asset<NpcNavigationScene>("Field");
+			var field = Asset<NpcNavigationArea>("FieldPath");
+			field.navigatioPoints = new List<NpcNavigationPoint>();
+			fieldScene.AddArea(field);
+			var door = Point(cafe, "Door", new Vector3(0, 0, 5));
+			var gate = Asset<NpcNavigationPoint>("Gate");
+			var bench = Asset<NpcNavigationPoint>("Bench");
+			gate.area = bench.area = field;
+			gate.position = new Vector3(0, 0, 20);
+			bench.position = new Vector3(3, 0, 20);
+			bench.rotation = gate.rotation = Quaternion.identity;
+			cafe.entrance.links.Add(Link(cafe.entrance, door));
+			door.links.Add(Link(door, door));
+			gate.links = new List<NpcNavigationPointLink> { Link(gate, bench) };
+			cafe.area.entrances.Add(new NpcNavigationArea.NpcNavigationAreaEntrance
+			{
+				area = field,
+				entrancePoint = door,
+				appearancePoint = gate,
+				distanceToAreas = new List<NpcNavigationArea.DistanceToArea>(),
+			});
+
+			var walk = Asset<NpcState>("Walk");
+			var arrived = Asset<NpcState>("Arrived");
+			var npc = SceneNpc("Walker", cafe.entrance, walk, "Walker", Selector(
+				When(walk, new NpcMove { target = new SharedNpcNavigationPoint { Value = bench }, nextState = S(arrived) }),
+				When(arrived)));
+
+			StepUntil(() => npc.currentPoint == gate);
+			Assert.Equal(gate.position, npc.transform.position);
+			Assert.False(npc.ExistPlayingScene);
+			Assert.False(npc.GetComponent<NavMeshAgent>().enabled);
+			StepUntil(() => npc.state == arrived);
+			Assert.Same(bench, npc.currentPoint);
+			Assert.InRange(Vector3.Distance(bench.position, npc.transform.position), 0f, 0.1f);   // off-scene walking stops within one step of the point
+		}
+
+		static NpcNavigationPointLink Link(NpcNavigationPoint from, NpcNavigationPoint to)
+		{
+			return new NpcNavigationPointLink
+			{
+				fromPoint = from,
+				toPoint = to,
+				distance = Vector3.Distance(from.position, to.position),
+				corners = from == to ? new[] { from.position } : new[] { from.position, to.position },
+				cornerDistances = from == to ? new[] { 0f } : new[] { Vector3.Distance(from.position, to.position), 0f },
+			};
+		}
+
 		// ---------------------------------------------------------------- J2 customer visit
 
 		[Fact]
@@ -325,7 +939,7 @@ namespace Game.Tests
 
 			StepUntil(() => npc.state == st.order && !cafe.waitOrderList.Empty);
 			Assert.True(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
-			Assert.Equal(cafe.seats[0].position.x, npc.transform.position.x, 3);
+			Assert.Equal(cafe.seats[0].position + new Vector3(0, 0.5f, 0), npc.transform.position);   // seated: seat height offset
 			var order = OrderRepository.Instance.Find(npc.GetComponent<OrderContractor>().orderReference);
 			Assert.Same(cafe.customer, order.customer);
 			Assert.Same(cafe.cake, order.orderDish.Recipe);          // the sweet dish: the customer likes sweet
@@ -343,6 +957,30 @@ namespace Game.Tests
 			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
 			Assert.True(order.leaveTime.Ticks > 0);
 			Assert.False(npc.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void CustomerWhoWaitsPastTheTimeOutLeavesUnfedWithTheWorstEvaluationAndTheOrderDropped()
+		{
+			var cafe = BuildCafe(1);
+			var pool = CustomerPool(1, "Customer");
+			var npc = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, npc);
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			StepUntil(() => npc.state == st.order && !cafe.waitOrderList.Empty);
+			var order = OrderRepository.Instance.Find(npc.GetComponent<OrderContractor>().orderReference);
+			// the order reached the kitchen, nobody served it
+			npc.GetComponent<OrderContractor>().CopyToList(cafe.waitCookingList);
+
+			cafe.timer.ResetGameTime(0, 11, 1, 0);
+			StepUntil(() => npc.IsDespawned);
+			Assert.Equal(Order.OrderResult.NotAteTimeOut, order.result);
+			Assert.Equal(-100, order.evaluatedPoint);
+			Assert.Equal("Bad", order.evaluation.name);
+			Assert.True(cafe.waitCookingList.Empty);
+			Assert.Null(order.orderList);
+			Assert.Contains(order, HistoryOf());
+			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
 		}
 	}
 }

@@ -96,7 +96,7 @@ namespace UnityEngine
 			s_UnscaledTime = 0.0;
 			s_RealTime = 0.0;
 			s_FixedTime = 0.0;
-			s_FrameCount = 0;
+			// s_FrameCount keeps rising: the game's static per-frame caches (InputHelper's axes) outlive a reset.
 			s_DeltaTime = 0f;
 			s_UnscaledDeltaTime = 0f;
 			s_TimeScale = 1f;

@@ -1,0 +1,645 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BRIMELIN;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class CookingTests : EngineTest
+	{
+		// ---- data a scene / the asset files would hold ----
+
+		static void Set(object target, string field, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+			throw new ArgumentException(field);
+		}
+
+		static T Asset<T>(string name) where T : ScriptableObject
+		{
+			T asset = ScriptableObject.CreateInstance<T>();
+			asset.name = name;
+			ImportableObjectBase named = asset as ImportableObjectBase;
+			if (named != null)
+			{
+				named.localizedName = new LocalizedTextReference(null, "#" + name);
+			}
+			return asset;
+		}
+
+		static L List<L, T>(params T[] items) where L : ImportableObjectList<T> where T : ImportableObjectBase
+		{
+			L list = Asset<L>(typeof(L).Name);
+			list.list = new List<T>(items);
+			return list;
+		}
+
+		/// <summary>Singleton components, built inactive so their fields are set before Awake.</summary>
+		static T Single<T>(Action<T> setup = null) where T : Component
+		{
+			GameObject go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			T c = go.AddComponent<T>();
+			if (setup != null)
+			{
+				setup(c);
+			}
+			go.SetActive(true);
+			return c;
+		}
+
+		class Kitchen
+		{
+			public Taste sweet, salty, blurred, tasteless;
+			public Mouthfeel soft, crisp, none;
+			public FoodstuffCategoryFirst seasoning, vegetable;
+			public Foodstuff sugar, salt, carrot;
+			public FoodstuffAddedValue[] addedValues;
+			public DishAddedValue[] dishAddedValues;
+			public TasteCombination sweetCombination, noCombination;
+			public Recipe recipe, failed;
+			public CookingMethod boil;
+			public Staff chef;
+		}
+
+		static Kitchen BuildKitchen()
+		{
+			Kitchen k = new Kitchen();
+			k.sweet = Asset<Taste>("Sweet");
+			k.salty = Asset<Taste>("Salty");
+			k.blurred = Asset<Taste>("Blurred");
+			k.tasteless = Asset<Taste>("Tasteless");
+			k.soft = Asset<Mouthfeel>("Soft");
+			k.crisp = Asset<Mouthfeel>("Crisp");
+			k.none = Asset<Mouthfeel>("MouthfeelNone");
+			k.seasoning = Asset<FoodstuffCategoryFirst>("Seasoning");
+			k.vegetable = Asset<FoodstuffCategoryFirst>("Vegetable");
+			k.sugar = Food("Sugar", 10, k.seasoning, k.sweet, k.soft);
+			k.salt = Food("Salt", 10, k.seasoning, k.salty, k.crisp);
+			k.carrot = Food("Carrot", 6, k.vegetable, k.salty, k.crisp);
+			k.addedValues = new FoodstuffAddedValue[3];
+			for (int i = 0; i < k.addedValues.Length; i++)
+			{
+				k.addedValues[i] = Asset<FoodstuffAddedValue>("Added" + i);
+				k.addedValues[i].addedValue = i;
+			}
+			k.dishAddedValues = new DishAddedValue[6];
+			for (int i = 0; i < k.dishAddedValues.Length; i++)
+			{
+				k.dishAddedValues[i] = Asset<DishAddedValue>("DishAdded" + i);
+				k.dishAddedValues[i].addedValue = i;
+			}
+			k.sweetCombination = Asset<TasteCombination>("SweetCombination");
+			k.sweetCombination.mainTaste = k.sweet;
+			k.noCombination = Asset<TasteCombination>("NoCombination");
+			k.boil = Asset<CookingMethod>("Boil");
+			k.chef = Asset<Staff>("Chef");
+			StaffLevel level = Asset<StaffLevel>("ChefLevel");
+			level.list = new List<StaffStatusByLevel> { new StaffStatusByLevel { level = 1 } };
+			k.chef.level = level;
+
+			k.recipe = Asset<Recipe>("Stew");
+			k.recipe.rank = 2;
+			k.recipe.cookable = true;
+			k.recipe.cookingMethod = k.boil;
+			k.recipe.slots = new FoodstuffSlot[4];
+			for (int i = 0; i < 4; i++)
+			{
+				k.recipe.slots[i] = new FoodstuffSlot();
+				k.recipe.slots[i].requirementChefLevel = i < 3 ? 1 : -1;
+			}
+			k.failed = Asset<Recipe>("Failed");
+
+			Resources.Register(BuildInformation.resourcePath, ScriptableObject.CreateInstance<BuildInformation>());
+			Single<LocalizedTextRepository>();
+			Single<DishEvaluator>(e =>
+			{
+				Set(e, "tasteCombinationList", List<TasteCombinationList, TasteCombination>(k.sweetCombination));
+				Set(e, "tasteNoCombination", k.noCombination);
+				Set(e, "seasoningCategory", k.seasoning);
+				Set(e, "blurredTaste", k.blurred);
+				Set(e, "tasteless", k.tasteless);
+				Set(e, "mouthfeelNone", k.none);
+				Set(e, "recipeFailed", k.failed);
+			});
+			Single<DishProducer>(p => Set(p, "dishAddedValueList", List<DishAddedValueList, DishAddedValue>(k.dishAddedValues)));
+			return k;
+		}
+
+		static Foodstuff Food(string name, int rank, FoodstuffCategoryFirst category, Taste taste, Mouthfeel mouthfeel)
+		{
+			Foodstuff f = Asset<Foodstuff>(name);
+			f.rank = rank;
+			f.categoryFirst = category;
+			f.taste = taste;
+			f.mouthfeel = mouthfeel;
+			return f;
+		}
+
+		ProducedFoodstuff Plain(Kitchen k, Foodstuff f)
+		{
+			return new ProducedFoodstuff(f, k.addedValues[0]);
+		}
+
+		static Dish Produce(Kitchen k, float rate, params ProducedFoodstuff[] foods)
+		{
+			DishProducer.ProduceParam param = new DishProducer.ProduceParam();
+			param.recipe = k.recipe;
+			param.musicActionSuccessRate = rate;
+			Array.Copy(foods, param.usedFoodstuffs, foods.Length);
+			return DishProducer.Instance.Produce(param);
+		}
+
+		void NoExceptions()
+		{
+			Assert.Empty(this.Exceptions);
+		}
+
+		/// <summary>The recipe's own stock, cook, chef and inventory services as the cafe scene holds them.</summary>
+		static void BuildPantry(Kitchen k, int stockCount)
+		{
+			Single<StaffConditionRepository>(r =>
+			{
+				r.staffs = Asset<StaffList>("Staffs");
+				r.staffs.list = new List<Staff> { k.chef };
+				r.chef = k.chef;
+			});
+			Single<RecipeRepository>(r => Set(r, "recipeList", List<RecipeList, Recipe>(k.recipe, k.failed)));
+			Single<RecipeConditionRepository>(r => Set(r, "startUnlockedRecipes", new List<Recipe> { k.recipe }));
+			Single<FoodstuffRepository>(r => Set(r, "foodstuffList", List<FoodstuffList, Foodstuff>(k.sugar, k.salt, k.carrot)));
+			FoodstuffAddedValueList added = List<FoodstuffAddedValueList, FoodstuffAddedValue>(k.addedValues);
+			Single<FoodstuffAddedValueRepository>(r => Set(r, "addedValues", added));
+			Single<ItemInventory>(r => Set(r, "foodstuffAddedValueList", added));
+			EngineHost.Step();
+
+			RecipeCondition condition = RecipeConditionRepository.Instance.Find(k.recipe);
+			condition.UsedFoodstuffs = new ProducedFoodstuff[] { new ProducedFoodstuff(k.sugar, k.addedValues[0]), new ProducedFoodstuff(k.sugar, k.addedValues[0]), new ProducedFoodstuff(k.carrot, k.addedValues[0]), null };
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.sugar, k.addedValues[0]), stockCount), false);
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.carrot, k.addedValues[0]), stockCount), false);
+		}
+
+		// ---- job 1: cook through the timing minigame ----
+
+		const float JustX = 600f;
+
+		/// <summary>The kitchen counter "Cook" of the cafe scene, with the player it moves.</summary>
+		static FieldActionCook BuildCookCounter(Kitchen k)
+		{
+			GameObject player = new GameObject("Player");
+			player.tag = "Player";
+			player.AddComponent<Animator>();
+			player.SetActive(false);
+			EventSceneAnimationChanger changer = player.AddComponent<EventSceneAnimationChanger>();
+			Set(changer, "animationList", ScriptableObject.CreateInstance<AnimationList>());
+			player.SetActive(true);
+
+			GameObject cook = new GameObject("Cook");
+			cook.SetActive(false);
+			FieldActionCook counter = cook.AddComponent<FieldActionCook>();
+			FieldActionCookAnimHolder anims = cook.AddComponent<FieldActionCookAnimHolder>();
+			FieldActionCookAnimHolder.CookAnimations boilAnims = new FieldActionCookAnimHolder.CookAnimations();
+			FieldActionCookAnimHolder.CookAnimInfo stir = new FieldActionCookAnimHolder.CookAnimInfo();
+			stir.cookAnim = "@Stir";
+			stir.cookPos = new GameObject("Pot").transform;
+			Set(boilAnims, "method", k.boil);
+			Set(boilAnims, "animInfo", new[] { stir });
+			Set(anims, "sevenSecondsAnims", new[] { boilAnims });
+			Set(counter, "animHolder", anims);
+			Set(counter, "cookSEHolder", cook.AddComponent<FieldActionCookSEHolder>());
+			cook.SetActive(true);
+			return counter;
+		}
+
+		/// <summary>The cook-action scene: manager, note prefabs, effects, and the chart and music in their bundles.</summary>
+		static CookActionManager BuildCookScene(Kitchen k, string chart, float musicLength)
+		{
+			// notes chart and music as the bundles "game/notesdata" and "audios/cook/<bgm>" hold them (3 foodstuffs: "Long", chart 01)
+			AssetBundle.Register(AssetBundleEntity.GetPath("game/notesdata"), "assets/brimelin/game/notesdata/boillong01.csv", new UnityEngine.TextAsset(chart));
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/cook/boilbgmlong"), "assets/brimelin/audios/cook/boilbgmlong.wav", AudioClip.Create("BoilBgmLong", (int)(musicLength * 1000), 1, 1000, false));
+
+			GameObject scene = new GameObject("CookAction");
+			scene.SetActive(false);
+			CookActionManager manager = scene.AddComponent<CookActionManager>();
+			scene.AddComponent<CookActionTimingEvaluator>();
+			CookActionResourcesLoader loader = scene.AddComponent<CookActionResourcesLoader>();
+			CookActionResourcesLoader.CookFileInfo info = new CookActionResourcesLoader.CookFileInfo();
+			Set(info, "method", k.boil);
+			Set(info, "csvPath", "Boil");
+			Set(info, "bgmPath", "BoilBgm");
+			Set(loader, "fileInfo", new[] { info });
+			Set(manager, "resourcesLoader", loader);
+			Set(manager, "resultEvaluator", scene.AddComponent<CookActionResultEvaluator>());
+			Set(manager, "audioSource", scene.AddComponent<AudioSource>());
+			Set(manager, "notesRoot", new GameObject("Notes"));
+			foreach (string arrow in new[] { "Up", "Down", "Left", "Right" })
+			{
+				GameObject note = EngineHost.CreatePrefab("Note" + arrow);
+				NotesController controller = note.AddComponent<NotesController>();
+				Set(controller, "noteArrow", note.AddComponent<Image>());
+				Set(controller, "foodIcon", new GameObject("Icon").AddComponent<Image>());
+				Set(manager, "notes" + arrow + "Prefab", note);
+			}
+			Set(manager, "startPosition", Vector3.zero);
+			Set(manager, "justTimePosition", new Vector3(JustX, 0f, 0f));
+			Set(manager, "disappearPosition", new Vector3(900f, 0f, 0f));
+			Set(manager, "duration", 1f);
+
+			GameObject tap = new GameObject("TapEffect");
+			tap.SetActive(false);
+			AnimatorEffectController tapEffect = tap.AddComponent<AnimatorEffectController>();
+			Set(tapEffect, "animator", tap.AddComponent<Animator>());
+			Set(tapEffect, "animatorHashName", new[] { "EffectCookTapMiss", "EffectCookTapNormal", "EffectCookTapExcellent", "EffectCookTapNice" });
+			tap.transform.SetParent(scene.transform);
+			tap.SetActive(true);
+			Set(manager, "animatorEffectManager", scene.AddComponent<AnimatorEffectManager>());
+			CookActionEffectManager effects = scene.AddComponent<CookActionEffectManager>();
+			Set(effects, "dishEffect", scene.AddComponent<EffectDishController>());
+			Set(effects, "waveEffect", scene.AddComponent<EffectWaveController>());
+			Set(effects, "flowerEffect", scene.AddComponent<EffectFlowerController>());
+			Set(manager, "cookActionEffectManager", effects);
+			Set(manager, "dishNameText", scene.AddComponent<Text>());
+			Set(manager, "debugText", new GameObject("Debug").AddComponent<Text>());
+			GameObject jingle = new GameObject("StartJingle");
+			GUIAnimationTimer timer = jingle.AddComponent<GUIAnimationTimer>();
+			GUIAnimationController jingleAnimation = jingle.AddComponent<GUIAnimationController>();
+			Set(timer, "controller", jingleAnimation);
+			// the scene wires the end of the start jingle to the game's start
+			jingleAnimation.HideComplete.AddListener(manager.StartGame);
+			Set(manager, "startAnimation", timer);
+			Set(manager, "dialoguePrefab", EngineHost.CreatePrefab("CookResultDialog"));
+			scene.SetActive(true);
+			return manager;
+		}
+
+		/// <summary>Presses the arrow of every note that reaches pressX (the key shows as down on the next frame), until the music has played and ended.</summary>
+		static void PlayChart(CookActionManager manager, Dictionary<int, float> pressXByNote)
+		{
+			Transform notes = ((GameObject)typeof(CookActionManager).GetField("notesRoot", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager)).transform;
+			AudioSource music = manager.GetComponent<AudioSource>();
+			HashSet<int> pressed = new HashSet<int>();
+			bool started = false;
+			for (int frame = 0; frame < 60 * 20; frame++)
+			{
+				if (music.isPlaying)
+				{
+					started = true;
+				}
+				else if (started)
+				{
+					break;
+				}
+				EngineInput.Clear();
+				for (int i = 0; i < notes.childCount; i++)
+				{
+					NotesController note = notes.GetChild(i).GetComponent<NotesController>();
+					float pressX;
+					if (note != null && pressXByNote.TryGetValue(note.Index, out pressX) && !pressed.Contains(note.Index) && note.transform.localPosition.x >= pressX - 10f)
+					{
+						pressed.Add(note.Index);
+						EngineInput.Press(ArrowOf(note.Key));
+					}
+				}
+				EngineHost.Step();
+			}
+			EngineInput.Clear();
+			EngineHost.Step();
+		}
+
+		static KeyCode ArrowOf(string key)
+		{
+			if (key == "CookActionUp") return KeyCode.UpArrow;
+			if (key == "CookActionDown") return KeyCode.DownArrow;
+			if (key == "CookActionRight") return KeyCode.RightArrow;
+			return KeyCode.LeftArrow;
+		}
+
+		/// <summary>Sound, dialogs, quest progress and the key bindings of the running game.</summary>
+		static void BuildGameServices()
+		{
+			Single<AssetBundleRepository>();
+			Single<GameStartPrefabInstantiator>(g => Set(g, "finished", true));
+			Single<SceneSequencer>();
+			Single<OptionInfo>();
+			// the sound effects' bundles, with the cook jingle
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), "assets/brimelin/audios/se/jinglecookstart.wav", AudioClip.Create("JingleCookStart", 1000, 1, 1000, false));
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablese"), "assets/brimelin/audios/nonplayablese/none.wav", AudioClip.Create("None", 1000, 1, 1000, false));
+			Single<SEPlayer>();
+			Single<DialogueManager>(d => Set(d.gameObject.AddComponent<DialogueCreator>(), "dialoguePrefab", EngineHost.CreatePrefab("Dialog")));
+			Quest main = Asset<Quest>("Main");
+			QuestTask task = Asset<QuestTask>("CafeOpen");
+			task.progress = 90000;
+			main.list = new List<QuestTask> { task };
+			Single<QuestRepository>(r => Set(r, "quests", new List<Quest> { main }));
+			Single<QuestConditionRepository>(r => Set(r, "questMain", main));
+			Single<KeyBindConditionRepository>(r => Set(r, "initialized", true));
+			cInput.SetKey("CookActionUp", "UpArrow");
+			cInput.SetKey("CookActionRight", "RightArrow");
+			cInput.SetKey("CookActionDown", "DownArrow");
+			cInput.SetKey("CookActionLeft", "LeftArrow");
+		}
+
+		[Fact]
+		public void CookingPlaysTheChartGradesThePressesAndPutsTheDishInTheInventory()
+		{
+			Kitchen k = BuildKitchen();
+			BuildPantry(k, 5);
+			BuildGameServices();
+			BuildCookCounter(k);
+			Single<CookActionParam>().CookRecipe = k.recipe;
+			// the kitchen paused the game before the recipe list opened the cook scene
+			Single<PauseManager>().Pause();
+			EngineHost.Step();
+			// chart lines: Unity key code, time in the music
+			CookActionManager manager = BuildCookScene(k, "273,1.5\n275,2.5\n276,3.5\n274,4.5\n", 5.5f);
+			EngineHost.Step();
+
+			// the start jingle plays, then the game starts; up on time (Excellent), right and left late (Nice), down never (Miss)
+			PlayChart(manager, new Dictionary<int, float> { { 0, JustX }, { 1, JustX + 80f }, { 2, JustX + 80f } });
+			NoExceptions();
+
+			// 100 / 4 notes * (1 + 0.5 + 0.5) = 50% -> bonus 2
+			Assert.Equal(2, CookActionParam.Instance.CookResult);
+			ItemDataDish cooked = Assert.Single(ItemInventory.Instance.DishList);
+			Assert.Same(k.recipe, cooked.Dish.Recipe);
+			Assert.Equal(2 + 2, cooked.Dish.Rank);
+			Assert.Same(cooked.Dish, RecipeConditionRepository.Instance.Find(k.recipe).LastMadeDish);
+			// the stock paid two sugar and a carrot
+			Assert.Equal(3, ItemInventory.Instance.FindFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.sugar, k.addedValues[0]), 1), false).Count);
+			Assert.Equal(4, ItemInventory.Instance.FindFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.carrot, k.addedValues[0]), 1), false).Count);
+		}
+
+		[Fact]
+		public void PressGapsWithinSixtyAreExcellentWithinHundredNiceBeyondMissAndScoreWeighsNiceHalf()
+		{
+			CookActionTimingEvaluator timing = Spawn<CookActionTimingEvaluator>();
+			CookActionResultEvaluator result = Spawn<CookActionResultEvaluator>();
+
+			Assert.Equal(CookActionTimingEvaluator.Type.Excellent, timing.GetEvaluation(60f));
+			Assert.Equal(CookActionTimingEvaluator.Type.Nice, timing.GetEvaluation(60.5f));
+			Assert.Equal(CookActionTimingEvaluator.Type.Nice, timing.GetEvaluation(100f));
+			Assert.Equal(CookActionTimingEvaluator.Type.Miss, timing.GetEvaluation(100.5f));
+			Assert.True(timing.IsSuccess(100f));
+			Assert.False(timing.IsSuccess(100.5f));
+			Assert.Equal(50f, result.Evaluate(4, 1, 2));
+		}
+
+		[Fact]
+		public void ARecipeCannotBeCookedWhenTheStockLacksAFoodstuffItUsesTwice()
+		{
+			Kitchen k = BuildKitchen();
+			BuildPantry(k, 2);
+			Assert.True(CookingService.IsCookingForPlayer(k.recipe));
+
+			// one sugar gone: the recipe uses sugar in two slots
+			ItemInventory.Instance.RemoveFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.sugar, k.addedValues[0]), 1), false);
+
+			Assert.False(CookingService.IsCookingForPlayer(k.recipe));
+			NoExceptions();
+		}
+
+		[Fact]
+		public void RecipesUnlockByStartListAndFragmentsSlotsByChefLevelAndHiddenFlavourByCookedCount()
+		{
+			Kitchen k = BuildKitchen();
+			k.chef.level.list.Add(new StaffStatusByLevel { level = 2, requirementExperiences = 100 });
+			k.recipe.slots[2].requirementChefLevel = 2;
+			k.recipe.hiddenFlavorRequirementChefCookedCount = 3;
+			BuildPantry(k, 5);
+			RecipeConditionRepository recipes = RecipeConditionRepository.Instance;
+			RecipeCondition stew = recipes.Find(k.recipe);
+			RecipeCondition other = recipes.Find(k.failed);
+
+			Assert.Equal(new List<Recipe> { k.recipe }, recipes.FindAvailableResipes());
+			Assert.True(stew.AllFragmentUnlocked);
+			for (int i = 0; i < RecipeCondition.BitNum; i++)
+			{
+				Assert.False(other.FragmentUnlocked(i));
+				other.SetFragment(i, true);
+			}
+			Assert.True(other.AllFragmentUnlocked);
+
+			Assert.True(stew.SlotUnlocked(1));
+			Assert.False(stew.SlotUnlocked(2));
+			Assert.False(stew.SlotUnlocked(3));
+			StaffConditionRepository.Instance.GetChefCondition().SetLevel(2);
+			Assert.True(stew.SlotUnlocked(2));
+
+			stew.AddChefCookedCount(2);
+			Assert.False(stew.AvailableHiddenFlavor);
+			stew.AddChefCookedCount(1);
+			Assert.True(stew.AvailableHiddenFlavor);
+			NoExceptions();
+		}
+
+		// ---- job 4: a recipe fragment picked up in the field ----
+
+		/// <summary>The resident singletons of the common scene that a field action reads, with the player's key bindings.</summary>
+		static void BuildField(Kitchen k)
+		{
+			BuildPantry(k, 0);
+			GameObject common = new GameObject("Common");
+			common.AddComponent<OptionInfo>();
+			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
+			keyboard.list = new[] { new KeyBind { action = "Action", key = "E" }, new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" } };
+			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
+			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
+			gamePad.list = Array.ConvertAll(keyboard.list, bind => new KeyBind { action = bind.action, key = "None" });
+			Single<KeyBindConditionRepository>(r =>
+			{
+				Set(r, "gamePadKeybinds", new[] { gamePad });
+				Set(r, "windowsKeyBindList", keyboard);
+			});
+			Single<InputKeyRepository>(r =>
+			{
+				Set(r, "mouseKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+				Set(r, "gamePadKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+			});
+			Single<GameStartPrefabInstantiator>(g => Set(g, "finished", true));
+			Single<SceneSequencer>();
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			Single<DialogueManager>(d => Set(d.gameObject.AddComponent<DialogueCreator>(), "dialoguePrefab", dialog));
+			QuestTask task = Asset<QuestTask>("Explore");
+			task.progress = 90000;
+			Quest main = Asset<Quest>("Main");
+			main.list = new List<QuestTask> { task };
+			Single<QuestRepository>(r => Set(r, "quests", new List<Quest> { main }));
+			Single<QuestConditionRepository>(r => Set(r, "questMain", main));
+			Single<HelpTipsConditionRepository>(r => Set(r, "tipsList", ScriptableObject.CreateInstance<HelpTipsList>()));
+			Single<HelpTipsManager>();
+			Single<PauseManager>();
+			Single<GameTimer>();
+			Single<DragonStatus>();
+			PlayableCafeWorks cafeWorks = Single<PlayableCafeWorks>(w =>
+			{
+				object tutorial = typeof(PlayableCafeWorks).GetField("tutorial", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(w);
+				Set(tutorial, "startTask", task);
+				Set(tutorial, "endTask", task);
+			});
+			GameObject conversation = new GameObject("ConversationSequencer");
+			conversation.SetActive(false);
+			Set(conversation.AddComponent<ConversationSequencer>(), "conversationSequencerFSM", conversation.AddComponent<PlayMakerFSM>());
+			conversation.SetActive(true);
+			GameObject panel = EngineHost.CreatePrefab("ActionLogPanel");
+			panel.AddComponent<CanvasGroup>();
+			ActionLogPanel logPanel = panel.AddComponent<ActionLogPanel>();
+			Set(logPanel, "logText", new GameObject("Text").AddComponent<Text>());
+			Set(logPanel, "panelImage", panel.AddComponent<Image>());
+			Set(logPanel, "itemIcon", new GameObject("Icon").AddComponent<Image>());
+			ActionLogSprite pieces = ScriptableObject.CreateInstance<ActionLogSprite>();
+			Set(pieces, "recipePieceIcons", new Sprite[4]);
+			Single<ActionLogWindow>(w =>
+			{
+				Set(w, "ActionLogPanel", panel);
+				Set(w, "actionLogSprite", pieces);
+			});
+			Single<SEPlayer>();
+		}
+
+		/// <summary>The player on the ground, with an event slot that plays the pick-up clip.</summary>
+		static void BuildPlayer()
+		{
+			GameObject ground = new GameObject("Ground");
+			ground.layer = LayerMask.NameToLayer("Ground");
+			BoxCollider box = ground.AddComponent<BoxCollider>();
+			box.size = new Vector3(100f, 1f, 100f);
+			box.center = new Vector3(0f, -0.5f, 0f);
+			GameObject player = new GameObject("Player");
+			player.tag = "Player";
+			player.AddComponent<Rigidbody>();
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			CapsuleCollider capsule = player.AddComponent<CapsuleCollider>();
+			capsule.center = new Vector3(0f, 1f, 0f);
+			capsule.radius = 0.3f;
+			Animator animator = player.AddComponent<Animator>();
+			RuntimeAnimatorController controller = new RuntimeAnimatorController("Player", new AnimationClip("Grounded", 1f, true), new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f));
+			controller.SetDefaultState("Grounded");
+			controller.AddStateBehaviour(null, new EventSlot());
+			animator.runtimeAnimatorController = controller;
+			AnimationList clips = ScriptableObject.CreateInstance<AnimationList>();
+			clips.baseAnimations = new[] { new AnimationClip("Boy@Idle", 1f, true), new AnimationClip("Boy@PickUp", 0.5f) };
+			Set(player.AddComponent<EventSceneAnimationChanger>(), "animationList", clips);
+			new GameObject("LookAt").AddComponent<RootMotion.FinalIK.LookAtIK>().transform.SetParent(player.transform);
+			player.AddComponent<RootMotion.FinalIK.FullBodyBipedIK>();
+			player.AddComponent<RootMotion.FinalIK.GrounderFBBIK>();
+			player.AddComponent<PlayerCharacterMovement>();
+			player.AddComponent<PlayerController>();
+		}
+
+		/// <summary>Stands for the player's controller asset: while IsEvent the event slot ClipIndex plays, else locomotion.</summary>
+		sealed class EventSlot : StateMachineBehaviour
+		{
+			public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				string target = animator.GetBool("IsEvent") ? "EventBaseClip" + animator.GetInteger("ClipIndex") : "Grounded";
+				if (layerIndex == 0 && !stateInfo.IsName(target))
+				{
+					animator.Play(target, 0, 0f);
+				}
+			}
+		}
+
+		[Fact]
+		public void PickingUpARecipeFragmentInTheFieldUnlocksItsPieceOfTheRecipe()
+		{
+			Kitchen k = BuildKitchen();
+			BuildField(k);
+			BuildPlayer();
+			GameObject guide = EngineHost.CreatePrefab("FieldActionGuide");
+			guide.AddComponent<UIFollowTarget>();
+			FieldActionGuideController guideController = guide.AddComponent<FieldActionGuideController>();
+			Set(guideController, "horizontalLayoutGroup", guide.AddComponent<HorizontalLayoutGroup>());
+			foreach (string part in new[] { "image", "keyNameText", "fieldActinNameText" })
+			{
+				GameObject child = new GameObject(part);
+				child.transform.SetParent(guide.transform);
+				if (part == "image")
+				{
+					Set(guideController, part, child.AddComponent<Image>());
+					continue;
+				}
+				Set(guideController, part, child.AddComponent<Text>());
+				child.AddComponent<LocalizedTextSetter>();
+			}
+			new GameObject("FieldActionGuideCanvas").AddComponent<CanvasScaler>();
+			Set(new GameObject("FieldActionPoints").AddComponent<FieldActionManager>(), "guidePrefab", guide);
+			EngineHost.Step(10);
+			RecipeCondition failed = RecipeConditionRepository.Instance.Find(k.failed);
+
+			GameObject point = new GameObject("RecipeFragment");
+			point.transform.position = new Vector3(0.5f, 0f, 0f);
+			point.AddComponent<SphereCollider>().isTrigger = true;
+			point.SetActive(false);
+			RecipeFragmentSpawner fragment = point.AddComponent<RecipeFragmentSpawner>();
+			Set(fragment, "recipe", k.failed);
+			Set(fragment, "fragmentNo", 2);
+			FieldActionPickUp pickUp = point.AddComponent<FieldActionPickUp>();
+			point.AddComponent<FieldActionGuide>();
+			point.SetActive(true);
+			EngineHost.Step(10);
+
+			EngineInput.Press(KeyCode.E);
+			EngineHost.Step();
+			EngineInput.Release(KeyCode.E);
+			EngineHost.Step(40);
+
+			NoExceptions();
+			Assert.True(failed.FragmentUnlocked(2));
+			Assert.False(failed.FragmentUnlocked(1));
+			Assert.True(point == null);
+		}
+
+		// ---- job 2: produce and grade a dish ----
+
+		[Fact]
+		public void ProducingADishGradesRankTasteMouthfeelAndBonusFromRateAndFoodstuffs()
+		{
+			Kitchen k = BuildKitchen();
+			NoExceptions();
+
+			Dish dish = Produce(k, 0.75f, Plain(k, k.sugar), Plain(k, k.sugar), Plain(k, k.carrot));
+
+			Assert.Same(k.recipe, dish.Recipe);
+			Assert.Equal(3, dish.MusicActionBonusPoint);
+			Assert.Equal(2 + 3, dish.Rank);
+			Assert.Same(k.dishAddedValues[3], dish.AddedValue);
+			Assert.Same(k.sweet, dish.MainTaste);
+			Assert.Same(k.salty, dish.SubTaste);
+			Assert.Same(k.sweetCombination, dish.TasteCombination);
+			Assert.Same(k.soft, dish.Mouthfeel);
+			// (10 + 10 + 6) / 52 / 0.2 = 2.5
+			Assert.Equal(2, dish.FoodStuffBonus);
+		}
+
+		[Fact]
+		public void SuccessRateStepsGiveTheRankBonusAndZeroGivesTheFailedDish()
+		{
+			Kitchen k = BuildKitchen();
+			NoExceptions();
+
+			Dish poor = Produce(k, 0.19f, Plain(k, k.sugar));
+			Dish low = Produce(k, 0.2f, Plain(k, k.sugar));
+			Dish best = Produce(k, 1f, Plain(k, k.sugar));
+
+			Assert.Same(k.failed, poor.Recipe);
+			Assert.True(DishEvaluator.Instance.DishFailed(poor));
+			Assert.Same(k.noCombination, poor.TasteCombination);
+			Assert.Same(k.recipe, low.Recipe);
+			Assert.Equal(2 + 1, low.Rank);
+			Assert.Equal(2 + 5, best.Rank);
+			Assert.Same(k.dishAddedValues[5], best.AddedValue);
+		}
+	}
+}

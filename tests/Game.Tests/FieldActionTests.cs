@@ -1,0 +1,748 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BRIMELIN;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The field actions (issue 13), driven from FieldActionManager and the action's Update reading
+	/// the Action button, on a field built in code as the scene would hold it.
+	/// </summary>
+	public class FieldActionTests : EngineTest
+	{
+		// ---- what the scene and the data assets would hold ----
+
+		internal static T SetField<T>(T target, string field, object value)
+		{
+			for (var type = target.GetType(); type != null; type = type.BaseType)
+			{
+				var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					info.SetValue(target, value);
+					return target;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		internal static object GetField(object target, string field)
+		{
+			for (var type = target.GetType(); type != null; type = type.BaseType)
+			{
+				var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					return info.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		/// <summary>Stands for a dialog prefab: the test answers it as the player would press a button.</summary>
+		internal sealed class AnsweredDialogue : DialogueBase
+		{
+			public override void OnEnterButton(int index)
+			{
+				SingletonMonoBehaviour<DialogueManager>.Instance.RemoveDialogue(this);
+				this.dialogueElement.OnEnterButton(index);
+			}
+
+			public static void Answer(int index)
+			{
+				var dialog = SingletonMonoBehaviour<DialogueManager>.Instance.GetLastItemInList();
+				Assert.NotNull(dialog);
+				dialog.OnEnterButton(index);
+			}
+		}
+
+		/// <summary>
+		/// Stands for the transitions of the player's controller asset: while IsEvent the event slot ClipIndex plays;
+		/// IsJump starts the jump (Jump_a, then Jump_b, which lands into Jump_c on IsEnableLnding), else locomotion.
+		/// </summary>
+		internal sealed class PlayerTransitions : StateMachineBehaviour
+		{
+			const string Jump = "Base Layer.Playable.Jump_";
+
+			public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				if (layerIndex != 0)
+				{
+					return;
+				}
+				string target;
+				if (animator.GetBool("IsEvent"))
+				{
+					target = "EventBaseClip" + animator.GetInteger("ClipIndex");
+				}
+				else if (stateInfo.IsName(Jump + "a"))
+				{
+					target = stateInfo.normalizedTime >= 1f ? Jump + "b" : null;
+				}
+				else if (stateInfo.IsName(Jump + "b"))
+				{
+					target = animator.GetBool("IsEnableLnding") ? Jump + "c" : null;
+				}
+				else if (stateInfo.IsName(Jump + "c"))
+				{
+					target = stateInfo.normalizedTime >= 1f ? "Grounded" : null;
+				}
+				else
+				{
+					target = animator.GetBool("IsJump") ? Jump + "a" : "Grounded";
+				}
+				if (target != null && !stateInfo.IsName(target))
+				{
+					animator.Play(target, 0, 0f);
+				}
+			}
+		}
+
+		internal static Foodstuff MakeFoodstuff(string name, int rank = 1)
+		{
+			var foodstuff = ScriptableObject.CreateInstance<Foodstuff>();
+			foodstuff.name = name;
+			foodstuff.rank = rank;
+			return foodstuff;
+		}
+
+		/// <summary>The resident singletons of the Common scene the field actions read.</summary>
+		internal static void Core(FoodstuffSpawnPoint[] spawnPoints, params Foodstuff[] foodstuffs)
+		{
+			Resources.Register(BuildInformation.resourcePath, ScriptableObject.CreateInstance<BuildInformation>());
+			var common = new GameObject("Common");
+			common.AddComponent<LocalizedTextRepository>();
+			common.AddComponent<OptionInfo>();
+			var gamePad = ScriptableObject.CreateInstance<KeyBindList>();
+			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
+			var keyboard = ScriptableObject.CreateInstance<KeyBindList>();
+			keyboard.list = new[]
+			{
+				Bind("MoveForward", "W"), Bind("MoveBack", "S"), Bind("MoveLeft", "A"), Bind("MoveRight", "D"),
+				Bind("Walk", "LeftControl"), Bind("Jump", "Space"), Bind("Action", "E"), Bind("Whistle", "Q"),
+				Bind("FlapWings", "Space"), Bind("Descend", "LeftShift"), Bind("Decide", "Return"), Bind("Cancel", "Backspace"),
+				Bind("ReturnToCafe", "H"),
+			};
+			gamePad.list = Array.ConvertAll(keyboard.list, bind => Bind(bind.action, "None"));
+			common.AddComponent<KeyBindConditionRepository>();
+			SetField(KeyBindConditionRepository.Instance, "gamePadKeybinds", new[] { gamePad });
+			SetField(KeyBindConditionRepository.Instance, "windowsKeyBindList", keyboard);
+			var inputKeys = common.AddComponent<InputKeyRepository>();
+			SetField(inputKeys, "mouseKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+			SetField(inputKeys, "gamePadKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+			SetField(common.AddComponent<GameStartPrefabInstantiator>(), "assetBundleNames", new List<string>());
+			common.AddComponent<SceneSequencer>();
+			var dialogPrefab = EngineHost.CreatePrefab("Dialog");
+			dialogPrefab.AddComponent<AnsweredDialogue>();
+			var creator = common.AddComponent<DialogueCreator>();
+			SetField(creator, "parent", common.transform);
+			SetField(creator, "dialoguePrefab", dialogPrefab);
+			common.AddComponent<DialogueManager>();
+			var task = ScriptableObject.CreateInstance<QuestTask>();
+			task.progress = 100;
+			var quest = ScriptableObject.CreateInstance<Quest>();
+			quest.list = new List<QuestTask> { task };
+			SetField(common.AddComponent<QuestRepository>(), "quests", new List<Quest> { quest });
+			var quests = common.AddComponent<QuestConditionRepository>();
+			SetField(quests, "questMain", quest);
+			quests.NewGame();
+			quests.QuestMainCondition.progress = 101;
+			Make<HelpTipsConditionRepository>(("tipsList", ScriptableObject.CreateInstance<HelpTipsList>()));
+			common.AddComponent<HelpTipsManager>();
+			common.AddComponent<ItemConditionRepository>();
+			common.AddComponent<PauseManager>();
+			var foodstuffList = ScriptableObject.CreateInstance<FoodstuffList>();
+			foodstuffList.list = new List<Foodstuff>(foodstuffs);
+			SetField(common.AddComponent<FoodstuffRepository>(), "foodstuffList", foodstuffList);
+			var addedValues = ScriptableObject.CreateInstance<FoodstuffAddedValueList>();
+			addedValues.list = new List<FoodstuffAddedValue> { ScriptableObject.CreateInstance<FoodstuffAddedValue>() };
+			SetField(common.AddComponent<FoodstuffAddedValueRepository>(), "addedValues", addedValues);
+			common.AddComponent<FoodstuffConditionRepository>();
+			SetField(common.AddComponent<ItemInventory>(), "foodstuffAddedValueList", addedValues);
+			var spawns = common.AddComponent<FoodstuffSpawnConditionRepository>();
+			var pointList = ScriptableObject.CreateInstance<FoodstuffSpawnPointList>();
+			pointList.list = new List<FoodstuffSpawnPoint>(spawnPoints);
+			SetField(spawns, "foodstuffSpawnPointList", pointList);
+			var plants = ScriptableObject.CreateInstance<PlantProductionList>();
+			var production = ScriptableObject.CreateInstance<PlantProduction>();
+			production.task = task;
+			plants.list = new List<PlantProduction> { production };
+			SetField(spawns, "plantProductionList", plants);
+			spawns.NewGame();
+			var producer = common.AddComponent<FoodstuffProducer>();
+			SetField(producer, "foodstuffAddedValueList", addedValues);
+			SetField(producer, "foodstuffSpawnRatioList", Ratios(5));
+			SetField(producer, "foodstuffAddedValueRatioList", Ratios(15));
+			common.AddComponent<GameTimer>();
+			common.AddComponent<DragonStatus>();
+			var cafeWorks = common.AddComponent<PlayableCafeWorks>();
+			var tutorial = GetField(cafeWorks, "tutorial");
+			SetField(tutorial, "startTask", task);
+			SetField(tutorial, "endTask", task);
+			var conversation = new GameObject("ConversationSequencer");
+			conversation.SetActive(false);
+			SetField(conversation.AddComponent<ConversationSequencer>(), "conversationSequencerFSM", conversation.AddComponent<PlayMakerFSM>());
+			conversation.SetActive(true);
+			var panel = EngineHost.CreatePrefab("ActionLogPanel");
+			panel.AddComponent<CanvasGroup>();
+			var logPanel = panel.AddComponent<ActionLogPanel>();
+			SetField(logPanel, "logText", Child<Text>(panel, "Text"));
+			SetField(logPanel, "panelImage", panel.AddComponent<Image>());
+			SetField(logPanel, "itemIcon", Child<Image>(panel, "Icon"));
+			var log = new GameObject("ActionLogWindow").AddComponent<ActionLogWindow>();
+			SetField(log, "ActionLogPanel", panel);
+			SetField(log, "actionLogSprite", SetField(ScriptableObject.CreateInstance<ActionLogSprite>(), "recipePieceIcons", new Sprite[4]));
+			common.AddComponent<SEPlayer>();
+		}
+
+		static KeyBind Bind(string action, string key)
+		{
+			return new KeyBind { action = action, key = key };
+		}
+
+		/// <summary>A scene object whose serialized fields are set before its Awake.</summary>
+		internal static T Make<T>(params (string field, object value)[] fields) where T : Component
+		{
+			var go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			var component = go.AddComponent<T>();
+			foreach (var (field, value) in fields)
+			{
+				SetField(component, field, value);
+			}
+			go.SetActive(true);
+			return component;
+		}
+
+		internal static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform);
+			return child.AddComponent<T>();
+		}
+
+		/// <summary>Ratio tables that always pick the first foodstuff and the first added value.</summary>
+		static FoodstuffSpawnRatioList Ratios(int count)
+		{
+			var list = ScriptableObject.CreateInstance<FoodstuffSpawnRatioList>();
+			list.list = new List<FoodstuffSpawnRatio>();
+			for (int i = 0; i < count; i++)
+			{
+				var ratio = ScriptableObject.CreateInstance<FoodstuffSpawnRatio>();
+				ratio.ratios = new[] { 1000 };
+				list.list.Add(ratio);
+			}
+			return list;
+		}
+
+		/// <summary>The player of the field scene, on the ground, with the event clips given ("@Name" endings).</summary>
+		internal static PlayerController Player(bool onGround, params AnimationClip[] eventClips)
+		{
+			if (onGround)
+			{
+				var ground = new GameObject("Ground");
+				ground.layer = LayerMask.NameToLayer("Ground");
+				var box = ground.AddComponent<BoxCollider>();
+				box.size = new Vector3(100f, 1f, 100f);
+				box.center = new Vector3(0f, -0.5f, 0f);
+			}
+
+			var player = new GameObject("Player");
+			player.tag = "Player";
+			player.AddComponent<Rigidbody>();
+			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.transform.position = new Vector3(0f, 2f, -5f);
+			var capsule = player.AddComponent<CapsuleCollider>();
+			capsule.center = new Vector3(0f, 1f, 0f);
+			capsule.radius = 0.3f;
+			var animator = player.AddComponent<Animator>();
+			var controller = new RuntimeAnimatorController("Player", new AnimationClip("Grounded", 1f, true), new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f),
+				new AnimationClip("Jump_a", 0.2f), new AnimationClip("Jump_b", 0.5f, true), new AnimationClip("Jump_c", 0.2f));
+			controller.SetDefaultState("Grounded");
+			controller.AddStateBehaviour(null, new PlayerTransitions());
+			controller.AddStateBehaviour(null, ScriptableObject.CreateInstance<AnimatorStateMachineBehaviour>());
+			animator.runtimeAnimatorController = controller;
+			var clips = new List<AnimationClip> { new AnimationClip("Boy@Idle", 1f, true) };
+			clips.AddRange(eventClips);
+			var list = ScriptableObject.CreateInstance<AnimationList>();
+			list.baseAnimations = clips.ToArray();
+			list.faceAnimations = new AnimationClip[0];
+			list.eyeAnimations = new AnimationClip[0];
+			SetField(player.AddComponent<EventSceneAnimationChanger>(), "animationList", list);
+			var head = new GameObject("LookAt");
+			head.transform.SetParent(player.transform);
+			head.AddComponent<RootMotion.FinalIK.LookAtIK>();
+			player.AddComponent<RootMotion.FinalIK.FullBodyBipedIK>();
+			player.AddComponent<RootMotion.FinalIK.GrounderFBBIK>();
+			player.AddComponent<PlayerCharacterMovement>();
+			return player.AddComponent<PlayerController>();
+		}
+
+		/// <summary>The "FieldActionPoints" object with its manager and the guide canvas.</summary>
+		internal static FieldActionManager Manager()
+		{
+			var canvas = new GameObject("FieldActionGuideCanvas");
+			canvas.AddComponent<CanvasScaler>();
+			var guide = EngineHost.CreatePrefab("FieldActionGuide");
+			guide.AddComponent<UIFollowTarget>();
+			var guideController = guide.AddComponent<FieldActionGuideController>();
+			SetField(guideController, "horizontalLayoutGroup", guide.AddComponent<HorizontalLayoutGroup>());
+			var image = new GameObject("Image");
+			image.transform.SetParent(guide.transform);
+			SetField(guideController, "image", image.AddComponent<Image>());
+			foreach (var textName in new[] { "keyNameText", "fieldActinNameText" })
+			{
+				var text = new GameObject(textName);
+				text.transform.SetParent(guide.transform);
+				SetField(guideController, textName, text.AddComponent<Text>());
+				text.AddComponent<LocalizedTextSetter>();
+			}
+			var manager = new GameObject("FieldActionPoints").AddComponent<FieldActionManager>();
+			SetField(manager, "guidePrefab", guide);
+			return manager;
+		}
+
+		internal static FoodstuffSpawnPoint SpawnPoint(Foodstuff foodstuff, int fixedNum, int respawnHour)
+		{
+			var point = ScriptableObject.CreateInstance<FoodstuffSpawnPoint>();
+			point.foodstuffs = new[] { foodstuff };
+			point.fixedSpawnNum = fixedNum;
+			point.respawnHour = respawnHour;
+			return point;
+		}
+
+		/// <summary>A foodstuff point of the field (a FoodstuffSpawner placed with its spawn point).</summary>
+		internal static FieldActionPickUp FoodstuffPoint(FoodstuffSpawnPoint spawnPoint, Vector3 position)
+		{
+			var go = PointObject("FoodstuffPoint", position);
+			SetField(go.AddComponent<FoodstuffSpawner>(), "spawnPoint", spawnPoint);
+			return PickUp(go);
+		}
+
+		internal static GameObject PointObject(string name, Vector3 position)
+		{
+			var go = new GameObject(name);
+			go.transform.position = position;
+			go.AddComponent<SphereCollider>().isTrigger = true;
+			return go;
+		}
+
+		internal static FieldActionPickUp PickUp(GameObject go)
+		{
+			var effect = EngineHost.CreatePrefab("ManureEffect");
+			var pickUp = go.AddComponent<FieldActionPickUp>();
+			SetField(pickUp, "manureEffectPrefabs", new[] { effect, effect, effect });
+			go.AddComponent<FieldActionGuide>();
+			return pickUp;
+		}
+
+		/// <summary>The dragon manure point by the cafe, with the count the 06:00 spawn left; the first approach shows the tip.</summary>
+		static FieldActionPickUp ManurePoint(int count)
+		{
+			SingletonMonoBehaviour<ItemConditionRepository>.Instance.GetDragonManureSpawnCondition().Count = count;
+			var go = PointObject("ManurePoint", new Vector3(0.5f, 0f, 0f));
+			go.AddComponent<DragonManureSpawner>();
+			var point = PickUp(go);
+			EngineHost.Step(10);
+			return point;
+		}
+
+		/// <summary>The field scene with one foodstuff kind: the common singletons, the player on the ground and the action manager.</summary>
+		public static Foodstuff Field(int fixedNum = 2, int respawnHour = 24, bool ground = true)
+		{
+			var apple = MakeFoodstuff("Apple");
+			spawnPoint = SpawnPoint(apple, fixedNum, respawnHour);
+			Core(new[] { spawnPoint }, apple);
+			Player(ground, new AnimationClip("Boy@PickUp", 0.5f), new AnimationClip("Boy@Collect", 0.5f), new AnimationClip("Boy@Call", 0.5f));
+			Manager();
+			EngineHost.Step(10);
+			return apple;
+		}
+
+		static FoodstuffSpawnPoint spawnPoint;
+
+		internal static void PressAction()
+		{
+			Press(KeyCode.E);
+		}
+
+		internal static void Press(KeyCode key)
+		{
+			EngineInput.Press(key);
+			EngineHost.Step(1);
+			EngineInput.Release(key);
+			EngineHost.Step(1);
+		}
+
+		static ItemInventory Inventory { get { return SingletonMonoBehaviour<ItemInventory>.Instance; } }
+
+		static int Carried(Foodstuff foodstuff)
+		{
+			var item = Array.Find(Inventory.PlayerFoodstuffList, i => i.ProducedFoodstuff.Foodstuff == foodstuff);
+			return item == null ? 0 : item.Count;
+		}
+
+		protected void Dump()
+		{
+			var seen = new HashSet<string>();
+			var lines = new List<string>();
+			foreach (var e in this.Exceptions)
+			{
+				string key = e.Length > 300 ? e.Substring(0, 300) : e;
+				if (seen.Add(key)) lines.Add(e.Length > 1500 ? e.Substring(0, 1500) : e);
+			}
+			System.IO.File.WriteAllLines("/tmp/j13-ex.txt", lines);
+		}
+
+		// ---- the jobs ----
+
+		[Fact]
+		public void PickUpFoodstuff_PutsItIntoThePlayersItems()
+		{
+			var apple = Field();
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(point.IsRunning);
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.False(point.IsRunning);
+			Assert.Equal(1, Carried(apple));
+			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void MovePlayer_RunsWalksAndJumpsByTheBoundKeys()
+		{
+			Field();
+			var player = GameObject.Find("Player");
+			var animator = player.GetComponent<Animator>();
+			float forward = 0f;
+			float Run(bool walk)
+			{
+				float from = player.transform.position.z;
+				EngineInput.Press(KeyCode.W);
+				if (walk)
+				{
+					EngineInput.Press(KeyCode.LeftControl);
+				}
+				EngineHost.Step(60);
+				forward = animator.GetFloat("Forward");
+				EngineInput.Release(KeyCode.W);
+				EngineInput.Release(KeyCode.LeftControl);
+				EngineHost.Step(30);
+				return player.transform.position.z - from;
+			}
+
+			Assert.True(Run(false) > 1f);
+			Assert.InRange(forward, 0.9f, 1f);
+			Assert.True(Run(true) > 0.2f);
+			Assert.InRange(forward, 0.4f, 0.6f);
+
+			Press(KeyCode.Space);
+			float top = 0f;
+			for (int i = 0; i < 30; i++)
+			{
+				EngineHost.Step(1);
+				top = Mathf.Max(top, player.transform.position.y);
+			}
+			EngineHost.Step(120);
+			Dump();
+			Assert.True(top > 0.3f, "jumped " + top);
+			Assert.True(player.GetComponent<CharacterMovement>().IsGrounded);
+			Assert.True(player.transform.position.y < 0.1f);
+		}
+
+		[Fact]
+		public void Guide_FollowsTheActionInReachAndHidesWhileItRuns()
+		{
+			Field();
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			var guide = GameObject.Find("FieldActionGuideCanvas").GetComponentInChildren<FieldActionGuideController>(true);
+
+			Assert.True(guide.gameObject.activeSelf);
+			Assert.Same(point.transform, guide.GetComponent<UIFollowTarget>().Target);
+			var label = (LocalizedTextSetter)GetField(guide, "textSetter");
+			Assert.Same(point.GetComponent<FieldActionGuide>().TextReference, GetField(label, "textReference"));
+
+			PressAction();
+			Assert.False(guide.gameObject.activeSelf);
+			EngineHost.Step(40);
+			Assert.True(guide.gameObject.activeSelf);
+
+			point.transform.position = new Vector3(10f, 0f, 0f);
+			EngineHost.Step(3);
+			Assert.False(guide.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void UseDragonManure_OnAnEmptyPoint_SpendsOneAndImprovesThePoint()
+		{
+			Field(fixedNum: 1);
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+			var spawner = point.GetComponent<FoodstuffSpawner>();
+			Assert.True(spawner.IsEmptyFoodstuffs());
+			Inventory.DragonManure.Count = 1;
+			EngineHost.Step(2);
+			Assert.True(point.IsLocalEnable);
+
+			PressAction();
+			Assert.True(PauseManager.IsPaused);
+			AnsweredDialogue.Answer(0);
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.False(PauseManager.IsPaused);
+			Assert.Equal(0, Inventory.DragonManure.Count);
+			Assert.Equal(1, spawner.DragonManureCount());
+			Assert.False(point.IsLocalEnable);
+		}
+
+		[Fact]
+		public void PickUpDragonManure_AddsOne()
+		{
+			Field();
+			var point = ManurePoint(2);
+			PressAction();
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.Equal(1, Inventory.DragonManure.Count);
+			Assert.Equal(1, SingletonMonoBehaviour<ItemConditionRepository>.Instance.GetDragonManureSpawnCondition().Count);
+		}
+
+		[Fact]
+		public void PickUpRecipeFragment_SetsItsBitAndTheLastOneNotifies()
+		{
+			Field();
+			var recipe = ScriptableObject.CreateInstance<Recipe>();
+			var recipeList = ScriptableObject.CreateInstance<RecipeList>();
+			recipeList.list = new List<Recipe> { recipe };
+			Make<RecipeRepository>(("recipeList", recipeList));
+			var recipes = Make<RecipeConditionRepository>();
+			var notice = Make<MenuCommonDialog>();
+			var condition = recipes.Find(recipe);
+			for (int i = 0; i < 3; i++)
+			{
+				condition.SetFragment(i, true);
+			}
+			var go = PointObject("RecipeFragmentPoint", new Vector3(0.5f, 0f, 0f));
+			SetField(go.AddComponent<RecipeFragmentSpawner>(), "recipe", recipe);
+			SetField(go.GetComponent<RecipeFragmentSpawner>(), "fragmentNo", 3);
+			PickUp(go);
+			EngineHost.Step(10);
+
+			PressAction();
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.True(condition.FragmentUnlocked(3));
+			Assert.True(condition.AllFragmentUnlocked);
+			Assert.Equal(1, SingletonMonoBehaviour<DialogueManager>.Instance.GetCurrentDialogueCount(DialogueManager.DialogType.Notification));
+			Assert.True(go == null);
+		}
+
+		[Fact]
+		public void PickUpScalesFragment_SetsItsBitOnce()
+		{
+			Field();
+			var go = PointObject("ScalesFragmentPoint", new Vector3(0.5f, 0f, 0f));
+			SetField(go.AddComponent<ScalesFragmentSpawner>(), "fragmentNo", 2);
+			var point = PickUp(go);
+			EngineHost.Step(10);
+			var scales = SingletonMonoBehaviour<ItemConditionRepository>.Instance.GetScalesFragmentsCondition();
+
+			PressAction();
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.True(scales.FragmentUnlocked(2));
+			Assert.False(scales.FragmentUnlocked(1));
+			Assert.False(point.IsLocalEnable);
+		}
+
+		[Fact]
+		public void ShakeTree_DropsAFruitToPickUpAndEmptiesTheTree()
+		{
+			var apple = Field();
+			var treePoint = ScriptableObject.CreateInstance<FieldDropItemSpawnPoint>();
+			treePoint.spawnPoint = SpawnPoint(apple, 0, 24);
+			treePoint.dropperType = FieldDropItemSpawnPoint.DropperType.kTree;
+			var treeList = ScriptableObject.CreateInstance<FieldDropItemSpawnPointList>();
+			treeList.list = new List<FieldDropItemSpawnPoint> { treePoint };
+			Make<FieldDropItemConditionRepository>(("fieldDropItemSpawnPointList", treeList), ("playerTreeFruitsSpawnNumMax", 1));
+			var fruit = EngineHost.CreatePrefab("Fruit");
+			fruit.AddComponent<SphereCollider>().isTrigger = true;
+			fruit.AddComponent<FoodstuffSpawner>();
+			PickUp(fruit);
+			var tree = PointObject("Tree", new Vector3(0.8f, 0f, 0f));
+			SetField(tree.AddComponent<FieldDropItemParam>(), "spawnPoint", treePoint);
+			var shake = tree.AddComponent<FieldActionShakeTree>();
+			SetField(shake, "generateObject", fruit);
+			SetField(shake, "generatePositionOffset", new Vector3(-0.5f, 0f, 0f));
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(shake.IsRunning);
+			EngineHost.Step(40);
+			Assert.False(shake.IsRunning);
+			Assert.False(shake.IsLocalEnable);
+			var dropped = GameObject.Find("Fruit(Clone)");
+			Assert.NotNull(dropped);
+
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.Equal(1, Carried(apple));
+			Assert.False(dropped.GetComponent<FieldActionPickUp>().IsLocalEnable);
+		}
+
+		[Fact]
+		public void Portal_SendsThePlayerToItsExit()
+		{
+			Field();
+			var exit = new GameObject("Exit").transform;
+			exit.position = new Vector3(20f, 0f, 20f);
+			var portal = PointObject("Portal", new Vector3(0f, 0f, 3f));
+			SetField(portal.AddComponent<Portal>(), "exitPoint", exit);
+			var player = GameObject.Find("Player");
+
+			EngineInput.Press(KeyCode.W);
+			EngineHost.Step(90);
+			EngineInput.Release(KeyCode.W);
+			EngineHost.Step(10);
+
+			Assert.InRange(player.transform.position.x, 19.5f, 20.5f);
+			Assert.InRange(player.transform.position.z, 20f, 24f);
+		}
+
+		[Fact]
+		public void AreaLimit_StopsThePlayerWithTheTextOfTheStoryProgress()
+		{
+			Field();
+			var wall = new GameObject("AreaLimit");
+			wall.transform.position = new Vector3(0f, 1f, 2f);
+			wall.AddComponent<BoxCollider>().size = new Vector3(10f, 2f, 0.5f);
+			var limit = wall.AddComponent<AreaLimitObstacle>();
+			SetField(limit, "progressTextIDs", new[]
+			{
+				new AreaLimitObstacle.ProgressTextID { holder = new ProgressRange { overProgress = 0, underProgress = 100 }, textID = "Limit_Early" },
+				new AreaLimitObstacle.ProgressTextID { holder = new ProgressRange { overProgress = 100, underProgress = 200 }, textID = "Limit_Now" },
+			});
+			EngineHost.Step(5);
+			var player = GameObject.Find("Player");
+
+			EngineInput.Press(KeyCode.W);
+			EngineHost.Step(90);
+			EngineInput.Release(KeyCode.W);
+
+			var dialogs = SingletonMonoBehaviour<DialogueManager>.Instance;
+			Assert.Equal(1, dialogs.GetCurrentDialogueCount());
+			Assert.True(PauseManager.IsPaused);
+			Assert.Equal("Limit_Now", ((LocalizedTextReference)GetField(limit, "textReference")).TextID);
+			Assert.True(player.transform.position.z < 1.8f, player.transform.position.ToString());
+			AnsweredDialogue.Answer(0);
+			Assert.False(PauseManager.IsPaused);
+		}
+
+		// ---- the rules they rest on ----
+
+		[Fact]
+		public void PickUpDragonManure_WhenFull_ShowsTheLimitDialogInstead()
+		{
+			Field();
+			var point = ManurePoint(2);
+			Inventory.DragonManure.Count = Inventory.ItemDragonManureMax;
+
+			PressAction();
+			Assert.Equal(1, SingletonMonoBehaviour<DialogueManager>.Instance.GetCurrentDialogueCount());
+			Assert.True(PauseManager.IsPaused);
+			AnsweredDialogue.Answer(0);
+			EngineHost.Step(40);
+
+			Assert.False(PauseManager.IsPaused);
+			Assert.False(point.IsRunning);
+			Assert.Equal(Inventory.ItemDragonManureMax, Inventory.DragonManure.Count);
+			Assert.Equal(2, SingletonMonoBehaviour<ItemConditionRepository>.Instance.GetDragonManureSpawnCondition().Count);
+		}
+
+		[Fact]
+		public void Manager_ChoosesTheHighestPriorityThenTheNearest()
+		{
+			Field();
+			FieldAction Action(string name, float distance, int priority)
+			{
+				var action = PointObject(name, new Vector3(distance, 0f, 0f)).AddComponent<FieldAction>();
+				action.Priority = priority;
+				return action;
+			}
+			var low = Action("Low", 0.2f, 1);
+			var far = Action("Far", 0.9f, 2);
+			var near = Action("Near", 0.6f, 2);
+			var disabled = Action("Disabled", 0.1f, 5);
+			disabled.IsLocalEnable = false;
+			EngineHost.Step(10);
+
+			var manager = GameObject.Find("FieldActionPoints").GetComponent<FieldActionManager>();
+			Assert.Same(near, manager.GetConnectedFieldAction());
+			Assert.True(near.IsActive);
+			Assert.False(far.IsActive || low.IsActive || disabled.IsActive);
+		}
+
+		[Fact]
+		public void Action_IsRefusedWhileThePlayerIsNotGrounded()
+		{
+			var apple = Field(ground: false);
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+
+			PressAction();
+			EngineHost.Step(40);
+
+			Dump();
+			Assert.False(GameObject.Find("Player").GetComponent<CharacterMovement>().IsGrounded);
+			Assert.False(point.IsRunning);
+			Assert.Equal(0, Carried(apple));
+		}
+
+		[Fact]
+		public void EmptiedPoint_RefillsOnlyAfterItsRespawnHours()
+		{
+			var apple = Field(fixedNum: 1, respawnHour: 24);
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			var spawner = point.GetComponent<FoodstuffSpawner>();
+			var timer = SingletonMonoBehaviour<GameTimer>.Instance;
+
+			PressAction();
+			EngineHost.Step(40);
+			Assert.Equal(1, Carried(apple));
+			Assert.True(spawner.IsEmptyFoodstuffs());
+			Assert.False(point.IsLocalEnable);
+
+			timer.ResetGameTime(1, 8, 0, 0);
+			EngineHost.Step(2);
+			Assert.True(spawner.IsEmptyFoodstuffs());
+
+			timer.ResetGameTime(1, 9, 30, 0);
+			EngineHost.Step(2);
+			Dump();
+			Assert.False(spawner.IsEmptyFoodstuffs());
+			Assert.True(point.IsLocalEnable);
+		}
+	}
+}

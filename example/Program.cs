@@ -48,7 +48,7 @@ namespace Example
 					held = KeyCode.None;
 				}
 				// A typed line is taken once the screen is up (no scene change or fade running), a short while after the last one.
-				else if (++wait > 30 && !SceneSequencer.Instance.IsLoading && SceneSequencer.Instance.CurrenSceneList != null
+				else if (++wait > 60 && !SceneSequencer.Instance.IsLoading && SceneSequencer.Instance.CurrenSceneList != null
 					&& TransitionFadeScreen.Instance.finished && (line != null || lines.TryTake(out line, 0)))
 				{
 					if (TitleScenes.Keys.TryGetValue(line.ToLower(), out key))

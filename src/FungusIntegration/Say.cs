@@ -29,11 +29,8 @@ namespace BRIMELIN.FungusIntegration
 			var actor = (speaker != null) ? speaker.GetComponent<ConversationActor>() : null;
 			if (actor != null && actor.character != null)
 			{
-				var condition = SingletonMonoBehaviour<CharacterConditionRepository>.Instance.Find(actor.character);
-				if (condition != null)
-				{
-					speakerName = condition.GetCharacterName();
-				}
+				// the helper entity (story actor) speaks under the helper's name
+				speakerName = SingletonMonoBehaviour<ConversationParameter>.Instance.GetSpeakerName(actor.character);
 			}
 
 			var window = SingletonMonoBehaviour<MessageWindowManager>.Instance.Find(null);

@@ -373,6 +373,77 @@ namespace Game.Tests
 			return log.GetComponentsInChildren<ActionLogPanel>().Length;
 		}
 
+		/// <summary>The field's sky (uSky objects, the main camera's sky effects) and the weather controller with one look per kind of weather.</summary>
+		static WeatherController Sky(float sunnyExposure, float cloudyExposure, float rainyExposure)
+		{
+			var sky = new GameObject("uSky");
+			sky.AddComponent<uSkyPro>();
+			sky.AddComponent<usky.uSkyLighting>();
+			sky.AddComponent<usky.uSkyClouds2D>();
+			var sun = new GameObject("Sun");
+			sun.AddComponent<Light>();
+			sun.AddComponent<usky.uSkySun>();
+			var moon = new GameObject("Moon");
+			moon.AddComponent<Light>();
+			moon.AddComponent<usky.uSkyMoon>();
+			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.AddComponent<usky.uSkyLightShafts>();
+			camera.AddComponent<usky.uSkyFogGradient>();
+			var controller = new GameObject("Weather");
+			new GameObject("Wind", typeof(WindZone)).transform.SetParent(controller.transform);
+			return Build<WeatherController>(c =>
+			{
+				var looks = (Array)typeof(WeatherController).GetField("weatherSettings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
+				float[] exposures = { sunnyExposure, cloudyExposure, rainyExposure };
+				for (int i = 0; i < looks.Length; i++)
+				{
+					var look = looks.GetValue(i);
+					Set(look, "exposure", exposures[i]);
+					Set(look, "cloudsTexture", new Texture[2]);
+					foreach (string gradient in new[] { "lightColor", "skyColor", "equatorColor", "groundColor", "fogColor" })
+					{
+						Set(look, gradient, new Gradient());
+					}
+				}
+			}, controller);
+		}
+
+		static Sprite Icon(string name)
+		{
+			var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+			sprite.name = name;
+			return sprite;
+		}
+
+		/// <summary>The HUD's weather icon: one sprite per weather.</summary>
+		static (Image current, Image previous) WeatherHud(params WeatherType[] kinds)
+		{
+			Spawn<OptionInfo>().IsShowHUD = true;
+			var current = new GameObject("Current").AddComponent<Image>();
+			var previous = new GameObject("Previous").AddComponent<Image>();
+			var hud = new GameObject("TimeWeatherUI");
+			var weatherUi = Build<WeatherUIController>(c =>
+			{
+				Set(c, "weatherSprites", Array.ConvertAll(kinds, k => new WeatherUIController.WeatherSprite { type = k, sprite = Icon(k.ToString()) }));
+				Set(c, "currentWeatherImg", current);
+				Set(c, "previousWeatherImg", previous);
+			}, new GameObject("WeatherUI"));
+			var visible = Build<MenuUIVisibleAttachment>(c =>
+			{
+				Set(c, "fadeImages", new Image[0]);
+				Set(c, "uiParents", new GameObject[0]);
+				Set(c, "fadeTexts", new Text[0]);
+			}, new GameObject("Visible"));
+			Build<TimeWeatherUIManager>(c =>
+			{
+				Set(c, "weatherUI", weatherUi);
+				Set(c, "visibleAttachment", visible);
+			}, hud);
+			return (current, previous);
+		}
+
 		// ---- T1 the game clock ----
 
 		[Fact]
@@ -453,6 +524,56 @@ namespace Game.Tests
 			Assert.False(weather.IsFixedWeather);
 		}
 	
+		[Fact]
+		public void StorySceneForcesItsWeatherOnTheSkyAndTheHud()
+		{
+			Clock();
+			var weather = Spawn<Weather>();
+			Spawn<DragonStatus>();
+			var controller = Sky(1f, 0.6f, 0.3f);
+			var hud = WeatherHud(WeatherType.Sunny, WeatherType.Rainy);
+			EngineHost.Step();
+			Assert.Equal(1f, uSkyPro.instance.Exposure);
+			Assert.Equal("Sunny", hud.current.sprite.name);
+
+			// the story scene's starter: rain for this scene
+			var starter = new GameObject("ConversationStarter").AddComponent<ConversationStarter>();
+			starter.weather = WeatherType.Rainy;
+			EngineHost.Step(2);
+
+			Assert.Equal(WeatherType.Rainy, weather.CurrentWeather);
+			Assert.Equal(0.3f, uSkyPro.instance.Exposure);
+			Assert.False(weather.IsForceChange);
+			Assert.Equal("Rainy", hud.current.sprite.name);
+			Assert.Equal("Sunny", hud.previous.sprite.name);
+			Assert.True(hud.previous.enabled);
+			EngineHost.Step(60 * 4);
+			Assert.False(hud.previous.enabled);
+		}
+
+		[Fact]
+		public void SkyBlendsIntoTheNewWeatherOverThreeSeconds()
+		{
+			Clock();
+			var weather = Spawn<Weather>();
+			Sound();
+			GameStartLoaded();
+			Spawn<BGMPlayer>();
+			Spawn<BGMManager>();
+			Sky(1f, 0.6f, 0.3f);
+			EngineHost.Step();
+
+			var flowchart = Spawn<Fungus.Flowchart>();
+			var change = flowchart.AddBlock("Cloud").AddCommand<BRIMELIN.FungusIntegration.ChangeFixedWeather>();
+			change.weatherType = WeatherType.Cloudy;
+			flowchart.ExecuteBlock("Cloud");
+			EngineHost.Step(90);
+			Assert.InRange(uSkyPro.instance.Exposure, 0.65f, 0.95f);
+			EngineHost.Step(95);
+			Assert.Equal(0.6f, uSkyPro.instance.Exposure);
+			Assert.True(weather.IsFixedWeather);
+		}
+
 		// ---- I1 inventory ----
 
 		[Fact]

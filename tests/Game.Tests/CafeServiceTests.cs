@@ -144,6 +144,7 @@ namespace Game.Tests
 			{
 				Set(d, "unconfirmedDish", new Dish());
 				Set(d, "failedDish", new Dish());
+				Set(d, "tasteCombinationList", Asset<TasteCombinationList>("TasteCombinations"));
 			});
 			Make<CafeMenu>("CafeMenu", m => Set(m, "dishs", new Dish[] { cafe.cakeDish, cafe.soupDish, null, null, null, null, null, null, null, null }));
 
@@ -318,18 +319,20 @@ namespace Game.Tests
 					new DespawnCustomer { pool = pool }),
 				When(st.leftUnfed,
 					new SetCustomerLeaveTime(),
-					new ReleaseOrder(),
+					new ClearOrder(),
 					new DespawnCustomer { pool = pool }));
 			return st;
 		}
 
 		/// <summary>Story progress, reputation, weather and lodger table the spawn rules read (as the Common scene holds them).</summary>
-		static void Progress(Cafe cafe, int mainProgress, float reputation)
+		static void Progress(Cafe cafe, int mainProgress, float reputation, params QuestTask[] tasks)
 		{
-			var task = Asset<QuestTask>("Task");
-			task.progress = 0;
 			var main = Asset<Quest>("Main");
-			main.list.Add(task);
+			main.list.AddRange(tasks);
+			if (tasks.Length == 0)
+			{
+				main.list.Add(Asset<QuestTask>("Task"));
+			}
 			Make<QuestRepository>("QuestRepository", r => Set(r, "quests", new List<Quest> { main }));
 			Make<QuestConditionRepository>("QuestConditionRepository", r =>
 			{
@@ -401,7 +404,7 @@ namespace Game.Tests
 			public NpcPool dishPool;
 		}
 
-		static Kitchen BuildKitchen(Cafe cafe)
+		static Kitchen BuildKitchen(Cafe cafe, params Foodstuff[] foodstuffs)
 		{
 			var k = new Kitchen();
 			k.levels = Asset<StaffLevel>("Levels");
@@ -447,8 +450,13 @@ namespace Game.Tests
 				Set(c, "conditionDataList", data);
 			});
 			Make<CookingServiceChef>("CookingServiceChef");
-			Make<FoodstuffRepository>("FoodstuffRepository", r => Set(r, "foodstuffList", Asset<FoodstuffList>("Foodstuffs")));
-			Make<ItemInventory>("ItemInventory", i => Set(i, "foodstuffAddedValueList", Asset<FoodstuffAddedValueList>("AddedValues")));
+			var foodstuffList = Asset<FoodstuffList>("Foodstuffs");
+			foodstuffList.list = new List<Foodstuff>(foodstuffs);
+			var addedValues = Asset<FoodstuffAddedValueList>("AddedValues");
+			addedValues.list = new List<FoodstuffAddedValue> { Asset<FoodstuffAddedValue>("Plain") };
+			Make<FoodstuffRepository>("FoodstuffRepository", r => Set(r, "foodstuffList", foodstuffList));
+			Make<FoodstuffAddedValueRepository>("FoodstuffAddedValueRepository", r => Set(r, "addedValues", addedValues));
+			Make<ItemInventory>("ItemInventory", i => Set(i, "foodstuffAddedValueList", addedValues));
 			var dishValues = Asset<DishAddedValueList>("DishAddedValues");
 			dishValues.list.Add(Asset<DishAddedValue>("Plain"));
 			Make<DishProducer>("DishProducer", d => Set(d, "dishAddedValueList", dishValues));
@@ -467,6 +475,14 @@ namespace Game.Tests
 			k.dishPool.npcPrefab = dishPrefab;
 			k.dishPool.poolSize = 2;
 			return k;
+		}
+
+		/// <summary>The model of a served dish: a DishPlate that puts the recipe's dish and plate models on it.</summary>
+		static GameObject DishPlatePrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("DishPlate");
+			prefab.AddComponent<DishPlate>();
+			return prefab;
 		}
 
 		static Staff StaffOf(string name, StaffLevel levels, params OrderList[] accepts)
@@ -526,7 +542,7 @@ namespace Game.Tests
 				When(serve,
 					new TryStaffTakeOrderFromReserve(),
 					new EvaluateStaffOperation { category = StaffOperation.Category.Serve },
-					new SpawnOrderDish { dishPool = k.dishPool, dishPlateObj = EngineHost.CreatePrefab("DishPlate") },
+					new SpawnOrderDish { dishPool = k.dishPool, dishPlateObj = DishPlatePrefab() },
 					new GetOrderObject { type = GetOrderObject.ObjectType.Customer, result = customer },
 					new NpcSentNotify { sentNotify = new SharedNpcNotify { Value = cafe.served }, targetNpc = customer },
 					new ClearOrder(),
@@ -622,6 +638,93 @@ namespace Game.Tests
 			Assert.Equal(1, Pooled(pool).FindAll(n => !n.IsDespawned).Count);
 		}
 
+		[Fact]
+		public void AfterAStoryTheCustomersOfTheLastHourAreAlreadySeated()
+		{
+			var cafe = BuildCafe(2);
+			var mia = Customer(cafe, "Mia", 0);
+			var characters = Asset<CharacterList>("Characters");
+			characters.list.Add(mia);
+			Set(CharacterRepository.Instance, "characterList", characters);
+			CharacterConditionRepository.Instance.Initialize();
+			Progress(cafe, 1, 10f);
+			var spawner = CustomerSpawner.Instance;
+			spawner.pool = CustomerPool(2, "Customer");
+			spawner.customerOrderStartState = Asset<NpcState>("CustomerWaitOrder");
+			cafe.timer.ResetGameTime(0, 12, 0, 0);
+			EngineHost.Step();
+
+			// SceneSequencer, at the end of loading after a story conversation: NPC reset, then the customers
+			NpcSystem.Instance.NpcResetImmediately();
+			spawner.SpawnAlreadyCustomers();
+			var npc = mia.GetGameObject().GetComponent<Npc>();
+			var seat = npc.GetComponent<Occupier>().occupiablePoint;
+			Assert.Contains(seat, cafe.seats);
+			Assert.Same(seat, npc.currentPoint);
+			Assert.Same(spawner.customerOrderStartState, npc.state);
+			Assert.Equal(1, Pooled(spawner.pool).FindAll(n => !n.IsDespawned).Count);
+			EngineHost.Step(2);
+			Assert.Equal(seat.position, npc.transform.position);
+		}
+
+		// ---------------------------------------------------------------- J2 customer visit
+
+		[Fact]
+		public void CustomerSitsOrdersByTasteIsServedEatsAndLeavesWithEvaluatedOrder()
+		{
+			var cafe = BuildCafe(1);
+			var pool = CustomerPool(1, "Customer");
+			var npc = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, npc);
+
+			var go = CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			Assert.Same(npc.gameObject, go);
+
+			StepUntil(() => npc.state == st.order && !cafe.waitOrderList.Empty);
+			Assert.True(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+			Assert.Equal(cafe.seats[0].position + new Vector3(0, 0.5f, 0), npc.transform.position);   // seated: seat height offset
+			var order = OrderRepository.Instance.Find(npc.GetComponent<OrderContractor>().orderReference);
+			Assert.Same(cafe.customer, order.customer);
+			Assert.Same(cafe.cake, order.orderDish.Recipe);          // the sweet dish: the customer likes sweet
+
+			// the server brings the dish and notifies the customer (SpawnOrderDish / NpcSentNotify)
+			cafe.waitOrderList.Remove(order);
+			order.serveDish = (Dish)cafe.cakeDish.Clone();
+			Assert.True(npc.ReceiveNotify(cafe.served));
+
+			StepUntil(() => npc.IsDespawned);
+			Assert.Equal(Order.OrderResult.AteDish, order.result);
+			Assert.True(order.evaluatedPoint > 30);
+			Assert.Equal("Great", order.evaluation.name);
+			Assert.Contains(order, HistoryOf());
+			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+			Assert.True(order.leaveTime.Ticks > 0);
+			Assert.False(npc.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void CustomerWhoWaitsPastTheTimeOutLeavesUnfedWithTheWorstEvaluationAndTheOrderDropped()
+		{
+			var cafe = BuildCafe(1);
+			var pool = CustomerPool(1, "Customer");
+			var npc = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, npc);
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			StepUntil(() => npc.state == st.order && !cafe.waitOrderList.Empty);
+			var order = OrderRepository.Instance.Find(npc.GetComponent<OrderContractor>().orderReference);
+			// the order reached the kitchen, nobody served it
+			npc.GetComponent<OrderContractor>().CopyToList(cafe.waitCookingList);
+
+			cafe.timer.ResetGameTime(0, 11, 1, 0);
+			StepUntil(() => npc.IsDespawned);
+			Assert.Equal(Order.OrderResult.NotAteTimeOut, order.result);
+			Assert.Equal(-100, order.evaluatedPoint);
+			Assert.Equal("Bad", order.evaluation.name);
+			Assert.True(cafe.waitCookingList.Empty);
+			Assert.Null(order.orderList);
+			Assert.Contains(order, HistoryOf());
+			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+		}
 		// ---------------------------------------------------------------- J3 staff work
 
 		[Fact]
@@ -681,6 +784,229 @@ namespace Game.Tests
 			Assert.Equal(-20, order.evaluatedStaffService);   // the worst service of the order is kept
 		}
 
+		// ---------------------------------------------------------------- J4 / J5 the player's cafe work: the PlayableCafeWorks calls FieldActionNpc and FieldActionCafeWorks make when their animations end
+
+		/// <summary>The customer states PlayableCafeWorks knows, set on it as the cafe scene holds them.</summary>
+		static Dictionary<string, NpcState> PlayerStates(Cafe cafe, Kitchen k)
+		{
+			var st = new Dictionary<string, NpcState>();
+			foreach (var name in new[] { "stateWaitSit", "stateWaitOrder", "stateInOrder", "stateWaitDish", "stateServedDish", "stateWaitEating", "stateDishAte" })
+			{
+				st[name] = Asset<NpcState>(name);
+				Set(cafe.works, name, st[name]);
+			}
+			Set(cafe.works, "dishPool", k.dishPool);
+			Set(cafe.works, "dishPlateObj", DishPlatePrefab());
+			k.dishPool.npcPrefab.AddComponent<NpcStateSubject>();
+			return st;
+		}
+
+		[Fact]
+		public void PlayerTakesTheOrderPostsItServesTheCookedDishAndClearsThePlate()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			var st = PlayerStates(cafe, k);
+			var works = cafe.works;
+			var chefIdle = Asset<NpcState>("ChefIdle");
+			StaffNpc(cafe, k.chef, chefIdle, ChefTree(cafe, chefIdle));
+			var pool = CustomerPool(1, "Customer");
+			var customer = Pooled(pool)[0];
+			var enter = Asset<NpcState>("Enter");
+			var arrive = Asset<NpcState>("Arrive");
+			var leave = Asset<NpcState>("Leave");
+			arrive.sitting = st["stateWaitOrder"].sitting = st["stateInOrder"].sitting = st["stateWaitDish"].sitting = st["stateServedDish"].sitting = true;
+			var seat = new SharedNpcNavigationPoint();
+			var dishObject = new SharedGameObject();
+			Tree(customer, "Customer").RootTask = Selector(
+				When(enter,
+					new TryOccupyObject { group = new SharedNpcNavigationGroup { Value = cafe.seatGroup }, resultPoint = seat },
+					new NpcMove { target = seat, nextState = S(arrive), continueOccupy = true }),
+				When(arrive,
+					new CreateOrder(),
+					new PushOrder { orderList = new SharedOrderList { Value = cafe.waitOrderList } },
+					new NpcWait { waitTime = new SharedFloat { Value = 0.05f }, nextState = S(st["stateWaitOrder"]) }),
+				When(st["stateWaitOrder"]),
+				When(st["stateInOrder"],
+					new DecisionOrderDish(),
+					new NpcWait { waitTime = new SharedFloat { Value = 0.05f }, nextState = S(st["stateWaitDish"]) }),
+				When(st["stateWaitDish"]),
+				When(st["stateServedDish"],
+					new ServedDishToCustomer(),
+					new SetOrderResult { orderResult = Order.OrderResult.AteDish },
+					new EvaluateOrder(),
+					new AddOrderHistory(),
+					new GetOrderObject { type = GetOrderObject.ObjectType.DishMode, result = dishObject },
+					new NpcForceOverwriteState { target = dishObject, state = S(st["stateDishAte"]) },
+					new PushOrder { orderList = new SharedOrderList { Value = cafe.waitCleanUpList } },
+					new NpcMove { target = new SharedNpcNavigationPoint { Value = cafe.exit }, nextState = S(leave) }),
+				When(leave,
+					new SetCustomerLeaveTime(),
+					new ClearOrder(),
+					new DespawnCustomer { pool = pool }));
+			var status = CafeWorksStatus.Instance;
+
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", enter);
+			var subject = customer.GetComponent<NpcStateSubject>();
+			StepUntil(() => subject.State == st["stateWaitOrder"]);
+			var order = OrderRepository.Instance.Find(customer.GetComponent<OrderContractor>().orderReference);
+
+			// at the customer: take the order (FieldActionNpc), then post it at the order board (FieldActionCafeWorks)
+			Assert.True(works.IsEnableStartOrdering(subject));
+			Assert.True(works.TryOrdering(subject));
+			StepUntil(() => works.GetCustomerInOrderResult(subject) == PlayableCafeWorks.CustomerInOrderResult.WaitServe);
+			Assert.True(works.StartOrdering(subject));
+			Assert.True(works.IsEnableEndOrdering());
+			works.EndOrdering();
+			Assert.Equal(1, status.PlayerOrderCount);
+			Assert.Null(order.lastTakenCharacter);
+			Assert.True(order.isLastTakenPlayer);
+
+			// the chef cooks it; pick it up at the counter and serve it at the table
+			StepUntil(() => works.IsEnableStartServing());
+			Assert.True(works.StartServing());
+			Assert.True(works.IsEnableEndServing(subject));
+			works.EndServing();
+			Assert.Equal(1, status.PlayerServeCount);
+			var dish = order.GetDishModel();
+			Assert.Equal(((Seat)cafe.seats[0].option).dishPoint.position, dish.transform.position);
+
+			// the customer eats and leaves; clear the plate and return it at the counter
+			var dishSubject = dish.GetComponent<NpcStateSubject>();
+			StepUntil(() => customer.IsDespawned && works.IsEnableStartCleaning(dishSubject));
+			Assert.Equal(Order.OrderResult.AteDish, order.result);
+			Assert.True(works.StartCleaning(dishSubject));
+			Assert.True(dish.GetComponent<Npc>().IsDespawned);
+			Assert.True(works.IsEnableEndCleaning());
+			works.EndCleaning();
+			Assert.Equal(1, status.PlayerCleanCount);
+			Assert.Null(OrderRepository.Instance.Find(order.ID));
+			Assert.False(works.IsWorking);
+		}
+
+		[Fact]
+		public void DishPickedUpForACustomerWhoLeftUnfedIsReturnedAtTheCounter()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			PlayerStates(cafe, k);
+			var works = cafe.works;
+			var pool = CustomerPool(1, "Customer");
+			var customer = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, customer);
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			StepUntil(() => !cafe.waitOrderList.Empty);
+			var order = OrderRepository.Instance.Find(customer.GetComponent<OrderContractor>().orderReference);
+			order.serveDish = (Dish)cafe.cakeDish.Clone();
+			customer.GetComponent<OrderContractor>().CopyToList(cafe.waitServingList);   // taken and cooked by the staff
+
+			Assert.True(works.StartServing());
+			Assert.Equal(PlayableCafeWorks.State.Serving, works.Status);
+			cafe.timer.ResetGameTime(0, 11, 1, 0);
+			StepUntil(() => customer.IsDespawned);
+			Assert.Equal(Order.OrderResult.NotAteTimeOut, order.result);
+			Assert.True(works.IsEnableEndServingFailed());
+			works.EndServingFailed();
+			Assert.Null(OrderRepository.Instance.Find(order.ID));
+			Assert.False(works.IsWorking);
+		}
+
+		static QuestTask Task(int progress, QuestTask.TriggrType trigger)
+		{
+			var task = Asset<QuestTask>("Task" + progress);
+			task.progress = progress;
+			task.triggerType = trigger;
+			task.scalesFragmentsNo = -1;
+			task.scenes = new List<SceneList> { null };   // no story scene at this task
+			return task;
+		}
+
+		[Fact]
+		public void TutorialCustomerFollowsTheQuestThroughThePlayersOrderingServingAndCleaning()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			var ordering = Task(100, QuestTask.TriggrType.OrderingEnd);
+			var serving = Task(110, QuestTask.TriggrType.ServingEnd);
+			var eating = Task(120, QuestTask.TriggrType.Auto);
+			var cleaning = Task(130, QuestTask.TriggrType.CleaningEnd);
+			var after = Task(200, QuestTask.TriggrType.None);
+			Progress(cafe, 100, 10f, ordering, serving, eating, cleaning, after);
+			Make<QuestExecuter>("QuestExecuter");
+			var works = cafe.works;
+			var tutorial = works.Tutorial;
+			tutorial.startTask = ordering;
+			tutorial.endTask = after;
+			tutorial.eatingTask = eating;
+			var st = PlayerStates(cafe, k);
+			var gone = Asset<NpcState>("TutorialGone");
+			var quest = QuestConditionRepository.Instance.QuestMainCondition;
+
+			// the scripted customer sits at the seat of the cafe scene
+			OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]);
+			var customer = SceneNpc("TutorialCustomer", cafe.seats[0], st["stateWaitSit"], "Tutorial", Selector(
+				When(st["stateWaitSit"]), When(st["stateWaitOrder"]), When(st["stateWaitDish"]), When(st["stateWaitEating"]), When(gone),
+				When(st["stateInOrder"], new NpcWait { waitTime = new SharedFloat { Value = 0.1f }, nextState = S(st["stateWaitDish"]) })), go =>
+			{
+				go.AddComponent<OrderContractor>();
+				go.AddComponent<Occupier>();
+				go.AddComponent<ConversationActor>();
+				go.AddComponent<NpcStateSubject>();
+				var script = go.AddComponent<NpcTutorialCustomer>();
+				Set(script, "customerSeat", cafe.seatGroup);
+				Set(script, "stateDisappear", gone);
+				Set(script, "orderRecipe", cafe.cake);
+			});
+			customer.character = cafe.customer;
+			var subject = customer.GetComponent<NpcStateSubject>();
+			var status = CafeWorksStatus.Instance;
+
+			// ordering task: the customer waits with its order on the order list; the player takes it and posts it
+			EngineHost.Step(3);
+			Assert.Same(st["stateWaitOrder"], customer.state);
+			Assert.True(works.IsEnableStartOrdering(subject));
+			Assert.True(works.TryOrdering(subject));
+			StepUntil(() => works.GetCustomerInOrderResult(subject) == PlayableCafeWorks.CustomerInOrderResult.WaitServe);
+			Assert.True(works.StartOrdering(subject));
+			var order = OrderRepository.Instance.Find(works.GetOrderID());
+			Assert.Same(cafe.cake, order.orderDish.Recipe);
+			Assert.Same(cafe.seats[0], order.GetSeatNavigationPoint());
+			works.EndOrdering();
+			Assert.Equal(101, quest.progress);
+			Assert.Equal(1, status.PlayerOrderCount);
+
+			// serving task: the customer's order waits at the counter; the player serves it
+			EngineHost.Step(2);
+			Assert.Same(cafe.waitServingList, order.orderList);
+			Assert.True(works.IsEnableStartServing());
+			Assert.True(works.StartServing());
+			Assert.True(works.IsEnableEndServing(subject));
+			works.EndServing();
+			tutorial.ServingEnd();
+			Assert.Equal(111, quest.progress);
+			Assert.Equal(1, status.PlayerServeCount);
+			var dish = order.GetDishModel();
+			Assert.Equal(((Seat)cafe.seats[0].option).dishPoint.position, dish.transform.position);
+			EngineHost.Step(2);
+			Assert.Same(st["stateWaitEating"], customer.state);
+
+			// the story moves on to cleaning: the customer leaves the plate and goes; the player clears it
+			quest.progress = 121;
+			EngineHost.Step(2);
+			Assert.Same(gone, customer.state);
+			Assert.Same(cafe.waitCleanUpList, order.orderList);
+			var dishSubject = dish.GetComponent<NpcStateSubject>();
+			Assert.True(works.IsEnableStartCleaning(dishSubject));
+			Assert.True(works.StartCleaning(dishSubject));
+			Assert.Null(order.GetDishModel());
+			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+			works.EndCleaning();
+			tutorial.CleaningEnd();
+			Assert.Equal(200, quest.progress);   // past the cleaning task: the last task of the quest
+			Assert.Equal(1, status.PlayerCleanCount);
+			Assert.False(works.IsWorking);
+		}
+
 		// ---------------------------------------------------------------- J13 calm a troubled staff member
 
 		[Fact]
@@ -714,44 +1040,6 @@ namespace Game.Tests
 			Assert.Equal(0f, condition.AddFailRate);
 			StepUntil(() => order.orderList == cafe.waitServingList);
 			Assert.Same(cafe.cake, order.serveDish.Recipe);
-		}
-
-		// ---------------------------------------------------------------- J19 notices
-
-		[Fact]
-		public void StaffFallingIntoTroubleWhileThePlayerIsAwayRaisesAPinchNotification()
-		{
-			var cafe = BuildCafe(1);
-			var k = BuildKitchen(cafe);
-			var calm = Asset<MenuStaffConditionData>("Calm");
-			calm.condition = MenuStaffWorksStatus.StaffWorkCondition.None;
-			var pinch = Asset<MenuStaffConditionData>("Pinch");
-			pinch.condition = MenuStaffWorksStatus.StaffWorkCondition.Impatient;
-			pinch.troubleCountLower = 1;
-			pinch.troubleCountUpper = 99;
-			var data = Asset<MenuStaffConditionDataList>("StaffConditionData");
-			Set(data, "staffConditionDataList", new[] { calm, pinch });
-			Set(CafeWorksStatus.Instance, "conditionDataList", data);
-			Set(CafeWorksStatus.Instance, "textReference", new LocalizedTextReference(Asset<LocalizedTextPath>("MenuTexts"), string.Empty));
-			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>("BuildInformation"));
-			Make<LocalizedTextRepository>("LocalizedTextRepository");
-			var dialogs = new GameObject("DialogueManager");
-			dialogs.SetActive(false);
-			Set(dialogs.AddComponent<DialogueCreator>(), "parent", dialogs.transform);
-			Set(dialogs.AddComponent<DialogueManager>(), "notificationDialog", EngineHost.CreatePrefab("NotificationDialog"));
-			dialogs.SetActive(true);
-			EngineHost.Step(5);
-			Assert.Equal(0, dialogs.transform.childCount);
-
-			StaffOperationEvaluator.Instance.troubleMode = StaffOperationEvaluator.TroubleMode.Alway;
-			var work = Asset<NpcState>("ChefWork");
-			StaffNpc(cafe, k.chef, work, Selector(When(work,
-				new StaffTryTransitionTrouble(),
-				new NpcWaitGameTime { waitGameTime = new SharedGameTime { Value = new GameTime(TimeSpan.FromHours(8)) }, nextState = S(work) })));
-			EngineHost.Step(5);
-			Assert.True(StaffConditionRepository.Instance.Find(k.chef).InTrouble);
-			Assert.Equal(1, dialogs.transform.childCount);
-			Assert.Equal("NotificationDialog(Clone)", dialogs.transform.GetChild(0).name);
 		}
 
 		// ---------------------------------------------------------------- J14 the lodger
@@ -821,54 +1109,6 @@ namespace Game.Tests
 			return slot;
 		}
 
-		// ---------------------------------------------------------------- J16 seats
-
-		[Fact]
-		public void CustomerWaitsWhileTheOnlySeatIsTakenAndSitsOnceItIsFreed()
-		{
-			var cafe = BuildCafe(1);
-			var pool = CustomerPool(1, "Customer");
-			var npc = Pooled(pool)[0];
-			var st = CustomerTree(cafe, pool, npc);
-			var lodger = Spawn<Occupier>("Lodger");
-			var guest = Spawn<Occupier>("Guest");
-			Assert.True(OccupyService.TryOccupy(lodger, cafe.seats[0]));
-			Assert.False(OccupyService.TryOccupy(guest, cafe.seats[0]));
-
-			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
-			EngineHost.Step(60);
-			Assert.Same(st.enter, npc.state);
-			Assert.False(npc.GetComponent<Occupier>().Occupied);
-			Assert.Same(lodger, OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]).occupier);
-
-			OccupyService.Unoccupy(lodger);
-			StepUntil(() => npc.state == st.order);
-			Assert.Same(cafe.seats[0], npc.GetComponent<Occupier>().occupiablePoint);
-			Assert.Same(npc.GetComponent<Occupier>(), OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]).occupier);
-		}
-
-		[Fact]
-		public void OccupyingAnotherPointGivesBackTheOldOneAndTransferHandsTheSeatOver()
-		{
-			var cafe = BuildCafe(2);
-			var guest = Spawn<Occupier>("Guest");
-			var staff = Spawn<Occupier>("Staff");
-			var repository = OccupiablePointConditionRepository.Instance;
-			Assert.True(OccupyService.TryOccupy(guest, cafe.seats[0]));
-			Assert.True(OccupyService.TryOccupy(guest, cafe.seats[1]));
-			Assert.False(repository.Occupied(cafe.seats[0]));
-			Assert.False(OccupyService.TryOccupy(guest, cafe.entrance));   // a point in no group is not occupiable
-
-			var transfer = new TransfarOccupiedObject { from = new SharedGameObject(), to = new SharedGameObject { Value = staff.gameObject } };
-			var bt = guest.gameObject.AddComponent<BehaviorTree>();
-			bt.RootTask = transfer;
-			bt.EnableBehavior();
-			EngineHost.Step();
-			Assert.False(guest.Occupied);
-			Assert.Same(cafe.seats[1], staff.occupiablePoint);
-			Assert.Same(staff, repository.Find(cafe.seats[1]).occupier);
-		}
-
 		// ---------------------------------------------------------------- J15 movement
 
 		[Fact]
@@ -924,63 +1164,223 @@ namespace Game.Tests
 			};
 		}
 
-		// ---------------------------------------------------------------- J2 customer visit
+		// ---------------------------------------------------------------- J16 seats
 
 		[Fact]
-		public void CustomerSitsOrdersByTasteIsServedEatsAndLeavesWithEvaluatedOrder()
+		public void CustomerWaitsWhileTheOnlySeatIsTakenAndSitsOnceItIsFreed()
 		{
 			var cafe = BuildCafe(1);
 			var pool = CustomerPool(1, "Customer");
 			var npc = Pooled(pool)[0];
 			var st = CustomerTree(cafe, pool, npc);
+			var lodger = Spawn<Occupier>("Lodger");
+			var guest = Spawn<Occupier>("Guest");
+			Assert.True(OccupyService.TryOccupy(lodger, cafe.seats[0]));
+			Assert.False(OccupyService.TryOccupy(guest, cafe.seats[0]));
 
-			var go = CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
-			Assert.Same(npc.gameObject, go);
-
-			StepUntil(() => npc.state == st.order && !cafe.waitOrderList.Empty);
-			Assert.True(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
-			Assert.Equal(cafe.seats[0].position + new Vector3(0, 0.5f, 0), npc.transform.position);   // seated: seat height offset
-			var order = OrderRepository.Instance.Find(npc.GetComponent<OrderContractor>().orderReference);
-			Assert.Same(cafe.customer, order.customer);
-			Assert.Same(cafe.cake, order.orderDish.Recipe);          // the sweet dish: the customer likes sweet
-
-			// the server brings the dish and notifies the customer (SpawnOrderDish / NpcSentNotify)
-			cafe.waitOrderList.Remove(order);
-			order.serveDish = (Dish)cafe.cakeDish.Clone();
-			Assert.True(npc.ReceiveNotify(cafe.served));
-
-			StepUntil(() => npc.IsDespawned);
-			Assert.Equal(Order.OrderResult.AteDish, order.result);
-			Assert.True(order.evaluatedPoint > 30);
-			Assert.Equal("Great", order.evaluation.name);
-			Assert.Contains(order, HistoryOf());
-			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
-			Assert.True(order.leaveTime.Ticks > 0);
-			Assert.False(npc.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void CustomerWhoWaitsPastTheTimeOutLeavesUnfedWithTheWorstEvaluationAndTheOrderDropped()
-		{
-			var cafe = BuildCafe(1);
-			var pool = CustomerPool(1, "Customer");
-			var npc = Pooled(pool)[0];
-			var st = CustomerTree(cafe, pool, npc);
 			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
-			StepUntil(() => npc.state == st.order && !cafe.waitOrderList.Empty);
-			var order = OrderRepository.Instance.Find(npc.GetComponent<OrderContractor>().orderReference);
-			// the order reached the kitchen, nobody served it
-			npc.GetComponent<OrderContractor>().CopyToList(cafe.waitCookingList);
+			EngineHost.Step(60);
+			Assert.Same(st.enter, npc.state);
+			Assert.False(npc.GetComponent<Occupier>().Occupied);
+			Assert.Same(lodger, OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]).occupier);
 
-			cafe.timer.ResetGameTime(0, 11, 1, 0);
-			StepUntil(() => npc.IsDespawned);
-			Assert.Equal(Order.OrderResult.NotAteTimeOut, order.result);
-			Assert.Equal(-100, order.evaluatedPoint);
-			Assert.Equal("Bad", order.evaluation.name);
-			Assert.True(cafe.waitCookingList.Empty);
-			Assert.Null(order.orderList);
-			Assert.Contains(order, HistoryOf());
-			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+			OccupyService.Unoccupy(lodger);
+			StepUntil(() => npc.state == st.order);
+			Assert.Same(cafe.seats[0], npc.GetComponent<Occupier>().occupiablePoint);
+			Assert.Same(npc.GetComponent<Occupier>(), OccupiablePointConditionRepository.Instance.Find(cafe.seats[0]).occupier);
 		}
+
+		[Fact]
+		public void OccupyingAnotherPointGivesBackTheOldOneAndTransferHandsTheSeatOver()
+		{
+			var cafe = BuildCafe(2);
+			var guest = Spawn<Occupier>("Guest");
+			var staff = Spawn<Occupier>("Staff");
+			var repository = OccupiablePointConditionRepository.Instance;
+			Assert.True(OccupyService.TryOccupy(guest, cafe.seats[0]));
+			Assert.True(OccupyService.TryOccupy(guest, cafe.seats[1]));
+			Assert.False(repository.Occupied(cafe.seats[0]));
+			Assert.False(OccupyService.TryOccupy(guest, cafe.entrance));   // a point in no group is not occupiable
+
+			var transfer = new TransfarOccupiedObject { from = new SharedGameObject(), to = new SharedGameObject { Value = staff.gameObject } };
+			var bt = guest.gameObject.AddComponent<BehaviorTree>();
+			bt.RootTask = transfer;
+			bt.EnableBehavior();
+			EngineHost.Step();
+			Assert.False(guest.Occupied);
+			Assert.Same(cafe.seats[1], staff.occupiablePoint);
+			Assert.Same(staff, repository.Find(cafe.seats[1]).occupier);
+		}
+
+		// ---------------------------------------------------------------- J17 mob look
+
+		static readonly string[] MobPartRoots = { "Outerwear", "Pants", "Shoes", "Ear", "Hair", "Nose", "Beard", "HeadOption" };
+		static readonly string[] MobSingleParts = { "Skin", "Face", "Eye", "Face_Other", "Mouth", "Belt", "WristBand", "Eri" };
+
+		static List<MobPartsParam.TextureList> Textures(string name)
+		{
+			var lists = new List<MobPartsParam.TextureList>();
+			for (int i = 0; i < 7; i++)
+			{
+				lists.Add(new MobPartsParam.TextureList(new List<Texture> { new Texture2D(1, 1) { name = name + i + "a" }, new Texture2D(1, 1) { name = name + i + "b" } }));
+			}
+			return lists;
+		}
+
+		/// <summary>The generic customer's model: a holder with MobSpawner and a fixed part of the recipe, and the body with every part.</summary>
+		static GameObject MobHolder()
+		{
+			var body = EngineHost.CreatePrefab("MobBody");
+			foreach (var root in MobPartRoots)
+			{
+				var r = new GameObject(root);
+				r.transform.SetParent(body.transform, false);
+				for (int i = 0; i < 7; i++)
+				{
+					var part = new GameObject(root + i);
+					part.AddComponent<MeshRenderer>();
+					part.transform.SetParent(r.transform, false);
+				}
+			}
+			foreach (var name in MobSingleParts)
+			{
+				var part = new GameObject(name);
+				part.AddComponent<MeshRenderer>();
+				part.transform.SetParent(body.transform, false);
+			}
+			var param = body.AddComponent<MobPartsParam>();
+			param.hairTextures = Textures("hair");
+			param.beardTextures = Textures("beard");
+			param.headOptionTextures = Textures("headOption");
+			param.bodyTextures = Textures("body");
+			param.faceTextures = Textures("face");
+			param.earTextures = Textures("ear");
+			param.noseTextures = Textures("nose");
+			param.beltTextures = Textures("belt");
+			param.eriTextures = Textures("eri");
+			param.eyeTextures = Textures("eye");
+			param.mouthTextures = Textures("mouth");
+			param.faceOtherTextures = Textures("faceOther");
+			param.outerTextures = Textures("outer");
+			param.pantsTextures = Textures("pants");
+			param.shoesTextures = Textures("shoes");
+			param.wristBandTextures = Textures("wristBand");
+			body.AddComponent<MobPartsRecipe>();
+			body.AddComponent<MobPartsSetter>();
+
+			var holder = EngineHost.CreatePrefab("MobHolder");
+			var recipe = holder.AddComponent<MobPartsRecipe>();
+			recipe.hairIndex = 3;
+			recipe.skinColor = 1;
+			holder.AddComponent<MobSpawner>().mobHolderPrefab = body;
+			return holder;
+		}
+
+		[Fact]
+		public void GenericNpcGetsAMobBodyWithOnePartOfEachKindAndTheHoldersFixedChoices()
+		{
+			var cafe = BuildCafe(1);
+			var idle = Asset<NpcState>("Idle");
+			var mob = Asset<Character>("Passerby");
+			mob.characterHolder = MobHolder();
+			var npc = SceneNpc("Passerby", cafe.entrance, idle, "Mob", Selector(When(idle)));
+			npc.character = mob;   // the scene NPC's character (set in the scene before it starts)
+
+			EngineHost.Step(2);
+			var bodies = npc.GetComponentsInChildren<MobPartsSetter>(true);
+			Assert.Single(bodies);
+			var body = bodies[0];
+			Assert.Null(npc.GetComponentInChildren<MobSpawner>(true));
+			foreach (var root in MobPartRoots)
+			{
+				Assert.InRange(body.transform.Find(root).childCount, 0, 1);
+			}
+			Assert.Equal("Hair3", body.transform.Find("Hair").GetChild(0).name);
+			var block = new MaterialPropertyBlock();
+			body.transform.Find("Skin").GetComponent<Renderer>().GetPropertyBlock(block);
+			Assert.Equal("body0b", block.GetTexture("_MainTex").name);   // skin colour 1 of the holder's recipe
+			Assert.Contains(body.transform.localScale.x, new List<float> { 1.15f, 1.3f, 1.45f });
+		}
+
+		// ---------------------------------------------------------------- J19 notices (and J3: the chef cooking from stock)
+
+		[Fact]
+		public void StaffFallingIntoTroubleWhileThePlayerIsAwayRaisesAPinchNotification()
+		{
+			var cafe = BuildCafe(1);
+			var k = BuildKitchen(cafe);
+			var calm = Asset<MenuStaffConditionData>("Calm");
+			calm.condition = MenuStaffWorksStatus.StaffWorkCondition.None;
+			var pinch = Asset<MenuStaffConditionData>("Pinch");
+			pinch.condition = MenuStaffWorksStatus.StaffWorkCondition.Impatient;
+			pinch.troubleCountLower = 1;
+			pinch.troubleCountUpper = 99;
+			var data = Asset<MenuStaffConditionDataList>("StaffConditionData");
+			Set(data, "staffConditionDataList", new[] { calm, pinch });
+			Set(CafeWorksStatus.Instance, "conditionDataList", data);
+			var dialogs = Notices();
+			EngineHost.Step(5);
+			Assert.Equal(0, dialogs.transform.childCount);
+
+			StaffOperationEvaluator.Instance.troubleMode = StaffOperationEvaluator.TroubleMode.Alway;
+			var work = Asset<NpcState>("ChefWork");
+			StaffNpc(cafe, k.chef, work, Selector(When(work,
+				new StaffTryTransitionTrouble(),
+				new NpcWaitGameTime { waitGameTime = new SharedGameTime { Value = new GameTime(TimeSpan.FromHours(8)) }, nextState = S(work) })));
+			EngineHost.Step(5);
+			Assert.True(StaffConditionRepository.Instance.Find(k.chef).InTrouble);
+			Assert.Equal(1, dialogs.transform.childCount);
+			Assert.Equal("NotificationDialog(Clone)", dialogs.transform.GetChild(0).name);
+		}
+
+		/// <summary>The dialogue manager and texts of the Common scene the notices go through; the notices land under the returned object.</summary>
+		static GameObject Notices()
+		{
+			Set(CafeWorksStatus.Instance, "textReference", new LocalizedTextReference(Asset<LocalizedTextPath>("MenuTexts"), string.Empty));
+			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>("BuildInformation"));
+			Make<LocalizedTextRepository>("LocalizedTextRepository");
+			var dialogs = new GameObject("DialogueManager");
+			dialogs.SetActive(false);
+			Set(dialogs.AddComponent<DialogueCreator>(), "parent", dialogs.transform);
+			Set(dialogs.AddComponent<DialogueManager>(), "notificationDialog", EngineHost.CreatePrefab("NotificationDialog"));
+			dialogs.SetActive(true);
+			return dialogs;
+		}
+
+		[Fact]
+		public void ChefCooksFromTheStockAndWhenItRunsOutTheOrderIsMarkedShortAndANoticeIsRaised()
+		{
+			var cafe = BuildCafe(1);
+			var flour = Asset<Foodstuff>("Flour");
+			flour.taste = cafe.sweet;
+			flour.mouthfeel = Asset<Mouthfeel>("Soft");
+			var k = BuildKitchen(cafe, flour);
+			var dialogs = Notices();
+			var plain = FoodstuffAddedValueRepository.Instance.Find(0);
+			var flourCake = new Dish();
+			var param = new DishProducer.ProduceParam { recipe = cafe.cake, musicActionSuccessRate = 1f };
+			param.usedFoodstuffs[0] = new ProducedFoodstuff(flour, plain);
+			flourCake.OnProduced(param, 3, 3, null, cafe.sweet, cafe.sweet, null, null, 0);
+			EngineHost.Step();   // the inventory starts empty on its Start
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(flour, plain), 1), false);
+			var idle = Asset<NpcState>("ChefIdle");
+			StaffNpc(cafe, k.chef, idle, ChefTree(cafe, idle));
+			var first = OrderRepository.Instance.CreateOrder();
+			first.orderDish = (Dish)flourCake.Clone();
+			cafe.waitCookingList.Enqueue(first);
+
+			StepUntil(() => first.orderList == cafe.waitServingList);
+			Assert.Same(cafe.cake, first.serveDish.Recipe);
+			Assert.Same(flour, first.serveDish.UsedFoodstuffs[0].Foodstuff);
+			Assert.Empty(ItemInventory.Instance.StockFoodstuffList);
+			Assert.False(first.foodStuffsShortage);
+
+			var second = OrderRepository.Instance.CreateOrder();
+			second.orderDish = (Dish)flourCake.Clone();
+			cafe.waitCookingList.Enqueue(second);
+			StepUntil(() => second.foodStuffsShortage);
+			Assert.Equal(1, dialogs.transform.childCount);   // the shortage notice
+		}
+
 	}
 }

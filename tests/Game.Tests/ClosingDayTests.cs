@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using BRIMELIN;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 

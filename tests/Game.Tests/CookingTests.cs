@@ -68,7 +68,7 @@ namespace Game.Tests
 			public FoodstuffAddedValue[] addedValues;
 			public DishAddedValue[] dishAddedValues;
 			public TasteCombination sweetCombination, noCombination;
-			public Recipe recipe, failed;
+			public Recipe recipe, salad, failed;
 			public CookingMethod boil;
 			public Staff chef;
 		}
@@ -119,6 +119,9 @@ namespace Game.Tests
 				k.recipe.slots[i] = new FoodstuffSlot();
 				k.recipe.slots[i].requirementChefLevel = i < 3 ? 1 : -1;
 			}
+			k.salad = Asset<Recipe>("Salad");
+			k.salad.cookable = true;
+			k.salad.slots = k.recipe.slots;
 			k.failed = Asset<Recipe>("Failed");
 
 			Resources.Register(BuildInformation.resourcePath, ScriptableObject.CreateInstance<BuildInformation>());
@@ -175,8 +178,8 @@ namespace Game.Tests
 				r.staffs.list = new List<Staff> { k.chef };
 				r.chef = k.chef;
 			});
-			Single<RecipeRepository>(r => Set(r, "recipeList", List<RecipeList, Recipe>(k.recipe, k.failed)));
-			Single<RecipeConditionRepository>(r => Set(r, "startUnlockedRecipes", new List<Recipe> { k.recipe }));
+			Single<RecipeRepository>(r => Set(r, "recipeList", List<RecipeList, Recipe>(k.recipe, k.salad, k.failed)));
+			Single<RecipeConditionRepository>(r => Set(r, "startUnlockedRecipes", new List<Recipe> { k.recipe, k.salad }));
 			Single<FoodstuffRepository>(r => Set(r, "foodstuffList", List<FoodstuffList, Foodstuff>(k.sugar, k.salt, k.carrot)));
 			FoodstuffAddedValueList added = List<FoodstuffAddedValueList, FoodstuffAddedValue>(k.addedValues);
 			Single<FoodstuffAddedValueRepository>(r => Set(r, "addedValues", added));
@@ -420,7 +423,7 @@ namespace Game.Tests
 			RecipeCondition stew = recipes.Find(k.recipe);
 			RecipeCondition other = recipes.Find(k.failed);
 
-			Assert.Equal(new List<Recipe> { k.recipe }, recipes.FindAvailableResipes());
+			Assert.Equal(new List<Recipe> { k.recipe, k.salad }, recipes.FindAvailableResipes());
 			Assert.True(stew.AllFragmentUnlocked);
 			for (int i = 0; i < RecipeCondition.BitNum; i++)
 			{
@@ -451,7 +454,11 @@ namespace Game.Tests
 			GameObject common = new GameObject("Common");
 			common.AddComponent<OptionInfo>();
 			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
-			keyboard.list = new[] { new KeyBind { action = "Action", key = "E" }, new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" } };
+			keyboard.list = new[]
+			{
+				new KeyBind { action = "Action", key = "E" }, new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" },
+				new KeyBind { action = "Sort", key = "Z" }, new KeyBind { action = "MoveCursorUp", key = "UpArrow" }, new KeyBind { action = "MoveCursorDown", key = "DownArrow" },
+			};
 			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
 			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
 			gamePad.list = Array.ConvertAll(keyboard.list, bind => new KeyBind { action = bind.action, key = "None" });
@@ -590,15 +597,348 @@ namespace Game.Tests
 			point.SetActive(true);
 			EngineHost.Step(10);
 
-			EngineInput.Press(KeyCode.E);
-			EngineHost.Step();
-			EngineInput.Release(KeyCode.E);
+			Press(KeyCode.E);
 			EngineHost.Step(40);
 
 			NoExceptions();
 			Assert.True(failed.FragmentUnlocked(2));
 			Assert.False(failed.FragmentUnlocked(1));
 			Assert.True(point == null);
+		}
+
+		// ---- job 3: the cafe menu ----
+
+		static RectTransform Cursor(Transform parent)
+		{
+			GameObject cursorPrefab = EngineHost.CreatePrefab("MenuCursor");
+			MenuCursor look = cursorPrefab.AddComponent<MenuCursor>();
+			Set(look, "cursor", cursorPrefab.AddComponent<Image>());
+			foreach (string layer in new[] { "cursorOverlay", "cursorEffect" })
+			{
+				Image image = Part<Image>(cursorPrefab.transform, layer);
+				Set(image.gameObject.AddComponent<GUIAnimationFade>(), "animationData", new GUIAnimationFade.GUIAnimationFadeData[0]);
+				Set(look, layer, image);
+			}
+			RectTransform cursor = Part<RectTransform>(parent, "Cursor");
+			cursor.gameObject.SetActive(false);
+			Set(cursor.gameObject.AddComponent<MenuCursorController>(), "cursorPrefab", cursorPrefab);
+			cursor.gameObject.SetActive(true);
+			return cursor;
+		}
+
+		static MenuScrollBar ScrollBar(Transform parent)
+		{
+			MenuScrollBar scroll = Part<MenuScrollBar>(parent, "ScrollBar");
+			foreach (string end in new[] { "start", "end", "bar" })
+			{
+				RectTransform arrow = Part<RectTransform>(scroll.transform, end);
+				arrow.gameObject.AddComponent<Image>();
+				Set(scroll, end, arrow);
+			}
+			return scroll;
+		}
+
+		/// <summary>A vertical list's frame: scroll bar, item parent and cursor, with its item prefab.</summary>
+		static void ListFrame(Component list, GameObject itemPrefab)
+		{
+			Set(list, "scrollBar", ScrollBar(list.transform));
+			Set(list, "itemParent", Part<RectTransform>(list.transform, "Items"));
+			Set(list, "cursor", Cursor(list.transform));
+			Set(list, "cursorBack", Part<RectTransform>(list.transform, "CursorBack"));
+			Set(list, "itemPrefab", itemPrefab);
+		}
+
+		static GameObject MenuDishPrefab(EvaluationToPoint evaluationToPoint)
+		{
+			GameObject go = EngineHost.CreatePrefab("CafeMenuItem");
+			CafeMenuRecipeDetail detail = go.AddComponent<CafeMenuRecipeDetail>();
+			Set(detail, "nameText", go.AddComponent<Text>());
+			Set(detail, "image", go.AddComponent<Image>());
+			Set(detail, "recipeRank", RankStars(go.transform));
+			Set(detail, "cookTempertureText", Part<Text>(go.transform, "Temperature"));
+			Set(detail, "workmanship", RankStars(go.transform).GetComponentInChildren<MenuPointSetter>());
+			Set(detail, "totalEvaluation", RankStars(go.transform).GetComponentInChildren<MenuPointSetter>());
+			Set(detail, "evaluationToPoint", evaluationToPoint);
+			Set(detail, "slightlyIcon", new GameObject("Slightly"));
+			Set(detail, "shortageIcon", new GameObject("Shortage"));
+			return go;
+		}
+
+		/// <summary>The main menu's cafe-menu page: the ten-slot list, its reviews, counter, chef comment and dialogs.</summary>
+		static MainMenuCafeMenuManager BuildCafeMenuPage(GameObject dialog)
+		{
+			Evaluation none = Asset<Evaluation>("None");
+			EvaluationList evaluations = List<EvaluationList, Evaluation>(none);
+			Single<OrderEvaluator>(e =>
+			{
+				Set(e, "orderEvaluationList", evaluations);
+				Set(e, "orderEvaluationNone", none);
+			});
+			Single<RecipeEvaluator>();
+			Single<OrderHistory>();
+
+			GameObject page = new GameObject("CafeMenuPage");
+			page.SetActive(false);
+			MainMenuCafeMenuManager manager = page.AddComponent<MainMenuCafeMenuManager>();
+			CafeMenuController controller = Part<CafeMenuController>(page.transform, "CafeMenu");
+			EvaluationToPoint evaluationToPoint = controller.gameObject.AddComponent<EvaluationToPoint>();
+			Set(evaluationToPoint, "evaluationList", evaluations);
+
+			GameObject listObject = new GameObject("MenuList");
+			listObject.SetActive(false);
+			listObject.transform.SetParent(controller.transform);
+			CafeMenuList list = listObject.AddComponent<CafeMenuList>();
+			GameObject slot = EngineHost.CreatePrefab("CafeMenuSlot");
+			CafeMenuElement element = slot.AddComponent<CafeMenuElement>();
+			Set(element, "listItemPrefab", MenuDishPrefab(evaluationToPoint));
+			Set(element, "emptyPrefab", EngineHost.CreatePrefab("CafeMenuAdd"));
+			ListFrame(list, slot);
+			listObject.SetActive(true);
+
+			GameObject reviewObject = new GameObject("Reviews");
+			reviewObject.SetActive(false);
+			reviewObject.transform.SetParent(controller.transform);
+			MenuReviewList reviews = reviewObject.AddComponent<MenuReviewList>();
+			MenuSortText sort = Part<MenuSortText>(reviewObject.transform, "Sort");
+			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.New });
+			Set(reviews, "sortText", sort);
+			Set(reviews, "evalToPoint", evaluationToPoint);
+			GameObject review = EngineHost.CreatePrefab("Review");
+			review.AddComponent<ReviewListElement>();
+			ListFrame(reviews, review);
+			reviewObject.SetActive(true);
+
+			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
+			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
+			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
+			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
+			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			Set(controller, "commonCanvas", canvas);
+			Set(controller, "cafeMenuList", list);
+			Set(controller, "reviewList", reviews);
+			Set(controller, "cafeMenuCounter", Part<Text>(controller.transform, "Counter"));
+			Set(controller, "dialogPrefab", dialog);
+			MenuUseFoodsDetail useFoods = Part<MenuUseFoodsDetail>(controller.transform, "UseFoods");
+			useFoods.gameObject.SetActive(false);
+			Set(controller, "useFoodDetail", useFoods);
+			// the chef's comment is shown only in some story ranges; none here
+			Set(controller, "chefComment", Part<ProgressRangeHolder>(controller.transform, "ChefComment").gameObject);
+			GameObject changerObject = new GameObject("Changer");
+			changerObject.SetActive(false);
+			changerObject.transform.SetParent(controller.transform);
+			CafeMenuChanger changer = changerObject.AddComponent<CafeMenuChanger>();
+			GameObject latestObject = new GameObject("LatestRecipes");
+			latestObject.SetActive(false);
+			latestObject.transform.SetParent(changerObject.transform);
+			CafeMenuLatestRecipe latest = latestObject.AddComponent<CafeMenuLatestRecipe>();
+			MenuSortText latestSort = Part<MenuSortText>(latestObject.transform, "Sort");
+			Set(latestSort, "sortText", latestSort.gameObject.AddComponent<Text>());
+			Set(latestSort, "sortOrder", new[] { MenuSortText.SortType.ID });
+			Set(latest, "sortText", latestSort);
+			Set(latest, "categoryChanger", DishTabs(latestObject.transform));
+			ListFrame(latest, slot);
+			Set(changer, "latestRecipe", latest);
+			Set(changer, "headerUi", new GameObject("Header"));
+			Set(changer, "cafeMenuList", list);
+			Set(changer, "dialogPrefab", dialog);
+			Set(controller, "cafeMenuChanger", changer);
+			Set(manager, "cafeMenu", controller);
+			return manager;
+		}
+
+		static void Press(KeyCode key)
+		{
+			EngineInput.Press(key);
+			EngineHost.Step();
+			EngineInput.Release(key);
+			EngineHost.Step();
+		}
+
+		[Fact]
+		public void TheLastCookedDishIsAddedOnTopOfTheCafeMenuAndARemovalAfterConfirmingClosesUpTheMenu()
+		{
+			Kitchen k = BuildKitchen();
+			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
+			BuildField(k);
+			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
+			Set(salad, "recipe", k.salad);
+			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { salad, null, null, null, null, null, null, null, null, null }));
+			// the stew was cooked last; the salad on the menu is its recipe's last dish too
+			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
+			RecipeConditionRepository.Instance.Find(k.recipe).LastMadeDish = stew;
+			RecipeConditionRepository.Instance.Find(k.salad).LastMadeDish = salad;
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			dialog.AddComponent<AnsweredDialogue>();
+			MainMenuCafeMenuManager page = BuildCafeMenuPage(dialog);
+			EngineHost.Step();
+			page.gameObject.SetActive(true);
+			EngineHost.Step();
+
+			// the top slot adds: the latest dishes not on the menu yet are offered, and one is taken
+			Press(KeyCode.Return);
+			CafeMenuChanger changer = page.GetComponentInChildren<CafeMenuChanger>(true);
+			if (changer.gameObject.activeSelf)
+			{
+				// (the engine stand-in lets the just-opened changer read the same press; Unity may leave it for the next one)
+				Press(KeyCode.Return);
+			}
+			Assert.False(changer.gameObject.activeSelf);
+			Assert.Same(stew, CafeMenu.Instance[0]);
+			Assert.Same(salad, CafeMenu.Instance[1]);
+
+			// one down is the stew; Sort asks to remove it, and "yes" does
+			Press(KeyCode.DownArrow);
+			Press(KeyCode.Z);
+			DialogueBase asked = DialogueManager.Instance.GetLastItemInList();
+			Assert.NotNull(asked);
+			asked.OnEnterButton(0);
+			EngineHost.Step();
+
+			NoExceptions();
+			Assert.Same(salad, CafeMenu.Instance[0]);
+			Assert.Null(CafeMenu.Instance[1]);
+		}
+
+		// ---- job 5: throw away a carried dish ----
+
+		/// <summary>Stands for the dialog prefab: the test answers it as the player picks a button.</summary>
+		sealed class AnsweredDialogue : DialogueBase
+		{
+			public override void OnEnterButton(int index)
+			{
+				SingletonMonoBehaviour<DialogueManager>.Instance.RemoveDialogue(this);
+				this.dialogueElement.OnEnterButton(index);
+			}
+		}
+
+		static T Part<T>(Transform parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent);
+			return go.AddComponent<T>();
+		}
+
+		static MenuRecipeRankSetter RankStars(Transform parent)
+		{
+			MenuRecipeRankSetter rank = Part<MenuRecipeRankSetter>(parent, "Rank");
+			MenuPointSetter points = Part<MenuPointSetter>(rank.transform, "Points");
+			Image[] stars = new Image[10];
+			for (int i = 0; i < stars.Length; i++)
+			{
+				stars[i] = Part<Image>(points.transform, "Star" + i);
+			}
+			Set(points, "pointUIs", stars);
+			Set(points, "parent", points.gameObject.AddComponent<RectTransform>());
+			Set(rank, "pointSetter", points);
+			return rank;
+		}
+
+		/// <summary>The dish-type tabs of a menu page, with the one "all dishes" tab.</summary>
+		static MenuCategoryChanger DishTabs(Transform parent)
+		{
+			GameObject tabs = new GameObject("Tabs");
+			tabs.SetActive(false);
+			MenuTabIconFilter tabIcon = tabs.AddComponent<MenuTabIconFilter>();
+			GameObject icon = EngineHost.CreatePrefab("TabIcon");
+			icon.AddComponent<Image>();
+			Set(tabIcon, "iconPrefab", icon);
+			Set(tabIcon, "headerText", Part<Text>(tabs.transform, "Header"));
+			MenuTabIconInfoList icons = ScriptableObject.CreateInstance<MenuTabIconInfoList>();
+			Set(icons, "iconsInfo", new[] { new MenuTabIconInfo { id = "MenuTabIcon_All" } });
+			Set(tabIcon, "iconsData", icons);
+			tabs.SetActive(true);
+			MenuCategoryChanger changer = Part<MenuCategoryChanger>(parent, "Category");
+			MenuTabCategoryList categories = ScriptableObject.CreateInstance<MenuTabCategoryList>();
+			Set(categories, "dishTypeList", new DishType[] { null });
+			Set(changer, "tabIcon", tabIcon);
+			Set(changer, "categoryList", categories);
+			return changer;
+		}
+
+		/// <summary>The main menu's dish page: the carried-dish grid, its detail window, the category tabs and the common canvas.</summary>
+		static MainMenuCookingListManager BuildDishMenu()
+		{
+			GameObject page = new GameObject("CookingList");
+			page.SetActive(false);
+			MainMenuCookingListManager manager = page.AddComponent<MainMenuCookingListManager>();
+
+			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
+			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
+			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
+			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
+			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			Set(manager, "commonCanvas", canvas);
+			Set(manager, "menuCookingObj", new GameObject("CookingObj"));
+
+			MenuPlayerDishList list = Part<MenuPlayerDishList>(page.transform, "DishList");
+			Set(list, "parent", Part<RectTransform>(list.transform, "Grid"));
+			GameObject element = EngineHost.CreatePrefab("DishElement");
+			ItemListElement itemElement = element.AddComponent<ItemListElement>();
+			Set(itemElement, "numText", Part<Text>(element.transform, "Num"));
+			Set(itemElement, "image", element.AddComponent<Image>());
+			Set(list, "itemElementPrefab", element);
+			MenuScrollBar scroll = Part<MenuScrollBar>(list.transform, "ScrollBar");
+			foreach (string end in new[] { "start", "end", "bar" })
+			{
+				RectTransform arrow = Part<RectTransform>(scroll.transform, end);
+				arrow.gameObject.AddComponent<Image>();
+				Set(scroll, end, arrow);
+			}
+			Set(list, "scrollbar", scroll);
+			Set(list, "cursor", Part<RectTransform>(list.transform, "Cursor"));
+			Set(list, "cursorBackGround", Part<RectTransform>(list.transform, "CursorBack"));
+			SupportWindowSetter window = Part<SupportWindowSetter>(list.transform, "Window");
+			foreach (string image in new[] { "image", "flavorFlame", "backFlame" })
+			{
+				Set(window, image, Part<Image>(window.transform, image));
+			}
+			foreach (string text in new[] { "flavorText", "mainText", "subText" })
+			{
+				Set(window, text, Part<Text>(window.transform, text));
+			}
+			Set(window, "recipeRank", RankStars(window.transform));
+			Set(window, "foodRank", Part<MenuFoodRankSetter>(window.transform, "FoodRank"));
+			Set(list, "windowSetter", window);
+			MenuSortText sort = Part<MenuSortText>(list.transform, "Sort");
+			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
+			Set(list, "sortText", sort);
+			Set(manager, "playerDishList", list);
+
+			Set(manager, "categoryChanger", DishTabs(page.transform));
+			Set(manager, "throwDisableRange", Part<ProgressRangeHolder>(page.transform, "ThrowRange"));
+			Set(manager, "giveDishDisableRange", Part<ProgressRangeHolder>(page.transform, "GiveRange"));
+			return manager;
+		}
+
+		[Fact]
+		public void ThrowingAwayACarriedDishFromTheMainMenuRemovesItFromTheInventory()
+		{
+			Kitchen k = BuildKitchen();
+			BuildField(k);
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			dialog.AddComponent<AnsweredDialogue>();
+			Set(DialogueManager.Instance.GetComponent<DialogueCreator>(), "dialoguePrefab", dialog);
+			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
+			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
+			ItemInventory.Instance.AddDish(new ItemDataDish(stew, 1));
+			ItemInventory.Instance.AddDish(new ItemDataDish(salad, 1));
+			MainMenuCookingListManager menu = BuildDishMenu();
+			EngineHost.Step();
+
+			menu.gameObject.SetActive(true);
+			EngineHost.Step();
+			Press(KeyCode.Return);
+			// the dialog offers "give to the dragon" and "throw away"
+			DialogueBase asked = DialogueManager.Instance.GetLastItemInList();
+			Assert.NotNull(asked);
+			asked.OnEnterButton(1);
+			EngineHost.Step();
+
+			NoExceptions();
+			Assert.Single(ItemInventory.Instance.DishList);
+			Assert.Single(menu.GetComponentInChildren<MenuPlayerDishList>().ItemInfoList);
 		}
 
 		// ---- job 2: produce and grade a dish ----

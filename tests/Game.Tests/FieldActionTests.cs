@@ -354,12 +354,13 @@ namespace Game.Tests
 		}
 
 		/// <summary>The field scene with one foodstuff kind: the common singletons, the player on the ground and the action manager.</summary>
-		public static Foodstuff Field(int fixedNum = 2, int respawnHour = 24, bool ground = true)
+		internal static Foodstuff Field(int fixedNum = 2, int respawnHour = 24, bool ground = true)
 		{
 			var apple = MakeFoodstuff("Apple");
 			spawnPoint = SpawnPoint(apple, fixedNum, respawnHour);
 			Core(new[] { spawnPoint }, apple);
-			Player(ground, new AnimationClip("Boy@PickUp", 0.5f), new AnimationClip("Boy@Collect", 0.5f), new AnimationClip("Boy@Call", 0.5f));
+			Player(ground, new AnimationClip("Boy@PickUp", 0.5f), new AnimationClip("Boy@Collect", 0.5f), new AnimationClip("Boy@Call", 0.5f),
+				new AnimationClip("Boy@Friendship01", 0.5f), new AnimationClip("Boy@Friendship03", 0.5f), new AnimationClip("Boy@Feed01", 0.5f));
 			Manager();
 			EngineHost.Step(10);
 			return apple;

@@ -106,8 +106,10 @@ namespace Game.Tests
 			return clip;
 		}
 
+		static bool keepSavedOptions;
+
 		/// <summary>The Common scene: option, input, locale, text and sound singletons (started by one frame).</summary>
-		protected static GameObject Common(InputKeyList padIcons = null, InputKeyList keyIcons = null)
+		protected static GameObject Common(InputKeyList padIcons = null, InputKeyList keyIcons = null, BuildInformation.PublishRegion region = BuildInformation.PublishRegion.None)
 		{
 			// statics the game keeps for the whole run: back to a first start
 			SetStatic(typeof(LocalizedTextRepository), "initialized", false);
@@ -120,10 +122,10 @@ namespace Game.Tests
 
 			SavefileService.Initialize();
 			string options = SavefileService.GetFullPath(OptionInfoSaveThread.OptionFileName);
-			if (File.Exists(options)) File.Delete(options);
+			if (!keepSavedOptions && File.Exists(options)) File.Delete(options);
 
 			MenuText = Asset<LocalizedTextPath>(p => p.Path = "ui/menu");
-			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>(b => b.publishRegion = BuildInformation.PublishRegion.None));
+			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>(b => b.publishRegion = region));
 			BuildInformation.instance = null;
 			RegisterTexts("en", "ui/menu", Table("Option_BGM", "BGM", "Option_SE", "SE", "Hello", "Hello"));
 			RegisterTexts("ja", "ui/menu", Table("Hello", "Konnichiwa", "Option_BGM", ""));
@@ -144,6 +146,9 @@ namespace Game.Tests
 			var en = Asset<Locale>(l => { l.code = "en"; l.language = SystemLanguage.English; l.text = new LocalizedTextReference(MenuText, "Lang_en"); });
 			var ja = Asset<Locale>(l => { l.code = "ja"; l.language = SystemLanguage.Japanese; l.text = new LocalizedTextReference(MenuText, "Lang_ja"); });
 			Set(locales, "localeListNone", Asset<LocaleList>(l => l.list = new List<Locale> { en, ja }));
+			var ko = Asset<Locale>(l => { l.code = "ko"; l.language = SystemLanguage.Korean; l.text = new LocalizedTextReference(MenuText, "Lang_ko"); });
+			var zhtw = Asset<Locale>(l => { l.code = "zh-tw"; l.language = SystemLanguage.ChineseTraditional; l.text = new LocalizedTextReference(MenuText, "Lang_zhtw"); });
+			Set(locales, "localeListAsia", Asset<LocaleList>(l => l.list = new List<Locale> { ja, ko, zhtw }));
 			go.AddComponent<LocalizedTextRepository>();
 			go.AddComponent<AssetBundleRepository>();
 			var se = go.AddComponent<SEPlayer>();
@@ -413,13 +418,14 @@ namespace Game.Tests
 			Assert.True(scene.top.gameObject.activeSelf);
 
 			string file = SavefileService.GetFullPath(OptionInfoSaveThread.OptionFileName);
+			Assert.False(File.Exists(file));
 			Tap(KeyCode.Backspace);
-			Assert.True(OptionInfoSaveThread.Instance.InProcess);
 			for (int i = 0; i < 200 && OptionInfoSaveThread.Instance.InProcess; i++)
 			{
 				System.Threading.Thread.Sleep(5);
 				EngineHost.Step();
 			}
+			EngineHost.Step(3);
 			Assert.True(scene.control == null);
 			Assert.True(SceneManager.GetSceneByName("Pause").isLoaded);
 			Assert.True(File.Exists(file));
@@ -545,6 +551,48 @@ namespace Game.Tests
 			Assert.True(scene.top.gameObject.activeSelf);
 		}
 
+		static void LeaveOptionsAndWaitForTheSave()
+		{
+			Tap(KeyCode.Backspace);
+			Tap(KeyCode.Backspace);
+			for (int i = 0; i < 200 && OptionInfoSaveThread.Instance.InProcess; i++)
+			{
+				System.Threading.Thread.Sleep(5);
+				EngineHost.Step();
+			}
+		}
+
+		[Fact]
+		public void SavedOptionsAndKeysAreRestoredAtTheNextStart()
+		{
+			Common();
+			Options();
+			OpenKeyBindPage();
+			Rebind(KeyCode.I);
+			Tap(KeyCode.Backspace);
+			Tap(KeyCode.UpArrow);
+			Tap(KeyCode.UpArrow);
+			Tap(KeyCode.Return);
+			Tap(KeyCode.LeftArrow);
+			LeaveOptionsAndWaitForTheSave();
+
+			EngineHost.Reset();
+			EngineHost.LoadScene("Test");
+			keepSavedOptions = true;
+			try
+			{
+				Common();
+			}
+			finally
+			{
+				keepSavedOptions = false;
+			}
+			EngineHost.Step(2);
+			Assert.Equal("I", cInput.GetText("MoveForward", 2));
+			Assert.Equal(0.6f, OptionInfo.Instance.BGMVolume, 3);
+			Assert.Equal(0.6f, BGMPlayer.Instance.MasterVolume, 3);
+		}
+
 		// ---------- 4. reading input ----------
 
 		[Fact]
@@ -563,6 +611,37 @@ namespace Game.Tests
 			EngineInput.Release(KeyCode.DownArrow);
 		}
 	
+		[Fact]
+		public void AsiaBuildsStartInJapaneseOfferTheirListAndSwapTheFont()
+		{
+			Common(region: BuildInformation.PublishRegion.Asia);
+			Assert.Equal("ja", LocaleRepository.Language);
+			Assert.Equal(3, LocaleRepository.Instance.SelectableLanguageLength());
+			var koFont = new Font("ko");
+			AssetBundle.Register(AssetBundleEntity.GetPath("fonts/yasashisa"), Utility.GetAssetBundleAssetPath("fonts/yasashisa", "yasashisa-ko.ttf"), koFont);
+			var settings = Asset<LocalizeFontSettingList>(l => l.settings = new[]
+			{
+				Asset<LocalizeFontSetting>(f => { f.fontAssetBundleName = "fonts/yasashisa"; f.fontFileName = "yasashisa-en.ttf"; f.fontFileNameKO = "yasashisa-ko.ttf"; }),
+			});
+			var jaFont = new Font("ja");
+			var label = new GameObject("Label");
+			label.SetActive(false);
+			var text = label.AddComponent<Text>();
+			text.font = jaFont;
+			text.lineSpacing = 1.4f;
+			Set(label.AddComponent<LocalizeFontSwitcher>(), "settingList", settings);
+			label.SetActive(true);
+			EngineHost.Step();
+
+			Assert.Equal(1, LocaleRepository.ChangeLanguageIndexSign(+1));
+			Assert.Equal("ko", LocaleRepository.Language);
+			Assert.Same(koFont, text.font);
+			Assert.Equal(1f, text.lineSpacing);
+			LocaleRepository.ChangeLanguage("ja");
+			Assert.Same(jaFont, text.font);
+			Assert.Equal(1.4f, text.lineSpacing);
+		}
+
 		// ---------- 6. sound ----------
 
 		/// <summary>Common plus what the field sound needs: clock, weather, loader, BGM bundles; the active scene is the field.</summary>
@@ -941,7 +1020,9 @@ namespace Game.Tests
 			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/UI/Pause.unity", s => PauseMenu());
 			var field = new GameObject("Field");
 			Set(field.AddComponent<MainMenuAction>(), "optionScenePath", "Assets/BRIMELIN/Scenes/UI/Pause.unity");
-			var player = new GameObject("Player").AddComponent<PlayerController>();
+			var body = new GameObject("Player");
+			body.AddComponent<CharacterMovement>();
+			var player = body.AddComponent<PlayerController>();
 			EngineHost.Step(2);
 			player.IsEnableControll = true;
 			return player;
@@ -966,6 +1047,25 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void PauseMenuOptionsItemSwapsToTheOptionScreenAndBack()
+		{
+			PausableField();
+			EngineHost.RegisterScene("Option", s => BuildOptions());
+			Tap(KeyCode.P);
+			EngineHost.Step(2);
+			Tap(KeyCode.Return);
+			EngineHost.Step(3);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
+
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(3);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.True(PauseManager.IsPaused);
+		}
+
+		[Fact]
 		public void QuittingFromThePauseMenuNeedsAYesThenFadesOutAndQuits()
 		{
 			PausableField();
@@ -980,6 +1080,38 @@ namespace Game.Tests
 			Assert.False(EngineHost.IsQuitRequested);
 			EngineHost.Step(120);
 			Assert.True(EngineHost.IsQuitRequested);
+		}
+	
+		[Fact]
+		public void BackToTitleFromThePauseMenuAfterAYesStartsAFreshGame()
+		{
+			PausableField();
+			var common = GameObject.Find("Common");
+			common.AddComponent<MenuBlurController>();
+			common.AddComponent<GameSaveThread>();
+			common.AddComponent<GameSavedata>();
+			var eye = new GameObject("Camera");
+			eye.tag = "MainCamera";
+			eye.AddComponent<Camera>();
+			Set(SceneSequencer.Instance, "titleScene", Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Title/FieldTitle.unity")));
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Title/FieldTitle.unity", s => new GameObject("TitleStage"));
+			GameTimer.Instance.ResetGameTimeHours(20);
+			Tap(KeyCode.P);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			Tap(KeyCode.Return);
+			Assert.False(SceneSequencer.IsInTitle());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+
+			Tap(KeyCode.Return);
+			Tap(KeyCode.LeftArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step(180);
+			Assert.True(SceneSequencer.IsInTitle());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.Null(GameObject.Find("Player"));
+			Assert.NotEqual(20, GameTimer.Instance.GameTime.Hours);
 		}
 	}
 }

@@ -60,6 +60,12 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Reads a serialized field, as the player sees it on the screen.</summary>
+		static object Get(object target, string field)
+		{
+			return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+		}
+
 		/// <summary>Sets a serialized field as the scene file would.</summary>
 		static T Set<T>(T target, string field, object value)
 		{
@@ -89,6 +95,8 @@ namespace Game.Tests
 			common.AddComponent<GameTimer>();
 			common.AddComponent<CafeReputation>();
 			common.AddComponent<CafeMenu>();
+			common.AddComponent<Weather>();
+			common.AddComponent<DragonStatus>();
 			common.AddComponent<LocaleRepository>();
 			common.AddComponent<LocalizedTextRepository>();
 			common.AddComponent<TransitionFadeScreen>();
@@ -96,17 +104,10 @@ namespace Game.Tests
 			UnityEngine.Object.DontDestroyOnLoad(canvas);
 			Set(common.AddComponent<DialogueCreator>(), "parent", canvas.transform);
 			Set(common.AddComponent<DialogueManager>(), "errMsgDialog", EngineHost.CreatePrefab("ErrorDialog"));
-			Set(GameLoadThread.Instance, "loadErrorMessage", Text("LoadError"));
-			Set(GameSaveThread.Instance, "saveErrorMessage", Text("SaveError"));
+			Set(GameLoadThread.Instance, "loadErrorMessage", Text("menu/dialog", "LoadError"));
+			Set(GameSaveThread.Instance, "saveErrorMessage", Text("menu/dialog", "SaveError"));
 			EngineHost.Step();
 			return common;
-		}
-
-		static LocalizedTextReference Text(string id)
-		{
-			LocalizedTextPath path = ScriptableObject.CreateInstance<LocalizedTextPath>();
-			path.Path = "menu/dialog";
-			return new LocalizedTextReference(path, id);
 		}
 
 		// Steps frames (the worker thread runs beside them) until the job is done.
@@ -118,11 +119,6 @@ namespace Game.Tests
 				Thread.Sleep(2);
 			}
 			Assert.False(inProcess());
-		}
-
-		protected void DumpExceptions()
-		{
-			foreach (string e in this.Exceptions) Console.WriteLine(e);
 		}
 
 		static void Save(int fileNo)
@@ -143,6 +139,7 @@ namespace Game.Tests
 		public void GameSavedToASlotLoadsBackIntoTheRepositories()
 		{
 			Common();
+			Characters("Rita", "Ignis");
 			Recipe omelette = Asset<Recipe>("Omelette");
 			Dish dish = new Dish();
 			dish.OnProduced(new DishProducer.ProduceParam() { recipe = omelette }, 3, 0, null, null, null, null, null, 0);
@@ -150,6 +147,9 @@ namespace Game.Tests
 			GameTimer.Instance.ResetGameTime(3, 14, 30, 0);
 			CafeReputation.Instance.Reputation = 42f;
 			CafeReputation.Instance.VisitorCount = 7;
+			Weather.Instance.SetWeather(WeatherType.Rainy);
+			Weather.Instance.IsFixedWeather = true;
+			DragonStatus.Instance.CurrentBodyColor = 2;
 			TimeSpan saved = GameTimer.Instance.GameTime;
 
 			Save(2);
@@ -164,30 +164,32 @@ namespace Game.Tests
 			Assert.InRange((GameTimer.Instance.GameTime - saved).TotalSeconds, 0, 1);
 			Assert.Equal(42f, CafeReputation.Instance.Reputation);
 			Assert.Equal(7, CafeReputation.Instance.VisitorCount);
+			Assert.Equal(WeatherType.Rainy, Weather.Instance.CurrentWeather);
+			Assert.True(Weather.Instance.IsFixedWeather);
+			Assert.Equal("Ignis", CharacterConditionRepository.Instance.Find(CharacterRollDefiner.Instance.dragonCharacter).ArrangementName);
+			Assert.Equal(2, DragonStatus.Instance.CurrentBodyColor);
 			// the dish on the menu refers to the same recipe asset again
 			Assert.Same(omelette, CafeMenu.Instance[0].Recipe);
 			Assert.Equal(3, CafeMenu.Instance[0].Rank);
 		}
 
 		[Fact]
-		public void SaveListShowsTheSummaryOfEachSlot()
+		public void SaveOfANewerVersionIsRefused()
 		{
 			Common();
-			GameTimer.Instance.ResetPlayTime(0, 2, 0, 0);
-			Save(3);
-			GameTimer.Instance.ResetPlayTime(0, 5, 0, 0);
-			Save(1);
-			File.WriteAllBytes(SaveFolder + "Broken.dat", new byte[] { 1, 2, 3 });
+			CafeReputation.Instance.Reputation = 42f;
+			GameSavedataSavedata newer = (GameSavedataSavedata)GameSavedata.Instance.OnSave();
+			newer.version = GameSavedata.SavedataVersion + 1;
+			Directory.CreateDirectory(SaveFolder);
+			using (BinaryWriter writer = new BinaryWriter(File.Create(SaveFolder + "Save0001.dat")))
+			{
+				DataChunk.WriteChunk(writer, "GAME", 0, System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(newer)), DataChunk.Option.Compress, DataChunk.HashType.MD5);
+			}
+			GameSavedata.Instance.NewGame();
 
-			SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.LoadStart();
-			StepWhile(() => SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.InProcess);
-
-			var summaries = SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.Summaries;
-			Assert.Equal(new[] { 1, 3 }, summaries.ConvertAll(x => x.FileNo));
-			Assert.Equal("Save0001.dat", summaries[0].FileName);
-			Assert.Equal(5, TimeSpan.FromTicks(summaries[0].playTime).Hours);
-			Assert.Equal(2, TimeSpan.FromTicks(summaries[1].playTime).Hours);
-			Assert.Equal(DateTime.Now.Date, new DateTime(summaries[0].saveTime).Date);
+			Load(1);
+			Assert.False(GameLoadThread.Instance.Success);
+			Assert.Equal(0f, CafeReputation.Instance.Reputation);
 		}
 
 		[Fact]
@@ -219,6 +221,18 @@ namespace Game.Tests
 			return new KeyBind() { action = action, key = key };
 		}
 
+		// The key bindings (keyboard and one pad) the Common scene holds.
+		static void KeyBinds(GameObject common)
+		{
+			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
+			keyboard.list = new[] { Bind("MoveLeft", "A"), Bind("MoveRight", "D"), Bind("MoveForward", "W"), Bind("MoveBack", "S"), Bind("Decide", "Return"), Bind("Cancel", "Backspace") };
+			KeyBindList pad = ScriptableObject.CreateInstance<KeyBindList>();
+			pad.list = new[] { Bind("MoveLeft", "Joystick1Axis1-"), Bind("MoveRight", "Joystick1Axis1+"), Bind("MoveForward", "Joystick1Axis2-"), Bind("MoveBack", "Joystick1Axis2+"), Bind("Decide", "JoystickButton0"), Bind("Cancel", "JoystickButton1") };
+			KeyBindConditionRepository keyBinds = common.AddComponent<KeyBindConditionRepository>();
+			Set(keyBinds, "windowsKeyBindList", keyboard);
+			Set(keyBinds, "gamePadKeybinds", new[] { pad });
+		}
+
 		// The options and key bindings the Common scene holds at each start of the program.
 		static void StartWithOptions()
 		{
@@ -227,13 +241,7 @@ namespace Game.Tests
 			common.AddComponent<BackgroundWorkThread>();
 			common.AddComponent<LocaleRepository>();
 			common.AddComponent<OptionInfo>();
-			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
-			keyboard.list = new[] { Bind("MoveLeft", "A"), Bind("MoveRight", "D") };
-			KeyBindList pad = ScriptableObject.CreateInstance<KeyBindList>();
-			pad.list = new[] { Bind("MoveLeft", "Joystick1Axis1-"), Bind("MoveRight", "Joystick1Axis1+") };
-			KeyBindConditionRepository keyBinds = common.AddComponent<KeyBindConditionRepository>();
-			Set(keyBinds, "windowsKeyBindList", keyboard);
-			Set(keyBinds, "gamePadKeybinds", new[] { pad });
+			KeyBinds(common);
 			common.AddComponent<OptionInfoSaveThread>();
 			EngineHost.Step(2);
 		}
@@ -268,6 +276,25 @@ namespace Game.Tests
 			T asset = UnityEngine.Object.Instantiate(data);
 			asset.name = name;
 			return asset;
+		}
+
+		// The characters (the player and the dragon, named by the player) that the Common scene holds.
+		static void Characters(string playerName, string dragonName)
+		{
+			Character player = Asset<Character>("Player");
+			Character dragon = Asset<Character>("Dragon");
+			CharacterList list = ScriptableObject.CreateInstance<CharacterList>();
+			list.list.AddRange(new[] { player, dragon });
+			GameObject characters = new GameObject("Characters");
+			characters.SetActive(false);
+			Set(characters.AddComponent<CharacterRepository>(), "characterList", list);
+			characters.AddComponent<CharacterConditionRepository>();
+			CharacterRollDefiner roll = characters.AddComponent<CharacterRollDefiner>();
+			roll.playerCharacter = player;
+			roll.dragonCharacter = dragon;
+			characters.SetActive(true);
+			CharacterConditionRepository.Instance.Find(player).ArrangementName = playerName;
+			CharacterConditionRepository.Instance.Find(dragon).ArrangementName = dragonName;
 		}
 
 		[Fact]
@@ -334,16 +361,22 @@ namespace Game.Tests
 			return main;
 		}
 
-		[Fact]
-		public void LoadedGameResumesInTheSavedSceneAtTheSavedStartPoint()
+		// Where a loaded game resumes (GameSavedata's scene values): the cafe, at the bed.
+		static void ResumeInCafe()
 		{
 			EngineHost.RegisterScene(Cafe01, scene => new GameObject("CafeCounter"));
-			Common();
-			Story();
 			SceneList cafe = List("CafeDaily", Cafe01);
 			SceneSequencer.Instance.cafeDailyScene = cafe;
 			Set(GameSavedata.Instance, "loadAfterTransitionScene", cafe);
 			Set(GameSavedata.Instance, "loadAfterPlayerStartPointName", "BedSide");
+		}
+
+		[Fact]
+		public void LoadedGameResumesInTheSavedSceneAtTheSavedStartPoint()
+		{
+			Common();
+			Story();
+			ResumeInCafe();
 			QuestConditionRepository.Instance.QuestMainCondition.progress = 20000;
 			CafeReputation.Instance.Reputation = 42f;
 			Save(2);
@@ -364,6 +397,25 @@ namespace Game.Tests
 			Assert.Equal(42f, CafeReputation.Instance.Reputation);
 		}
 
+		// The sound player with the "audios/se" bundle: a clip for every name of its table, and the extra ones.
+		static void Sounds(GameObject go, params string[] extra)
+		{
+			go.AddComponent<OptionInfo>();
+			go.AddComponent<AssetBundleRepository>();
+			SEPlayer se = go.AddComponent<SEPlayer>();
+			var names = new System.Collections.Generic.List<string>((string[])typeof(SEPlayer).GetField("SoundFileName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(se));
+			names.AddRange((string[])typeof(SEPlayer).GetField("preLoadClipFileName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(se));
+			names.AddRange(extra);
+			foreach (string file in names)
+			{
+				if (file.Length > 0)
+				{
+					AudioClip clip = AudioClip.Create(file, 44100, 1, 44100, false);
+					AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", file, "wav"), clip);
+				}
+			}
+		}
+
 		[Fact]
 		public void SleepingSavesTheCurrentSlot()
 		{
@@ -371,18 +423,7 @@ namespace Game.Tests
 			Story();
 			GameObject cafe = new GameObject("Cafe");
 			cafe.AddComponent<CafeDailyEvaluationUpdater>();
-			cafe.AddComponent<OptionInfo>();
-			cafe.AddComponent<AssetBundleRepository>();
-			SEPlayer se = cafe.AddComponent<SEPlayer>();
-			// the "audios/se" bundle: a clip for every name of the player's table, and the morning's
-			var names = new System.Collections.Generic.List<string>((string[])typeof(SEPlayer).GetField("SoundFileName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(se));
-			names.AddRange((string[])typeof(SEPlayer).GetField("preLoadClipFileName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(se));
-			names.Add("EventMorning");
-			foreach (string file in names)
-			{
-				AudioClip clip = AudioClip.Create(file, 44100, 1, 44100, false);
-				AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", file, "wav"), clip);
-			}
+			Sounds(cafe, "EventMorning");
 			GameSavedata.Instance.SaveFileNo = 5;
 			GameTimer.Instance.ResetGameTime(2, 23, 0, 0);
 			EngineHost.Step();
@@ -424,6 +465,165 @@ namespace Game.Tests
 			Assert.Equal(story.progress + 1, QuestConditionRepository.Instance.QuestMainProgress);
 		}
 
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		static LocalizedTextReference Text(string path, string id)
+		{
+			LocalizedTextPath textPath = ScriptableObject.CreateInstance<LocalizedTextPath>();
+			textPath.Path = path;
+			return new LocalizedTextReference(textPath, id);
+		}
+
+		// The save-slot screen the title's Load opens.
+		static MenuSaveDataInfoView SaveDataSelect()
+		{
+			GameObject root = new GameObject("SaveDataSelect", typeof(RectTransform));
+			root.SetActive(false);
+			GameObject prefab = EngineHost.CreatePrefab("SaveDataInfo");
+			prefab.AddComponent<RectTransform>();
+			MenuSaveDataInfo info = prefab.AddComponent<MenuSaveDataInfo>();
+			GameObject data = Child(prefab, "Data");
+			Set(info, "thumbnail", Child(data, "Thumbnail").AddComponent<UnityEngine.UI.Image>());
+			Set(info, "title", Child(data, "Title").AddComponent<UnityEngine.UI.Text>());
+			Set(info, "nameData", Child(data, "Name").AddComponent<UnityEngine.UI.Text>());
+			Set(info, "saveTime", Child(data, "SaveTime").AddComponent<UnityEngine.UI.Text>());
+			Set(info, "playTime", Child(data, "PlayTime").AddComponent<UnityEngine.UI.Text>());
+			Set(info, "emptyMessage", Child(prefab, "Empty").AddComponent<UnityEngine.UI.Text>());
+			Set(info, "textReference", Text("menu/savedata", string.Empty));
+
+			MenuSaveDataInfoView view = root.AddComponent<MenuSaveDataInfoView>();
+			Set(view, "itemPrefab", prefab);
+			Set(view, "itemParent", Child(root, "Items").transform);
+			Set(view, "cursor", (RectTransform)Child(root, "Cursor").transform);
+			GameObject bar = Child(root, "ScrollBar");
+			MenuScrollBar scrollBar = bar.AddComponent<MenuScrollBar>();
+			Set(scrollBar, "start", Child(bar, "Start").AddComponent<UnityEngine.UI.Image>().rectTransform);
+			Set(scrollBar, "end", Child(bar, "End").AddComponent<UnityEngine.UI.Image>().rectTransform);
+			Set(scrollBar, "bar", (RectTransform)Child(bar, "Bar").transform);
+			Set(view, "scrollBar", scrollBar);
+			Set(view, "textReference", Text("menu/story", string.Empty));
+			GameObject naviObject = Child(root, "NaviFlame");
+			NaviFlameUI navi = naviObject.AddComponent<NaviFlameUI>();
+			Set(navi, "buttonImage", new UnityEngine.UI.Image[0]);
+			Set(navi, "buttonText", new UnityEngine.UI.Text[0]);
+			Set(view, "naviFlame", navi);
+			MenuControllerKey keys = ScriptableObject.CreateInstance<MenuControllerKey>();
+			keys.keys = new ControllerUIData.Key[0];
+			keys.textIds = new string[0];
+			Set(view, "controllerKey", keys);
+			Set(view, "textReferenceDialog", Text("menu/dialog", string.Empty));
+			root.SetActive(true);
+			return view;
+		}
+
+		[Fact]
+		public void TitleLoadListsTheSavesAndLoadsTheChosenSlot()
+		{
+			GameObject common = Common();
+			Story();
+			Sounds(common);
+			common.AddComponent<BGMPlayer>();
+			KeyBinds(common);
+			ResumeInCafe();
+			Characters("Rita", "Ignis");
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 20000;
+			GameTimer.Instance.ResetPlayTime(0, 2, 0, 0);
+			Save(3);
+			GameTimer.Instance.ResetPlayTime(0, 5, 30, 0);
+			Save(1);
+			File.WriteAllBytes(SaveFolder + "Broken.dat", new byte[] { 1, 2, 3 });
+			// the title reads the summaries; its Load opens the list
+			SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.LoadStart();
+			StepWhile(() => SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.InProcess);
+			GameSavedata.Instance.CurrentMode = GameSavedata.Mode.LoadGame;
+			MenuSaveDataInfoView view = SaveDataSelect();
+			EngineHost.Step();
+
+			Assert.Equal(2, view.MenuItems.Length);
+			Assert.Equal(new[] { 1, 3 }, Array.ConvertAll(view.MenuItems, x => x.FileNo));
+			Assert.Equal("2:00:00", ((UnityEngine.UI.Text)Get(view.MenuItems[1], "playTime")).text);
+			Assert.Equal("Rita / Ignis", ((UnityEngine.UI.Text)Get(view.MenuItems[1], "nameData")).text);
+			Assert.StartsWith(DateTime.Now.ToString("yyyy/MM/dd"), ((UnityEngine.UI.Text)Get(view.MenuItems[1], "saveTime")).text);
+
+			EngineInput.Press(KeyCode.S);
+			EngineHost.Step(2);
+			EngineInput.Release(KeyCode.S);
+			EngineInput.Press(KeyCode.Return);
+			EngineHost.Step(2);
+			EngineInput.Release(KeyCode.Return);
+			Assert.Equal(3, GameSavedata.Instance.SaveFileNo);
+			Assert.True(SceneSequencer.Instance.IsLoading);
+			StepWhile(() => SceneSequencer.Instance.IsLoading);
+			Assert.True(GameLoadThread.Instance.Success);
+			Assert.Equal(2, GameTimer.Instance.PlayTime.Hours);
+		}
+
+		static GameObject YesNoDialogPrefab()
+		{
+			GameObject prefab = EngineHost.CreatePrefab("HorizontalDialog");
+			prefab.AddComponent<RectTransform>();
+			DialogueBoxHorizontal dialog = prefab.AddComponent<DialogueBoxHorizontal>();
+			Set(dialog, "messageText", Child(prefab, "Message").AddComponent<UnityEngine.UI.Text>());
+			Set(dialog, "cursor", (RectTransform)Child(prefab, "Cursor").transform);
+			ColorButton[] buttons = new ColorButton[2];
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				GameObject button = Child(prefab, "Button" + i);
+				button.AddComponent<UnityEngine.UI.Image>();
+				Child(button, "Label").AddComponent<UnityEngine.UI.Text>();
+				buttons[i] = button.AddComponent<ColorButton>();
+			}
+			Set(dialog, "buttons", buttons);
+			return prefab;
+		}
+
+		static void Tap(KeyCode key)
+		{
+			EngineInput.Press(key);
+			EngineHost.Step(2);
+			EngineInput.Release(key);
+			EngineHost.Step(2);
+		}
+
+		[Fact]
+		public void NewGameOnAUsedSlotOverwritesItAfterConfirmation()
+		{
+			const string CharacterSelect = "Assets/BRIMELIN/Scenes/Title/CharacterSelect.unity";
+			EngineHost.RegisterScene(CharacterSelect, scene => new GameObject("CharacterSelect"));
+			GameObject common = Common();
+			Story();
+			Sounds(common);
+			common.AddComponent<BGMPlayer>();
+			KeyBinds(common);
+			Set(DialogueManager.Instance, "horizontalDialogBox", YesNoDialogPrefab());
+			Save(1);
+			GameSavedata.Instance.SaveFileNo = 9;
+			SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.LoadStart();
+			StepWhile(() => SingletonMonoBehaviour<GameSummaryLoadThread>.Instance.InProcess);
+			GameSavedata.Instance.CurrentMode = GameSavedata.Mode.NewGame;
+			MenuSaveDataInfoView view = SaveDataSelect();
+			Set(view, "charaSelectScenePath", CharacterSelect);
+			EngineHost.Step();
+			Assert.Equal(GameSavedata.SaveFileNum, view.MenuItems.Length);
+
+			Tap(KeyCode.Return);
+			// slot 1 holds a save: asked first
+			DialogueBoxHorizontal dialog = UnityEngine.Object.FindObjectOfType<DialogueBoxHorizontal>();
+			Assert.NotNull(dialog);
+			Assert.Equal(9, GameSavedata.Instance.SaveFileNo);
+			EngineHost.Step(60);
+			Tap(KeyCode.A);
+			Tap(KeyCode.Return);
+
+			Assert.Equal(1, GameSavedata.Instance.SaveFileNo);
+			Assert.NotNull(GameObject.Find("CharacterSelect"));
+		}
+
 		static SceneList List(string name, params string[] paths)
 		{
 			SceneList list = ScriptableObject.CreateInstance<SceneList>();
@@ -444,6 +644,10 @@ namespace Game.Tests
 			byte[] bytes = File.ReadAllBytes(SaveFolder + "Save0001.dat");
 			bytes[bytes.Length - 3] ^= 0x5a;
 			File.WriteAllBytes(SaveFolder + "Save0001.dat", bytes);
+			using (BinaryReader reader = new BinaryReader(new MemoryStream(bytes)))
+			{
+				Assert.Throws<SavedataHashNotMatchException>(() => DataChunk.Read(reader, "GAME"));
+			}
 
 			// the title's Load on slot 1
 			GameSavedata.Instance.SaveFileNo = 1;

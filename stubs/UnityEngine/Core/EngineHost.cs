@@ -13,6 +13,9 @@ namespace UnityEngine
 		/// <summary>Seconds of unscaled time that every stepped frame lasts (default 1/60).</summary>
 		public static float FrameTime { get; set; } = 1f / 60f;
 
+		/// <summary>Runs as a development build (Debug.isDebugBuild true, the game's debug tools on); false, a release build, unless the host sets it.</summary>
+		public static bool DebugBuild { get; set; }
+
 		/// <summary>True once the game called Application.Quit; Step then runs no more frames.</summary>
 		public static bool IsQuitRequested
 		{
@@ -64,6 +67,7 @@ namespace UnityEngine
 			SceneRegistry.Reset();
 			Time.Reset();
 			FrameTime = 1f / 60f;
+			DebugBuild = false;
 			QuitRequested = false;
 			s_QuitSent = false;
 			PlayerLoopHooks.RaiseEngineReset();

@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		public static bool isDebugBuild { get { return EngineHost.DebugBuild; } }
 
 		internal static void Write(LogType type, string message, string stackTrace)
 		{

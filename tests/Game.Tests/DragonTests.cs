@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using BRIMELIN;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The dragon (issue 14): its status kept by DragonStatus.Update over game time, its feeding and growth,
+	/// on the common singletons the field scene holds (built in FieldActionTests).
+	/// </summary>
+	public class DragonTests : EngineTest
+	{
+		static DragonStatus Status { get { return SingletonMonoBehaviour<DragonStatus>.Instance; } }
+
+		static GameTimer Timer { get { return SingletonMonoBehaviour<GameTimer>.Instance; } }
+
+		/// <summary>The common scene with the baby dragon selected and rested, as SwitchDoragons leaves it.</summary>
+		static void BabyDragon()
+		{
+			FieldActionTests.Core(new FoodstuffSpawnPoint[0]);
+			EngineHost.Step(2);
+			Status.SelectDragon = 0;
+			Status.ResetHealth();
+		}
+
+		/// <summary>Stands for the dragon's controller asset: while IsEvent the event slot ClipIndex plays, else locomotion.</summary>
+		sealed class DragonTransitions : StateMachineBehaviour
+		{
+			public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				string target = animator.GetBool("IsEvent") ? "EventBaseClip" + animator.GetInteger("ClipIndex") : "Grounded";
+				if (layerIndex == 0 && !stateInfo.IsName(target))
+				{
+					animator.Play(target, 0, 0f);
+				}
+			}
+		}
+
+		/// <summary>The prefab of the baby dragon as its asset holds it: AI with its state machine, movement, navigation, event animations.</summary>
+		static GameObject DragonPrefab(string name, DragonStatus.DragonPhase phase, params string[] eventClips)
+		{
+			var dragon = EngineHost.CreatePrefab(name);
+			dragon.tag = "Dragon";
+			dragon.AddComponent<Rigidbody>();
+			var capsule = dragon.AddComponent<CapsuleCollider>();
+			capsule.center = new Vector3(0f, 1f, 0f);
+			capsule.radius = 0.3f;
+			var animator = dragon.AddComponent<Animator>();
+			var controller = new RuntimeAnimatorController("Dragon01", new AnimationClip("Grounded", 1f, true), new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f));
+			controller.SetDefaultState("Grounded");
+			controller.AddStateBehaviour(null, new DragonTransitions());
+			animator.runtimeAnimatorController = controller;
+			var clips = new List<AnimationClip> { new AnimationClip(name + "@Idle", 1f, true) };
+			foreach (var clip in eventClips)
+			{
+				clips.Add(new AnimationClip(name + clip, 0.5f));
+			}
+			var list = ScriptableObject.CreateInstance<AnimationList>();
+			list.baseAnimations = clips.ToArray();
+			FieldActionTests.SetField(dragon.AddComponent<EventSceneAnimationChanger>(), "animationList", list);
+			dragon.AddComponent<AudioSource>();
+			dragon.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			foreach (var bone in new[] { "Jaw", "Head", "Chara_AttachBone" })
+			{
+				FieldActionTests.Child<Transform>(dragon, bone);
+			}
+			FieldActionTests.Child<RootMotion.FinalIK.LookAtIK>(dragon, "LookAt");
+			dragon.AddComponent<RootMotion.FinalIK.GrounderQuadruped>();
+			dragon.AddComponent<DragonFinalIKLookAt>();
+			dragon.AddComponent<PlayMakerFSM>();
+			dragon.AddComponent<DragonCharacterMovement>();
+			var ai = dragon.AddComponent<DragonAIController>();
+			FieldActionTests.SetField(ai, "phase", phase);
+			var effects = new EmotionEffect[(int)DragonAIController.EmotionEffectType.Num];
+			for (int i = 0; i < effects.Length; i++)
+			{
+				effects[i] = ScriptableObject.CreateInstance<EmotionEffect>();
+				effects[i].name = ((DragonAIController.EmotionEffectType)i).ToString();
+				effects[i].prefab = EngineHost.CreatePrefab("Emotion" + effects[i].name);
+			}
+			FieldActionTests.SetField(ai, "emotionEffects", effects);
+			return dragon;
+		}
+
+		/// <summary>Stands for the asset's bool test run every frame: sends the event while the FSM variable is true.</summary>
+		sealed class WhenTrue : HutongGames.PlayMaker.FsmStateAction
+		{
+			readonly string variable;
+			readonly string eventName;
+
+			public WhenTrue(string variable, string eventName)
+			{
+				this.variable = variable;
+				this.eventName = eventName;
+			}
+
+			public override void OnUpdate()
+			{
+				if (this.Fsm.Variables.GetFsmBool(this.variable).Value)
+				{
+					this.Fsm.Event(this.eventName);
+				}
+			}
+		}
+
+		static readonly string[] AiStates =
+		{
+			"FollowPlayer", "ShortBreak", "Call", "Rest", "FoolAround", "CheckMoveInterestedObject", "MoveInterestedObject",
+			"SniffInterestedObject", "FieldObjectAttack", "FieldObjectSearch", "FieldObjectBite", "FindDragonAutoAction",
+			"FindDragonAutoAttackAction", "FindDragonAutoSearchAction", "FindDragonBiteAction", "GotoBed", "Sleep",
+			"TiredAction", "DoubtAction", "StruggleAction", "EmotionActionJoy", "EmotionActionAngry", "EmotionActionSad",
+		};
+
+		/// <summary>
+		/// The companion AI's state machine as its asset would hold it: it idles until an order or a call; every state ends back in FollowPlayer,
+		/// which hands over to the search for a field action, or at bed time goes to bed, sleeps, and is back in the morning;
+		/// the interest check leads to the object or back.
+		/// </summary>
+		static void BuildAiStateMachine(HutongGames.PlayMaker.Fsm fsm)
+		{
+			foreach (var state in AiStates)
+			{
+				if (state == "FollowPlayer")
+				{
+					fsm.AddState(state, new WhenTrue("isBedTime", "BedTime"));
+				}
+				else
+				{
+					fsm.AddState(state);
+				}
+				fsm.AddTransition(state, state + "Finished", "FollowPlayer");
+			}
+			fsm.AddTransition("FollowPlayer", "FollowPlayerFinished", "FindDragonAutoAction");
+			fsm.AddTransition("CheckMoveInterestedObject", "FindMoveInterestedObject", "MoveInterestedObject");
+			fsm.AddTransition("CheckMoveInterestedObject", "NotFindMoveInterestedObject", "FollowPlayer");
+			fsm.AddTransition("MoveInterestedObject", "MoveInterestedObjectFinished", "SniffInterestedObject");
+			fsm.AddTransition("FollowPlayer", "BedTime", "GotoBed");
+			fsm.AddTransition("GotoBed", "IsInBed", "Sleep");
+			fsm.AddTransition("Sleep", "IsGetup", "FollowPlayer");
+			fsm.AddState("Idle");
+			fsm.StartState = "Idle";
+		}
+
+		/// <summary>The field with the player (calling the dragon with the whistle) and the baby dragon spawned by SwitchDoragons.</summary>
+		static DragonAIController FieldWithDragon(Vector3 dragonAt)
+		{
+			EngineHost.LoadScene("Field");
+			FieldActionTests.Field();
+			var player = GameObject.Find("Player");
+			player.AddComponent<DragonCallController>();
+			var switcher = new GameObject("Dragons");
+			switcher.SetActive(false);
+			var switchDragons = switcher.AddComponent<SwitchDoragons>();
+			FieldActionTests.SetField(switchDragons, "dragonPrefabs", new[]
+			{
+				DragonPrefab("Dragon01", DragonStatus.DragonPhase.Baby, "@Friendship01", "@Friendship02", "@Eat"),
+				DragonPrefab("Dragon02", DragonStatus.DragonPhase.Boy, "@Friendship01", "@Friendship02", "@Eat"),
+				null, null, null,
+			});
+			FieldActionTests.SetField(switchDragons, "player", player.GetComponent<PlayerController>());
+			FieldActionTests.SetField(switchDragons, "generatePosition", new[] { dragonAt, dragonAt, dragonAt, dragonAt, dragonAt });
+			switcher.SetActive(true);
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			new GameObject("AssetBundleRepository").AddComponent<AssetBundleRepository>();
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablese"), "assets/brimelin/audios/nonplayablese/none.wav", AudioClip.Create("None", 100, 1, 44100, false));
+			foreach (var clip in DragonSounds())
+			{
+				AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", clip, "wav"), AudioClip.Create(clip, 4410, 1, 44100, false));
+			}
+			EngineHost.Step(1);
+			BuildAiStateMachine(Status.GetCurrentDragon().GetComponent<PlayMakerFSM>().Fsm);
+			EngineHost.Step(10);
+			return Status.GetCurrentDragonAIController();
+		}
+
+		/// <summary>The dragon motion sounds of the "audios/se" bundle, by motion and phase.</summary>
+		static IEnumerable<string> DragonSounds()
+		{
+			foreach (var motion in new[] { "DragonSleep", "DragonWakeUp", "DragonEat", "DragonHit", "DragonSmash", "DragonCry", "DragonJoy", "DragonAngry", "Dragonsad" })
+			{
+				foreach (var phase in new[] { "Baby", "Boy", "Young", "Adult" })
+				{
+					yield return motion + phase;
+				}
+			}
+		}
+
+		/// <summary>Moves the game clock to the given day and time and lets a frame run.</summary>
+		static void At(int days, int hours, int minutes = 0)
+		{
+			Timer.ResetGameTime(days, hours, minutes, 0);
+			EngineHost.Step(1);
+		}
+
+		[Fact]
+		public void DailyStatus_HealthFallsEveryThreeHoursUntilTired_AndTheMorningRestoresIt()
+		{
+			BabyDragon();
+			Assert.Equal(50, Status.GetHealth());
+
+			At(0, 11);
+			Assert.Equal(50, Status.GetHealth());
+			At(0, 12, 1);
+			Assert.Equal(40, Status.GetHealth());
+			for (int hours = 15; hours <= 27; hours += 3)
+			{
+				At(hours / 24, hours % 24, 2);
+			}
+			Assert.Equal(0, Status.GetHealth());
+			Assert.True(Status.IsTired);
+
+			At(1, 5, 59);
+			Assert.True(Status.IsTired);
+			At(1, 6, 0);
+			Assert.False(Status.IsTired);
+			Assert.Equal(50, Status.GetHealth());
+		}
+
+		[Fact]
+		public void CallDragon_NearMakesFriendsAndRaisesHealthAndMood()
+		{
+			var dragon = FieldWithDragon(new Vector3(0.6f, 0f, 0f));
+			Assert.NotNull(dragon);
+			Status.ResetHealth();
+			Status.DecHealth(20);
+			Status.Emotion = DragonStatus.EmotionType.Sad;
+			int health = Status.GetHealth();
+
+			FieldActionTests.Press(KeyCode.Q);
+			EngineHost.Step(60);
+
+			Dump();
+			Assert.Equal(health + 2, Status.GetHealth());
+			Assert.NotNull(GameObject.Find("EmotionJoy(Clone)"));
+			Assert.Equal(DragonStatus.EmotionType.Normal, Status.Emotion);
+			Assert.True(Status.IsCommunicated);
+			Assert.True(dragon.IsEnableControll);
+			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void CallDragon_FromFarMakesItComeToThePlayer()
+		{
+			var dragon = FieldWithDragon(new Vector3(6f, 0f, 0f));
+			Status.ResetHealth();
+			var fsm = dragon.GetComponent<PlayMakerFSM>();
+			var player = GameObject.Find("Player");
+			EngineHost.Step(60);
+			Assert.True(Vector3.Distance(dragon.transform.position, player.transform.position) > 5f);
+
+			FieldActionTests.Press(KeyCode.Q);
+			Assert.Equal("FollowPlayer", fsm.Fsm.ActiveStateName);
+			EngineHost.Step(240);
+
+			Dump();
+			Assert.True(Vector3.Distance(dragon.transform.position, player.transform.position) < 2.5f, dragon.transform.position.ToString());
+		}
+
+		[Fact]
+		public void FeedDish_ChangesHealthMoodAndColourStoreByRankAndColour()
+		{
+			var dragon = FieldWithDragon(new Vector3(1.5f, 0f, 0f));
+			Status.ResetHealth();
+			Status.DecHealth(30);
+			var giver = FieldActionTests.Make<GiveDragonDishManager>();
+			FieldActionTests.Make<QuestExecuter>();
+			var recipe = ScriptableObject.CreateInstance<Recipe>();
+			recipe.rank = 2;
+			recipe.dishColor = ScriptableObject.CreateInstance<DishColor>();
+			recipe.dishColor.importName = "青";
+			var addedValue = ScriptableObject.CreateInstance<DishAddedValue>();
+			addedValue.addedValue = 1;
+			var fsm = dragon.GetComponent<PlayMakerFSM>().Fsm;
+			var states = new List<string>();
+			EngineHost.Step(1);
+
+			// what the main menu does when the player gives a dish from the list
+			Assert.True(giver.SetUpGiveDish(recipe, addedValue, 0));
+			Assert.Null(SingletonMonoBehaviour<QuestExecuter>.Instance.OnGiveDragonDish());
+			giver.GiveDishCall();
+			for (int i = 0; i < 240; i++)
+			{
+				EngineHost.Step(1);
+				if (states.Count == 0 || states[states.Count - 1] != fsm.ActiveStateName)
+				{
+					states.Add(fsm.ActiveStateName);
+				}
+			}
+
+			Dump();
+			Assert.False(giver.IsGivingDish);
+			Assert.False(Status.IsDishGetApproach);
+			Assert.Equal(20 + 15, Status.GetHealth());
+			Assert.Equal(DragonStatus.EmotionType.Joy, Status.Emotion);
+			Assert.Equal(10, Status.BodyColorStrage[(int)DragonStatus.BodyPrimaryColor.Blue]);
+			Assert.Contains("EmotionActionJoy", states);
+			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void Growth_ADishThatChangesThePhaseSwapsInTheNextDragon()
+		{
+			var baby = FieldWithDragon(new Vector3(1.5f, 0f, 0f));
+			baby.transform.position = new Vector3(2f, 0f, 1f);
+
+			Status.EatFood(2, DragonStatus.BodyPrimaryColor.None, 1);
+			Assert.True(Status.IsRequestDragonChange);
+			EngineHost.Step(120);
+
+			Dump();
+			Assert.False(Status.IsRequestDragonChange);
+			Assert.Equal(1, Status.SelectDragon);
+			Assert.Equal(DragonStatus.DragonPhase.Boy, Status.CurrentDragonPhase);
+			var boy = Status.GetCurrentDragon();
+			Assert.Equal("Dragon02(Clone)", boy.name);
+			Assert.True(boy.activeSelf);
+			Assert.False(baby.gameObject.activeSelf);
+			Assert.Equal(2f, boy.transform.position.x, 3);
+			Assert.Equal(1f, boy.transform.position.z, 3);
+			Assert.Equal(80, Status.GetHealth());
+		}
+
+		[Fact]
+		public void CompanionAi_FollowsByDaySleepsInItsBedAtNightAndWakesInTheMorning()
+		{
+			var dragon = FieldWithDragon(new Vector3(4f, 0f, 0f));
+			Status.ResetHealth();
+			FieldActionTests.SetField(dragon, "bedPosition", new Vector3(-3f, 0f, 2f));
+			var fsm = dragon.GetComponent<PlayMakerFSM>().Fsm;
+			fsm.SetState("FollowPlayer");
+			EngineHost.Step(180);
+			Assert.True(Vector3.Distance(dragon.transform.position, GameObject.Find("Player").transform.position) < 2.5f);
+
+			At(0, 21);
+			EngineHost.Step(300);
+			Dump();
+			Assert.Equal("Sleep", fsm.ActiveStateName);
+			Assert.True(Status.IsSleep);
+			Assert.True(Vector3.Distance(dragon.transform.position, new Vector3(-3f, 0f, 2f)) < 0.5f, dragon.transform.position.ToString());
+
+			At(1, 6, 50);
+			EngineHost.Step(2);
+			Assert.True(Status.IsSleep);
+			At(1, 7);
+			EngineHost.Step(2);
+			Assert.False(Status.IsSleep);
+			Assert.NotEqual("Sleep", fsm.ActiveStateName);
+		}
+
+		void Dump()
+		{
+			System.IO.File.WriteAllLines("/tmp/j13-ex.txt", new HashSet<string>(this.Exceptions.ConvertAll(e => e.Length > 1200 ? e.Substring(0, 1200) : e)));
+		}
+
+		// ---- the rules they rest on ----
+
+		[Fact]
+		public void EatFood_RaisesHealthByTheTableOfTheDishRank_AndSetsTheMood()
+		{
+			BabyDragon();
+			Status.DecHealth(40);
+			Assert.Equal(10, Status.GetHealth());
+
+			Status.EatFood(0, DragonStatus.BodyPrimaryColor.None, 0);
+			Assert.Equal(10, Status.GetHealth());
+			Assert.Equal(DragonStatus.EmotionType.Angry, Status.Emotion);
+
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.None, 0);
+			Assert.Equal(15, Status.GetHealth());
+			Assert.Equal(DragonStatus.EmotionType.Joy, Status.Emotion);
+
+			Status.EatFood(3, DragonStatus.BodyPrimaryColor.None, 0);
+			Assert.Equal(30, Status.GetHealth());
+
+			Status.EatFood(15, DragonStatus.BodyPrimaryColor.None, 0);
+			Assert.Equal(50, Status.GetHealth());
+		}
+
+		[Fact]
+		public void Growth_AtSixInTheMorning_RaisesMaxHealthOnlyAfterEnoughMeals()
+		{
+			BabyDragon();
+			At(1, 6);
+			Assert.Equal(50, Status.GetHealthMax());
+
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.None, 0);
+			At(1, 23);
+			Assert.Equal(50, Status.GetHealthMax());
+			At(2, 6);
+			Assert.Equal(51, Status.GetHealthMax());
+			Assert.Equal(51, Status.GetHealth());
+
+			At(3, 6);
+			Assert.Equal(51, Status.GetHealthMax());
+		}
+
+		[Fact]
+		public void ColourDrift_ThreeDishesOfAColourStepTheNextBodyColourTowardIt()
+		{
+			BabyDragon();
+			Assert.Equal((int)DragonStatus.BodyPrimaryColorId.Red, Status.NextBodyColor);
+
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
+			Assert.Equal(0, Status.NextBodyColor);
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
+			Assert.Equal(1, Status.NextBodyColor);
+
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Green, 0);
+			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
+			Assert.Equal(new[] { 0, 10, 5, 0, 0 }, Status.BodyColorStrage);
+		}
+	}
+}

@@ -1,0 +1,605 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BRIMELIN;
+using BRIMELIN.FungusIntegration;
+using BRIMELIN.PlaymakerIntegration;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Quests, conversations and story scenes (issue 16): QuestExecuter, ConversationSequencer and its FSM,
+	/// the Fungus commands and PlayMaker actions, on flowcharts and FSMs built here as their assets hold them.
+	/// </summary>
+	public class QuestConversationTests : EngineTest
+	{
+		// ---------------------------------------------------------------- world
+
+		static T Set<T>(T target, string field, object value)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					info.SetValue(target, value);
+					return target;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		static T Asset<T>(string name) where T : ScriptableObject
+		{
+			T asset = ScriptableObject.CreateInstance<T>();
+			asset.name = name;
+			return asset;
+		}
+
+		static SceneList List(string name, params string[] paths)
+		{
+			SceneList list = Asset<SceneList>(name);
+			list.ScenePaths.AddRange(paths);
+			return list;
+		}
+
+		static QuestTask Task(int progress, QuestTask.TriggrType trigger = QuestTask.TriggrType.None, params SceneList[] scenes)
+		{
+			QuestTask task = Asset<QuestTask>("Task" + progress);
+			task.progress = progress;
+			task.triggerType = trigger;
+			task.scalesFragmentsNo = -1;
+			task.scenes = new List<SceneList>(scenes);
+			return task;
+		}
+
+		static Character Chara(string name)
+		{
+			return Asset<Character>(name);
+		}
+
+		/// <summary>A built-in PlayMaker action as the asset holds it (Set*Value, CallMethod, compare-and-send).</summary>
+		sealed class Do : FsmStateAction
+		{
+			readonly Action<Fsm> body;
+			public Do(Action<Fsm> body) { this.body = body; }
+			public override void OnEnter()
+			{
+				this.Finish();
+				this.body(this.Fsm);
+			}
+		}
+
+		const string CafePath = "Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity";
+		const string FieldPath = "Assets/BRIMELIN/Scenes/Field/Field.unity";
+		const string StoryPath = "Assets/BRIMELIN/Scenes/Story/Story01.unity";
+
+		Quest main;
+		SceneList cafe;
+		SceneList field;
+
+		// The resident objects of the Common scene that quests and conversations go through, and the
+		// conversation sequencer's FSM as its asset holds it.
+		void Common(params QuestTask[] tasks)
+		{
+			EngineHost.RegisterScene(CafePath, s => new GameObject("CafeCounter"));
+			EngineHost.RegisterScene(FieldPath, s => new GameObject("FieldGround"));
+			this.cafe = List("CafeDaily", CafePath);
+			this.field = List("FieldDaily", FieldPath);
+			this.main = Asset<Quest>("Main");
+			this.main.list.AddRange(tasks);
+
+			GameObject common = new GameObject("Common");
+			common.SetActive(false);
+			SceneSequencer sequencer = common.AddComponent<SceneSequencer>();
+			sequencer.cafeDailyScene = this.cafe;
+			sequencer.fieldDailyScene = this.field;
+			common.AddComponent<BackgroundWorkThread>();
+			common.AddComponent<GameSaveThread>();
+			common.AddComponent<GameSavedata>();
+			common.AddComponent<GameTimer>();
+			common.AddComponent<CafeReputation>();
+			common.AddComponent<TransitionFadeScreen>();
+			Set(common.AddComponent<GameStartPrefabInstantiator>(), "assetBundleNames", new List<string>());
+			Set(common.AddComponent<QuestRepository>(), "quests", new List<Quest>() { this.main });
+			Set(common.AddComponent<QuestConditionRepository>(), "questMain", this.main);
+			common.AddComponent<QuestExecuter>();
+			common.AddComponent<PresentItemService>();
+			Set(common.AddComponent<HelpTipsConditionRepository>(), "tipsList", ScriptableObject.CreateInstance<HelpTipsList>());
+			common.AddComponent<HelpTipsManager>();
+			common.AddComponent<AchievementUnlocker>().quests = new AchievementUnlocker.AchievementQuestTask[0];
+			common.AddComponent<GallerySceneManager>();
+			common.AddComponent<DragonStatus>();
+			common.AddComponent<Weather>();
+			ConversationSequencerWithFsm(common);
+			common.SetActive(true);
+			EngineHost.Step();
+		}
+
+		// Idle -StartConversation-> daily quest check -> a story scene, or the daily flowchart (its start
+		// block, the candidate the selector picks) -> rewards -> Finished; StopConversation stops the blocks.
+		static void ConversationSequencerWithFsm(GameObject common)
+		{
+			PlayMakerFSM fsm = common.AddComponent<PlayMakerFSM>();
+			common.AddComponent<ConversationSequencer>().conversationSequencerFSM = fsm;
+			FsmVariables v = fsm.FsmVariables;
+			FsmObject questScene = v.GetFsmObject("questScene");
+			FsmObject flowchart = v.GetFsmObject("flowchart");
+			FsmString selected = v.GetFsmString("selectedBlock");
+			Fsm f = fsm.Fsm;
+			f.AddState("Idle", new Do(x => v.GetFsmBool("finished").Value = true));
+			f.AddState("DailyQuest", new Do(x => flowchart.Value = ((Conversation)v.GetFsmObject("conversation").Value).conversationFlow));
+			f.AddState("StoryOrDaily", new Do(x => x.Event(ConversationSequencer.IsStoryConversation ? "STORY" : "DAILY")));
+			f.AddState("Quest", new QuestExecuterOnDailyConversation() { result = questScene });
+			f.AddState("QuestOrDaily", new Do(x => x.Event(questScene.Value != null ? "QUEST" : "DAILY")));
+			f.AddState("ChangeScene", new StartChangeScene() { sceneList = questScene });
+			f.AddState("Story", new Do(x => v.GetFsmString("storyBlock").Value = "Main"));
+			f.AddState("RunStory", new BRIMELIN.PlaymakerIntegration.Fungus.ExecuteBlock() { flowchart = flowchart, blockName = v.GetFsmString("storyBlock") });
+			f.AddState("Daily", new Do(x => v.GetFsmString("dailyBlock").Value = string.IsNullOrEmpty(v.GetFsmString("blockName").Value) ? "Daily" : v.GetFsmString("blockName").Value));
+			f.AddState("RunDaily", new BRIMELIN.PlaymakerIntegration.Fungus.ExecuteBlock() { flowchart = flowchart, blockName = v.GetFsmString("dailyBlock") });
+			f.AddState("WaitDaily", new BRIMELIN.PlaymakerIntegration.Fungus.WaitFlowchartFinished() { flowchart = flowchart });
+			f.AddState("Select", new Do(x => selected.Value = ((Conversation)v.GetFsmObject("conversation").Value).GetComponentInChildren<ConversationSelector>().RandomSelect()));
+			f.AddState("RunSelected", new BRIMELIN.PlaymakerIntegration.Fungus.ExecuteBlock() { flowchart = flowchart, blockName = selected });
+			f.AddState("WaitSelected", new BRIMELIN.PlaymakerIntegration.Fungus.WaitBlockFinished() { flowchart = flowchart, blockName = selected });
+			f.AddState("Present", new PresentItemFromSelectionConversation());
+			f.AddState("WaitStory", new BRIMELIN.PlaymakerIntegration.Fungus.WaitFlowchartFinished() { flowchart = flowchart });
+			f.AddState("Stop", new BRIMELIN.PlaymakerIntegration.Fungus.StopAllBlocks() { flowchart = flowchart });
+			f.AddState("End", new Do(x => ConversationSequencer.Instance.Finished()));
+			f.AddTransition("Idle", "StartConversation", "DailyQuest");
+			f.AddTransition("DailyQuest", Fsm.FinishedEventName, "StoryOrDaily");
+			f.AddTransition("StoryOrDaily", "STORY", "Story");
+			f.AddTransition("StoryOrDaily", "DAILY", "Quest");
+			f.AddTransition("Quest", Fsm.FinishedEventName, "QuestOrDaily");
+			f.AddTransition("QuestOrDaily", "QUEST", "ChangeScene");
+			f.AddTransition("QuestOrDaily", "DAILY", "Daily");
+			f.AddTransition("ChangeScene", Fsm.FinishedEventName, "End");
+			f.AddTransition("Story", Fsm.FinishedEventName, "RunStory");
+			f.AddTransition("RunStory", Fsm.FinishedEventName, "WaitStory");
+			f.AddTransition("WaitStory", Fsm.FinishedEventName, "End");
+			f.AddTransition("Daily", Fsm.FinishedEventName, "RunDaily");
+			f.AddTransition("RunDaily", Fsm.FinishedEventName, "WaitDaily");
+			f.AddTransition("WaitDaily", Fsm.FinishedEventName, "Select");
+			f.AddTransition("Select", Fsm.FinishedEventName, "RunSelected");
+			f.AddTransition("RunSelected", Fsm.FinishedEventName, "WaitSelected");
+			f.AddTransition("WaitSelected", Fsm.FinishedEventName, "Present");
+			f.AddTransition("Present", Fsm.FinishedEventName, "End");
+			f.AddTransition("End", Fsm.FinishedEventName, "Idle");
+			f.AddTransition(null, "StopConversation", "Stop");
+			f.AddTransition("Stop", Fsm.FinishedEventName, "End");
+		}
+
+		/// <summary>A conversation prefab: the Conversation, its flowchart and the selector the Selection commands fill.</summary>
+		static Conversation NewConversation(GameObject owner)
+		{
+			GameObject go = new GameObject("Conversation");
+			go.transform.SetParent(owner.transform);
+			Conversation conversation = go.AddComponent<Conversation>();
+			go.AddComponent<ConversationSelector>();
+			conversation.conversationFlow = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			conversation.conversationFlow.transform.SetParent(go.transform);
+			return conversation;
+		}
+
+		static GameObject Npc(Character character)
+		{
+			GameObject npc = new GameObject(character.name);
+			npc.AddComponent<ConversationActor>().character = character;
+			return npc;
+		}
+
+		static void Player()
+		{
+			GameObject player = new GameObject("Player");
+			player.tag = "Player";
+		}
+
+		void StepWhile(Func<bool> busy, int frames = 300)
+		{
+			for (int i = 0; i < frames && busy(); i++)
+			{
+				EngineHost.Step();
+			}
+			if (this.Exceptions.Count > 0) System.IO.File.WriteAllText("/tmp/j16-exc.txt", string.Join("\n----\n", this.Exceptions));
+			Assert.False(busy());
+		}
+
+		// ---------------------------------------------------------------- jobs
+
+		[Fact]
+		public void TalkingToTheTasksCharacterStartsItsStorySceneWhenItsConditionsHold()
+		{
+			bool storyLoaded = false;
+			EngineHost.RegisterScene(StoryPath, s => storyLoaded = true);
+			Character baker = Chara("Baker");
+			QuestTask talk = Task(20000, QuestTask.TriggrType.DailyConversation, List("Story01", StoryPath));
+			talk.conversationCharacter = baker;
+			talk.reputation = 10f;
+			Common(Task(10000), talk, Task(30000), Task(90000));
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+			CafeReputation.Instance.Reputation = 10f;
+			Player();
+			GameObject npc = Npc(baker);
+			Conversation conversation = NewConversation(npc);
+
+			// the field action's press on the baker
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => !storyLoaded || SceneSequencer.Instance.IsLoading);
+
+			Assert.Equal(20001, QuestConditionRepository.Instance.QuestMainProgress);
+			Assert.True(QuestExecuter.Instance.InQuestConversetion);
+			Assert.Equal("Story01", SceneManager.GetActiveScene().name);
+			Assert.False(ConversationSequencer.InConversation);
+		}
+
+		const string Story2Path = "Assets/BRIMELIN/Scenes/Story/Story02.unity";
+
+		// A story scene: its ConversationStarter and the conversation whose Main block the story plays.
+		static Action<Scene> StoryScene(Action<Fungus.Block> lines)
+		{
+			return scene =>
+			{
+				GameObject stage = new GameObject("ConversationStarter");
+				stage.SetActive(false);
+				ConversationStarter starter = stage.AddComponent<ConversationStarter>();
+				starter.conversation = NewConversation(stage);
+				lines(starter.conversation.conversationFlow.AddBlock("Main"));
+				stage.SetActive(true);
+			};
+		}
+
+		[Fact]
+		public void AStoryPlaysItsScenesInTurnThenJumpsTheClockAndGoesOn()
+		{
+			var said = new List<string>();
+			EngineHost.RegisterScene(StoryPath, StoryScene(b => b.AddCommand<Fungus.Say>().storyText = "one"));
+			EngineHost.RegisterScene(Story2Path, StoryScene(b => b.AddCommand<Fungus.Say>().storyText = "two"));
+			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath), List("Story02", Story2Path));
+			story.elapsedTime = new GameTime(TimeSpan.FromHours(3));
+			Common(Task(10000), story, Task(30000), Task(90000));
+			story.nextScene = this.cafe;
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+			GameTimer.Instance.ResetGameTime(2, 9, 0, 0);
+
+			// the cafe door on the way in
+			SceneSequencer.Instance.StartChangeScene(QuestExecuter.Instance.OnEixtScene(this.cafe));
+			StepWhile(() => SceneManager.GetActiveScene().name != "Story01");
+			StepWhile(() => SceneManager.GetActiveScene().name != "Story02");
+			Assert.True(QuestExecuter.Instance.InQuestConversetion);
+			StepWhile(() => SceneManager.GetActiveScene().name != "Cafe01" || SceneSequencer.Instance.IsLoading);
+
+			Assert.False(QuestExecuter.Instance.InQuestConversetion);
+			Assert.Equal(20001, QuestConditionRepository.Instance.QuestMainProgress);
+			Assert.Equal(2, GameTimer.Instance.GameTime.Days);
+			Assert.Equal(12, GameTimer.Instance.GameTime.Hours);
+			Assert.Equal(12, new TimeSpan(QuestConditionRepository.Instance.QuestMainCondition.storyConvesationFinishedTime.Ticks).Hours);
+			Assert.False(SceneSequencer.Instance.IsEventScene);
+			StepWhile(() => false);
+		}
+
+		// The daily flowchart: the Daily block gathers candidates with the given commands; a block per name
+		// holds a line.
+		static Conversation DailyConversation(GameObject npc, Action<Fungus.Block> selections, params string[] lineBlocks)
+		{
+			Conversation conversation = NewConversation(npc);
+			selections(conversation.conversationFlow.AddBlock("Daily"));
+			foreach (string name in lineBlocks)
+			{
+				conversation.conversationFlow.AddBlock(name).AddCommand<Fungus.Say>().storyText = name;
+			}
+			return conversation;
+		}
+
+		static int Runs(Conversation conversation, string block)
+		{
+			return conversation.conversationFlow.FindBlock(block).GetExecutionCount();
+		}
+
+		[Fact]
+		public void ADailyTalkPicksALineThatFitsAndRunsIt()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 20000;
+			Weather.Instance.SetWeather(WeatherType.Sunny);
+			Player();
+			GameObject npc = Npc(Chara("Baker"));
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Early", overProgress = 0, underProgress = 20000 });
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Middle", overProgress = 20000, underProgress = 30000 });
+				SelectionWeather weather = daily.AddCommand<SelectionWeather>();
+				weather.weatherBlocks.Add(new SelectionWeather.WeatherBlock() { weather = WeatherType.Rainy, blockName = "Rain" });
+			}, "Early", "Middle", "Rain");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+
+			Assert.Equal(1, Runs(conversation, "Middle"));
+			Assert.Equal(0, Runs(conversation, "Early") + Runs(conversation, "Rain"));
+			Assert.Equal("Middle", ConversationSequencer.Instance.GetDailyConversationBlock().blockName);
+			Assert.Equal(20000, QuestConditionRepository.Instance.QuestMainProgress);
+		}
+
+		[Fact]
+		public void TheSelectorPicksAtRandomAmongTheCandidatesThatHaveABlock()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 20000;
+			Player();
+			GameObject npc = Npc(Chara("Baker"));
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				foreach (string name in new[] { "A", "B", "C", "NoSuchBlock" })
+				{
+					progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = name, overProgress = 0, underProgress = 90000 });
+				}
+			}, "A", "B", "C");
+
+			UnityEngine.Random.InitState(7);
+			for (int i = 0; i < 30; i++)
+			{
+				Assert.True(FieldActionConversation.Talk(npc, conversation));
+				StepWhile(() => ConversationSequencer.InConversation);
+			}
+
+			// every candidate comes up, the last one too, and a name without a block never does
+			Assert.Equal(30, Runs(conversation, "A") + Runs(conversation, "B") + Runs(conversation, "C"));
+			Assert.All(new[] { "A", "B", "C" }, name => Assert.InRange(Runs(conversation, name), 4, 20));
+		}
+
+		[Fact]
+		public void ATaskStartsOnlyOnItsTriggerInItsTimeSlotAfterItsWaitDaysWithEnoughReputation()
+		{
+			SceneList scene = List("Story01", StoryPath);
+			QuestTask task = Task(20000, QuestTask.TriggrType.IntoField, scene);
+			task.timeSlot = Asset<TimeSlot>("Noon");
+			task.timeSlot.startTime = new GameTime(TimeSpan.FromHours(10));
+			task.timeSlot.endTime = new GameTime(TimeSpan.FromHours(14));
+			task.waitDays = 2;
+			task.reputation = 10f;
+			Common(Task(10000), task, Task(30000), Task(90000));
+			QuestCondition condition = QuestConditionRepository.Instance.QuestMainCondition;
+			condition.progress = 10001;
+			condition.storyConvesationFinishedTime = new GameTime(new TimeSpan(1, 12, 0, 0));
+			// a flowchart's EvaluateQuest on the field-entry trigger, writing its result into two variables
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			Fungus.BooleanVariable found = flowchart.AddVariable<Fungus.BooleanVariable>("found");
+			SceneListVariable next = flowchart.AddVariable<SceneListVariable>("next");
+			EvaluateQuest evaluate = flowchart.AddBlock("Evaluate").AddCommand<EvaluateQuest>();
+			Set(evaluate, "triggerType", QuestTask.TriggrType.IntoField);
+			Set(evaluate, "result", new Fungus.BooleanData() { booleanRef = found });
+			Set(evaluate, "resultSceneList", new SceneListData() { sceneListRef = next });
+			Func<int, int, float, bool> evaluateAt = (day, hour, reputation) =>
+			{
+				GameTimer.Instance.ResetGameTime(day, hour, 0, 0);
+				CafeReputation.Instance.Reputation = reputation;
+				flowchart.ExecuteBlock("Evaluate");
+				Assert.False(flowchart.HasExecutingBlocks());
+				return found.Value;
+			};
+
+			Assert.False(evaluateAt(3, 9, 10f));   // before the time slot
+			Assert.False(evaluateAt(2, 11, 10f));  // one day after the last story, two to wait
+			Assert.False(evaluateAt(3, 11, 9f));   // reputation short
+			task.triggerType = QuestTask.TriggrType.IntoCafe;
+			Assert.False(evaluateAt(3, 11, 10f));  // another trigger
+			Assert.Equal(10001, condition.progress);
+			task.triggerType = QuestTask.TriggrType.IntoField;
+			Assert.True(evaluateAt(3, 11, 10f));
+			Assert.Same(scene, next.Value);
+			Assert.Equal(20001, condition.progress);
+		}
+
+		[Fact]
+		public void QuestCharactersAppearEachMorningOnlyWithinTheirProgressWindow()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			QuestNpc mayor = Asset<QuestNpc>("Mayor");
+			mayor.overProgress = 20000;
+			mayor.underProgress = 30000;
+			mayor.uniqueNpcPrefab = EngineHost.CreatePrefab("Mayor");
+			QuestNpcList list = Asset<QuestNpcList>("QuestNpcs");
+			list.list.Add(mayor);
+			GameObject npcs = new GameObject("Npcs");
+			npcs.AddComponent<NpcSystem>();
+			npcs.AddComponent<QuestNpcSpawner>().questNpcList = list;
+			EngineHost.Step();
+
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+			SceneSequencer.Instance.StartCafeMorning();
+			StepWhile(() => SceneManager.GetActiveScene().name != "Cafe01" || SceneSequencer.Instance.IsLoading);
+			Assert.NotNull(GameObject.Find("Mayor(Clone)"));
+			Assert.NotNull(mayor.GetEntity());
+
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 20001;
+			SceneSequencer.Instance.StartCafeMorning();
+			StepWhile(() => SceneSequencer.Instance.IsLoading || !SceneSequencer.Instance.IsLoading && GameObject.Find("Mayor(Clone)") != null, 60);
+			Assert.Null(mayor.GetEntity());
+		}
+
+		/// <summary>The asset's typewriter (wait, add one to the shown length, compare, loop): one more character a frame.</summary>
+		sealed class TypeOut : FsmStateAction
+		{
+			public FsmObject text;
+			public FsmInt length;
+			public override void OnUpdate()
+			{
+				Utage.UguiNovelTextGenerator generator = ((Utage.UguiNovelText)this.text.Value).TextGenerator;
+				generator.LengthOfView++;
+				if (generator.LengthOfView >= this.length.Value)
+				{
+					this.Finish();
+				}
+			}
+		}
+
+		// The message window and its FSM as the asset holds it: StartMessage -> set the text, fit the
+		// window -> type it out with the speaker's lips moving -> wait for any key -> finished.
+		static Utage.UguiNovelText MessageWindows(GameObject common)
+		{
+			GameObject windowObject = new GameObject("MessageWindow", typeof(RectTransform));
+			windowObject.SetActive(false);
+			((RectTransform)windowObject.transform).sizeDelta = new Vector2(800f, 200f);
+			MessageWindow window = windowObject.AddComponent<MessageWindow>();
+			window.defaultSkin = ScriptableObject.CreateInstance<MessageWindowSkin>();
+			window.frameImage = windowObject.AddComponent<UnityEngine.UI.Image>();
+			window.tailImage = new GameObject("Tail").AddComponent<UnityEngine.UI.Image>();
+			Utage.UguiNovelText text = new GameObject("Text", typeof(RectTransform)).AddComponent<Utage.UguiNovelText>();
+			text.transform.SetParent(windowObject.transform);
+			PlayMakerFSM fsm = windowObject.AddComponent<PlayMakerFSM>();
+			window.messageWindowFSM = fsm;
+			FsmVariables v = fsm.FsmVariables;
+			FsmObject textObject = v.GetFsmObject("text");
+			textObject.Value = text;
+			FsmGameObject windowGo = v.GetFsmGameObject("window");
+			windowGo.Value = windowObject;
+			FsmInt length = v.GetFsmInt("length");
+			FsmGameObject speaker = v.GetFsmGameObject("speakerObj");
+			Fsm f = fsm.Fsm;
+			f.AddState("Idle", new Do(x => v.GetFsmBool("finished").Value = true));
+			f.AddState("SetText", new UtageNovelTextSet() { text = textObject, message = v.GetFsmString("message"), resultTextLength = length, LengthOfView = 0 },
+				new FitMessageWindowSize() { text = textObject, messageWindow = windowGo });
+			f.AddState("Type", new StartLipSync() { speaker = speaker }, new TypeOut() { text = textObject, length = length });
+			f.AddState("Wait", new StopLipSync() { speaker = speaker }, new MessageWindowWaitAnyKey() { sendEvent = new FsmEvent("NEXT") });
+			f.AddTransition(null, "StartMessage", "SetText");
+			f.AddTransition(null, "Close", "Idle");
+			f.AddTransition("SetText", Fsm.FinishedEventName, "Type");
+			f.AddTransition("Type", Fsm.FinishedEventName, "Wait");
+			f.AddTransition("Wait", "NEXT", "Idle");
+			common.AddComponent<OptionInfo>();
+			common.AddComponent<MessageWindowManager>().messageWindowList = new List<MessageWindow>() { window };
+			windowObject.SetActive(true);
+			return text;
+		}
+
+		// A conversation's text table in the localized text bundles.
+		static LocalizedTextPath Lines(string path, params string[] pairs)
+		{
+			LocalizedTextPath textPath = Asset<LocalizedTextPath>(path);
+			textPath.Path = path;
+			BRIMELIN.TextAsset table = Asset<BRIMELIN.TextAsset>(path);
+			for (int i = 0; i < pairs.Length; i += 2)
+			{
+				table.Add(pairs[i], pairs[i + 1]);
+			}
+			AssetBundle.Register(AssetBundleEntity.GetPath("localize/texts/en"), "assets/brimelin/localize/texts/en/" + path + ".asset", table);
+			// the texts open their bundles once, at the first start of the game
+			Resources.Register(BuildInformation.resourcePath, ScriptableObject.CreateInstance<BuildInformation>());
+			foreach (var s in new[] { Tuple.Create(typeof(LocalizedTextRepository), "initialized"), Tuple.Create(typeof(LocalizedTextRepository), "textDictionary"), Tuple.Create(typeof(LocaleRepository), "initialized") })
+			{
+				FieldInfo field = s.Item1.GetField(s.Item2, BindingFlags.Static | BindingFlags.NonPublic);
+				field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : null);
+			}
+			LocalizedTextRepository.Initialize();
+			return textPath;
+		}
+
+		// The characters, their names and the conversation's text parameters, and the message window.
+		static Utage.UguiNovelText Speakers(params Character[] all)
+		{
+			GameObject names = new GameObject("Characters");
+			names.SetActive(false);
+			CharacterList characters = Asset<CharacterList>("Characters");
+			characters.list.AddRange(all);
+			Set(names.AddComponent<CharacterRepository>(), "characterList", characters);
+			names.AddComponent<CharacterConditionRepository>();
+			names.AddComponent<CharacterRollDefiner>();
+			names.AddComponent<ConversationParameter>();
+			Utage.UguiNovelText text = MessageWindows(names);
+			names.SetActive(true);
+			Player();
+			EngineHost.Step();
+			return text;
+		}
+
+		// A daily conversation whose only fitting candidate says one line of its text table.
+		Conversation OneLine(GameObject npc, string line)
+		{
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Line", overProgress = 0, underProgress = 90000 });
+			});
+			conversation.localizedText = new LocalizedTextReference(Lines("conversation/" + npc.name, "Line01", line), string.Empty);
+			conversation.conversationFlow.AddBlock("Line").AddCommand<BRIMELIN.FungusIntegration.Say>().textID = "Line01";
+			return conversation;
+		}
+
+		static EventSceneAnimationChanger Model(GameObject owner)
+		{
+			GameObject model = new GameObject("Model");
+			model.transform.SetParent(owner.transform);
+			Animator animator = model.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController("Npc", new AnimationClip("Idle", 1f, true), new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f));
+			EventSceneAnimationChanger changer = model.AddComponent<EventSceneAnimationChanger>();
+			Set(changer, "animationList", ScriptableObject.CreateInstance<AnimationList>());
+			return changer;
+		}
+
+		[Fact]
+		public void ALineIsShownWithNamesExpandedTypedOutWithLipSyncAndWaitsForAKey()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Character ann = Chara("Ann");
+			Character baker = Chara("Baker");
+			Utage.UguiNovelText text = Speakers(ann, baker);
+			CharacterRollDefiner.Instance.playerCharacter = ann;
+			CharacterConditionRepository.Instance.Find(ann).ArrangementName = "Ann";
+			CharacterConditionRepository.Instance.Find(baker).ArrangementName = "Mr. Bun";
+			GameObject npc = Npc(baker);
+			EventSceneAnimationChanger lips = Model(npc);
+			Conversation conversation = OneLine(npc, "Hi, <param=PlayerName>!");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(4);
+			MessageWindow window = MessageWindowManager.Instance.Find(null);
+			Assert.Equal("Mr. Bun", window.messageWindowFSM.FsmVariables.GetFsmString("speakerName").Value);
+			Assert.Equal("Hi, Ann!", new Utage.TextData(text.text).NoneMetaString);
+			Assert.InRange(text.TextGenerator.LengthOfView, 1, 7);
+			Assert.True(lips.IsAutoLipSync);
+
+			EngineHost.Step(12);
+			Assert.Equal(8, text.TextGenerator.LengthOfView);
+			Assert.False(lips.IsAutoLipSync);
+			Assert.True(ConversationSequencer.InConversation);
+
+			EngineInput.Press(KeyCode.Space);
+			StepWhile(() => ConversationSequencer.InConversation, 10);
+			Assert.True(window.Finished);
+		}
+
+		[Fact]
+		public void NamesFollowTheChosenPlayerAndTheHelperSpeaksUnderItsOwnName()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Character boy = Chara("Boy");
+			Character girl = Chara("Girl");
+			Character helper = Chara("HelperEntity");
+			Utage.UguiNovelText text = Speakers(boy, girl, helper);
+			CharacterRollDefiner roles = CharacterRollDefiner.Instance;
+			roles.boyCharacter = boy;
+			roles.girlCharacter = girl;
+			roles.helperEntityCharacter = helper;
+			roles.SetPlayerGirl();
+			CharacterConditionRepository.Instance.Find(boy).ArrangementName = "Kai";
+			CharacterConditionRepository.Instance.Find(girl).ArrangementName = "Mia";
+			// the helper's actor in a scene stands for whichever child the player did not choose
+			GameObject npc = Npc(helper);
+			Conversation conversation = OneLine(npc, "<param=PlayerName> and <param=HelperName>: <param=Nope>");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(2);
+
+			Assert.Equal("Kai", MessageWindowManager.Instance.Find(null).messageWindowFSM.FsmVariables.GetFsmString("speakerName").Value);
+			Assert.Equal("Mia and Kai: 未知のパラメタ = Nope", new Utage.TextData(text.text).NoneMetaString);
+		}
+	}
+}

@@ -1,0 +1,412 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using BRIMELIN;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RenderingPoolsTests : EngineTest
+	{
+		// ---- the objects a scene or an asset would hold, built in code ----
+
+		/// <summary>Sets a serialized field as the scene/asset data would.</summary>
+		static void Set(object target, string field, object value)
+		{
+			for (var t = target.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		/// <summary>A component whose serialized fields are filled before it wakes up, as when a scene loads.</summary>
+		static T Build<T>(Action<T> data, GameObject go = null) where T : Component
+		{
+			go = go ?? new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			var c = go.AddComponent<T>();
+			data?.Invoke(c);
+			go.SetActive(true);
+			return c;
+		}
+
+		static T Asset<T>(string name, Action<T> data = null) where T : ScriptableObject
+		{
+			var a = ScriptableObject.CreateInstance<T>();
+			a.name = name;
+			data?.Invoke(a);
+			return a;
+		}
+
+		/// <summary>The common scene's scene changer with the fade and the save thread it waits on.</summary>
+		static SceneSequencer Sequencer()
+		{
+			Spawn<TransitionFadeScreen>();
+			Spawn<BackgroundWorkThread>();
+			Spawn<GameSaveThread>();
+			return Spawn<SceneSequencer>();
+		}
+
+		static SceneList Scenes(params string[] paths)
+		{
+			return Asset<SceneList>("Scenes", l => l.ScenePaths.AddRange(paths));
+		}
+
+		static void StepWhile(Func<bool> busy, int frames = 600)
+		{
+			for (int i = 0; i < frames && busy(); i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.False(busy());
+		}
+
+		// ---- pools ----
+
+		[Fact]
+		public void PooledObjectsAreDroppedWhenTheScenesTheyServedAreUnloaded()
+		{
+			EngineHost.RegisterScene("Field", s => new GameObject("Grass"));
+			EngineHost.RegisterScene("Cafe01", s => new GameObject("Counter"));
+			EngineHost.LoadScene("Field");
+			var sequencer = Sequencer();
+			var prefab = EngineHost.CreatePrefab("Spark");
+			ObjectPoolManager.Preload(prefab, 3);
+			EngineHost.Step();
+			var root = GameObject.Find("ObjectPool");
+			Assert.Equal(3, root.transform.childCount);
+			var spark = ObjectPoolManager.Spawn(prefab, Vector3.one, Quaternion.identity, null);
+			Assert.True(spark.activeSelf);
+
+			sequencer.StartChangeScene(Scenes("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity"));
+			EngineHost.Step();
+			StepWhile(() => sequencer.IsLoading);
+
+			Assert.NotNull(GameObject.Find("Counter"));
+			// the idle ones are gone; the one in use stays with its user
+			Assert.Single(root.transform);
+			Assert.True(spark != null);
+			ObjectPoolManager.Preload(prefab, 2);
+			Assert.Equal(3, root.transform.childCount);
+			ObjectPoolManager.Destory();
+		}
+
+		[Fact]
+		public void ParticlePoolReusesAFinishedSystemAndGrowsWhileAllPlay()
+		{
+			var prefab = EngineHost.CreatePrefab("Splash");
+			var system = prefab.AddComponent<ParticleSystem>();
+			var main = system.main;
+			main.loop = false;
+			main.duration = 1f;
+			var pool = Build<ParticleEffectPool>(p => Set(p, "particlePrefab", prefab));
+
+			pool.PlayParticle(new Vector3(1, 0, 0));
+			pool.PlayParticle(new Vector3(2, 0, 0), false);
+			var systems = pool.GetComponentsInChildren<ParticleSystem>();
+			Assert.Equal(2, systems.Length);
+			Assert.All(systems, s => Assert.True(s.isPlaying));
+			Assert.Equal(new Vector3(2, 0, 0), systems[1].transform.position);
+
+			EngineHost.Step(60 * 10);
+			pool.PlayParticle(new Vector3(3, 0, 0));
+			Assert.Equal(2, pool.GetComponentsInChildren<ParticleSystem>().Length);
+			Assert.Equal(new Vector3(3, 0, 0), systems[0].transform.localPosition);
+			Assert.True(systems[0].isPlaying);
+		}
+	
+		// ---- asset bundles ----
+
+		/// <summary>Collects what the game logs (IntegrationTest reports through the log).</summary>
+		sealed class LogReader : IDisposable
+		{
+			public readonly List<string> Messages = new List<string>();
+			public readonly List<string> Errors = new List<string>();
+
+			public LogReader()
+			{
+				Application.logMessageReceived += this.OnLog;
+			}
+
+			void OnLog(string condition, string stackTrace, LogType type)
+			{
+				(type == LogType.Error || type == LogType.Assert ? this.Errors : this.Messages).Add(condition);
+			}
+
+			public void Dispose()
+			{
+				Application.logMessageReceived -= this.OnLog;
+			}
+		}
+
+		static void Bundle(string bundle, string asset, UnityEngine.Object content)
+		{
+			AssetBundle.Register(AssetBundleEntity.GetPath(bundle), asset, content);
+		}
+
+		[Fact]
+		public void ProjectAssetBundleRepositoryTestPasses()
+		{
+			// the test bundles: spawners -> spawn params -> spawn prefabs
+			var manifest = new AssetBundleManifest();
+			manifest.AddBundle("test/singlereferencetest");
+			manifest.AddBundle("test/spawners", "test/spawnparams", "test/spawnprefabs");
+			manifest.AddBundle("test/spawnparams", "test/spawnprefabs");
+			manifest.AddBundle("test/spawnprefabs");
+			Bundle("assetbundles", "AssetBundleManifest", manifest);
+			Bundle("test/singlereferencetest", "assets/test/single.asset", ScriptableObject.CreateInstance<AssetBundleTestScriptableObjectA>());
+			var cube = EngineHost.CreatePrefab("Cube");
+			Bundle("test/spawnprefabs", "assets/test/cube.prefab", cube);
+			var param = ScriptableObject.CreateInstance<AssetBundleTestSpawnParam>();
+			param.prefab = cube;
+			param.position = new Vector3(0, 5, 0);
+			Bundle("test/spawnparams", "assets/test/param.asset", param);
+			var spawner = EngineHost.CreatePrefab("Spawner");
+			spawner.AddComponent<AssetBundleTestSpawner>().spawnParam = param;
+			Bundle("test/spawners", "assets/test/spawner.prefab", spawner);
+
+			using (var log = new LogReader())
+			{
+				var repository = Spawn<AssetBundleRepository>();
+				Spawn<AssetBundleRepositoryTest>();
+				for (int i = 0; i < 60 * 5 && !log.Messages.Contains("IntegrationTest passed"); i++)
+				{
+					EngineHost.Step();
+				}
+
+				Assert.Contains("IntegrationTest passed", log.Messages);
+				Assert.Empty(log.Errors);
+				// the spawner was put in the scene twice, and each made its cube
+				Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<AssetBundleTestSpawner>().Length);
+				var cubes = Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Cube(Clone)");
+				Assert.Equal(2, cubes.Length);
+				Assert.All(cubes, c => Assert.Equal(new Vector3(0, 5, 0), c.position));
+				Assert.Equal(0, repository.GetReferenceCount("test/spawners"));
+			}
+		}
+
+		[Fact]
+		public void ProjectAssetBundleSceneLoadTestLoadsTheScenesOfABundle()
+		{
+			EngineHost.RegisterScene("BundleScene", s => new GameObject("FromBundle"));
+			Bundle("scenes/bundlescene", "Assets/Test/BundleScene.unity", null);
+			var test = Spawn<AssetBundleSceneLoadTest>();
+			test.assetBundleName = "scenes/bundlescene";
+
+			EngineHost.Step(5);
+
+			Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("BundleScene").isLoaded);
+			Assert.NotNull(GameObject.Find("FromBundle"));
+			// the bundle was let go: it loads again
+			Assert.NotNull(AssetBundle.LoadFromFile(AssetBundleEntity.GetPath("scenes/bundlescene")));
+		}
+	
+		// ---- rendering helpers (values only, nothing drawn) ----
+
+		static Camera MainCamera(Vector3 at)
+		{
+			var go = new GameObject("Main Camera");
+			go.tag = "MainCamera";
+			go.transform.position = at;
+			return go.AddComponent<Camera>();
+		}
+
+		[Fact]
+		public void RaldaVoResolverHandsTheToonParametersToTheShaders()
+		{
+			var param = ScriptableObject.CreateInstance<RaldaVo.GlobalShaderParams>();
+			param.LightOffsetRate = 0.3f;
+			param.HatchingNearRate = 0.9f;
+			param.OutlineNearRate = 1.5f;
+			var camera = MainCamera(Vector3.zero);
+			camera.gameObject.SetActive(false);
+			var resolver = camera.gameObject.AddComponent<RaldaVoResolver>();
+			Set(resolver, "data", ScriptableObject.CreateInstance<RaldaVoResolverData>());
+			Set(resolver, "globalShaderParams", param);
+			camera.gameObject.SetActive(true);
+
+			Assert.NotNull(RaldaVo.GlobalShaderScript.GetInstance());
+			Assert.Same(camera, RaldaVo.GlobalShaderScript.GetInstance().MyCam);
+			Assert.Equal(0.3f, Shader.GetGlobalFloat("_LightOffset"));
+			Assert.Equal(0.9f, Shader.GetGlobalFloat(RaldaVo.Constants.TBT_HATCHING_NEAR_RATE));
+			Assert.Equal(1.5f, Shader.GetGlobalFloat(RaldaVo.Constants.TBT_OUTLINE_NEAR_RATE));
+			// hatching on, outlines off in this build
+			Assert.Equal(1f, Shader.GetGlobalFloat(RaldaVo.Constants.TBT_ENABLE_HATCHING));
+			Assert.Equal(0f, Shader.GetGlobalFloat(RaldaVo.Constants.TBT_ENABLE_OUTLINE));
+		}
+
+		[Fact]
+		public void ToonModelGetsHatchingCoordinatesAndFadesOut()
+		{
+			var material = new Material(Shader.Find("RaldaVo/TBToon"));
+			material.EnableKeyword("USE_HATCHING");
+			material.EnableKeyword("HAS_ANIMATION");
+			var mesh = new Mesh();
+			mesh.vertices = new[] { new Vector3(1, 2, 3), new Vector3(4, 5, 6) };
+			mesh.normals = new[] { Vector3.up, Vector3.forward };
+			var model = new GameObject("Player");
+			model.AddComponent<MeshFilter>().sharedMesh = mesh;
+			model.AddComponent<MeshRenderer>().sharedMaterial = material;
+			var shader = model.AddComponent<RaldaVo.LocalShaderScript>();
+			shader.resolverData = ScriptableObject.CreateInstance<RaldaVoResolverData>();
+			EngineHost.Step();
+
+			Assert.Equal(new[] { new Vector2(1, 2), new Vector2(4, 5) }, mesh.uv3);
+			Assert.Equal(new[] { new Vector2(0, 1), new Vector2(0, 0) }, mesh.uv4);
+			Assert.Equal(0f, material.GetFloat("_UseFade"));
+
+			// the dragon ride fades the rider out
+			shader.fadeAlpha = 0.4f;
+			Assert.Equal(1f, material.GetFloat("_UseFade"));
+			Assert.Equal(0.4f, material.GetFloat("_FadeAlpha"));
+			Assert.True(material.IsKeywordEnabled("USE_FADE"));
+			Assert.Equal(3000, material.renderQueue);
+			shader.fadeAlpha = 1.5f;
+			Assert.Equal(1f, material.GetFloat("_FadeAlpha"));
+			Assert.False(material.IsKeywordEnabled("USE_FADE"));
+			Assert.Equal(2000, material.renderQueue);
+		}
+
+		[Fact]
+		public void RoomShadowsAreCastOnlyNearTheCameraFloor()
+		{
+			EngineHost.RegisterScene("Cafe01", s => { });
+			EngineHost.LoadScene("Cafe01");
+			Spawn<SceneSequencer>();
+			MainCamera(new Vector3(0, 5, 0));
+			var controller = Spawn<RoomShadowController>("RoomController");
+			var room = new GameObject("Room");
+			MeshRenderer Piece(string name, float y)
+			{
+				var go = new GameObject(name);
+				go.transform.SetParent(room.transform);
+				go.transform.position = new Vector3(0, y, 0);
+				return go.AddComponent<MeshRenderer>();
+			}
+			var near = Piece("Table", 4.5f);
+			var above = Piece("Upstairs", 8f);
+			var noShadow = Piece("Rug", 5f);
+			noShadow.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+			room.AddComponent<RoomShadowTargets>();
+			EngineHost.Step(2);
+
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, near.shadowCastingMode);
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, above.shadowCastingMode);
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, noShadow.shadowCastingMode);
+
+			Camera.main.transform.position = new Vector3(0, 8.5f, 0);
+			EngineHost.Step();
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, near.shadowCastingMode);
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, above.shadowCastingMode);
+
+			UnityEngine.Object.Destroy(controller.gameObject);
+			EngineHost.Step();
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, near.shadowCastingMode);
+		}
+
+		[Fact]
+		public void TargetLayerCameraDrawsItsLayerOverTheMainCamera()
+		{
+			var main = MainCamera(new Vector3(1, 2, 3));
+			var layer = Build<TargetLayerCamera>(c => { Set(c, "layerName", "MenuModel"); Set(c, "depth", 5); });
+
+			int bit = 1 << 10;
+			var overlay = layer.transform.Find("LayerCamera").GetComponent<Camera>();
+			Assert.Equal(bit, overlay.cullingMask);
+			Assert.Equal(5f, overlay.depth);
+			Assert.Equal(CameraClearFlags.Depth, overlay.clearFlags);
+			Assert.Equal(0, main.cullingMask & bit);
+
+			main.transform.position = new Vector3(7, 8, 9);
+			EngineHost.Step();
+			Assert.Equal(new Vector3(7, 8, 9), overlay.transform.position);
+
+			UnityEngine.Object.Destroy(layer.gameObject);
+			EngineHost.Step();
+			Assert.Equal(bit, main.cullingMask & bit);
+		}
+
+		[Fact]
+		public void MaterialPropertyChangerPutsEachMaterialsTextureOnItsRenderers()
+		{
+			var wood = new Material(Shader.Find("Standard"));
+			var stone = new Material(Shader.Find("Standard"));
+			var woodTexture = new Texture2D(2, 2);
+			var root = new GameObject("House");
+			root.SetActive(false);
+			MeshRenderer Piece(Material m)
+			{
+				var go = new GameObject(m.GetHashCode().ToString());
+				go.transform.SetParent(root.transform);
+				var r = go.AddComponent<MeshRenderer>();
+				r.sharedMaterial = m;
+				return r;
+			}
+			var wall = Piece(wood);
+			var floor = Piece(stone);
+			var changer = root.AddComponent<MaterialPropertyChanger>();
+			var propertyType = typeof(MaterialPropertyChanger).GetNestedType("Property", BindingFlags.NonPublic);
+			var properties = Array.CreateInstance(propertyType, 1);
+			var property = Activator.CreateInstance(propertyType);
+			Set(property, "material", wood);
+			Set(property, "texture", woodTexture);
+			properties.SetValue(property, 0);
+			Set(changer, "properties", properties);
+			root.SetActive(true);
+
+			var block = new MaterialPropertyBlock();
+			wall.GetPropertyBlock(block);
+			Assert.Same(woodTexture, block.GetTexture("_MainTex"));
+			floor.GetPropertyBlock(block);
+			Assert.Null(block.GetTexture("_MainTex"));
+		}
+
+		[Fact]
+		public void SpriteSwitcherFlipsItsPicturesEvenWhileTheGameIsPaused()
+		{
+			var sprites = new Sprite[3];
+			for (int i = 0; i < sprites.Length; i++)
+			{
+				sprites[i] = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+				sprites[i].name = "Frame" + i;
+			}
+			var go = new GameObject("Loading");
+			var switcher = Build<SpriteSwitcher>(c => { Set(c, "sprites", sprites); Set(c, "switchTime", 0.25f); }, go);
+			var seen = new List<string>();
+			Time.timeScale = 0f;
+			for (int i = 0; i < 60; i++)
+			{
+				EngineHost.Step();
+				string name = switcher.GetComponent<Image>().sprite.name;
+				if (seen.Count == 0 || seen[seen.Count - 1] != name)
+				{
+					seen.Add(name);
+				}
+			}
+			// a picture every quarter second of real time: 0, 1, 2 and round again
+			Assert.Equal(new[] { "Frame0", "Frame1", "Frame2", "Frame0" }, seen);
+		}
+
+		[Fact]
+		public void MultiResolutionAdjusterStretchesTheLetterboxToTheScreen()
+		{
+			Screen.SetResolution(1920, 1440, true);
+			var go = new GameObject("Letterbox", typeof(RectTransform));
+			((RectTransform)go.transform).sizeDelta = new Vector2(1920, 100);
+			Build<MultiResolutionAdjuster>(c => Set(c, "imageSize", new Vector2(1920, 100)), go);
+			EngineHost.Step();
+			// 1440 high screen: the 980 picture rows stay, the letterbox takes the other 460
+			Assert.Equal(460f, ((RectTransform)go.transform).sizeDelta.y, 3);
+			Screen.SetResolution(1920, 1080, true);
+		}
+	}
+}

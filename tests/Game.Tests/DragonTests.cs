@@ -144,7 +144,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The field with the player (calling the dragon with the whistle) and the baby dragon spawned by SwitchDoragons.</summary>
-		static DragonAIController FieldWithDragon(Vector3 dragonAt)
+		static DragonAIController FieldWithDragon(Vector3 dragonAt, GameObject firstDragon = null)
 		{
 			EngineHost.LoadScene("Field");
 			FieldActionTests.Field();
@@ -155,12 +155,17 @@ namespace Game.Tests
 			var switchDragons = switcher.AddComponent<SwitchDoragons>();
 			FieldActionTests.SetField(switchDragons, "dragonPrefabs", new[]
 			{
-				DragonPrefab("Dragon01", DragonStatus.DragonPhase.Baby, "@Friendship01", "@Friendship02", "@Eat"),
+				firstDragon ?? DragonPrefab("Dragon01", DragonStatus.DragonPhase.Baby, "@Friendship01", "@Friendship02", "@Eat"),
 				DragonPrefab("Dragon02", DragonStatus.DragonPhase.Boy, "@Friendship01", "@Friendship02", "@Eat"),
 				null, null, null,
 			});
 			FieldActionTests.SetField(switchDragons, "player", player.GetComponent<PlayerController>());
 			FieldActionTests.SetField(switchDragons, "generatePosition", new[] { dragonAt, dragonAt, dragonAt, dragonAt, dragonAt });
+			var rig = new GameObject("FreeLookCameraRig");
+			rig.AddComponent<UnityStandardAssets.Cameras.ProtectCameraFromWallClip>();
+			FieldActionTests.SetField(switchDragons, "cam", rig.AddComponent<UnityStandardAssets.Cameras.FreeLookCam>());
+			player.AddComponent<NavMeshMoveInvalidator>();
+			FieldActionTests.Child<RaldaVo.LocalShaderScript>(player, "Boy_Field");
 			switcher.SetActive(true);
 			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
 			new GameObject("AssetBundleRepository").AddComponent<AssetBundleRepository>();
@@ -349,12 +354,232 @@ namespace Game.Tests
 			Assert.NotEqual("Sleep", fsm.ActiveStateName);
 		}
 
+		/// <summary>The young dragon that can be ridden: its own player controller (off while not ridden) and the ride controls.</summary>
+		static GameObject YoungDragonPrefab()
+		{
+			var dragon = DragonPrefab("Dragon03", DragonStatus.DragonPhase.Young, "@Friendship01", "@Eat", "@Idle01", "@Run", "@AirIdle", "@FlyGlid", "@Swoop");
+			FieldActionTests.Child<RootMotion.FinalIK.LookAtIK>(dragon, "Dragon03_01");
+			dragon.AddComponent<PlayerController>().enabled = false;
+			var ride = FieldActionTests.Child<DragonRideControlManager>(dragon, "RideControl");
+			FieldActionTests.SetField(ride, "dragon", dragon);
+			FieldActionTests.SetField(ride, "dragonModelName", "Dragon03_01");
+			return dragon;
+		}
+
+		[Fact]
+		public void RideAndFly_MountFlapDescendAndGetOff()
+		{
+			var dragon = FieldWithDragon(new Vector3(1f, 0f, 0f), YoungDragonPrefab());
+			Status.ResetHealth();
+			var ride = dragon.GetComponentInChildren<DragonRideControlManager>();
+			var player = GameObject.Find("Player");
+
+			ride.ChangeControl();
+			EngineHost.Step(60);
+			Dump();
+			Assert.True(Status.IsRide);
+			Assert.True(ride.IsDragonControl);
+			Assert.Same(dragon.transform.Find("Chara_AttachBone"), player.transform.parent);
+			Assert.Equal("Player", dragon.tag);
+			Assert.True(dragon.GetComponent<PlayerController>().enabled);
+
+			float stamina = Status.GetStamina();
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(10);
+			Assert.False(dragon.GetComponent<CharacterMovement>().IsGrounded);
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(5);
+			Assert.InRange(Status.GetStamina(), stamina - 20f - 0.5f, stamina - 20f + 1.5f);
+			float high = dragon.transform.position.y;
+			EngineInput.Press(KeyCode.LeftShift);
+			EngineHost.Step(120);
+			EngineInput.Release(KeyCode.LeftShift);
+			Assert.True(high > 0.5f, "flew to " + high);
+			Assert.True(dragon.GetComponent<CharacterMovement>().IsGrounded, "at " + dragon.transform.position);
+
+			ride.ChangeControl();
+			EngineHost.Step(60);
+			Assert.False(Status.IsRide);
+			Assert.Same(dragon.transform.parent, player.transform.parent);
+			Assert.Equal("Dragon", dragon.tag);
+			Assert.True(player.GetComponent<PlayerController>().enabled);
+		}
+
 		void Dump()
 		{
 			System.IO.File.WriteAllLines("/tmp/j13-ex.txt", new HashSet<string>(this.Exceptions.ConvertAll(e => e.Length > 1200 ? e.Substring(0, 1200) : e)));
 		}
 
+		[Fact]
+		public void WhileRidden_TheDragonEatsAFloatingFluffForHealthAndStamina()
+		{
+			var dragon = FieldWithDragon(new Vector3(1f, 0f, 0f), YoungDragonPrefab());
+			Status.ResetHealth();
+			Status.DecHealth(30);
+			Status.DecStamina(50f);
+			Watabou Fluff(Vector3 at)
+			{
+				var go = new GameObject("Watabou");
+				go.SetActive(false);
+				go.transform.position = at + new Vector3(0f, 0.5f, 0.3f);
+				var rigidbody = go.AddComponent<Rigidbody>();
+				rigidbody.useGravity = false;
+				var fluff = go.AddComponent<Watabou>();
+				FieldActionTests.SetField(fluff, "param", ScriptableObject.CreateInstance<WatabouParam>());
+				FieldActionTests.SetField(fluff, "effectItemErase", EngineHost.CreatePrefab("EraseEffect"));
+				go.SetActive(true);
+				return fluff;
+			}
+			var byPlayer = Fluff(GameObject.Find("Player").transform.position);
+			EngineHost.Step(10);
+			Assert.True(byPlayer != null);
+
+			var ride = dragon.GetComponentInChildren<DragonRideControlManager>();
+			ride.ChangeControl();
+			EngineHost.Step(60);
+			Assert.True(Status.IsRide);
+			var byDragon = Fluff(dragon.transform.position);
+			EngineHost.Step(5);
+
+			Dump();
+			Assert.True(byDragon == null);
+			Assert.True(byPlayer != null);
+			Assert.Equal(Status.GetHealthMax() - 30 + 5, Status.GetHealth());
+			Assert.NotNull(GameObject.Find("EraseEffect(Clone)"));
+		}
+
+		/// <summary>The boy dragon, whose shake and tackle clips carry the attack event at their middle.</summary>
+		static GameObject BoyDragonPrefab()
+		{
+			var dragon = DragonPrefab("Dragon02", DragonStatus.DragonPhase.Boy, "@Friendship01", "@Eat", "@Shake", "@Tackle");
+			foreach (var clip in dragon.GetComponent<EventSceneAnimationChanger>().AnimationList.baseAnimations)
+			{
+				if (clip.name.EndsWith("@Shake") || clip.name.EndsWith("@Tackle"))
+				{
+					clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "DragonAttackEvent", stringParameter = "Attack" });
+				}
+			}
+			return dragon;
+		}
+
+		[Fact]
+		public void OrderDragonToCutGrass_ItCutsTheGrassAndDropsAFoodstuff()
+		{
+			var dragon = FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
+			Status.ResetHealth();
+			var apple = SingletonMonoBehaviour<FoodstuffRepository>.Instance.FindAll()[0];
+			var grassPoint = ScriptableObject.CreateInstance<FieldDropItemSpawnPoint>();
+			grassPoint.spawnPoint = FieldActionTests.SpawnPoint(apple, 0, 24);
+			grassPoint.dropperType = FieldDropItemSpawnPoint.DropperType.kGrass;
+			var list = ScriptableObject.CreateInstance<FieldDropItemSpawnPointList>();
+			list.list = new List<FieldDropItemSpawnPoint> { grassPoint };
+			FieldActionTests.Make<FieldDropItemConditionRepository>(("fieldDropItemSpawnPointList", list), ("dragonGrassFruitsSpawnNumMin", 1));
+			var fruit = EngineHost.CreatePrefab("Fruit");
+			fruit.AddComponent<FoodstuffSpawner>();
+			var grass = FieldActionTests.PointObject("Grass", new Vector3(0.6f, 0f, 0f));
+			var param = grass.AddComponent<FieldDropItemParam>();
+			FieldActionTests.SetField(param, "spawnPoint", grassPoint);
+			FieldActionTests.SetField(param, "generateObject", fruit);
+			var movePoint = new GameObject("DragonMovePoint");
+			movePoint.transform.SetParent(grass.transform);
+			movePoint.transform.localPosition = new Vector3(0.8f, 0f, 0f);
+			var cut = grass.AddComponent<FieldActionDragonCutGrass>();
+			FieldActionTests.SetField(cut, "dragonMovePoint", movePoint);
+			FieldActionTests.SetField(cut, "breakEffectPrefab", EngineHost.CreatePrefab("BreakEffect"));
+			EngineHost.Step(10);
+
+			FieldActionTests.Press(KeyCode.E);
+			Assert.True(cut.IsRunning);
+			Assert.Equal(DragonAIController.State.FieldObjectAttack, dragon.CurrentState);
+			EngineHost.Step(240);
+
+			Dump();
+			Assert.True(grass == null);
+			Assert.NotNull(GameObject.Find("BreakEffect(Clone)"));
+			var dropped = GameObject.Find("Fruit(Clone)").GetComponent<FoodstuffSpawner>();
+			Assert.True(dropped.IsDynamicSpawn);
+			Assert.Same(grassPoint.spawnPoint, dropped.SpawnPoint);
+			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		/// <summary>An obstacle of the field the dragon can be ordered to break, with its lasting condition.</summary>
+		static (FieldActionDragonAttackObject, FieldObstacleCondition) Obstacle(float durability)
+		{
+			var point = ScriptableObject.CreateInstance<FieldObstacleSpawnPoint>();
+			var list = ScriptableObject.CreateInstance<FieldObstacleSpawnPointList>();
+			list.list = new List<FieldObstacleSpawnPoint> { point };
+			var obstacles = FieldActionTests.Make<FieldObstacleConditionRepository>(("fieldObstacleSpawnPointList", list));
+			var rock = FieldActionTests.PointObject("Rock", new Vector3(0.6f, 0f, 0f));
+			var param = rock.AddComponent<AttackObjectParam>();
+			FieldActionTests.SetField(param, "spawnPoint", point);
+			FieldActionTests.SetField(param, "durability", durability);
+			var movePoint = FieldActionTests.Child<Transform>(rock, "DragonMovePoint");
+			movePoint.localPosition = new Vector3(0.8f, 0f, 0f);
+			var attack = rock.AddComponent<FieldActionDragonAttackObject>();
+			FieldActionTests.SetField(attack, "dragonMovePoint", movePoint.gameObject);
+			FieldActionTests.SetField(attack, "breakEffectPrefab", EngineHost.CreatePrefab("BreakEffect"));
+			EngineHost.Step(10);
+			return (attack, obstacles.GetCondition(point));
+		}
+
+		[Fact]
+		public void OrderDragonToBreakAnObstacle_OpensThePathForGood()
+		{
+			FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
+			Status.ResetHealth();
+			var (rock, condition) = Obstacle(Status.PhysicalAbility);
+			int health = Status.GetHealth();
+
+			FieldActionTests.Press(KeyCode.E);
+			EngineHost.Step(240);
+
+			Dump();
+			Assert.True(rock == null);
+			Assert.True(condition.IsRemoved);
+			Assert.Equal(health - 4, Status.GetHealth());
+		}
+
+		[Fact]
+		public void OrderDragonToBreakAnObstacle_TooStrongForItStays()
+		{
+			FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
+			Status.ResetHealth();
+			var (rock, condition) = Obstacle(Status.PhysicalAbility + 1);
+			int health = Status.GetHealth();
+
+			FieldActionTests.Press(KeyCode.E);
+			EngineHost.Step(240);
+
+			Assert.True(rock != null);
+			Assert.False(condition.IsRemoved);
+			Assert.Equal(health - 4, Status.GetHealth());
+		}
+
 		// ---- the rules they rest on ----
+
+		[Fact]
+		public void Flap_CostsTheFlyingStaminaAndIsRefusedWithoutIt()
+		{
+			var dragon = FieldWithDragon(new Vector3(1f, 0f, 0f), YoungDragonPrefab());
+			Status.ResetHealth();
+			var ride = dragon.GetComponentInChildren<DragonRideControlManager>();
+			ride.ChangeControl();
+			EngineHost.Step(60);
+			Assert.Equal(20f, Status.GetFlyNeedStamina());
+			int health = Status.GetHealth();
+
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(10);
+			Assert.False(dragon.GetComponent<CharacterMovement>().IsGrounded);
+			Status.DecStamina(Status.GetStamina() - 10f);
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(5);
+
+			Assert.InRange(Status.GetStamina(), 10f, 11f);
+			Assert.Equal(health, Status.GetHealth());
+			EngineHost.Step(60);
+			Assert.True(dragon.GetComponent<CharacterMovement>().IsGrounded);
+		}
 
 		[Fact]
 		public void EatFood_RaisesHealthByTheTableOfTheDishRank_AndSetsTheMood()

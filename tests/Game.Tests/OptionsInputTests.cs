@@ -175,7 +175,6 @@ namespace Game.Tests
 			return go;
 		}
 
-		void Dump() { File.WriteAllText("/tmp/j9-ex.txt", string.Join("\n-----\n", this.Exceptions)); }
 
 		static void Tap(KeyCode key, int frames = 1)
 		{
@@ -430,7 +429,7 @@ namespace Game.Tests
 			Assert.True(SceneManager.GetSceneByName("Pause").isLoaded);
 			Assert.True(File.Exists(file));
 		}
-	
+
 		[Fact]
 		public void GeneralPageSwitchesTheLanguageAndKeepsItInTheOptions()
 		{
@@ -563,6 +562,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LeavingUnchangedOptionsWritesNothing()
+		{
+			Common();
+			Options();
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(3);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
+			Assert.False(OptionInfoSaveThread.Instance.InProcess);
+			Assert.False(File.Exists(SavefileService.GetFullPath(OptionInfoSaveThread.OptionFileName)));
+		}
+
+		[Fact]
 		public void SavedOptionsAndKeysAreRestoredAtTheNextStart()
 		{
 			Common();
@@ -593,6 +604,202 @@ namespace Game.Tests
 			Assert.Equal(0.6f, BGMPlayer.Instance.MasterVolume, 3);
 		}
 
+		// ---------- 2. pause menu ----------
+
+		static OptionContorol PauseMenu()
+		{
+			var root = Rect("PauseMenu", null);
+			root.gameObject.SetActive(false);
+			var menu = root.gameObject.AddComponent<OptionContorol>();
+			Set(menu, "Cursor", Rect("Cursor", root).gameObject);
+			Set(menu, "optionButtom", Img("Options", root));
+			Set(menu, "titleBackButton", Img("Title", root));
+			Set(menu, "gameExitButton", Img("Exit", root));
+			Set(menu, "buttonSprite", new Sprite[2]);
+			Set(menu, "naviFlameUI", Navi(Rect("Navi", root)));
+			Set(menu, "keySetDefault", Asset<MenuControllerKey>(k => { k.keys = new ControllerUIData.Key[0]; k.textIds = new string[0]; }));
+			Set(menu, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(menu, "textReferenceSteam", new LocalizedTextReference(MenuText, string.Empty));
+			Set(menu, "scenePaths", new[] { "Assets/BRIMELIN/Scenes/UI/Option.unity" });
+			root.gameObject.SetActive(true);
+			return menu;
+		}
+
+		/// <summary>A field with a controllable player and the pause menu behind the pause key.</summary>
+		static PlayerController PausableField()
+		{
+			var common = Common();
+			common.AddComponent<PauseManager>();
+			common.AddComponent<GameStartPrefabInstantiator>();
+			common.AddComponent<TransitionFadeScreen>();
+			common.AddComponent<GameTimer>();
+			common.AddComponent<DragonStatus>();
+			common.AddComponent<PlayableCafeWorks>();
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/UI/Pause.unity", s => PauseMenu());
+			var field = new GameObject("Field");
+			Set(field.AddComponent<MainMenuAction>(), "optionScenePath", "Assets/BRIMELIN/Scenes/UI/Pause.unity");
+			var body = new GameObject("Player");
+			body.AddComponent<CharacterMovement>();
+			var player = body.AddComponent<PlayerController>();
+			EngineHost.Step(2);
+			player.IsEnableControll = true;
+			return player;
+		}
+
+		[Fact]
+		public void PauseKeyOpensThePauseMenuAndCancelResumes()
+		{
+			var player = PausableField();
+
+			Tap(KeyCode.P);
+			EngineHost.Step(2);
+			Assert.True(PauseManager.IsPaused);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.False(player.IsEnableControll);
+
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(2);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.False(PauseManager.IsPaused);
+			Assert.True(player.IsEnableControll);
+		}
+
+		[Fact]
+		public void PauseMenuOptionsItemSwapsToTheOptionScreenAndBack()
+		{
+			PausableField();
+			EngineHost.RegisterScene("Option", s => BuildOptions());
+			Tap(KeyCode.P);
+			EngineHost.Step(2);
+			Tap(KeyCode.Return);
+			EngineHost.Step(3);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
+
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(3);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.True(PauseManager.IsPaused);
+		}
+
+		[Fact]
+		public void QuittingFromThePauseMenuNeedsAYesThenFadesOutAndQuits()
+		{
+			PausableField();
+			Tap(KeyCode.P);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			Assert.Equal(1, DialogueManager.Instance.GetCurrentDialogueCount());
+			Tap(KeyCode.LeftArrow);
+			Tap(KeyCode.Return);
+			Assert.False(EngineHost.IsQuitRequested);
+			EngineHost.Step(120);
+			Assert.True(EngineHost.IsQuitRequested);
+		}
+
+		[Fact]
+		public void BackToTitleFromThePauseMenuAfterAYesStartsAFreshGame()
+		{
+			PausableField();
+			var common = GameObject.Find("Common");
+			common.AddComponent<MenuBlurController>();
+			common.AddComponent<GameSaveThread>();
+			common.AddComponent<GameSavedata>();
+			var eye = new GameObject("Camera");
+			eye.tag = "MainCamera";
+			eye.AddComponent<Camera>();
+			Set(SceneSequencer.Instance, "titleScene", Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Title/FieldTitle.unity")));
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Title/FieldTitle.unity", s => new GameObject("TitleStage"));
+			GameTimer.Instance.ResetGameTimeHours(20);
+			Tap(KeyCode.P);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			Tap(KeyCode.Return);
+			Assert.False(SceneSequencer.IsInTitle());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+
+			Tap(KeyCode.Return);
+			Tap(KeyCode.LeftArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step(180);
+			Assert.True(SceneSequencer.IsInTitle());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
+			Assert.Null(GameObject.Find("Player"));
+			Assert.NotEqual(20, GameTimer.Instance.GameTime.Hours);
+		}
+
+		// ---------- 3. key binding ----------
+
+		static void OpenKeyBindPage()
+		{
+			for (int i = 0; i < 4; i++) Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+		}
+
+		[Fact]
+		public void ScanningANewKeyRebindsTheActionAndItsButton()
+		{
+			Common();
+			var scene = Options();
+			OpenKeyBindPage();
+			Assert.True(scene.keyBind.gameObject.activeSelf);
+			var row = scene.keyBind.MenuItems[0];
+			Assert.Equal("W", cInput.GetText("MoveForward", 2));
+
+			Tap(KeyCode.Return);
+			EngineHost.Step(3);
+			Assert.True(KeyBindConditionRepository.Instance.Scaning);
+			Tap(KeyCode.I);
+			EngineHost.Step(3);
+
+			Assert.False(KeyBindConditionRepository.Instance.Scaning);
+			Assert.Equal("I", cInput.GetText("MoveForward", 2));
+			Assert.Equal("I", row.KeyBindButtonSecondary.GetComponentInChildren<Text>().text);
+			EngineInput.Press(KeyCode.I);
+			EngineHost.Step();
+			Assert.True(InputHelper.GetButton("MoveForward"));
+			EngineInput.Release(KeyCode.I);
+		}
+
+		static void Rebind(KeyCode key)
+		{
+			Tap(KeyCode.Return);
+			EngineHost.Step(3);
+			Tap(key);
+			EngineHost.Step(3);
+		}
+
+		[Fact]
+		public void AKeyUsedInTheSameGroupNeedsConfirmingAndResetRestoresDefaults()
+		{
+			Common();
+			Options();
+			OpenKeyBindPage();
+
+			Rebind(KeyCode.Space);
+			Assert.Equal("W", cInput.GetText("MoveForward", 2));
+			Assert.Equal(1, DialogueManager.Instance.GetCurrentDialogueCount());
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+			Assert.Equal("W", cInput.GetText("MoveForward", 2));
+			Assert.Equal(0, DialogueManager.Instance.GetCurrentDialogueCount());
+
+			Rebind(KeyCode.Space);
+			Tap(KeyCode.LeftArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+			Assert.Equal("Space", cInput.GetText("MoveForward", 2));
+
+			Tap(KeyCode.R);
+			Assert.Equal("W", cInput.GetText("MoveForward", 2));
+			Assert.Equal("Space", cInput.GetText("Jump", 2));
+		}
+
+
 		// ---------- 4. reading input ----------
 
 		[Fact]
@@ -610,7 +817,97 @@ namespace Game.Tests
 			Assert.Equal(2, scene.top.CurrentListIndex);
 			EngineInput.Release(KeyCode.DownArrow);
 		}
-	
+
+
+		[Fact]
+		public void NaviHintShowsTheIconOfTheLastUsedDevice()
+		{
+			var pad = KeyIcons("JoystickButton1");
+			var keys = KeyIcons("Backspace");
+			Common(pad, keys);
+			var navi = Navi(Rect("Navi", null));
+			var icon = Img("Icon", navi.transform);
+			Set(navi, "buttonImage", new[] { icon });
+			Set(navi, "buttonText", new[] { Rect("Label", navi.transform).gameObject.AddComponent<Text>() });
+			Set(navi, "keyNameText", new[] { Rect("KeyName", navi.transform).gameObject.AddComponent<Text>() });
+			navi.SetNavi(Asset<MenuControllerKey>(k => { k.keys = new[] { ControllerUIData.Key.Cancel }; k.textIds = new[] { "Back" }; }));
+			Assert.Same(pad.list[0].sprite, icon.sprite);
+
+			Tap(KeyCode.Q);
+			EngineHost.Step(2);
+			Assert.Same(keys.list[0].sprite, icon.sprite);
+			Assert.NotNull(icon.GetComponent<InputKeyButton>());
+			Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+			MouseCursor.EnableGUI = true;
+			EngineHost.Step();
+			Assert.Equal(CursorLockMode.None, Cursor.lockState);
+		}
+
+		[Fact]
+		public void ClickingTheArrowOfAnOptionActsAsTheRightKey()
+		{
+			Common();
+			var scene = Options();
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			MouseCursor.EnableGUI = true;
+			EngineInput.SetMousePosition(new Vector3(300f, 0f, 0f));
+			EngineHost.Step();
+			Tap(KeyCode.Mouse0);
+			Assert.Equal(0.8f, OptionInfo.Instance.BGMVolume, 3);
+		}
+
+		// ---------- 5. languages ----------
+
+		static Text Label(string id)
+		{
+			var go = new GameObject("Label");
+			go.SetActive(false);
+			go.AddComponent<LocalizedText>().TextPath = MenuText;
+			var text = go.AddComponent<Text>();
+			go.AddComponent<LocalizedTextSetter>().SetTextReference(new LocalizedTextReference(MenuText, id));
+			go.SetActive(true);
+			return text;
+		}
+
+		[Fact]
+		public void ChangingTheLanguageRewritesTextsAndSprites()
+		{
+			Common();
+			var label = Label("Hello");
+			var jaLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			var enLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			var logoObject = new GameObject("Logo");
+			logoObject.SetActive(false);
+			var logo = logoObject.AddComponent<Image>();
+			logo.sprite = jaLogo;
+			Set(logoObject.AddComponent<LocalizeSpriteSwitcher>(), "infos", new[] { new LocalizeSpriteSwitcher.LocalizeInfo { language = "en", sprite = enLogo } });
+			logoObject.SetActive(true);
+			EngineHost.Step();
+			Assert.Equal("Hello", label.text);
+			Assert.Same(enLogo, logo.sprite);
+
+			Assert.True(LocaleRepository.ChangeLanguage("ja"));
+			Assert.Equal("Konnichiwa", label.text);
+			Assert.Same(jaLogo, logo.sprite);
+		}
+
+		[Fact]
+		public void EmptyTranslationFallsBackToTheDefaultLanguageAndUnknownCodesToTheDevice()
+		{
+			Common();
+			Label("Hello");
+			LocaleRepository.ChangeLanguage("ja");
+			Assert.Equal("BGM", LocalizedTextRepository.Find(new LocalizedTextReference(MenuText, "Option_BGM")));
+			Assert.StartsWith("[Error] Text not find", LocalizedTextRepository.Find(new LocalizedTextReference(MenuText, "Nothing")));
+			Assert.Equal("#7", LocalizedTextRepository.Find(new LocalizedTextReference(MenuText, "#7")));
+
+			LocaleRepository.ChangeLanguage("xx");
+			Assert.Equal("en", LocaleRepository.Language);
+		}
+
+
 		[Fact]
 		public void AsiaBuildsStartInJapaneseOfferTheirListAndSwapTheFont()
 		{
@@ -721,7 +1018,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MotionSoundPlaysOnItsSourceAtTheSeVolumeTimesTheScale()
+		public void SoundEffectsPlayOnTheirSourceAtTheSeVolumeTimesTheScale()
 		{
 			Common();
 			OptionInfo.Instance.SetSEVolume(0.5f);
@@ -736,6 +1033,13 @@ namespace Game.Tests
 			sound.MotionEffectEvents("Flap");
 			Assert.True(source.isPlaying);
 			Assert.Equal(0.25f, source.volume, 3);
+
+			var standard = SEPlayer.Instance.GetComponentsInChildren<AudioSource>()[(int)SEPlayer.Channel.kStandard];
+			Assert.False(standard.isPlaying);
+			Set(new GameObject("Door").AddComponent<SimpleSEPlayer>(), "fileName", "CafeDoorOpen");
+			EngineHost.Step();
+			Assert.True(standard.isPlaying);
+			Assert.Equal(0.25f, standard.volume, 3);
 		}
 
 		[Fact]
@@ -829,289 +1133,6 @@ namespace Game.Tests
 			f.Write(body.ToArray());
 			f.Flush();
 			return file.ToArray();
-		}
-	
-		[Fact]
-		public void NaviHintShowsTheIconOfTheLastUsedDevice()
-		{
-			var pad = KeyIcons("JoystickButton1");
-			var keys = KeyIcons("Backspace");
-			Common(pad, keys);
-			var navi = Navi(Rect("Navi", null));
-			var icon = Img("Icon", navi.transform);
-			Set(navi, "buttonImage", new[] { icon });
-			Set(navi, "buttonText", new[] { Rect("Label", navi.transform).gameObject.AddComponent<Text>() });
-			Set(navi, "keyNameText", new[] { Rect("KeyName", navi.transform).gameObject.AddComponent<Text>() });
-			navi.SetNavi(Asset<MenuControllerKey>(k => { k.keys = new[] { ControllerUIData.Key.Cancel }; k.textIds = new[] { "Back" }; }));
-			Assert.Same(pad.list[0].sprite, icon.sprite);
-
-			Tap(KeyCode.Q);
-			EngineHost.Step(2);
-			Assert.Same(keys.list[0].sprite, icon.sprite);
-			Assert.NotNull(icon.GetComponent<InputKeyButton>());
-			Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-			MouseCursor.EnableGUI = true;
-			EngineHost.Step();
-			Assert.Equal(CursorLockMode.None, Cursor.lockState);
-		}
-
-		[Fact]
-		public void ClickingTheArrowOfAnOptionActsAsTheRightKey()
-		{
-			Common();
-			var scene = Options();
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			MouseCursor.EnableGUI = true;
-			EngineInput.SetMousePosition(new Vector3(300f, 0f, 0f));
-			EngineHost.Step();
-			Tap(KeyCode.Mouse0);
-			Assert.Equal(0.8f, OptionInfo.Instance.BGMVolume, 3);
-		}
-
-		// ---------- 5. languages ----------
-
-		static Text Label(string id)
-		{
-			var go = new GameObject("Label");
-			go.SetActive(false);
-			go.AddComponent<LocalizedText>().TextPath = MenuText;
-			var text = go.AddComponent<Text>();
-			go.AddComponent<LocalizedTextSetter>().SetTextReference(new LocalizedTextReference(MenuText, id));
-			go.SetActive(true);
-			return text;
-		}
-
-		[Fact]
-		public void ChangingTheLanguageRewritesTextsAndSprites()
-		{
-			Common();
-			var label = Label("Hello");
-			var jaLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-			var enLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-			var logoObject = new GameObject("Logo");
-			logoObject.SetActive(false);
-			var logo = logoObject.AddComponent<Image>();
-			logo.sprite = jaLogo;
-			Set(logoObject.AddComponent<LocalizeSpriteSwitcher>(), "infos", new[] { new LocalizeSpriteSwitcher.LocalizeInfo { language = "en", sprite = enLogo } });
-			logoObject.SetActive(true);
-			EngineHost.Step();
-			Assert.Equal("Hello", label.text);
-			Assert.Same(enLogo, logo.sprite);
-
-			Assert.True(LocaleRepository.ChangeLanguage("ja"));
-			Assert.Equal("Konnichiwa", label.text);
-			Assert.Same(jaLogo, logo.sprite);
-		}
-
-		[Fact]
-		public void EmptyTranslationFallsBackToTheDefaultLanguageAndUnknownCodesToTheDevice()
-		{
-			Common();
-			Label("Hello");
-			LocaleRepository.ChangeLanguage("ja");
-			Assert.Equal("BGM", LocalizedTextRepository.Find(new LocalizedTextReference(MenuText, "Option_BGM")));
-			Assert.StartsWith("[Error] Text not find", LocalizedTextRepository.Find(new LocalizedTextReference(MenuText, "Nothing")));
-			Assert.Equal("#7", LocalizedTextRepository.Find(new LocalizedTextReference(MenuText, "#7")));
-
-			LocaleRepository.ChangeLanguage("xx");
-			Assert.Equal("en", LocaleRepository.Language);
-		}
-	
-		// ---------- 3. key binding ----------
-
-		static void OpenKeyBindPage()
-		{
-			for (int i = 0; i < 4; i++) Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-		}
-
-		[Fact]
-		public void ScanningANewKeyRebindsTheActionAndItsButton()
-		{
-			Common();
-			var scene = Options();
-			OpenKeyBindPage();
-			Assert.True(scene.keyBind.gameObject.activeSelf);
-			var row = scene.keyBind.MenuItems[0];
-			Assert.Equal("W", cInput.GetText("MoveForward", 2));
-
-			Tap(KeyCode.Return);
-			EngineHost.Step(3);
-			Assert.True(KeyBindConditionRepository.Instance.Scaning);
-			Tap(KeyCode.I);
-			EngineHost.Step(3);
-
-			Assert.False(KeyBindConditionRepository.Instance.Scaning);
-			Assert.Equal("I", cInput.GetText("MoveForward", 2));
-			Assert.Equal("I", row.KeyBindButtonSecondary.GetComponentInChildren<Text>().text);
-			EngineInput.Press(KeyCode.I);
-			EngineHost.Step();
-			Assert.True(InputHelper.GetButton("MoveForward"));
-			EngineInput.Release(KeyCode.I);
-		}
-	
-		static void Rebind(KeyCode key)
-		{
-			Tap(KeyCode.Return);
-			EngineHost.Step(3);
-			Tap(key);
-			EngineHost.Step(3);
-		}
-
-		[Fact]
-		public void AKeyUsedInTheSameGroupNeedsConfirmingAndResetRestoresDefaults()
-		{
-			Common();
-			Options();
-			OpenKeyBindPage();
-
-			Rebind(KeyCode.Space);
-			Assert.Equal("W", cInput.GetText("MoveForward", 2));
-			Assert.Equal(1, DialogueManager.Instance.GetCurrentDialogueCount());
-			Tap(KeyCode.Return);
-			EngineHost.Step();
-			Assert.Equal("W", cInput.GetText("MoveForward", 2));
-			Assert.Equal(0, DialogueManager.Instance.GetCurrentDialogueCount());
-
-			Rebind(KeyCode.Space);
-			Tap(KeyCode.LeftArrow);
-			Tap(KeyCode.Return);
-			EngineHost.Step();
-			Assert.Equal("Space", cInput.GetText("MoveForward", 2));
-
-			Tap(KeyCode.R);
-			Assert.Equal("W", cInput.GetText("MoveForward", 2));
-			Assert.Equal("Space", cInput.GetText("Jump", 2));
-		}
-	
-		// ---------- 2. pause menu ----------
-
-		static OptionContorol PauseMenu()
-		{
-			var root = Rect("PauseMenu", null);
-			root.gameObject.SetActive(false);
-			var menu = root.gameObject.AddComponent<OptionContorol>();
-			Set(menu, "Cursor", Rect("Cursor", root).gameObject);
-			Set(menu, "optionButtom", Img("Options", root));
-			Set(menu, "titleBackButton", Img("Title", root));
-			Set(menu, "gameExitButton", Img("Exit", root));
-			Set(menu, "buttonSprite", new Sprite[2]);
-			Set(menu, "naviFlameUI", Navi(Rect("Navi", root)));
-			Set(menu, "keySetDefault", Asset<MenuControllerKey>(k => { k.keys = new ControllerUIData.Key[0]; k.textIds = new string[0]; }));
-			Set(menu, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(menu, "textReferenceSteam", new LocalizedTextReference(MenuText, string.Empty));
-			Set(menu, "scenePaths", new[] { "Assets/BRIMELIN/Scenes/UI/Option.unity" });
-			root.gameObject.SetActive(true);
-			return menu;
-		}
-
-		/// <summary>A field with a controllable player and the pause menu behind the pause key.</summary>
-		static PlayerController PausableField()
-		{
-			var common = Common();
-			common.AddComponent<PauseManager>();
-			common.AddComponent<GameStartPrefabInstantiator>();
-			common.AddComponent<TransitionFadeScreen>();
-			common.AddComponent<GameTimer>();
-			common.AddComponent<DragonStatus>();
-			common.AddComponent<PlayableCafeWorks>();
-			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/UI/Pause.unity", s => PauseMenu());
-			var field = new GameObject("Field");
-			Set(field.AddComponent<MainMenuAction>(), "optionScenePath", "Assets/BRIMELIN/Scenes/UI/Pause.unity");
-			var body = new GameObject("Player");
-			body.AddComponent<CharacterMovement>();
-			var player = body.AddComponent<PlayerController>();
-			EngineHost.Step(2);
-			player.IsEnableControll = true;
-			return player;
-		}
-
-		[Fact]
-		public void PauseKeyOpensThePauseMenuAndCancelResumes()
-		{
-			var player = PausableField();
-
-			Tap(KeyCode.P);
-			EngineHost.Step(2);
-			Assert.True(PauseManager.IsPaused);
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
-			Assert.False(player.IsEnableControll);
-
-			Tap(KeyCode.Backspace);
-			EngineHost.Step(2);
-			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
-			Assert.False(PauseManager.IsPaused);
-			Assert.True(player.IsEnableControll);
-		}
-	
-		[Fact]
-		public void PauseMenuOptionsItemSwapsToTheOptionScreenAndBack()
-		{
-			PausableField();
-			EngineHost.RegisterScene("Option", s => BuildOptions());
-			Tap(KeyCode.P);
-			EngineHost.Step(2);
-			Tap(KeyCode.Return);
-			EngineHost.Step(3);
-			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
-
-			Tap(KeyCode.Backspace);
-			EngineHost.Step(3);
-			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionSystemContorol>());
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
-			Assert.True(PauseManager.IsPaused);
-		}
-
-		[Fact]
-		public void QuittingFromThePauseMenuNeedsAYesThenFadesOutAndQuits()
-		{
-			PausableField();
-			Tap(KeyCode.P);
-			EngineHost.Step(2);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			Assert.Equal(1, DialogueManager.Instance.GetCurrentDialogueCount());
-			Tap(KeyCode.LeftArrow);
-			Tap(KeyCode.Return);
-			Assert.False(EngineHost.IsQuitRequested);
-			EngineHost.Step(120);
-			Assert.True(EngineHost.IsQuitRequested);
-		}
-	
-		[Fact]
-		public void BackToTitleFromThePauseMenuAfterAYesStartsAFreshGame()
-		{
-			PausableField();
-			var common = GameObject.Find("Common");
-			common.AddComponent<MenuBlurController>();
-			common.AddComponent<GameSaveThread>();
-			common.AddComponent<GameSavedata>();
-			var eye = new GameObject("Camera");
-			eye.tag = "MainCamera";
-			eye.AddComponent<Camera>();
-			Set(SceneSequencer.Instance, "titleScene", Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Title/FieldTitle.unity")));
-			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Title/FieldTitle.unity", s => new GameObject("TitleStage"));
-			GameTimer.Instance.ResetGameTimeHours(20);
-			Tap(KeyCode.P);
-			EngineHost.Step(2);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			Tap(KeyCode.Return);
-			Assert.False(SceneSequencer.IsInTitle());
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionContorol>());
-
-			Tap(KeyCode.Return);
-			Tap(KeyCode.LeftArrow);
-			Tap(KeyCode.Return);
-			EngineHost.Step(180);
-			Assert.True(SceneSequencer.IsInTitle());
-			Assert.Null(UnityEngine.Object.FindObjectOfType<OptionContorol>());
-			Assert.Null(GameObject.Find("Player"));
-			Assert.NotEqual(20, GameTimer.Instance.GameTime.Hours);
 		}
 	}
 }

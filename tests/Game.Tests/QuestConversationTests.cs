@@ -86,6 +86,7 @@ namespace Game.Tests
 		// conversation sequencer's FSM as its asset holds it.
 		void Common(params QuestTask[] tasks)
 		{
+			ForgetConversationListeners();
 			EngineHost.RegisterScene(CafePath, s => new GameObject("CafeCounter"));
 			EngineHost.RegisterScene(FieldPath, s => new GameObject("FieldGround"));
 			this.cafe = List("CafeDaily", CafePath);
@@ -122,6 +123,16 @@ namespace Game.Tests
 
 		// Idle -StartConversation-> daily quest check -> a story scene, or the daily flowchart (its start
 		// block, the candidate the selector picks) -> rewards -> Finished; StopConversation stops the blocks.
+		// The conversation events are static, and the camera that listens to them lives for the whole run
+		// (it never lets go): back to a first start.
+		static void ForgetConversationListeners()
+		{
+			foreach (string name in new[] { "OnStarted", "OnFinished" })
+			{
+				typeof(ConversationSequencer).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			}
+		}
+
 		static void ConversationSequencerWithFsm(GameObject common)
 		{
 			PlayMakerFSM fsm = common.AddComponent<PlayMakerFSM>();
@@ -238,7 +249,7 @@ namespace Game.Tests
 		const string Story2Path = "Assets/BRIMELIN/Scenes/Story/Story02.unity";
 
 		// A story scene: its ConversationStarter and the conversation whose Main block the story plays.
-		static Action<Scene> StoryScene(Action<Fungus.Block> lines)
+		static Action<Scene> StoryScene(Action<Fungus.Block, GameObject> lines)
 		{
 			return scene =>
 			{
@@ -246,7 +257,7 @@ namespace Game.Tests
 				stage.SetActive(false);
 				ConversationStarter starter = stage.AddComponent<ConversationStarter>();
 				starter.conversation = NewConversation(stage);
-				lines(starter.conversation.conversationFlow.AddBlock("Main"));
+				lines(starter.conversation.conversationFlow.AddBlock("Main"), stage);
 				stage.SetActive(true);
 			};
 		}
@@ -255,8 +266,8 @@ namespace Game.Tests
 		public void AStoryPlaysItsScenesInTurnThenJumpsTheClockAndGoesOn()
 		{
 			var said = new List<string>();
-			EngineHost.RegisterScene(StoryPath, StoryScene(b => b.AddCommand<Fungus.Say>().storyText = "one"));
-			EngineHost.RegisterScene(Story2Path, StoryScene(b => b.AddCommand<Fungus.Say>().storyText = "two"));
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) => b.AddCommand<Fungus.Say>().storyText = "one"));
+			EngineHost.RegisterScene(Story2Path, StoryScene((b, stage) => b.AddCommand<Fungus.Say>().storyText = "two"));
 			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath), List("Story02", Story2Path));
 			story.elapsedTime = new GameTime(TimeSpan.FromHours(3));
 			Common(Task(10000), story, Task(30000), Task(90000));
@@ -600,6 +611,109 @@ namespace Game.Tests
 
 			Assert.Equal("Kai", MessageWindowManager.Instance.Find(null).messageWindowFSM.FsmVariables.GetFsmString("speakerName").Value);
 			Assert.Equal("Mia and Kai: 未知のパラメタ = Nope", new Utage.TextData(text.text).NoneMetaString);
+		}
+
+		static T Line<T>(Fungus.Block block, Action<T> init) where T : Fungus.Command
+		{
+			T command = block.AddCommand<T>();
+			init(command);
+			return command;
+		}
+
+		[Fact]
+		public void AStorysBubblesFadesAndTweensDoTheirWorkAndTheStoryGoesOn()
+		{
+			GameObject bubble = EngineHost.CreatePrefab("Surprise");
+			ParticleSystem particles = bubble.AddComponent<ParticleSystem>();
+			ParticleSystem.MainModule particlesMain = particles.main;
+			particlesMain.duration = 0.5f;
+			EmotionEffect surprise = Asset<EmotionEffect>("Surprise");
+			surprise.prefab = bubble;
+			GameObject actor = null;
+			Fungus.Block main = null;
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) =>
+			{
+				main = b;
+				GameObject camera = new GameObject("Camera");
+				camera.tag = "MainCamera";
+				camera.AddComponent<Camera>().transform.position = new Vector3(0f, 1f, -5f);
+				actor = new GameObject("Baker");
+				actor.transform.SetParent(stage.transform);
+				Line<Emotion>(b, c => { c.target = actor; c.emotionEffect = surprise; c.loop = true; });
+				Line<MoveTo>(b, c => { c._targetObject = actor; c._toPosition = new Vector3(2f, 0f, 0f); c._duration = 0.5f; });
+				Line<BRIMELIN.FungusIntegration.FadeOut>(b, c => c.durationSeconds = 0.5f);
+				Line<BRIMELIN.FungusIntegration.FadeIn>(b, c => c.durationSeconds = 0.5f);
+				Line<StopEmotion>(b, c => c.target = actor);
+				Line<Emotion>(b, c => { c.target = actor; c.emotionEffect = surprise; c.waitUntilFinished = true; });
+			}));
+			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath));
+			Common(Task(10000), story, Task(30000), Task(90000));
+			story.nextScene = this.field;
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+
+			SceneSequencer.Instance.StartChangeScene(QuestExecuter.Instance.OnEixtScene(this.cafe));
+			StepWhile(() => main == null || !main.IsExecuting());
+			EngineHost.Step(6);
+			Assert.NotNull(GameObject.Find("Surprise(Clone)"));
+			Assert.IsType<MoveTo>(main.activeCommand);
+			Assert.InRange(actor.transform.position.x, 0.1f, 1.9f);
+
+			StepWhile(() => main.activeCommand is MoveTo);
+			Assert.Equal(new Vector3(2f, 0f, 0f), actor.transform.position);
+			Assert.Equal(TransitionFadeScreen.FadeMode.FadeOut, TransitionFadeScreen.Instance.fadeMode);
+			StepWhile(() => !(main.activeCommand is BRIMELIN.FungusIntegration.FadeIn));
+			StepWhile(() => main.activeCommand is BRIMELIN.FungusIntegration.FadeIn);
+			Assert.Equal(TransitionFadeScreen.FadeMode.FadeIn, TransitionFadeScreen.Instance.fadeMode);
+			// the looping bubble stops; the last one holds the story until it has played out
+			EngineHost.Step(2);
+			Assert.Single(actor.transform.parent.GetComponentsInChildren<EmotionEffectEntity>());
+			Assert.IsType<Emotion>(main.activeCommand);
+			StepWhile(() => SceneManager.GetActiveScene().name != "Field" || SceneSequencer.Instance.IsLoading, 600);
+		}
+
+		[Fact]
+		public void TheConversationTakesTheFieldCameraAndGivesItBack()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Character ann = Chara("Ann");
+			Speakers(ann);
+			CharacterRollDefiner.Instance.playerCharacter = ann;
+			new GameObject("ConversationCamera").AddComponent<ConversationMainCamera>();
+			// the field's camera rig: free look -> pivot -> camera
+			GameObject rig = new GameObject("FreeLookCameraRig");
+			UnityStandardAssets.Cameras.FreeLookCam freeLook = rig.AddComponent<UnityStandardAssets.Cameras.FreeLookCam>();
+			UnityStandardAssets.Cameras.ProtectCameraFromWallClip wallClip = rig.AddComponent<UnityStandardAssets.Cameras.ProtectCameraFromWallClip>();
+			GameObject pivot = new GameObject("Pivot");
+			pivot.transform.SetParent(rig.transform);
+			GameObject cameraObject = new GameObject("MainCamera");
+			cameraObject.tag = "MainCamera";
+			Camera camera = cameraObject.AddComponent<Camera>();
+			camera.fieldOfView = 60f;
+			cameraObject.transform.SetParent(pivot.transform);
+			cameraObject.transform.position = new Vector3(0f, 2f, -4f);
+			GameObject npc = Npc(Chara("Baker"));
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Close", overProgress = 0, underProgress = 90000 });
+			});
+			Line<MoveTo>(conversation.conversationFlow.AddBlock("Close"), c => { c._targetObject = cameraObject; c._toPosition = new Vector3(1f, 1.5f, 1f); c._duration = 1f; });
+			EngineHost.Step();
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(30);
+			Assert.True(ConversationSequencer.InConversation);
+			Assert.False(freeLook.enabled);
+			Assert.False(wallClip.enabled);
+			Assert.InRange(cameraObject.transform.position.x, 0.2f, 0.8f);
+
+			StepWhile(() => ConversationSequencer.InConversation);
+			Assert.True(freeLook.enabled);
+			Assert.True(wallClip.enabled);
+			Assert.Same(pivot.transform, cameraObject.transform.parent);
+			Assert.Equal(new Vector3(0f, 2f, -4f), cameraObject.transform.position);
+			ForgetConversationListeners();
 		}
 	}
 }

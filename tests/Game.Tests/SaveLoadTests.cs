@@ -135,6 +135,42 @@ namespace Game.Tests
 			StepWhile(() => GameLoadThread.Instance.InProcess);
 		}
 
+		// The item inventory over an (empty) foodstuff table.
+		static void Inventory()
+		{
+			GameObject items = new GameObject("Items");
+			items.SetActive(false);
+			Set(items.AddComponent<FoodstuffRepository>(), "foodstuffList", ScriptableObject.CreateInstance<FoodstuffList>());
+			Set(items.AddComponent<ItemInventory>(), "foodstuffAddedValueList", ScriptableObject.CreateInstance<FoodstuffAddedValueList>());
+			items.SetActive(true);
+			EngineHost.Step();
+		}
+
+		// The recipe table and the cook's progress with each recipe.
+		static void Recipes(params Recipe[] recipes)
+		{
+			RecipeList list = ScriptableObject.CreateInstance<RecipeList>();
+			list.list.AddRange(recipes);
+			GameObject cook = new GameObject("Recipes");
+			cook.SetActive(false);
+			Set(cook.AddComponent<RecipeRepository>(), "recipeList", list);
+			Set(cook.AddComponent<RecipeConditionRepository>(), "startUnlockedRecipes", new System.Collections.Generic.List<Recipe>());
+			cook.SetActive(true);
+		}
+
+		// The cafe's staff (one helper) and their conditions.
+		static Staff Staffs()
+		{
+			Staff helper = Asset<Staff>("Helper");
+			StaffList list = ScriptableObject.CreateInstance<StaffList>();
+			list.list.Add(helper);
+			GameObject staff = new GameObject("Staff");
+			staff.SetActive(false);
+			staff.AddComponent<StaffConditionRepository>().staffs = list;
+			staff.SetActive(true);
+			return helper;
+		}
+
 		[Fact]
 		public void GameSavedToASlotLoadsBackIntoTheRepositories()
 		{
@@ -144,6 +180,14 @@ namespace Game.Tests
 			Dish dish = new Dish();
 			dish.OnProduced(new DishProducer.ProduceParam() { recipe = omelette }, 3, 0, null, null, null, null, null, 0);
 			CafeMenu.Instance[0] = dish;
+			Inventory();
+			Recipes(omelette);
+			Staff helper = Staffs();
+			StaffConditionRepository.Instance.Find(helper).SetExperience(120);
+			RecipeConditionRepository.Instance.Find(omelette).SetAvailable(true);
+			RecipeConditionRepository.Instance.Find(omelette).SetChefCookedCount(12);
+			ItemInventory.Instance.AddDish(new ItemDataDish(dish.Clone() as Dish));
+			ItemInventory.Instance.AddDragonManure(new ItemDataDragonManure(3));
 			GameTimer.Instance.ResetGameTime(3, 14, 30, 0);
 			CafeReputation.Instance.Reputation = 42f;
 			CafeReputation.Instance.VisitorCount = 7;
@@ -171,6 +215,11 @@ namespace Game.Tests
 			// the dish on the menu refers to the same recipe asset again
 			Assert.Same(omelette, CafeMenu.Instance[0].Recipe);
 			Assert.Equal(3, CafeMenu.Instance[0].Rank);
+			Assert.Equal(120, StaffConditionRepository.Instance.Find(helper).ExperiencePoint);
+			Assert.True(RecipeConditionRepository.Instance.Find(omelette).Available);
+			Assert.Equal(12, RecipeConditionRepository.Instance.Find(omelette).ChefCookedCount);
+			Assert.Same(omelette, Assert.Single(ItemInventory.Instance.DishList).Dish.Recipe);
+			Assert.Equal(3, ItemInventory.Instance.DragonManure.Count);
 		}
 
 		[Fact]

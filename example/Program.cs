@@ -93,6 +93,18 @@ namespace Example
 					now.Add("save slot selected: " + slots.MenuItems[slots.CurrentListIndex].FileNo + " of " + slots.MenuItems.Length);
 				}
 			}
+			foreach (MenuOptionTop options in UnityEngine.Object.FindObjectsOfType<MenuOptionTop>())
+			{
+				if (options.MenuItems != null && options.MenuItems.Length > 0)
+				{
+					OptionListItem item = options.MenuItems[options.CurrentListIndex];
+					now.Add("option selected: " + ((Text)TitleScenes.Get(item, "nameText")).text + ((Text)TitleScenes.Get(item, "valueText")).text);
+				}
+			}
+			foreach (AsiaLanguageSelector languages in UnityEngine.Object.FindObjectsOfType<AsiaLanguageSelector>())
+			{
+				now.Add("language selected: " + new[] { "zh-tw", "ko", "ja" }[(int)TitleScenes.Get(languages, "selectNo")]);
+			}
 			foreach (DialogueBase dialog in UnityEngine.Object.FindObjectsOfType<DialogueBase>())
 			{
 				now.Add("dialog shown: " + dialog.DialogueElement.MessageText);

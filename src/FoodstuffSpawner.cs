@@ -4,7 +4,7 @@
  * which refills it over the days. A spawner made at runtime (fruit dropped by a tree or an animal;
  * its creator sets SpawnPoint) has a condition of its own, filled once with one foodstuff when it
  * starts and removed with the object. Dragon manure used on an empty spawner improves its next
- * foodstuffs.
+ * foodstuffs. Every foodstuff taken counts as picked up, which is what lets the farm grow it.
  */
 using System.Collections;
 using UnityEngine;
@@ -115,6 +115,12 @@ namespace BRIMELIN
 			}
 			var itemData = new ItemDataFoodstuff(foodstuff, 1);
 			SingletonMonoBehaviour<ItemInventory>.Instance.AddFoodstuff(itemData, true);
+			// Each foodstuff taken here counts toward making it grow on the farm or in the fish cages.
+			FoodstuffCondition pickedUp = SingletonMonoBehaviour<FoodstuffConditionRepository>.Instance.Find(foodstuff);
+			if (pickedUp != null)
+			{
+				pickedUp.AddPickUpCount(1);
+			}
 			return itemData;
 		}
 

@@ -31,6 +31,7 @@ public class NavMeshMover : MonoBehaviour
 
 			// ターゲットの位置をセットし、移動開始.
 			navMeshAgent.SetDestination(target.transform.position);
+			yield return null;
 		}
 	}
 }

@@ -701,7 +701,6 @@ namespace BRIMELIN
 			CurrentSceneNames = new List<string>(nextSceneNames);
 			PrevTargetSceneList = CurrenSceneList;
 			CurrenSceneList = targetSceneList;
-			mode = Mode.SceneTransition;
 
 			// Every scene is registered before any load starts, so TotalProgress covers the whole
 			// list from the beginning.
@@ -756,6 +755,7 @@ namespace BRIMELIN
 					}
 				}
 			}
+			mode = Mode.SceneTransition;
 
 			// Real time, so the 0.1 s pause also passes when Time.timeScale is 0.
 			yield return new WaitForSecondsRealtime(0.1f);

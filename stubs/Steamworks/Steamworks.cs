@@ -51,6 +51,11 @@ namespace Steamworks
 		static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
 		static readonly Dictionary<string, bool> stored = new Dictionary<string, bool>();
 
+		static SteamUserStats()
+		{
+			UnityEngine.PlayerLoopHooks.EngineReset += ResetAll;
+		}
+
 		public static bool RequestCurrentStats()
 		{
 			return true;
@@ -90,7 +95,7 @@ namespace Steamworks
 			return stored.TryGetValue(name, out achieved) && achieved;
 		}
 
-		// Host side: forget every achievement (tests call it between runs).
+		// Host side: forget every achievement (also when the engine stand-in is reset).
 		public static void ResetAll()
 		{
 			achievements.Clear();

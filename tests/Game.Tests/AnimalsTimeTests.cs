@@ -444,6 +444,53 @@ namespace Game.Tests
 			return (current, previous);
 		}
 
+		/// <summary>The charging beast as its prefab holds it: body, head trigger, the dragon's attack point, its effects.</summary>
+		static Zukkidon Beast(Vector3 at, AnimalSpawnPoint point, GameObject dropItem)
+		{
+			var spark = EngineHost.CreatePrefab("Spark");
+			spark.AddComponent<ParticleSystem>();
+			var go = new GameObject("Zukkidon");
+			go.SetActive(false);
+			go.transform.position = at;
+			go.AddComponent<Rigidbody>().isKinematic = true;
+			var particles = go.AddComponent<PlayParticleAttachment>();
+			Set(particles, "defaultPrefab", spark);
+			var attack = new GameObject("DragonAttack");
+			attack.transform.SetParent(go.transform, false);
+			attack.AddComponent<AttackObjectParam>();
+			attack.AddComponent<FieldActionDragonAttackObject>();
+			var head = new GameObject("Head");
+			head.transform.SetParent(go.transform, false);
+			head.transform.localPosition = new Vector3(0, 0, 0.5f);
+			head.AddComponent<BoxCollider>().isTrigger = true;
+			var beast = go.AddComponent<Zukkidon>();
+			Set(head.AddComponent<ZukkidonHead>(), "zukkidon", beast);
+			Set(beast, "particleAttachment", particles);
+			Set(beast, "attackEffectPrefab", EngineHost.CreatePrefab("Dust"));
+			Set(beast, "emotionDiscontent", spark);
+			Set(beast, "textReference", Text("{0} was knocked away"));
+			Set(beast, "dropItem", dropItem);
+			beast.Param = ScriptableObject.CreateInstance<ZukkidonParam>();
+			go.SetActive(true);
+			if (point != null)
+			{
+				beast.SpawnPoint = point;
+			}
+			return beast;
+		}
+
+		/// <summary>Stands for the transition of the dragonfly's controller asset: its take-off (PreMove) leads into Move.</summary>
+		sealed class TakeOff : StateMachineBehaviour
+		{
+			public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				if (stateInfo.normalizedTime >= 1f)
+				{
+					animator.Play("Move");
+				}
+			}
+		}
+
 		// ---- T1 the game clock ----
 
 		[Fact]
@@ -1084,6 +1131,100 @@ namespace Game.Tests
 			var block = new DailyConversationBlock("Trade", new List<RecipeAndFragment>(), dish);
 			block.presentFoodstuff = Item(food, value, 2);
 			return block;
+		}
+	
+		// ---- A4 the charging beast ----
+
+		[Fact]
+		public void ChargingBeastRushesAtThePlayerAndKnocksADishAway()
+		{
+			var log = CommonUi();
+			FoodData(1, 1);
+			var inventory = Inventory();
+			var recipes = Recipes("Stew");
+			GameStartLoaded();
+			Clock();
+			Set(Spawn<DragonStatus>(), "dragons", new GameObject[1]);
+			new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+			var player = Player(new Vector3(0, 0, 3));
+			player.gameObject.AddComponent<CapsuleCollider>();
+			player.gameObject.AddComponent<CharacterMovement>().GetComponent<Rigidbody>().isKinematic = true;
+			EngineHost.Step();
+			inventory.AddDish(Dish(recipes[0], 1));
+			inventory.AddDish(Dish(recipes[0], 2));
+			var beast = Beast(Vector3.zero, null, null);
+
+			for (int i = 0; i < 60 * 10 && inventory.DishList.Length == 2; i++)
+			{
+				EngineHost.Step();
+			}
+
+			Assert.Single(inventory.DishList);
+			Assert.Equal(1, LogCount(log));
+			// it ran at the player to do it
+			Assert.True(beast.transform.position.z > 1f);
+			Assert.NotNull(GameObject.Find("Dust(Clone)"));
+		}
+	
+		[Fact]
+		public void ChargingBeastThatRunsIntoAWallIsStunnedAndDropsMeat()
+		{
+			Clock();
+			var (foods, values) = FoodData(1, 1);
+			Inventory();
+			Producer();
+			FoodPoints();
+			GameStartLoaded();
+			Sound();
+			Set(Spawn<DragonStatus>(), "dragons", new GameObject[1]);
+			new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+			var points = AnimalPoints(2);
+			points[1].spawnPoint = FoodPoint(foods[0], 0);
+			var player = Player(new Vector3(0, 0, 3.5f));
+			player.gameObject.AddComponent<CharacterMovement>().GetComponent<Rigidbody>().isKinematic = true;
+			var wall = new GameObject("Fence");
+			wall.tag = "AnimalObstacle";
+			wall.transform.position = new Vector3(0, 0, 2f);
+			wall.AddComponent<BoxCollider>();
+			var meat = EngineHost.CreatePrefab("Meat");
+			meat.AddComponent<FoodstuffSpawner>();
+			EngineHost.Step();
+			var beast = Beast(Vector3.zero, points[1], meat);
+
+			EngineHost.Step(60 * 5);
+
+			Assert.True(beast == null);
+			var dropped = UnityEngine.Object.FindObjectsOfType<FoodstuffSpawner>();
+			Assert.Single(dropped);
+			Assert.NotNull(dropped[0].AddItemData());
+			Assert.Equal(1, Count(ItemInventory.Instance.PlayerFoodstuffList, foods[0], values[0]));
+		}
+	
+		[Fact]
+		public void DragonflyTakesOffAwayFromThePlayerAndIsGone()
+		{
+			Clock();
+			Set(Spawn<DragonStatus>(), "dragons", new GameObject[1]);
+			var player = Player(new Vector3(0, 0, -5));
+			var go = new GameObject("Taketonbo");
+			var controller = new RuntimeAnimatorController("Taketonbo", new AnimationClip("Idle", 1f, true), new AnimationClip("PreMove", 0.5f), new AnimationClip("Move", 1f, true));
+			controller.AddStateBehaviour("PreMove", new TakeOff());
+			go.AddComponent<Animator>().runtimeAnimatorController = controller;
+			var fly = go.AddComponent<Taketonbo>();
+			fly.Param = ScriptableObject.CreateInstance<TaketonboParam>();
+			EngineHost.Step(30);
+			Assert.Equal(Vector3.zero, fly.transform.position);
+
+			player.transform.position = new Vector3(0, 0, -1.5f);
+			EngineHost.Step(60 * 3);
+			var p = fly.transform.position;
+			// away from the player along +z, climbing
+			Assert.True(p.z > 0.5f);
+			Assert.True(p.y > 0.5f);
+			Assert.Equal(0f, p.x, 3);
+
+			EngineHost.Step(60 * 10);
+			Assert.True(fly == null);
 		}
 	}
 }

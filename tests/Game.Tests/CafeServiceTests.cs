@@ -647,16 +647,28 @@ namespace Game.Tests
 			characters.list.Add(mia);
 			Set(CharacterRepository.Instance, "characterList", characters);
 			CharacterConditionRepository.Instance.Initialize();
-			Progress(cafe, 1, 10f);
+			var story = Task(10, QuestTask.TriggrType.None);
+			story.elapsedTime = new GameTime(TimeSpan.FromHours(2));   // the story moved the clock on
+			Progress(cafe, 11, 10f, Task(0, QuestTask.TriggrType.None), story, Task(100, QuestTask.TriggrType.None));
 			var spawner = CustomerSpawner.Instance;
 			spawner.pool = CustomerPool(2, "Customer");
 			spawner.customerOrderStartState = Asset<NpcState>("CustomerWaitOrder");
 			cafe.timer.ResetGameTime(0, 12, 0, 0);
+			const string cafePath = "Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity";
+			EngineHost.RegisterScene(cafePath, s => new GameObject("CafeHall"));
+			var sequencer = SceneSequencer.Instance;
+			sequencer.AddDontDestroyScene("Test");   // the test scene stands for the Common scene
+			sequencer.cafeDailyScene = Asset<SceneList>("CafeDaily");
+			sequencer.cafeDailyScene.ScenePaths.Add(cafePath);
+			Make<TransitionFadeScreen>("TransitionFadeScreen");
+			Make<GameSaveThread>("GameSaveThread");
+			Make<QuestExecuter>("QuestExecuter");
 			EngineHost.Step();
 
-			// SceneSequencer, at the end of loading after a story conversation: NPC reset, then the customers
-			NpcSystem.Instance.NpcResetImmediately();
-			spawner.SpawnAlreadyCustomers();
+			// the story's conversation has finished: back to the cafe
+			sequencer.StartChangeSceneStoryConversationAfter(sequencer.cafeDailyScene);
+			StepUntil(() => !sequencer.IsLoading);
+			Assert.Equal("Cafe01", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			var npc = mia.GetGameObject().GetComponent<Npc>();
 			var seat = npc.GetComponent<Occupier>().occupiablePoint;
 			Assert.Contains(seat, cafe.seats);
@@ -784,7 +796,7 @@ namespace Game.Tests
 			Assert.Equal(-20, order.evaluatedStaffService);   // the worst service of the order is kept
 		}
 
-		// ---------------------------------------------------------------- J4 / J5 the player's cafe work: the PlayableCafeWorks calls FieldActionNpc and FieldActionCafeWorks make when their animations end
+		// ---------------------------------------------------------------- J4 / J5 the player's cafe work: the Action button at the customer, the dish and the counters (FieldActionNpc, FieldActionCafeWorks); each step ends with its animation
 
 		/// <summary>The customer states PlayableCafeWorks knows, set on it as the cafe scene holds them.</summary>
 		static Dictionary<string, NpcState> PlayerStates(Cafe cafe, Kitchen k)
@@ -801,16 +813,191 @@ namespace Game.Tests
 			return st;
 		}
 
+		/// <summary>Stands for the player's controller asset: while IsEvent the event slot ClipIndex plays, else the idle.</summary>
+		sealed class PlayerTransitions : StateMachineBehaviour
+		{
+			public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+			{
+				string target = animator.GetBool("IsEvent") ? "EventBaseClip" + animator.GetInteger("ClipIndex") : "Grounded";
+				if (layerIndex == 0 && !stateInfo.IsName(target))
+				{
+					animator.Play(target, 0, 0f);
+				}
+			}
+		}
+
+		/// <summary>A counter of the cafe hall the player acts at (order board, pickup counter, return counter).</summary>
+		static FieldActionCafeWorks Counter(string type, Vector3 position, GameObject stateUI)
+		{
+			var go = new GameObject(type);
+			go.SetActive(false);
+			go.transform.position = position;
+			go.AddComponent<SphereCollider>().isTrigger = true;
+			var counter = go.AddComponent<FieldActionCafeWorks>();
+			Set(counter, "type", Enum.Parse(typeof(FieldActionCafeWorks).GetNestedType("Type", BindingFlags.NonPublic), type));
+			Set(counter, "stateUIPrefab", stateUI);
+			go.SetActive(true);
+			return counter;
+		}
+
+		/// <summary>The action point under a customer or dish NPC prefab: the player acts on the NPC in reach.</summary>
+		static void ActionPoint(GameObject npcPrefab)
+		{
+			var point = new GameObject("FieldActionNpc");
+			point.transform.SetParent(npcPrefab.transform, false);
+			point.AddComponent<SphereCollider>().isTrigger = true;
+			point.AddComponent<FieldActionNpc>();
+			Set(point.AddComponent<FieldActionGuide>(), "textReference", new LocalizedTextReference());
+		}
+
+		/// <summary>The player's side of the cafe scene (added to BuildCafe's world): input bindings, the player with its
+		/// animator and event clips, the field action manager, and the order board and the two counters.</summary>
+		sealed class Hall
+		{
+			public PlayerController player;
+			public FieldActionManager manager;
+			public FieldActionCafeWorks board;
+			public FieldActionCafeWorks pickup;
+			public FieldActionCafeWorks returns;
+			public FieldActionCafeWorks failed;
+			public ServeDishTrayModel tray;
+		}
+
+		static Hall PlayerInCafe(Cafe cafe)
+		{
+			var hall = new Hall();
+			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>("BuildInformation"));
+			Make<LocalizedTextRepository>("LocalizedTextRepository");
+			Make<OptionInfo>("OptionInfo");
+			var keyboard = Asset<KeyBindList>("Keyboard");
+			keyboard.list = new[] { new KeyBind { action = "Action", key = "E" } };
+			var gamePad = Asset<KeyBindList>("GamePad");
+			gamePad.keyList = Asset<InputKeyList>("GamePadKeys");
+			gamePad.list = new[] { new KeyBind { action = "Action", key = "None" } };
+			Make<KeyBindConditionRepository>("KeyBindConditionRepository", r =>
+			{
+				Set(r, "gamePadKeybinds", new[] { gamePad });
+				Set(r, "windowsKeyBindList", keyboard);
+			});
+			Make<InputKeyRepository>("InputKeyRepository", r =>
+			{
+				Set(r, "mouseKeyList", Asset<InputKeyList>("MouseKeys"));
+				Set(r, "gamePadKeyList", Asset<InputKeyList>("PadKeys"));
+			});
+			Make<GameStartPrefabInstantiator>("GameStartPrefabInstantiator", g => Set(g, "assetBundleNames", new List<string>()));
+			Make<DialogueCreator>("DialogueCreator", d => Set(d, "parent", d.transform));
+			Make<DialogueManager>("DialogueManager");
+			Make<PauseManager>("PauseManager");
+			Make<DragonStatus>("DragonStatus");
+			Make<SEPlayer>("SEPlayer");
+			var conversation = new GameObject("ConversationSequencer");
+			conversation.SetActive(false);
+			Set(conversation.AddComponent<ConversationSequencer>(), "conversationSequencerFSM", conversation.AddComponent<PlayMakerFSM>());
+			conversation.SetActive(true);
+			var stateUI = EngineHost.CreatePrefab("CafeStateUI");
+			foreach (var part in new[] { "StateFlame", "StateIcon" })
+			{
+				var sprite = new GameObject(part);
+				sprite.AddComponent<SpriteRenderer>();
+				sprite.transform.SetParent(stateUI.transform, false);
+			}
+			var icons = stateUI.AddComponent<CafeStateUI>();
+			Set(icons, "frames", new Sprite[1]);
+			Set(icons, "icons", new Sprite[9]);
+			Set(cafe.works, "stateUIPrefab", stateUI);
+			var emotion = Asset<EmotionEffect>("ReceiveOrder");
+			emotion.prefab = EngineHost.CreatePrefab("ReceiveOrderEffect");
+			Set(cafe.works, "receiveOrderEmotion", emotion);
+
+			var ground = new GameObject("Ground");
+			ground.layer = LayerMask.NameToLayer("Ground");
+			var box = ground.AddComponent<BoxCollider>();
+			box.size = new Vector3(100f, 1f, 100f);
+			box.center = new Vector3(0f, -0.5f, 0f);
+			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			var player = new GameObject("Player");
+			player.tag = "Player";
+			player.transform.position = new Vector3(-10f, 0f, -10f);
+			player.AddComponent<Rigidbody>();
+			var capsule = player.AddComponent<CapsuleCollider>();
+			capsule.center = new Vector3(0f, 1f, 0f);
+			capsule.radius = 0.3f;
+			var controller = new RuntimeAnimatorController("Player", new AnimationClip("Grounded", 1f, true), new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f));
+			controller.SetDefaultState("Grounded");
+			controller.AddStateBehaviour(null, new PlayerTransitions());
+			controller.AddStateBehaviour(null, ScriptableObject.CreateInstance<AnimatorStateMachineBehaviour>());
+			player.AddComponent<Animator>().runtimeAnimatorController = controller;
+			var animations = Asset<AnimationList>("PlayerAnimations");
+			animations.baseAnimations = new[] { new AnimationClip("Boy@Idle", 1f, true), new AnimationClip("Boy@Memo", 0.5f), new AnimationClip("Boy@Stick", 0.5f) };
+			animations.faceAnimations = new AnimationClip[0];
+			animations.eyeAnimations = new AnimationClip[0];
+			Set(player.AddComponent<EventSceneAnimationChanger>(), "animationList", animations);
+			player.AddComponent<AttachmentChanger>();
+			var head = new GameObject("LookAt");
+			head.transform.SetParent(player.transform);
+			head.AddComponent<RootMotion.FinalIK.LookAtIK>();
+			player.AddComponent<RootMotion.FinalIK.FullBodyBipedIK>();
+			player.AddComponent<RootMotion.FinalIK.GrounderFBBIK>();
+			player.AddComponent<PlayerCharacterMovement>();
+			hall.player = player.AddComponent<PlayerController>();
+
+			var canvas = new GameObject("FieldActionGuideCanvas");
+			canvas.AddComponent<UnityEngine.UI.CanvasScaler>();
+			var guide = EngineHost.CreatePrefab("FieldActionGuide");
+			guide.AddComponent<UIFollowTarget>();
+			var guideController = guide.AddComponent<FieldActionGuideController>();
+			Set(guideController, "horizontalLayoutGroup", guide.AddComponent<UnityEngine.UI.HorizontalLayoutGroup>());
+			var image = new GameObject("Image");
+			image.transform.SetParent(guide.transform);
+			Set(guideController, "image", image.AddComponent<UnityEngine.UI.Image>());
+			foreach (var textName in new[] { "keyNameText", "fieldActinNameText" })
+			{
+				var text = new GameObject(textName);
+				text.transform.SetParent(guide.transform);
+				Set(guideController, textName, text.AddComponent<UnityEngine.UI.Text>());
+				text.AddComponent<LocalizedTextSetter>();
+			}
+			hall.manager = Make<FieldActionManager>("FieldActionPoints", m => Set(m, "guidePrefab", guide));
+
+			hall.board = Counter("EndOrdering", new Vector3(-6f, 0f, 0f), stateUI);
+			hall.pickup = Counter("StartServing", new Vector3(-6f, 0f, 4f), stateUI);
+			hall.returns = Counter("EndCleaning", new Vector3(-6f, 0f, 8f), stateUI);
+			hall.failed = Counter("EndServingFailed", new Vector3(-6f, 0f, 12f), stateUI);
+			hall.tray = Make<ServeDishTrayModel>("ServeDishTray", t =>
+			{
+				Set(t, "serveList", cafe.waitServingList);
+				Set(t, "coverPrefab", EngineHost.CreatePrefab("Cover"));
+				Set(t, "platePrefab", EngineHost.CreatePrefab("CoveredPlate"));
+			});
+			return hall;
+		}
+
+		/// <summary>The player walks up to an object (stands beside it) and presses the Action key.</summary>
+		static void ActAt(Hall hall, Component target)
+		{
+			hall.player.transform.position = target.transform.position + new Vector3(0.5f, 0f, 0f);
+			EngineHost.Step(5);
+			EngineInput.Press(KeyCode.E);
+			EngineHost.Step();
+			EngineInput.Release(KeyCode.E);
+			EngineHost.Step();
+		}
+
 		[Fact]
 		public void PlayerTakesTheOrderPostsItServesTheCookedDishAndClearsThePlate()
 		{
 			var cafe = BuildCafe(1);
 			var k = BuildKitchen(cafe);
 			var st = PlayerStates(cafe, k);
+			var hall = PlayerInCafe(cafe);
 			var works = cafe.works;
 			var chefIdle = Asset<NpcState>("ChefIdle");
 			StaffNpc(cafe, k.chef, chefIdle, ChefTree(cafe, chefIdle));
 			var pool = CustomerPool(1, "Customer");
+			ActionPoint(pool.npcPrefab);
+			ActionPoint(k.dishPool.npcPrefab);
 			var customer = Pooled(pool)[0];
 			var enter = Asset<NpcState>("Enter");
 			var arrive = Asset<NpcState>("Arrive");
@@ -845,41 +1032,48 @@ namespace Game.Tests
 					new ClearOrder(),
 					new DespawnCustomer { pool = pool }));
 			var status = CafeWorksStatus.Instance;
+			var customerAction = customer.GetComponentInChildren<FieldActionNpc>(true);
 
 			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", enter);
 			var subject = customer.GetComponent<NpcStateSubject>();
 			StepUntil(() => subject.State == st["stateWaitOrder"]);
 			var order = OrderRepository.Instance.Find(customer.GetComponent<OrderContractor>().orderReference);
+			Assert.NotNull(customer.GetComponentInChildren<CafeStateUI>());   // the order icon over the customer
 
-			// at the customer: take the order (FieldActionNpc), then post it at the order board (FieldActionCafeWorks)
-			Assert.True(works.IsEnableStartOrdering(subject));
-			Assert.True(works.TryOrdering(subject));
-			StepUntil(() => works.GetCustomerInOrderResult(subject) == PlayableCafeWorks.CustomerInOrderResult.WaitServe);
-			Assert.True(works.StartOrdering(subject));
-			Assert.True(works.IsEnableEndOrdering());
-			works.EndOrdering();
-			Assert.Equal(1, status.PlayerOrderCount);
-			Assert.Null(order.lastTakenCharacter);
+			// at the customer: take the order (the memo animation), then post it at the order board (the stick animation)
+			ActAt(hall, customer);
+			Assert.True(customerAction.IsRunning);
+			StepUntil(() => works.IsEnableEndOrdering());
 			Assert.True(order.isLastTakenPlayer);
+			Assert.Same(cafe.cake, order.orderDish.Recipe);
+			Assert.False(customerAction.IsRunning);
+			ActAt(hall, hall.board);
+			StepUntil(() => status.PlayerOrderCount == 1);
+			Assert.Same(cafe.waitCookingList, order.orderList);
+			Assert.True(hall.player.IsEnableControll);
 
 			// the chef cooks it; pick it up at the counter and serve it at the table
 			StepUntil(() => works.IsEnableStartServing());
-			Assert.True(works.StartServing());
-			Assert.True(works.IsEnableEndServing(subject));
-			works.EndServing();
-			Assert.Equal(1, status.PlayerServeCount);
+			EngineHost.Step();
+			Assert.True(hall.pickup.GetComponentInChildren<CafeStateUI>(true).gameObject.activeSelf);
+			Assert.True(hall.tray.transform.Find("Cover(Clone)").gameObject.activeSelf);   // the covered dish waits on the counter
+			ActAt(hall, hall.pickup);
+			Assert.Equal(PlayableCafeWorks.State.Serving, works.Status);
+			Assert.False(hall.tray.transform.Find("Cover(Clone)").gameObject.activeSelf);
+			ActAt(hall, customer);
+			StepUntil(() => status.PlayerServeCount == 1);
 			var dish = order.GetDishModel();
 			Assert.Equal(((Seat)cafe.seats[0].option).dishPoint.position, dish.transform.position);
 
 			// the customer eats and leaves; clear the plate and return it at the counter
-			var dishSubject = dish.GetComponent<NpcStateSubject>();
-			StepUntil(() => customer.IsDespawned && works.IsEnableStartCleaning(dishSubject));
+			StepUntil(() => customer.IsDespawned && works.IsEnableStartCleaning(dish.GetComponent<NpcStateSubject>()));
 			Assert.Equal(Order.OrderResult.AteDish, order.result);
-			Assert.True(works.StartCleaning(dishSubject));
+			ActAt(hall, dish.transform);
+			Assert.Equal(PlayableCafeWorks.State.Cleaning, works.Status);
 			Assert.True(dish.GetComponent<Npc>().IsDespawned);
-			Assert.True(works.IsEnableEndCleaning());
-			works.EndCleaning();
-			Assert.Equal(1, status.PlayerCleanCount);
+			EngineHost.Step(15);
+			ActAt(hall, hall.returns);
+			StepUntil(() => status.PlayerCleanCount == 1);
 			Assert.Null(OrderRepository.Instance.Find(order.ID));
 			Assert.False(works.IsWorking);
 		}
@@ -890,6 +1084,7 @@ namespace Game.Tests
 			var cafe = BuildCafe(1);
 			var k = BuildKitchen(cafe);
 			PlayerStates(cafe, k);
+			var hall = PlayerInCafe(cafe);
 			var works = cafe.works;
 			var pool = CustomerPool(1, "Customer");
 			var customer = Pooled(pool)[0];
@@ -900,13 +1095,14 @@ namespace Game.Tests
 			order.serveDish = (Dish)cafe.cakeDish.Clone();
 			customer.GetComponent<OrderContractor>().CopyToList(cafe.waitServingList);   // taken and cooked by the staff
 
-			Assert.True(works.StartServing());
+			ActAt(hall, hall.pickup);
 			Assert.Equal(PlayableCafeWorks.State.Serving, works.Status);
 			cafe.timer.ResetGameTime(0, 11, 1, 0);
 			StepUntil(() => customer.IsDespawned);
 			Assert.Equal(Order.OrderResult.NotAteTimeOut, order.result);
 			Assert.True(works.IsEnableEndServingFailed());
-			works.EndServingFailed();
+			ActAt(hall, hall.failed);
+			StepUntil(() => !works.IsWorking);
 			Assert.Null(OrderRepository.Instance.Find(order.ID));
 			Assert.False(works.IsWorking);
 		}
@@ -939,6 +1135,8 @@ namespace Game.Tests
 			tutorial.endTask = after;
 			tutorial.eatingTask = eating;
 			var st = PlayerStates(cafe, k);
+			var hall = PlayerInCafe(cafe);
+			ActionPoint(k.dishPool.npcPrefab);
 			var gone = Asset<NpcState>("TutorialGone");
 			var quest = QuestConditionRepository.Instance.QuestMainCondition;
 
@@ -956,34 +1154,29 @@ namespace Game.Tests
 				Set(script, "customerSeat", cafe.seatGroup);
 				Set(script, "stateDisappear", gone);
 				Set(script, "orderRecipe", cafe.cake);
+				ActionPoint(go);
 			});
 			customer.character = cafe.customer;
-			var subject = customer.GetComponent<NpcStateSubject>();
 			var status = CafeWorksStatus.Instance;
 
 			// ordering task: the customer waits with its order on the order list; the player takes it and posts it
 			EngineHost.Step(3);
 			Assert.Same(st["stateWaitOrder"], customer.state);
-			Assert.True(works.IsEnableStartOrdering(subject));
-			Assert.True(works.TryOrdering(subject));
-			StepUntil(() => works.GetCustomerInOrderResult(subject) == PlayableCafeWorks.CustomerInOrderResult.WaitServe);
-			Assert.True(works.StartOrdering(subject));
+			ActAt(hall, customer);
+			StepUntil(() => works.IsEnableEndOrdering());
 			var order = OrderRepository.Instance.Find(works.GetOrderID());
 			Assert.Same(cafe.cake, order.orderDish.Recipe);
 			Assert.Same(cafe.seats[0], order.GetSeatNavigationPoint());
-			works.EndOrdering();
-			Assert.Equal(101, quest.progress);
+			ActAt(hall, hall.board);
+			StepUntil(() => quest.progress == 101);
 			Assert.Equal(1, status.PlayerOrderCount);
 
 			// serving task: the customer's order waits at the counter; the player serves it
 			EngineHost.Step(2);
 			Assert.Same(cafe.waitServingList, order.orderList);
-			Assert.True(works.IsEnableStartServing());
-			Assert.True(works.StartServing());
-			Assert.True(works.IsEnableEndServing(subject));
-			works.EndServing();
-			tutorial.ServingEnd();
-			Assert.Equal(111, quest.progress);
+			ActAt(hall, hall.pickup);
+			ActAt(hall, customer);
+			StepUntil(() => quest.progress == 111);
 			Assert.Equal(1, status.PlayerServeCount);
 			var dish = order.GetDishModel();
 			Assert.Equal(((Seat)cafe.seats[0].option).dishPoint.position, dish.transform.position);
@@ -995,14 +1188,12 @@ namespace Game.Tests
 			EngineHost.Step(2);
 			Assert.Same(gone, customer.state);
 			Assert.Same(cafe.waitCleanUpList, order.orderList);
-			var dishSubject = dish.GetComponent<NpcStateSubject>();
-			Assert.True(works.IsEnableStartCleaning(dishSubject));
-			Assert.True(works.StartCleaning(dishSubject));
+			ActAt(hall, dish.transform);
 			Assert.Null(order.GetDishModel());
 			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
-			works.EndCleaning();
-			tutorial.CleaningEnd();
-			Assert.Equal(200, quest.progress);   // past the cleaning task: the last task of the quest
+			EngineHost.Step(15);
+			ActAt(hall, hall.returns);
+			StepUntil(() => quest.progress == 200);   // past the cleaning task: the last task of the quest
 			Assert.Equal(1, status.PlayerCleanCount);
 			Assert.False(works.IsWorking);
 		}

@@ -87,7 +87,10 @@ namespace Game.Tests
 			Single<SceneSequencer>();
 			Single<PauseManager>();
 			Single<OptionInfo>();
-			AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), "assets/brimelin/audios/se/jingledailyresult.wav", AudioClip.Create("JingleDailyResult", 1000, 1, 1000, false));
+			foreach (string se in new[] { "JingleDailyResult", "UIResultCount", "UIResultStamp", "UIResultMeter", "UiPage", "EventMorning" })
+			{
+				AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), "assets/brimelin/audios/se/" + se.ToLowerInvariant() + ".wav", AudioClip.Create(se, 1000, 1, 1000, false));
+			}
 			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablese"), "assets/brimelin/audios/nonplayablese/none.wav", AudioClip.Create("None", 1000, 1, 1000, false));
 			Single<SEPlayer>();
 			Single<DialogueManager>(d => d.gameObject.AddComponent<DialogueCreator>());
@@ -228,6 +231,323 @@ namespace Game.Tests
 			NoExceptions();
 			Assert.False(updater.Running);
 			Assert.False(PauseManager.IsPaused);
+		}
+
+		// ---- job 1: the daily result screen ----
+
+		static T Part<T>(Transform parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent);
+			return go.AddComponent<T>();
+		}
+
+		static MenuTextCountUp Counter(Transform parent, string name)
+		{
+			MenuTextCountUp counter = Part<MenuTextCountUp>(parent, name);
+			counter.gameObject.AddComponent<Text>();
+			return counter;
+		}
+
+		static MenuSpriteSetter Trend(Transform parent)
+		{
+			MenuSpriteSetter trend = Part<MenuSpriteSetter>(parent, "Trend");
+			trend.gameObject.AddComponent<Image>();
+			Set(trend, "sprites", new[] { Sprite.Create(null, new Rect(), Vector2.zero), Sprite.Create(null, new Rect(), Vector2.zero), Sprite.Create(null, new Rect(), Vector2.zero) });
+			return trend;
+		}
+
+		static MenuCafeWorksCounter WorksCounter(Transform parent, string name)
+		{
+			MenuCafeWorksCounter counter = Part<MenuCafeWorksCounter>(parent, name);
+			foreach (string part in new[] { "orderCounter", "serveCounter", "cleanCounter", "totalCounter" })
+			{
+				Set(counter, part, Counter(counter.transform, part));
+			}
+			return counter;
+		}
+
+		static string Shown(Component view, string field)
+		{
+			object part = view.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+			return ((Component)part).GetComponent<Text>().text;
+		}
+
+		/// <summary>The key bindings of the running game (keyboard: Backspace cancels).</summary>
+		static void BuildKeyBindings()
+		{
+			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
+			keyboard.list = new[]
+			{
+				new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" },
+				new KeyBind { action = "InfoAndRemove", key = "X" }, new KeyBind { action = "PageRight", key = "RightArrow" }, new KeyBind { action = "PageLeft", key = "LeftArrow" },
+			};
+			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
+			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
+			gamePad.list = Array.ConvertAll(keyboard.list, bind => new KeyBind { action = bind.action, key = "None" });
+			Single<KeyBindConditionRepository>(r =>
+			{
+				Set(r, "gamePadKeybinds", new[] { gamePad });
+				Set(r, "windowsKeyBindList", keyboard);
+			});
+			Single<InputKeyRepository>(r =>
+			{
+				Set(r, "mouseKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+				Set(r, "gamePadKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+			});
+		}
+
+		/// <summary>The daily result scene: its manager, the page controller, and the views of visitors, works, staff, voices, reputation, shortage and collection.</summary>
+		static MenuDailyResult BuildDailyResultScene(CustomerVoiceEvaluationList voices, MenuProgressInfoList progress)
+		{
+			GameObject root = new GameObject("DailyResult");
+			root.SetActive(false);
+			MenuDailyResultManager manager = root.AddComponent<MenuDailyResultManager>();
+			GameObject view = Part<RectTransform>(root.transform, "View").gameObject;
+			Set(manager, "viewParent", view);
+			MenuDailyResult result = view.AddComponent<MenuDailyResult>();
+			Set(manager, "dailyResult", result);
+
+			MenuPageViewController pages = Part<MenuPageViewController>(view.transform, "Pages");
+			Set(pages, "viewObj", view);
+			Set(pages, "overlayLayers", new[] { Part<RectTransform>(pages.transform, "Layer0").gameObject, Part<RectTransform>(pages.transform, "Layer1").gameObject });
+			Set(pages, "pagePositions", new[] { Vector3.zero, new Vector3(-1000f, 0f, 0f) });
+			foreach (string side in new[] { "rightArrow", "leftArrow" })
+			{
+				MenuArrowCursor arrow = Part<MenuArrowCursor>(pages.transform, side);
+				Set(arrow, "arrow", Part<Image>(arrow.transform, "Arrow"));
+				Set(arrow, "button", Part<Image>(arrow.transform, "Button"));
+				Set(pages, side, arrow);
+			}
+			Set(manager, "pageController", pages);
+			NaviFlameUI navi = Part<NaviFlameUI>(root.transform, "Navi");
+			Set(navi, "buttonImage", new Image[0]);
+			Set(navi, "buttonText", new Text[0]);
+			Set(manager, "naviFlame", navi);
+			MenuControllerKey keys = ScriptableObject.CreateInstance<MenuControllerKey>();
+			keys.keys = new ControllerUIData.Key[0];
+			keys.textIds = new string[0];
+			Set(manager, "uiKey", keys);
+
+			MenuVisitorStatus visitors = Part<MenuVisitorStatus>(view.transform, "Visitors");
+			Set(visitors, "counterToday", Counter(visitors.transform, "Today"));
+			Set(visitors, "counterYesterday", Counter(visitors.transform, "Yesterday"));
+			Set(visitors, "spriteSetter", Trend(visitors.transform));
+			Set(result, "visitorView", visitors);
+
+			MenuCafeWorksView works = Part<MenuCafeWorksView>(view.transform, "Works");
+			Set(works, "todaysWorksCounter", WorksCounter(works.transform, "Today"));
+			Set(works, "yesterdaysWorksCounter", WorksCounter(works.transform, "Yesterday"));
+			Set(works, "bestWorksCounter", WorksCounter(works.transform, "Best"));
+			Set(works, "newRecordIcon", new GameObject("NewRecord"));
+			Set(works, "spriteSetter", Trend(works.transform));
+			Set(result, "cafeWorksView", works);
+
+			MenuStaffWorksStatus staff = Part<MenuStaffWorksStatus>(view.transform, "Staff");
+			Set(staff, "textReference", new LocalizedTextReference(null, string.Empty));
+			GameObject frame = new GameObject("ConditionFrame");
+			frame.transform.SetParent(staff.transform);
+			Part<Text>(frame.transform, "ConditionText");
+			Set(staff, "staffConditionFlame", frame);
+			Set(staff, "staffsImage", Part<Image>(staff.transform, "Staffs"));
+			Image emotion = Part<Image>(staff.transform, "Emotion");
+			emotion.gameObject.AddComponent<GUIAnimationController>();
+			Set(staff, "emotionImage", emotion);
+			MenuStaffConditionData calm = ScriptableObject.CreateInstance<MenuStaffConditionData>();
+			calm.troubleCountUpper = 9;
+			calm.evaluationScoreUpper = 100;
+			calm.textID = "#StaffCalm";
+			calm.fileNameSE = "None";
+			calm.loopTime = 10f;
+			MenuStaffConditionDataList conditions = ScriptableObject.CreateInstance<MenuStaffConditionDataList>();
+			Set(conditions, "staffConditionDataList", new[] { calm });
+			Set(staff, "conditionDataList", conditions);
+			Set(result, "staffWorksView", staff);
+
+			MenuCustomerVoiceStatus voice = Part<MenuCustomerVoiceStatus>(view.transform, "Voice");
+			Set(voice, "evaluationList", voices);
+			Image stamp = Part<Image>(voice.transform, "Stamp");
+			stamp.gameObject.AddComponent<GUIAnimationController>();
+			stamp.gameObject.SetActive(false);
+			Set(voice, "emotionIcon", stamp);
+			Set(voice, "voiceParent", Part<RectTransform>(voice.transform, "Voices"));
+			Set(result, "customerVoiceView", voice);
+
+			MenuCafeStatus cafe = Part<MenuCafeStatus>(view.transform, "Cafe");
+			CafeReputationGaugeFilter filter = Part<CafeReputationGaugeFilter>(cafe.transform, "Filter");
+			HealthGauge gauge = Part<HealthGauge>(filter.transform, "Gauge");
+			Set(gauge, "gaugeUI", Part<Image>(gauge.transform, "Fill"));
+			Set(gauge, "secondGugeUI", Part<Image>(gauge.transform, "SecondFill"));
+			Set(filter, "gauge", gauge);
+			Set(filter, "progressList", progress);
+			Set(filter, "eventIcon", Part<Image>(filter.transform, "Event"));
+			Set(cafe, "reputationFilter", filter);
+			Set(cafe, "cafeExterior", Part<Image>(cafe.transform, "Exterior"));
+			Set(cafe, "exteriorSprites", new[] { Sprite.Create(null, new Rect(), Vector2.zero), Sprite.Create(null, new Rect(), Vector2.zero) });
+			Set(result, "cafeReputationView", cafe);
+
+			MenuShortageFoodView shortage = Part<MenuShortageFoodView>(view.transform, "Shortage");
+			Set(shortage, "parent", Part<RectTransform>(shortage.transform, "Icons"));
+			Set(result, "shortageFoodsView", shortage);
+
+			MenuCollectionStatus collection = Part<MenuCollectionStatus>(view.transform, "Collection");
+			foreach (string counter in new[] { "foodCollectedCounter", "foodTotalCounter", "pieceCollectedCounter", "pieceTotalCounter", "fixedRecipeCounter", "recipeTotalCounter" })
+			{
+				Set(collection, counter, Part<Text>(collection.transform, counter));
+			}
+			Set(collection, "categoryCounter", new MenuCollectionStatus.CategoryCounter[0]);
+			Set(result, "collectionView", collection);
+			root.SetActive(true);
+			return result;
+		}
+
+		[Fact]
+		public void TheDailyResultScreenShowsTheDaysVisitorsWorksVoiceAndReputationAndCancelClosesIt()
+		{
+			MenuDailyResult shown = null;
+			Cafe cafe = BuildCafe(1000f, 1000f);
+			BuildKeyBindings();
+			Single<CharacterRollDefiner>();
+			Single<MenuBlurController>();
+			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			Single<HelpTipsConditionRepository>(r => Set(r, "tipsList", ScriptableObject.CreateInstance<HelpTipsList>()));
+			Single<HelpTipsManager>();
+			Evaluation none = Asset<Evaluation>("None");
+			Single<OrderEvaluator>(e =>
+			{
+				Set(e, "orderEvaluationList", List<EvaluationList, Evaluation>(none));
+				Set(e, "orderEvaluationNone", none);
+			});
+			Single<GallerySceneManager>();
+			ObjectRelay relay = ScriptableObject.CreateInstance<ObjectRelay>();
+			relay.relayObject = new GameObject("Exterior");
+			CafeExterior wide = Exterior("CafeWide", 0, int.MaxValue);
+			wide.exteriorStage = 2;
+			Single<CafeExteriorSpawner>(c =>
+			{
+				c.cafeExteriorRelay = relay;
+				c.cafeExteriors = new List<CafeExterior> { wide };
+			});
+			// the voices from the best satisfaction rate down
+			GameObject happyVoice = EngineHost.CreatePrefab("HappyVoice");
+			happyVoice.AddComponent<GUIAnimationController>();
+			GameObject plainVoice = EngineHost.CreatePrefab("PlainVoice");
+			plainVoice.AddComponent<GUIAnimationController>();
+			CustomerVoiceEvaluationList voices = ScriptableObject.CreateInstance<CustomerVoiceEvaluationList>();
+			Set(voices, "evaluationsInfo", new[]
+			{
+				new CustomerVoiceEvaluation { id = CustomerVoiceID.A, satisfactionRate = 60f, voicePrefab = happyVoice },
+				new CustomerVoiceEvaluation { id = CustomerVoiceID.B, satisfactionRate = 0f, voicePrefab = plainVoice },
+			});
+			MenuProgressInfoList progress = ScriptableObject.CreateInstance<MenuProgressInfoList>();
+			MenuProgressInfo encounter = ScriptableObject.CreateInstance<MenuProgressInfo>();
+			QuestTask met = Asset<QuestTask>("Met");
+			met.reputation = 50;
+			Set(encounter, "encountQuest", met);
+			Set(progress, "progressList", new List<MenuProgressInfo> { encounter });
+			EngineHost.RegisterScene(DailyResultScene, scene => shown = BuildDailyResultScene(voices, progress));
+			Single<MenuDailyResultViewer>(v => Set(v, "menuDailyResult", DailyResultScene));
+			CafeDailyEvaluationUpdater updater = Single<CafeDailyEvaluationUpdater>(u => Set(u, "questMain", cafe.main));
+			EngineHost.Step();
+			Ate(cafe.regular, cafe.stew, 50);
+			Ate(cafe.regular, cafe.stew, 30);
+			Ate(cafe.gourmet, cafe.salad, 20);
+			CafeWorksStatus.Instance.PlayerOrderCount = 2;
+			CafeWorksStatus.Instance.PlayerServeCount = 3;
+			CafeWorksStatus.Instance.PlayerCleanCount = 1;
+
+			GameTimer.Instance.ResetGameTime(1, 9, 0, 0);
+			EngineHost.Step(300);
+
+			NoExceptions();
+			Assert.NotNull(shown);
+			Assert.True(shown.IsAnimationFinished);
+			MenuVisitorStatus visitors = shown.GetComponentInChildren<MenuVisitorStatus>();
+			Assert.Equal("3", Shown(visitors, "counterToday"));
+			Assert.Equal("0", Shown(visitors, "counterYesterday"));
+			MenuCafeWorksCounter today = (MenuCafeWorksCounter)typeof(MenuCafeWorksView).GetField("todaysWorksCounter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shown.GetComponentInChildren<MenuCafeWorksView>());
+			Assert.Equal("2", Shown(today, "orderCounter"));
+			Assert.Equal("6", Shown(today, "totalCounter"));
+			// average satisfaction 6 of the range -10..10: 80% -> the happy voice
+			Assert.Equal(CustomerVoiceID.A, shown.GetCustomerVoiceEvaluation().id);
+			Assert.Equal("#StaffCalm", shown.GetComponentInChildren<MenuStaffWorksStatus>().GetComponentInChildren<Text>().text);
+			Assert.True(updater.Running);
+
+			EngineInput.Press(KeyCode.Backspace);
+			EngineHost.Step();
+			EngineInput.Release(KeyCode.Backspace);
+			EngineHost.Step(120);
+
+			NoExceptions();
+			Assert.True(shown == null);
+			Assert.False(updater.Running);
+			Assert.False(PauseManager.IsPaused);
+		}
+
+		static TimeSlot Slot(int startHour, int endHour)
+		{
+			TimeSlot slot = Asset<TimeSlot>("Slot" + startHour);
+			slot.startTime = new GameTime(new TimeSpan(startHour, 0, 0));
+			slot.endTime = new GameTime(new TimeSpan(endHour, 0, 0));
+			return slot;
+		}
+
+		[Fact]
+		public void SleepingClosesTheDayWeighedByTheHoursWorkedSavesAndWakesThePlayerInTheMorning()
+		{
+			bool resultShown = false;
+			EngineHost.RegisterScene(DailyResultScene, scene => resultShown = true);
+			Cafe cafe = BuildCafe(1000f, 1000f);
+			Single<MenuDailyResultViewer>(v => Set(v, "menuDailyResult", DailyResultScene));
+			CafeDailyEvaluationUpdater updater = Single<CafeDailyEvaluationUpdater>(u => Set(u, "questMain", cafe.main));
+			Single<QuestExecuter>();
+			Single<BackgroundWorkThread>();
+			Single<GameSaveThread>();
+			Single<GameSavedata>();
+			// the bed's data: sleep until 7, the cafe opens at 9; under 8 hours of work counts half
+			PlayerSleeper sleeper = PlayerSleeper.Instance;
+			Set(sleeper, "playerSleepTime", Slot(22, 7));
+			Set(sleeper, "cafeBusinessHours", Slot(9, 21));
+			Set(sleeper, "minSleepTime", new GameTime(new TimeSpan(6, 0, 0)));
+			Type rateType = typeof(PlayerSleeper).GetNestedType("WorkTimeAddEvaluationRate", BindingFlags.NonPublic);
+			System.Collections.IList rates = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(rateType));
+			object half = Activator.CreateInstance(rateType, true);
+			Set(half, "workHour", 8);
+			Set(half, "rate", 0.5f);
+			rates.Add(half);
+			Set(sleeper, "workTimeEvaluationRates", rates);
+			GameTimer.Instance.ResetGameTime(0, 15, 0, 0);
+			EngineHost.Step();
+			Ate(cafe.regular, cafe.stew, 50);
+			Ate(cafe.regular, cafe.stew, 30);
+
+			// the bed's event starts the sleep
+			sleeper.SleepStart();
+			EngineHost.Step(60);
+
+			NoExceptions();
+			Assert.True(resultShown);
+			Assert.True(sleeper.Running);
+			// 6 hours worked: 8 * 0.5
+			Assert.Equal(4f, CharacterConditionRepository.Instance.Find(cafe.regular).Satisfaction, 3);
+
+			SceneSequencer.RemoveScene(DailyResultScene);
+			for (int i = 0; i < 600 && sleeper.Running; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			string saveFolder = Application.persistentDataPath + "/" + Steamworks.SteamUser.GetSteamID() + "/";
+			bool saved = System.IO.File.Exists(saveFolder + GameSavedata.Instance.GetCurrentSaveFileName());
+			System.IO.Directory.Delete(saveFolder, true);
+
+			NoExceptions();
+			Assert.True(saved);
+			Assert.False(sleeper.Running);
+			Assert.False(updater.Running);
+			Assert.False(PauseManager.IsPaused);
+			Assert.Equal(1, GameTimer.Instance.GameTime.Days);
+			Assert.Equal(7, GameTimer.Instance.GameTime.Hours);
 		}
 
 		// ---- job 2: the rankings page ----

@@ -382,6 +382,74 @@ namespace Game.Tests
 			Assert.Equal(4, ItemInventory.Instance.FindFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.carrot, k.addedValues[0]), 1), false).Count);
 		}
 
+		const string CookScene = "Assets/BRIMELIN/Scenes/Menu/CookAction.unity";
+		const string CookEndScene = "Assets/BRIMELIN/Scenes/Menu/MenuCookEnd.unity";
+
+		[Fact]
+		public void ClosingTheCookResultResumesTheCafeMusicAndOpensTheCookEndMenuWhichCloses()
+		{
+			Kitchen k = BuildKitchen();
+			BuildPantry(k, 5);
+			BuildGameServices();
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			dialog.AddComponent<AnsweredDialogue>();
+			Set(DialogueManager.Instance.GetComponent<DialogueCreator>(), "dialoguePrefab", dialog);
+			BuildCookCounter(k);
+			Single<CookActionParam>().CookRecipe = k.recipe;
+			Single<PauseManager>().Pause();
+			Single<QuestExecuter>();
+			// the cafe's music, and the weather and clock it follows each frame
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/bgm/bgmcafe"), "assets/brimelin/audios/bgm/bgmcafe.wav", AudioClip.Create("BgmCafe", 60000, 1, 1000, false));
+			Single<GameTimer>().ResetGameTime(0, 12, 0, 0);
+			Single<Weather>();
+			Single<BGMPlayer>();
+			Single<BGMManager>().StartAreaBGM(BGMManager.Area.kCafe);
+			EngineHost.Step(90);
+			Assert.True(BGMPlayer.Instance.IsPlaying());
+			CookEndMenuManager cookEnd = null;
+			CookActionManager manager = null;
+			EngineHost.RegisterScene(CookScene, scene =>
+			{
+				CookActionManager cook = manager = BuildCookScene(k, "273,1.5\n", 2.5f);
+				Set(cook, "CookEndScenePath", CookEndScene);
+				Set(cook, "dialoguePrefab", dialog);
+			});
+			EngineHost.RegisterScene(CookEndScene, scene =>
+			{
+				cookEnd = Spawn<CookEndMenuManager>("CookEnd");
+				Set(cookEnd, "cafeScenePath", "Assets/BRIMELIN/Scenes/Menu/CafeMenu.unity");
+				Set(cookEnd, "menuScenePath", "Assets/BRIMELIN/Scenes/Menu/MainMenu.unity");
+				Set(cookEnd, "textReference", new LocalizedTextReference(null, "#"));
+			});
+			// the recipe list's "cook" pauses the music and opens the cook scene
+			BGMManager.Instance.PauseBGM();
+			SceneSequencer.AddScene(CookScene);
+			EngineHost.Step(5);
+			PlayChart(manager, new Dictionary<int, float> { { 0, JustX } });
+			EngineHost.Step(30);
+			Assert.False(BGMPlayer.Instance.IsPlaying());
+
+			// the result dialog's button
+			DialogueBase result = DialogueManager.Instance.GetLastItemInList();
+			Assert.NotNull(result);
+			result.OnEnterButton(0);
+			EngineHost.Step(5);
+
+			NoExceptions();
+			Assert.True(BGMPlayer.Instance.IsPlaying());
+			Assert.True(manager == null);
+			Assert.NotNull(cookEnd);
+			// to the cafe menu, to the main menu (room for a dish), close: the last one closes
+			DialogueBase ask = DialogueManager.Instance.GetLastItemInList();
+			Assert.NotNull(ask);
+			ask.OnEnterButton(2);
+			EngineHost.Step(5);
+
+			NoExceptions();
+			Assert.True(cookEnd == null);
+			Assert.False(SceneSequencer.Instance.IsOverlayUIScene);
+		}
+
 		[Fact]
 		public void PressGapsWithinSixtyAreExcellentWithinHundredNiceBeyondMissAndScoreWeighsNiceHalf()
 		{
@@ -797,6 +865,193 @@ namespace Game.Tests
 
 			NoExceptions();
 			Assert.Same(salad, CafeMenu.Instance[0]);
+			Assert.Null(CafeMenu.Instance[1]);
+		}
+
+		// ---- job 4: the recipe book ----
+
+		static MenuPointSetter Unvalued(Transform parent)
+		{
+			MenuPointSetter points = RankStars(parent).GetComponentInChildren<MenuPointSetter>(true);
+			Set(points, "unvalueText", Part<Text>(points.transform, "Unvalued"));
+			return points;
+		}
+
+		/// <summary>The main menu's recipe page: the recipe list, the repaired recipe's detail, the pieces of an unrepaired one.</summary>
+		static MainMenuRecipeManager BuildRecipeBook()
+		{
+			GameObject page = new GameObject("RecipeBook");
+			page.SetActive(false);
+			MainMenuRecipeManager manager = page.AddComponent<MainMenuRecipeManager>();
+			LocalizedTextPath names = ScriptableObject.CreateInstance<LocalizedTextPath>();
+			names.Path = "game/recipe";
+			page.AddComponent<LocalizedText>().TextPath = names;
+			Set(manager, "textReference", new LocalizedTextReference(null, "#"));
+			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
+			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
+			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
+			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
+			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			Set(manager, "commonCanvas", canvas);
+			Set(manager, "recipeListObj", new GameObject("RecipeList"));
+			MenuSortText sort = Part<MenuSortText>(page.transform, "Sort");
+			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
+			Set(manager, "sortText", sort);
+
+			GameObject item = EngineHost.CreatePrefab("RecipeItem");
+			MenuItemElement element = item.AddComponent<MenuItemElement>();
+			Set(element, "textReference", new LocalizedTextReference(null, "#"));
+			Set(element, "nameText", Part<Text>(item.transform, "Name"));
+			Set(element, "image", item.AddComponent<Image>());
+			Set(element, "tagText", Part<Text>(item.transform, "Tag"));
+			Set(element, "tagImage", Part<Image>(item.transform, "TagImage"));
+			Set(element, "tagSprites", new Sprite[4]);
+			MenuRecipePieceViewer viewer = item.AddComponent<MenuRecipePieceViewer>();
+			GameObject pieceParent = new GameObject("Pieces");
+			pieceParent.transform.SetParent(item.transform);
+			Set(viewer, "parent", pieceParent);
+			Image[] pieceImages = new Image[RecipeCondition.BitNum];
+			for (int i = 0; i < pieceImages.Length; i++)
+			{
+				pieceImages[i] = Part<Image>(pieceParent.transform, "Piece" + i);
+			}
+			Set(viewer, "pieces", pieceImages);
+			ListFrame(manager, item);
+
+			MenuRecipeDetail detail = Part<MenuRecipeDetail>(page.transform, "Detail");
+			Set(detail, "textReference", new LocalizedTextReference(null, "#"));
+			Set(detail, "nameText", Part<Text>(detail.transform, "Name"));
+			Set(detail, "image", Part<Image>(detail.transform, "Image"));
+			Set(detail, "recipeRank", RankStars(detail.transform));
+			Set(detail, "cookTempertureText", Part<Text>(detail.transform, "Temperature"));
+			Set(detail, "fixedFoodText", Part<Text>(detail.transform, "FixedFood"));
+			Set(detail, "fixedFoodIcons", new[] { Part<Image>(detail.transform, "Food0"), Part<Image>(detail.transform, "Food1"), Part<Image>(detail.transform, "Food2"), Part<Image>(detail.transform, "Food3") });
+			Set(detail, "workmanship", Unvalued(detail.transform));
+			Set(detail, "totalEvaluation", Unvalued(detail.transform));
+			Set(manager, "recipeInfoFlame", detail);
+			MenuSingleWordMemo memo = Part<MenuSingleWordMemo>(page.transform, "Memo");
+			Set(memo, "textReference", new LocalizedTextReference(null, "#"));
+			Set(memo, "singleWordText", memo.gameObject.AddComponent<Text>());
+			Set(manager, "recipeMemo", memo);
+
+			MenuRecipePieceFlame pieces = Part<MenuRecipePieceFlame>(page.transform, "PieceFrame");
+			Set(pieces, "recipeNameText", Part<Text>(pieces.transform, "Name"));
+			Set(pieces, "pieceCountText", Part<Text>(pieces.transform, "Count"));
+			MenuRecipePiece[] pieceViews = new MenuRecipePiece[RecipeCondition.BitNum];
+			for (int i = 0; i < pieceViews.Length; i++)
+			{
+				pieceViews[i] = Part<MenuRecipePiece>(pieces.transform, "Piece" + i);
+				Set(pieceViews[i], "icon", pieceViews[i].gameObject.AddComponent<Image>());
+				Set(pieceViews[i], "flame", Part<Image>(pieceViews[i].transform, "Frame"));
+				Set(pieceViews[i], "nameText", Part<Text>(pieceViews[i].transform, "Name"));
+				Set(pieceViews[i], "getIconObj", new GameObject("Got"));
+			}
+			Set(pieces, "pieces", pieceViews);
+			Set(pieces, "pieceIcons", new Sprite[RecipeCondition.BitNum]);
+			Set(pieces, "recipeMemo", memo);
+			Set(pieces, "textReference", new LocalizedTextReference(null, "#"));
+			Set(manager, "pieceFlame", pieces);
+			MenuUseFoodsDetail useFoods = Part<MenuUseFoodsDetail>(page.transform, "UseFoods");
+			useFoods.gameObject.SetActive(false);
+			Set(manager, "useFoodDetail", useFoods);
+			MenuRecipeContentsFood contents = Part<MenuRecipeContentsFood>(page.transform, "Contents");
+			FoodStruct[] foods = new FoodStruct[4];
+			for (int i = 0; i < foods.Length; i++)
+			{
+				foods[i] = Part<FoodStruct>(contents.transform, "Food" + i);
+				Set(foods[i], "replacement", (RecipeItemInfo.FoodReplacement)i);
+				Set(foods[i], "foodImage", foods[i].gameObject.AddComponent<Image>());
+				Set(foods[i], "foodFlame", Part<Image>(foods[i].transform, "Frame"));
+			}
+			Set(contents, "foods", foods);
+			Set(manager, "contentsFood", contents);
+			return manager;
+		}
+
+		[Fact]
+		public void TheRecipeBookShowsTheFoundPiecesOfAnUnrepairedRecipeAndARepairedRecipesDetail()
+		{
+			Kitchen k = BuildKitchen();
+			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
+			// a recipe not in the start list, two of its pieces found
+			k.failed.cookable = true;
+			k.failed.slots = k.recipe.slots;
+			BuildField(k);
+			RecipeCondition torn = RecipeConditionRepository.Instance.Find(k.failed);
+			torn.SetFragment(0, true);
+			torn.SetFragment(2, true);
+			MainMenuRecipeManager book = BuildRecipeBook();
+			EngineHost.Step();
+
+			book.gameObject.SetActive(true);
+			EngineHost.Step();
+
+			NoExceptions();
+			MenuRecipeDetail detail = book.GetComponentInChildren<MenuRecipeDetail>(true);
+			MenuRecipePieceFlame pieces = book.GetComponentInChildren<MenuRecipePieceFlame>(true);
+			Transform items = ((Transform)typeof(ItemListVertical<MenuItemElement>).GetField("itemParent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(book));
+			MenuItemElement[] elements = items.GetComponentsInChildren<MenuItemElement>();
+			Assert.Equal(new[] { "#Failed", "#Salad", "#Stew" }, Array.ConvertAll(elements, element => element.NameText.text));
+			Image[] found = (Image[])typeof(MenuRecipePieceViewer).GetField("pieces", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(elements[0].GetComponent<MenuRecipePieceViewer>());
+			Assert.Equal(new[] { true, false, true, false }, Array.ConvertAll(found, image => image.enabled));
+			Assert.False(detail.gameObject.activeSelf);
+			Assert.True(pieces.gameObject.activeSelf);
+			Assert.Equal("#Failed", ((Text)typeof(MenuRecipePieceFlame).GetField("recipeNameText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pieces)).text);
+
+			// one down: the repaired salad, its detail instead of the pieces
+			Press(KeyCode.DownArrow);
+
+			NoExceptions();
+			Assert.True(detail.gameObject.activeSelf);
+			Assert.False(pieces.gameObject.activeSelf);
+			Assert.Equal("#Salad", ((Text)typeof(MenuRecipeDetail).GetField("nameText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(detail)).text);
+			Assert.Equal("#Hot", ((Text)typeof(MenuRecipeDetail).GetField("cookTempertureText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(detail)).text);
+		}
+
+		[Fact]
+		public void ReplacingAMenuDishAsksFirstAndOnlyYesPutsTheNewDishInItsSlot()
+		{
+			Kitchen k = BuildKitchen();
+			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
+			BuildField(k);
+			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
+			Set(salad, "recipe", k.salad);
+			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { salad, null, null, null, null, null, null, null, null, null }));
+			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
+			RecipeConditionRepository.Instance.Find(k.recipe).LastMadeDish = stew;
+			RecipeConditionRepository.Instance.Find(k.salad).LastMadeDish = salad;
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			dialog.AddComponent<AnsweredDialogue>();
+			MainMenuCafeMenuManager page = BuildCafeMenuPage(dialog);
+			EngineHost.Step();
+			page.gameObject.SetActive(true);
+			EngineHost.Step();
+			CafeMenuChanger changer = page.GetComponentInChildren<CafeMenuChanger>(true);
+
+			// one down is the salad's slot: the changer offers the stew; taking it asks first, "no" keeps the salad
+			Press(KeyCode.DownArrow);
+			Press(KeyCode.Return);
+			Assert.True(changer.gameObject.activeSelf);
+			if (DialogueManager.Instance.GetLastItemInList() == null)
+			{
+				// (the engine stand-in lets the just-opened changer read the same press; Unity may leave it for the next one)
+				Press(KeyCode.Return);
+			}
+			DialogueBase asked = DialogueManager.Instance.GetLastItemInList();
+			Assert.NotNull(asked);
+			asked.OnEnterButton(1);
+			EngineHost.Step();
+			Assert.Same(salad, CafeMenu.Instance[0]);
+			Assert.True(changer.gameObject.activeSelf);
+
+			Press(KeyCode.Return);
+			DialogueManager.Instance.GetLastItemInList().OnEnterButton(0);
+			EngineHost.Step();
+
+			NoExceptions();
+			Assert.False(changer.gameObject.activeSelf);
+			Assert.Same(stew, CafeMenu.Instance[0]);
 			Assert.Null(CafeMenu.Instance[1]);
 		}
 

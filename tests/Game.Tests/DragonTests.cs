@@ -168,8 +168,6 @@ namespace Game.Tests
 			FieldActionTests.Child<RaldaVo.LocalShaderScript>(player, "Boy_Field");
 			switcher.SetActive(true);
 			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
-			new GameObject("AssetBundleRepository").AddComponent<AssetBundleRepository>();
-			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablese"), "assets/brimelin/audios/nonplayablese/none.wav", AudioClip.Create("None", 100, 1, 44100, false));
 			foreach (var clip in DragonSounds())
 			{
 				AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", clip, "wav"), AudioClip.Create(clip, 4410, 1, 44100, false));
@@ -236,7 +234,6 @@ namespace Game.Tests
 			FieldActionTests.Press(KeyCode.Q);
 			EngineHost.Step(60);
 
-			Dump();
 			Assert.Equal(health + 2, Status.GetHealth());
 			Assert.NotNull(GameObject.Find("EmotionJoy(Clone)"));
 			Assert.Equal(DragonStatus.EmotionType.Normal, Status.Emotion);
@@ -259,7 +256,6 @@ namespace Game.Tests
 			Assert.Equal("FollowPlayer", fsm.Fsm.ActiveStateName);
 			EngineHost.Step(240);
 
-			Dump();
 			Assert.True(Vector3.Distance(dragon.transform.position, player.transform.position) < 2.5f, dragon.transform.position.ToString());
 		}
 
@@ -294,7 +290,6 @@ namespace Game.Tests
 				}
 			}
 
-			Dump();
 			Assert.False(giver.IsGivingDish);
 			Assert.False(Status.IsDishGetApproach);
 			Assert.Equal(20 + 15, Status.GetHealth());
@@ -314,7 +309,6 @@ namespace Game.Tests
 			Assert.True(Status.IsRequestDragonChange);
 			EngineHost.Step(120);
 
-			Dump();
 			Assert.False(Status.IsRequestDragonChange);
 			Assert.Equal(1, Status.SelectDragon);
 			Assert.Equal(DragonStatus.DragonPhase.Boy, Status.CurrentDragonPhase);
@@ -340,7 +334,6 @@ namespace Game.Tests
 
 			At(0, 21);
 			EngineHost.Step(300);
-			Dump();
 			Assert.Equal("Sleep", fsm.ActiveStateName);
 			Assert.True(Status.IsSleep);
 			Assert.True(Vector3.Distance(dragon.transform.position, new Vector3(-3f, 0f, 2f)) < 0.5f, dragon.transform.position.ToString());
@@ -376,7 +369,6 @@ namespace Game.Tests
 
 			ride.ChangeControl();
 			EngineHost.Step(60);
-			Dump();
 			Assert.True(Status.IsRide);
 			Assert.True(ride.IsDragonControl);
 			Assert.Same(dragon.transform.Find("Chara_AttachBone"), player.transform.parent);
@@ -403,11 +395,6 @@ namespace Game.Tests
 			Assert.Same(dragon.transform.parent, player.transform.parent);
 			Assert.Equal("Dragon", dragon.tag);
 			Assert.True(player.GetComponent<PlayerController>().enabled);
-		}
-
-		void Dump()
-		{
-			System.IO.File.WriteAllLines("/tmp/j13-ex.txt", new HashSet<string>(this.Exceptions.ConvertAll(e => e.Length > 1200 ? e.Substring(0, 1200) : e)));
 		}
 
 		[Fact]
@@ -441,7 +428,6 @@ namespace Game.Tests
 			var byDragon = Fluff(dragon.transform.position);
 			EngineHost.Step(5);
 
-			Dump();
 			Assert.True(byDragon == null);
 			Assert.True(byPlayer != null);
 			Assert.Equal(Status.GetHealthMax() - 30 + 5, Status.GetHealth());
@@ -493,13 +479,133 @@ namespace Game.Tests
 			Assert.Equal(DragonAIController.State.FieldObjectAttack, dragon.CurrentState);
 			EngineHost.Step(240);
 
-			Dump();
 			Assert.True(grass == null);
 			Assert.NotNull(GameObject.Find("BreakEffect(Clone)"));
 			var dropped = GameObject.Find("Fruit(Clone)").GetComponent<FoodstuffSpawner>();
 			Assert.True(dropped.IsDynamicSpawn);
 			Assert.Same(grassPoint.spawnPoint, dropped.SpawnPoint);
 			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void OrderDragonThroughAHole_ItBringsBackWhatItFound()
+		{
+			var baby = DragonPrefab("Dragon01", DragonStatus.DragonPhase.Baby, "@Friendship01", "@Eat", "@Hole");
+			foreach (var clip in baby.GetComponent<EventSceneAnimationChanger>().AnimationList.baseAnimations)
+			{
+				if (clip.name.EndsWith("@Hole"))
+				{
+					clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "DragonBiteActionEvent", stringParameter = "Bite" });
+				}
+			}
+			var dragon = FieldWithDragon(new Vector3(-1.5f, 0f, 0f), baby);
+			Status.ResetHealth();
+			var apple = SingletonMonoBehaviour<FoodstuffRepository>.Instance.FindAll()[0];
+			var holePoint = ScriptableObject.CreateInstance<FieldDropItemSpawnPoint>();
+			holePoint.spawnPoint = FieldActionTests.SpawnPoint(apple, 0, 24);
+			holePoint.dropperType = FieldDropItemSpawnPoint.DropperType.kHole;
+			var list = ScriptableObject.CreateInstance<FieldDropItemSpawnPointList>();
+			list.list = new List<FieldDropItemSpawnPoint> { holePoint };
+			FieldActionTests.Make<FieldDropItemConditionRepository>(("fieldDropItemSpawnPointList", list));
+			var fruit = EngineHost.CreatePrefab("Fruit");
+			fruit.AddComponent<Rigidbody>();
+			var body = fruit.AddComponent<SphereCollider>();
+			body.radius = 0.1f;
+			body.center = new Vector3(0f, 0.1f, 0f);
+			fruit.AddComponent<FoodstuffSpawner>();
+			var hole = FieldActionTests.PointObject("Hole", new Vector3(3f, 0f, 0f));
+			hole.transform.localScale = new Vector3(8f, 1f, 1f);
+			var param = hole.AddComponent<FieldDropItemParam>();
+			FieldActionTests.SetField(param, "spawnPoint", holePoint);
+			FieldActionTests.SetField(param, "generateObject", fruit);
+			var movePoint = FieldActionTests.Child<Transform>(hole, "DragonMovePoint");
+			var creep = hole.AddComponent<FieldActionDragonCreepThroughHole>();
+			FieldActionTests.SetField(creep, "dragonMovePoint", movePoint.gameObject);
+			EngineHost.Step(10);
+
+			FieldActionTests.Press(KeyCode.E);
+			Assert.Equal(DragonAIController.State.FieldObjectSearch, dragon.CurrentState);
+			EngineHost.Step(120);
+			var found = GameObject.Find("Fruit(Clone)");
+			Assert.NotNull(found);
+			Assert.True(dragon.IsBiting);
+			EngineHost.Step(300);
+
+			Assert.False(dragon.IsBiting);
+			Assert.Null(found.transform.parent);
+			Assert.True(Vector3.Distance(found.transform.position, GameObject.Find("Player").transform.position) < 3f, found.transform.position.ToString());
+			Assert.Same(holePoint.spawnPoint, found.GetComponent<FoodstuffSpawner>().SpawnPoint);
+		}
+
+		[Fact]
+		public void DragonOwnFieldAction_WhileLookingForOneItCutsNearbyGrassByItself()
+		{
+			var dragon = FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
+			Status.ResetHealth();
+			var apple = SingletonMonoBehaviour<FoodstuffRepository>.Instance.FindAll()[0];
+			var grassPoint = ScriptableObject.CreateInstance<FieldDropItemSpawnPoint>();
+			grassPoint.spawnPoint = FieldActionTests.SpawnPoint(apple, 0, 24);
+			grassPoint.dropperType = FieldDropItemSpawnPoint.DropperType.kGrass;
+			var list = ScriptableObject.CreateInstance<FieldDropItemSpawnPointList>();
+			list.list = new List<FieldDropItemSpawnPoint> { grassPoint };
+			FieldActionTests.Make<FieldDropItemConditionRepository>(("fieldDropItemSpawnPointList", list), ("dragonGrassFruitsSpawnNumMin", 1));
+			var fruit = EngineHost.CreatePrefab("Fruit");
+			fruit.AddComponent<FoodstuffSpawner>();
+			var grass = new GameObject("WildGrass");
+			grass.transform.position = new Vector3(-1f, 0f, 2f);
+			FieldActionTests.SetField(grass.AddComponent<FieldDropItemParam>(), "spawnPoint", grassPoint);
+			var movePoint = FieldActionTests.Child<Transform>(grass, "DragonMovePoint");
+			movePoint.localPosition = new Vector3(0.8f, 0f, 0f);
+			var point = grass.AddComponent<DragonActionPointCutGrass>();
+			FieldActionTests.SetField(point, "dragonMovePoint", movePoint.gameObject);
+			FieldActionTests.SetField(point, "breakEffectPrefab", EngineHost.CreatePrefab("BreakEffect"));
+			FieldActionTests.SetField(point, "generateObject", fruit);
+			EngineHost.Step(10);
+
+			dragon.GetComponent<PlayMakerFSM>().Fsm.SetState("FollowPlayer");
+			EngineHost.Step(300);
+
+			Assert.True(grass == null);
+			Assert.Same(grassPoint.spawnPoint, GameObject.Find("Fruit(Clone)").GetComponent<FoodstuffSpawner>().SpawnPoint);
+		}
+
+		[Fact]
+		public void Growth_ByStoryProgress_TheNextFieldHasTheDragonOfThatPhase()
+		{
+			var baby = FieldWithDragon(new Vector3(2f, 0f, 0f));
+			FieldActionTests.SetField(Status, "daragonPhaseRange", new[]
+			{
+				new ProgressRange { overProgress = 0, underProgress = 100 },
+				new ProgressRange { overProgress = 100, underProgress = 1000 },
+			});
+			FieldActionTests.BuildConversationStateMachine();
+			var storyteller = new GameObject("Story");
+			var flowchart = storyteller.AddComponent<Fungus.Flowchart>();
+			flowchart.AddBlock("Main").AddCommand<FieldActionTests.Line>();
+			var story = storyteller.AddComponent<Conversation>();
+			story.conversationFlow = flowchart;
+
+			// the story scene's starter plays the story; at its end the phase follows the main progress (101)
+			SingletonMonoBehaviour<ConversationSequencer>.Instance.StartConversation(story, storyteller, true);
+			EngineHost.Step(30);
+			Assert.False(ConversationSequencer.InConversation);
+			Assert.Equal(1, Status.SelectDragon);
+
+			// the field scene is loaded again: its dragon switcher brings the dragon of the selected phase
+			UnityEngine.Object.Destroy(GameObject.Find("Dragons"));
+			EngineHost.Step(1);
+			Assert.True(baby == null);
+			var switcher = new GameObject("Dragons");
+			switcher.SetActive(false);
+			var switchDragons = switcher.AddComponent<SwitchDoragons>();
+			FieldActionTests.SetField(switchDragons, "dragonPrefabs", new[] { DragonPrefab("Dragon01", DragonStatus.DragonPhase.Baby), DragonPrefab("Dragon02", DragonStatus.DragonPhase.Boy), null, null, null });
+			FieldActionTests.SetField(switchDragons, "player", GameObject.Find("Player").GetComponent<PlayerController>());
+			FieldActionTests.SetField(switchDragons, "generatePosition", new[] { Vector3.one, Vector3.one, Vector3.one, Vector3.one, Vector3.one });
+			switcher.SetActive(true);
+			EngineHost.Step(2);
+
+			Assert.Equal("Dragon02(Clone)", Status.GetCurrentDragon().name);
+			Assert.Equal(DragonStatus.DragonPhase.Boy, Status.CurrentDragonPhase);
 		}
 
 		/// <summary>An obstacle of the field the dragon can be ordered to break, with its lasting condition.</summary>
@@ -533,7 +639,6 @@ namespace Game.Tests
 			FieldActionTests.Press(KeyCode.E);
 			EngineHost.Step(240);
 
-			Dump();
 			Assert.True(rock == null);
 			Assert.True(condition.IsRemoved);
 			Assert.Equal(health - 4, Status.GetHealth());
@@ -553,6 +658,32 @@ namespace Game.Tests
 			Assert.True(rock != null);
 			Assert.False(condition.IsRemoved);
 			Assert.Equal(health - 4, Status.GetHealth());
+		}
+
+		[Fact]
+		public void HealthGauge_ShowsTheDragonsHealthAndWarnsWhenLow()
+		{
+			FieldWithDragon(new Vector3(2f, 0f, 0f));
+			Status.ResetHealth();
+			var hud = new GameObject("DragonGauge");
+			var fill = FieldActionTests.Child<UnityEngine.UI.Image>(hud, "Fill");
+			var gauge = FieldActionTests.Child<HealthGauge>(hud, "Gauge");
+			FieldActionTests.SetField(gauge, "gaugeUI", fill);
+			var filter = gauge.gameObject.AddComponent<DragonHealthGaugeFilter>();
+			FieldActionTests.SetField(filter, "healthGauge", gauge);
+			FieldActionTests.SetField(filter, "warningColor", Color.red);
+			var controller = hud.AddComponent<DragonGaugeController>();
+			FieldActionTests.SetField(controller, "healthGauge", filter);
+			FieldActionTests.SetField(controller, "visibleAttachment", hud.AddComponent<MenuUIVisibleAttachment>());
+
+			EngineHost.Step(30);
+			Assert.Equal(1f, fill.fillAmount, 3);
+			Assert.Equal(Color.white, fill.color);
+
+			Status.DecHealth(40);
+			EngineHost.Step(60);
+			Assert.Equal(0.2f, fill.fillAmount, 3);
+			Assert.Equal(Color.red, fill.color);
 		}
 
 		// ---- the rules they rest on ----

@@ -102,11 +102,69 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Stands for the conversation FSM's property reads: puts the conversation's flowchart into the FSM variable.</summary>
+		sealed class GetConversationFlow : HutongGames.PlayMaker.FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				var conversation = (Conversation)this.Fsm.Variables.GetFsmObject("conversation").Value;
+				this.Fsm.Variables.GetFsmObject("flowchart").Value = conversation.conversationFlow;
+				this.Fsm.Variables.GetFsmString("blockName").Value = string.IsNullOrEmpty(this.Fsm.Variables.GetFsmString("blockName").Value) ? "Main" : this.Fsm.Variables.GetFsmString("blockName").Value;
+				this.Finish();
+			}
+		}
+
+		/// <summary>Stands for the conversation FSM's last state: calls ConversationSequencer.Finished and marks the FSM finished.</summary>
+		sealed class EndConversation : HutongGames.PlayMaker.FsmStateAction
+		{
+			public override void OnEnter()
+			{
+				SingletonMonoBehaviour<ConversationSequencer>.Instance.Finished();
+				this.Fsm.Variables.GetFsmBool("finished").Value = true;
+				this.Finish();
+			}
+		}
+
+		/// <summary>Stands for a line of the conversation: it takes a moment before the flow goes on.</summary>
+		internal sealed class Line : Fungus.Command
+		{
+			public override void OnEnter()
+			{
+				this.StartCoroutine(this.Speak());
+			}
+
+			System.Collections.IEnumerator Speak()
+			{
+				yield return new WaitForSeconds(0.3f);
+				this.Continue();
+			}
+		}
+
+		/// <summary>The conversation sequencer's state machine as its asset would hold it: a talk runs the flowchart's block, then ends.</summary>
+		internal static void BuildConversationStateMachine()
+		{
+			var fsm = GameObject.Find("ConversationSequencer").GetComponent<PlayMakerFSM>();
+			fsm.FsmVariables.GetFsmBool("finished").Value = true;
+			var flowchart = fsm.FsmVariables.GetFsmObject("flowchart");
+			var blockName = fsm.FsmVariables.GetFsmString("blockName");
+			fsm.Fsm.AddState("Idle");
+			fsm.Fsm.AddState("Talk", new GetConversationFlow(), new BRIMELIN.PlaymakerIntegration.Fungus.ExecuteBlock { flowchart = flowchart, blockName = blockName });
+			fsm.Fsm.AddState("Wait", new BRIMELIN.PlaymakerIntegration.Fungus.WaitFlowchartFinished { flowchart = flowchart });
+			fsm.Fsm.AddState("End", new EndConversation());
+			fsm.Fsm.AddTransition("Idle", "StartConversation", "Talk");
+			fsm.Fsm.AddTransition("Talk", HutongGames.PlayMaker.Fsm.FinishedEventName, "Wait");
+			fsm.Fsm.AddTransition("Wait", HutongGames.PlayMaker.Fsm.FinishedEventName, "End");
+			fsm.Fsm.AddTransition("End", HutongGames.PlayMaker.Fsm.FinishedEventName, "Idle");
+			fsm.Fsm.StartState = "Idle";
+			fsm.Fsm.SetState("Idle");
+		}
+
 		internal static Foodstuff MakeFoodstuff(string name, int rank = 1)
 		{
 			var foodstuff = ScriptableObject.CreateInstance<Foodstuff>();
 			foodstuff.name = name;
 			foodstuff.rank = rank;
+			foodstuff.categoryFirst = ScriptableObject.CreateInstance<FoodstuffCategoryFirst>();
 			return foodstuff;
 		}
 
@@ -161,7 +219,7 @@ namespace Game.Tests
 			var addedValues = ScriptableObject.CreateInstance<FoodstuffAddedValueList>();
 			addedValues.list = new List<FoodstuffAddedValue> { ScriptableObject.CreateInstance<FoodstuffAddedValue>() };
 			SetField(common.AddComponent<FoodstuffAddedValueRepository>(), "addedValues", addedValues);
-			common.AddComponent<FoodstuffConditionRepository>();
+			SetField(common.AddComponent<FoodstuffConditionRepository>(), "seafoodCategory", ScriptableObject.CreateInstance<FoodstuffCategoryFirst>());
 			SetField(common.AddComponent<ItemInventory>(), "foodstuffAddedValueList", addedValues);
 			var spawns = common.AddComponent<FoodstuffSpawnConditionRepository>();
 			var pointList = ScriptableObject.CreateInstance<FoodstuffSpawnPointList>();
@@ -197,6 +255,20 @@ namespace Game.Tests
 			SetField(log, "ActionLogPanel", panel);
 			SetField(log, "actionLogSprite", SetField(ScriptableObject.CreateInstance<ActionLogSprite>(), "recipePieceIcons", new Sprite[4]));
 			common.AddComponent<SEPlayer>();
+			Sounds();
+		}
+
+		/// <summary>The named sounds of the "audios/se" bundle that the field plays.</summary>
+		internal static void Sounds(params string[] more)
+		{
+			new GameObject("AssetBundleRepository").AddComponent<AssetBundleRepository>();
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablese"), "assets/brimelin/audios/nonplayablese/none.wav", AudioClip.Create("None", 100, 1, 44100, false));
+			var names = new List<string> { "CafeDoorOpen" };
+			names.AddRange(more);
+			foreach (var clip in names)
+			{
+				AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", clip, "wav"), AudioClip.Create(clip, 4410, 1, 44100, false));
+			}
 		}
 
 		static KeyBind Bind(string action, string key)
@@ -360,7 +432,7 @@ namespace Game.Tests
 			spawnPoint = SpawnPoint(apple, fixedNum, respawnHour);
 			Core(new[] { spawnPoint }, apple);
 			Player(ground, new AnimationClip("Boy@PickUp", 0.5f), new AnimationClip("Boy@Collect", 0.5f), new AnimationClip("Boy@Call", 0.5f),
-				new AnimationClip("Boy@Friendship01", 0.5f), new AnimationClip("Boy@Friendship03", 0.5f), new AnimationClip("Boy@Feed01", 0.5f));
+				new AnimationClip("Boy@Friendship01", 0.5f), new AnimationClip("Boy@Friendship03", 0.5f), new AnimationClip("Boy@Feed01", 0.5f), new AnimationClip("Boy@PickUp02", 0.5f));
 			Manager();
 			EngineHost.Step(10);
 			return apple;
@@ -389,18 +461,6 @@ namespace Game.Tests
 			return item == null ? 0 : item.Count;
 		}
 
-		protected void Dump()
-		{
-			var seen = new HashSet<string>();
-			var lines = new List<string>();
-			foreach (var e in this.Exceptions)
-			{
-				string key = e.Length > 300 ? e.Substring(0, 300) : e;
-				if (seen.Add(key)) lines.Add(e.Length > 1500 ? e.Substring(0, 1500) : e);
-			}
-			System.IO.File.WriteAllLines("/tmp/j13-ex.txt", lines);
-		}
-
 		// ---- the jobs ----
 
 		[Fact]
@@ -414,7 +474,6 @@ namespace Game.Tests
 			Assert.True(point.IsRunning);
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.False(point.IsRunning);
 			Assert.Equal(1, Carried(apple));
 			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
@@ -456,7 +515,6 @@ namespace Game.Tests
 				top = Mathf.Max(top, player.transform.position.y);
 			}
 			EngineHost.Step(120);
-			Dump();
 			Assert.True(top > 0.3f, "jumped " + top);
 			Assert.True(player.GetComponent<CharacterMovement>().IsGrounded);
 			Assert.True(player.transform.position.y < 0.1f);
@@ -504,7 +562,6 @@ namespace Game.Tests
 			AnsweredDialogue.Answer(0);
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.False(PauseManager.IsPaused);
 			Assert.Equal(0, Inventory.DragonManure.Count);
 			Assert.Equal(1, spawner.DragonManureCount());
@@ -519,7 +576,6 @@ namespace Game.Tests
 			PressAction();
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.Equal(1, Inventory.DragonManure.Count);
 			Assert.Equal(1, SingletonMonoBehaviour<ItemConditionRepository>.Instance.GetDragonManureSpawnCondition().Count);
 		}
@@ -548,7 +604,6 @@ namespace Game.Tests
 			PressAction();
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.True(condition.FragmentUnlocked(3));
 			Assert.True(condition.AllFragmentUnlocked);
 			Assert.Equal(1, SingletonMonoBehaviour<DialogueManager>.Instance.GetCurrentDialogueCount(DialogueManager.DialogType.Notification));
@@ -568,7 +623,6 @@ namespace Game.Tests
 			PressAction();
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.True(scales.FragmentUnlocked(2));
 			Assert.False(scales.FragmentUnlocked(1));
 			Assert.False(point.IsLocalEnable);
@@ -607,7 +661,6 @@ namespace Game.Tests
 			PressAction();
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.Equal(1, Carried(apple));
 			Assert.False(dropped.GetComponent<FieldActionPickUp>().IsLocalEnable);
 		}
@@ -658,6 +711,285 @@ namespace Game.Tests
 			Assert.True(player.transform.position.z < 1.8f, player.transform.position.ToString());
 			AnsweredDialogue.Answer(0);
 			Assert.False(PauseManager.IsPaused);
+		}
+
+		[Fact]
+		public void HarvestTheFarm_GrowsWhatWasPickedUpAndPutsTheCropInTheStock()
+		{
+			var apple = Field();
+			SetField(SingletonMonoBehaviour<FoodstuffConditionRepository>.Instance, "harvestablePickupCount", 1);
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			var plants = SingletonMonoBehaviour<FoodstuffSpawnConditionRepository>.Instance;
+			((PlantProductionList)GetField(plants, "plantProductionList")).list[0].counts = new[] { 2 };
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+			UnityEngine.Object.Destroy(point.gameObject);
+			var farm = PointObject("Farm", new Vector3(0.5f, 0f, 0f));
+			farm.AddComponent<PlantSpawner>();
+			var plant = farm.AddComponent<FieldActionPlant>();
+			EngineHost.Step(10);
+
+			SingletonMonoBehaviour<GameTimer>.Instance.ResetGameTime(3, 9, 0, 0);
+			EngineHost.Step(2);
+			Assert.Empty(plants.Find(PlantType.Crops).ProducedFoodstuffs);
+			SingletonMonoBehaviour<GameTimer>.Instance.ResetGameTime(4, 10, 0, 0);
+			EngineHost.Step(2);
+			Assert.Single(plants.Find(PlantType.Crops).ProducedFoodstuffs);
+
+			PressAction();
+			AnsweredDialogue.Answer(DialoguePopupPlantInfo.HarvestButtonIndex);
+			EngineHost.Step(40);
+			AnsweredDialogue.Answer(0);
+			EngineHost.Step(60);
+
+			Assert.Equal(2, Array.Find(Inventory.StockFoodstuffList, i => i.ProducedFoodstuff.Foodstuff == apple).Count);
+			Assert.Empty(plants.Find(PlantType.Crops).ProducedFoodstuffs);
+			Assert.False(PauseManager.IsPaused);
+			Assert.False(plant.IsRunning);
+			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void RoomDoor_TakesThePlayerToTheConnectedRoom_UnlessLocked()
+		{
+			Field();
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			RoomClipRect Room(string name, float x)
+			{
+				var room = new GameObject(name).AddComponent<RoomClipRect>();
+				room.transform.position = new Vector3(x, 0f, 0f);
+				SetField(room, "value", new Rect(-3f, 0f, 6f, 3f));
+				return room;
+			}
+			var hall = Room("Hall", 0f);
+			var kitchen = Room("Kitchen", 20f);
+			var camera = Make<RoomCameraController>(("floorClipRects", new[] { hall }));
+			camera.gameObject.name = "RoomController";
+			FieldActionRoomEntrance Door(string name, Vector3 at, RoomClipRect to)
+			{
+				var door = PointObject(name, at).AddComponent<FieldActionRoomEntrance>();
+				var warp = Child<Transform>(door.gameObject, "WarpPoint");
+				warp.localPosition = new Vector3(0f, 0f, -1f);
+				SetField(door, "warpPoint", warp);
+				SetField(door, "roomClipRect", to);
+				SetField(door, "popupDialog", EngineHost.CreatePrefab("LockedPopup"));
+				((GameObject)GetField(door, "popupDialog")).AddComponent<AnsweredDialogue>();
+				return door;
+			}
+			var hallDoor = Door("HallDoor", new Vector3(0.5f, 0f, 0f), kitchen);
+			var kitchenDoor = Door("KitchenDoor", new Vector3(20f, 0f, 0f), hall);
+			SetField(hallDoor, "connectedEntrance", kitchenDoor);
+			SetField(kitchenDoor, "connectedEntrance", hallDoor);
+			var player = GameObject.Find("Player");
+			EngineHost.Step(10);
+
+			hallDoor.IsLocked = true;
+			PressAction();
+			Assert.Equal(1, SingletonMonoBehaviour<DialogueManager>.Instance.GetCurrentDialogueCount());
+			AnsweredDialogue.Answer(0);
+			EngineHost.Step(40);
+			Assert.InRange(player.transform.position.x, -0.1f, 0.1f);
+			Assert.True(player.GetComponent<PlayerController>().IsEnableControll);
+
+			hallDoor.IsLocked = false;
+			PressAction();
+			EngineHost.Step(60);
+
+			Assert.InRange(player.transform.position.x, 19.9f, 20.1f);
+			Assert.InRange(player.transform.position.z, -1.1f, -0.9f);
+			Assert.Same(kitchen, GetField(camera, "currentRoomClipRect"));
+			Assert.True(player.GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void LeaveTheField_ForTheCafeStoresTheCarriedFoodAndLoadsTheCafe()
+		{
+			var apple = Field();
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			Make<QuestExecuter>();
+			Make<StockFoodManager>();
+			Make<GameSaveThread>();
+			var cafe = ScriptableObject.CreateInstance<SceneList>();
+			cafe.ScenePaths.Add("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity");
+			var sequencer = SingletonMonoBehaviour<SceneSequencer>.Instance;
+			sequencer.cafeDailyScene = cafe;
+			bool cafeLoaded = false;
+			EngineHost.RegisterScene("Cafe01", scene => cafeLoaded = true);
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+			UnityEngine.Object.Destroy(point.gameObject);
+			var exit = PointObject("CafeEntrance", new Vector3(-0.5f, 0f, 0f)).AddComponent<FieldActionSceneExit>();
+			SetField(exit, "nextScene", cafe);
+			SetField(exit, "relocatorName", "FromField");
+			EngineHost.Step(10);
+
+			PressAction();
+			for (int i = 0; i < 600 && (sequencer.IsLoading || !cafeLoaded); i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+
+			Assert.True(cafeLoaded);
+			Assert.False(sequencer.IsLoading);
+			Assert.Equal("FromField", sequencer.RelocatorName);
+			Assert.Equal(0, Carried(apple));
+			Assert.Equal(1, Array.Find(Inventory.StockFoodstuffList, i => i.ProducedFoodstuff.Foodstuff == apple).Count);
+		}
+
+		[Fact]
+		public void GoHome_FromTheFieldAfterConfirmingReturnsToTheCafe()
+		{
+			EngineHost.LoadScene("Field");
+			Field();
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			Make<QuestExecuter>();
+			Make<StockFoodManager>();
+			Make<GameSaveThread>();
+			var cafe = ScriptableObject.CreateInstance<SceneList>();
+			cafe.ScenePaths.Add("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity");
+			var sequencer = SingletonMonoBehaviour<SceneSequencer>.Instance;
+			sequencer.cafeDailyScene = cafe;
+			bool cafeLoaded = false;
+			EngineHost.RegisterScene("Cafe01", scene => cafeLoaded = true);
+			var player = GameObject.Find("Player");
+			SetField(player.AddComponent<GoHome>(), "nextScene", cafe);
+			EngineHost.Step(5);
+
+			Press(KeyCode.H);
+			Assert.True(PauseManager.IsPaused);
+			AnsweredDialogue.Answer(1);
+			EngineHost.Step(5);
+			Assert.False(PauseManager.IsPaused);
+			Assert.False(sequencer.IsLoading);
+
+			Press(KeyCode.H);
+			AnsweredDialogue.Answer(0);
+			for (int i = 0; i < 600 && (sequencer.IsLoading || !cafeLoaded); i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+
+			Assert.True(cafeLoaded);
+			Assert.False(PauseManager.IsPaused);
+		}
+
+		[Fact]
+		public void Elevator_OffersTheOtherFloorsAndTakesThePlayerToTheChosenOne()
+		{
+			Field();
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			Make<QuestExecuter>();
+			var manager = new GameObject("Elevators").AddComponent<ElevatorManager>();
+			var group = Child<ElevatorGroup>(manager.gameObject, "Group");
+			FieldActionElevator Floor(int floor, Vector3 at)
+			{
+				var elevator = PointObject("Floor" + floor, at);
+				elevator.transform.SetParent(group.transform);
+				var stop = elevator.AddComponent<FieldActionElevator>();
+				SetField(stop, "floorIndex", floor);
+				return stop;
+			}
+			Floor(1, new Vector3(0.5f, 0f, 0f));
+			Floor(2, new Vector3(30f, 0f, 0f));
+			Floor(3, new Vector3(60f, 0f, 0f));
+			var player = GameObject.Find("Player");
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(PauseManager.IsPaused);
+			var dialog = SingletonMonoBehaviour<DialogueManager>.Instance.GetLastItemInList();
+			Assert.Equal(2, dialog.DialogueElement.ButtonsText.Count);
+			AnsweredDialogue.Answer(1);
+			EngineHost.Step(60);
+
+			Assert.False(PauseManager.IsPaused);
+			Assert.InRange(player.transform.position.x, 59.9f, 60.1f);
+			Assert.True(player.GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		[Fact]
+		public void QuestTriggerZone_StartsTheStoryOfTheTaskItMeets()
+		{
+			Field();
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			Make<QuestExecuter>();
+			Make<GameSaveThread>();
+			Make<CafeReputation>();
+			var story = ScriptableObject.CreateInstance<SceneList>();
+			story.ScenePaths.Add("Assets/BRIMELIN/Scenes/Story/Story0200.unity");
+			bool storyLoaded = false;
+			EngineHost.RegisterScene("Story0200", scene => storyLoaded = true);
+			var task = ScriptableObject.CreateInstance<QuestTask>();
+			task.progress = 200;
+			task.triggerType = QuestTask.TriggrType.IntoCustomerRoom;
+			task.scalesFragmentsNo = -1;
+			task.scenes = new List<SceneList> { story };
+			var quests = SingletonMonoBehaviour<QuestConditionRepository>.Instance;
+			quests.QuestMain.list.Add(task);
+			foreach (var later in new[] { 300, 400 })
+			{
+				var next = ScriptableObject.CreateInstance<QuestTask>();
+				next.progress = later;
+				quests.QuestMain.list.Add(next);
+			}
+			var zone = PointObject("RoomZone", new Vector3(0f, 0f, 3f));
+			SetField(zone.AddComponent<FieldActionQuestTrigger>(), "triggerType", QuestTask.TriggrType.IntoCustomerRoom);
+			var sequencer = SingletonMonoBehaviour<SceneSequencer>.Instance;
+			EngineHost.Step(10);
+			Assert.Equal(101, quests.QuestMainProgress);
+
+			EngineInput.Press(KeyCode.W);
+			for (int i = 0; i < 600 && !storyLoaded; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			EngineInput.Release(KeyCode.W);
+
+			Assert.True(storyLoaded);
+			Assert.Equal(201, quests.QuestMainProgress);
+		}
+
+		[Fact]
+		public void TalkToACharacter_RunsItsConversationAndGivesControlBack()
+		{
+			Field();
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			BuildConversationStateMachine();
+			var npc = PointObject("Npc", new Vector3(0.6f, 0f, 0f));
+			npc.SetActive(false);
+			var flowchart = npc.AddComponent<Fungus.Flowchart>();
+			flowchart.AddBlock("Main").AddCommand<Line>();
+			npc.AddComponent<Conversation>().conversationFlow = flowchart;
+			npc.AddComponent<ConversationTrigger>();
+			var talk = npc.AddComponent<FieldActionConversation>();
+			npc.SetActive(true);
+			var player = GameObject.Find("Player").GetComponent<PlayerController>();
+			var events = new List<string>();
+			ConversationSequencer.ConversationCallback onStarted = () => events.Add("started " + ConversationSequencer.InConversation);
+			ConversationSequencer.ConversationCallback onFinished = () => events.Add("finished");
+			ConversationSequencer.OnStarted += onStarted;
+			ConversationSequencer.OnFinished += onFinished;
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(ConversationSequencer.InConversation);
+			Assert.False(player.IsEnableControll);
+			Assert.True(talk.IsRunning);
+			EngineHost.Step(30);
+			ConversationSequencer.OnStarted -= onStarted;
+			ConversationSequencer.OnFinished -= onFinished;
+
+			Assert.Equal(new[] { "started True", "finished" }, events);
+			Assert.False(ConversationSequencer.InConversation);
+			Assert.True(player.IsEnableControll);
+			Assert.False(talk.IsRunning);
 		}
 
 		// ---- the rules they rest on ----
@@ -714,7 +1046,6 @@ namespace Game.Tests
 			PressAction();
 			EngineHost.Step(40);
 
-			Dump();
 			Assert.False(GameObject.Find("Player").GetComponent<CharacterMovement>().IsGrounded);
 			Assert.False(point.IsRunning);
 			Assert.Equal(0, Carried(apple));
@@ -741,7 +1072,6 @@ namespace Game.Tests
 
 			timer.ResetGameTime(1, 9, 30, 0);
 			EngineHost.Step(2);
-			Dump();
 			Assert.False(spawner.IsEmptyFoodstuffs());
 			Assert.True(point.IsLocalEnable);
 		}

@@ -60,6 +60,7 @@ namespace Game.Tests
 			{ "Pause", "P" },
 			{ "PageLeft", "Q" },
 			{ "PageRight", "E" },
+			{ "Sort", "R" },
 		};
 
 		static KeyBindList BindList()
@@ -106,8 +107,15 @@ namespace Game.Tests
 			MenuText = Asset<LocalizedTextPath>(p => p.Path = "ui/menu");
 			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>());
 			BuildInformation.instance = null;
-			AssetBundle.Register(AssetBundleEntity.GetPath("localize/texts/en"), "assets/brimelin/localize/texts/en/ui/menu.asset",
-				Table("Tips_Cafe", "Welcome to the cafe", "Tips_Menu", "Open the menu"));
+			var texts = Table("Tips_Cafe", "<title>Cafe</title><content><text>Welcome to the cafe</text></content>",
+				"Tips_Menu", "<title>Menu</title><content><text>Open the menu</text></content>",
+				"AllFragmentUnlocked_Message", "All the pieces!", "Dish_Stew", "Stew", "Dish_Salad", "Salad", "Dish_Cake", "Cake",
+				"StoryTitle_Meet", "First meeting", "StoryTitle_Cook", "Cooking together", "Gallery_Title", "Locked",
+				"StoryText_Meet", "They meet.", "StoryText_Cook", "They cook.", "Gallery_Text", "Not yet.");
+			foreach (string language in new[] { "en", "ja" })
+			{
+				AssetBundle.Register(AssetBundleEntity.GetPath("localize/texts/" + language), "assets/brimelin/localize/texts/" + language + "/ui/menu.asset", texts);
+			}
 
 			var go = new GameObject("Common");
 			go.SetActive(false);
@@ -125,6 +133,7 @@ namespace Game.Tests
 			var en = Asset<Locale>(l => { l.code = "en"; l.language = SystemLanguage.English; l.text = new LocalizedTextReference(MenuText, "Lang_en"); });
 			Set(locales, "localeListNone", Asset<LocaleList>(l => l.list = new List<Locale> { en }));
 			go.AddComponent<LocalizedTextRepository>();
+			Set(go.AddComponent<LocalizedText>(), "textPath", MenuText);
 			go.AddComponent<AssetBundleRepository>();
 			var se = go.AddComponent<SEPlayer>();
 			foreach (string file in (string[])typeof(SEPlayer).GetField("SoundFileName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(se))
@@ -275,6 +284,807 @@ namespace Game.Tests
 			Assert.Equal("after fade", Message(Assert.Single(OpenDialogs())));
 			Tap(KeyCode.Return);
 			Assert.Equal("first -1|second 0|after fade 0", string.Join("|", answers));
+		}
+
+
+
+		static GameObject NotificationPrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("NotificationDialog");
+			prefab.AddComponent<RectTransform>();
+			var dialog = prefab.AddComponent<DialogueNotification>();
+			Set(dialog, "canvasGroup", prefab.AddComponent<CanvasGroup>());
+			Set(dialog, "messageText", Label("Message", prefab.transform));
+			Set(dialog, "iconImage", Img("Icon", prefab.transform));
+			return prefab;
+		}
+
+		[Fact]
+		public void NotificationsShowOverAnOpenDialogOneAtATimeAndGoAwayByThemselves()
+		{
+			var common = Common();
+			Set(DialogueManager.Instance, "notificationDialog", NotificationPrefab());
+			Set(common.AddComponent<MenuCommonDialog>(), "textRefFieldAction", new LocalizedTextReference(MenuText, string.Empty));
+			DialogueManager.Instance.CreateHorizontalDialog("Sleep?", "Yes", "No", 0, null, Vector3.zero);
+			EngineHost.Step();
+
+			MenuCommonDialog.Instance.NotificationRecipeFragmentFilled();
+			MenuCommonDialog.Instance.NotificationRecipeFragmentFilled();
+			EngineHost.Step();
+			var shown = Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.Equal("All the pieces!", Message(shown));
+			Assert.Single(OpenDialogs());
+
+			EngineHost.Step(60 * 8);
+			var next = Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.NotSame(shown, next);
+			EngineHost.Step(60 * 8);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.Single(OpenDialogs());
+		}
+
+
+		static GameObject NameEntryPrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("TextInputPopup");
+			prefab.AddComponent<RectTransform>();
+			prefab.AddComponent<GUIAnimationController>();
+			var dialog = prefab.AddComponent<DialogueTextInput>();
+			Set(dialog, "messageText", Label("Message", prefab.transform));
+			var field = Rect("Field", prefab.transform).gameObject.AddComponent<InputField>();
+			field.placeholder = Label("Placeholder", field.transform);
+			Set(dialog, "inputField", field);
+			Set(dialog, "image", Img("Frame", prefab.transform));
+			Set(dialog, "cursor", Rect("Cursor", prefab.transform));
+			Set(dialog, "buttons", new[] { Button("OK", prefab.transform) });
+			Set(dialog, "characterLimitText", Label("Limit", prefab.transform));
+			return prefab;
+		}
+
+		[Fact]
+		public void NameEntryKeepsTheTypedNameWithinTheLimitAndDecideHandsItBack()
+		{
+			Common();
+			Set(DialogueManager.Instance, "textInputPopup", NameEntryPrefab());
+			var result = new TextInputResult();
+			var answers = new List<int>();
+			DialogueManager.Instance.CreateTextInputPopup("Your name?", "OK", answers.Add, string.Empty, 6, "Name", result);
+			EngineHost.Step();
+			var dialog = UnityEngine.Object.FindObjectOfType<DialogueTextInput>();
+			var field = dialog.GetComponentInChildren<InputField>();
+			Assert.Equal("Name", ((Text)field.placeholder).text);
+
+			// the player leaves the field empty: Decide does nothing
+			field.DeactivateInputField();
+			Tap(KeyCode.Return);
+			Assert.Empty(answers);
+
+			field.ActivateInputField();
+			field.text = "Christopher";
+			field.DeactivateInputField();
+			EngineHost.Step();
+			Assert.Equal("6/6", dialog.transform.Find("Limit").GetComponent<Text>().text);
+			Tap(KeyCode.Return);
+
+			Assert.Equal(new[] { 0 }, answers);
+			Assert.Equal("Christ", result.text);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueTextInput>());
+		}
+
+		// ---------- 1. main menu ----------
+
+		const string MenuScenePath = "Assets/BRIMELIN/Scenes/UI/MainMenu.unity";
+
+		/// <summary>The field: the player, the services MainMenuAction asks, and the MainMenuAction itself.</summary>
+		static PlayerController Field()
+		{
+			var game = new GameObject("Game");
+			game.SetActive(false);
+			var task = Asset<QuestTask>(t => t.progress = 90000);
+			var main = Asset<Quest>(q => q.list = new List<QuestTask> { task });
+			Set(game.AddComponent<QuestRepository>(), "quests", new List<Quest> { main });
+			Set(game.AddComponent<QuestConditionRepository>(), "questMain", main);
+			game.AddComponent<GameTimer>();
+			game.AddComponent<DragonStatus>();
+			object tutorial = typeof(PlayableCafeWorks).GetField("tutorial", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.AddComponent<PlayableCafeWorks>());
+			Set(tutorial, "startTask", task);
+			Set(tutorial, "endTask", task);
+			Set(game.AddComponent<MainMenuAction>(), "menuScenePath", MenuScenePath);
+			game.SetActive(true);
+			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.Blur>().enabled = false;
+			var player = new GameObject("Player");
+			player.tag = "Player";
+			player.SetActive(false);
+			player.AddComponent<Rigidbody>();
+			player.AddComponent<Animator>();
+			player.AddComponent<CharacterMovement>();
+			player.AddComponent<PlayerController>().IsEnableControll = true;
+			player.SetActive(true);
+			EngineHost.RegisterScene(MenuScenePath, s => BuildMainMenu());
+			EngineHost.Step();
+			return player.GetComponent<PlayerController>();
+		}
+
+		static LocalizedTextSetter TextSetter(string name, Transform parent)
+		{
+			var rect = Rect(name, parent);
+			rect.gameObject.AddComponent<Text>();
+			return rect.gameObject.AddComponent<LocalizedTextSetter>();
+		}
+
+		static MenuArrowCursor Arrow(string name, Transform parent)
+		{
+			var arrow = Rect(name, parent).gameObject.AddComponent<MenuArrowCursor>();
+			Set(arrow, "arrow", Img("Arrow", arrow.transform));
+			Set(arrow, "button", Img("Button", arrow.transform));
+			return arrow;
+		}
+
+		/// <summary>The main menu scene: the common frame, the status pages, the list of items and a page for each.</summary>
+		static void BuildMainMenu()
+		{
+			var root = Rect("MainMenu", null);
+			root.gameObject.SetActive(false);
+			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
+			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
+			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
+			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
+			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
+			Set(changer, "buttonImage", new Image[0]);
+			Set(changer, "buttonText", new Text[0]);
+			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
+			Set(canvas, "inputUIChanger", changer);
+			var status = Rect("Status", root).gameObject.AddComponent<MenuPageViewController>();
+			Set(status, "viewObj", Rect("View", status.transform).gameObject);
+			Set(status, "leftArrow", Arrow("Left", status.transform));
+			Set(status, "rightArrow", Arrow("Right", status.transform));
+			Set(status, "pagePositions", new[] { Vector3.zero, new Vector3(-1000f, 0f, 0f), new Vector3(-2000f, 0f, 0f) });
+			var layers = new GameObject[3];
+			for (int i = 0; i < layers.Length; i++)
+			{
+				var layer = Rect("Layer" + i, status.transform);
+				layer.sizeDelta = new Vector2(800f, 600f);
+				layers[i] = layer.gameObject;
+			}
+			Set(status, "overlayLayers", layers);
+			var list = Rect("List", root);
+			var items = new List<MainMenuItemElement>();
+			var manager = list.gameObject.AddComponent<MainMenuListManager>();
+			foreach (string name in new[] { "Items", "Cooking", "Help" })
+			{
+				var page = Rect(name + "Page", root).gameObject;
+				page.SetActive(false);
+				if (name == "Help") HelpPage(page, canvas, manager);
+				var item = Rect(name, list).gameObject.AddComponent<MainMenuItemElement>();
+				item.transform.localPosition = new Vector3(0f, -100f * items.Count, 0f);
+				Set(item, "iconImage", Img("Icon", item.transform));
+				Set(item, "button", Button("Button", item.transform));
+				Set(item, "buttonText", Label("Text", item.transform));
+				Set(item, "correspondObj", page);
+				Set(item, "textReference", new LocalizedTextReference(MenuText, "Menu_" + name));
+				items.Add(item);
+			}
+			Set(manager, "menuItemList", items.ToArray());
+			Set(manager, "cursor", Rect("Cursor", list));
+			Set(manager, "menuMainObj", Rect("Frame", root).gameObject);
+			Set(manager, "commonCanvas", canvas);
+			Set(manager, "statusManager", status);
+			root.gameObject.SetActive(true);
+		}
+
+		static GameObject MenuPage(string name)
+		{
+			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName("MainMenu").GetRootGameObjects())
+			{
+				return root.transform.Find(name).gameObject;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void MainMenuKeyOpensTheMenuOverThePausedGameAndCancelClosesItBackToTheGame()
+		{
+			Common();
+			var player = Field();
+
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Assert.True(PauseManager.IsPaused);
+			Assert.False(player.IsEnableControll);
+			Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("MainMenu").isLoaded);
+			Assert.True(MenuPage("List").activeSelf);
+			Assert.True(Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Blur>().enabled);
+
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(2);
+			Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("MainMenu").isLoaded);
+			Assert.False(PauseManager.IsPaused);
+			Assert.True(player.IsEnableControll);
+			Assert.False(Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Blur>().enabled);
+		}
+
+
+
+		[Fact]
+		public void MainMenuCursorMovesDownAndDecideOpensThatItemsPage()
+		{
+			Common();
+			Field();
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+
+			Assert.True(MenuPage("CookingPage").activeSelf);
+			Assert.False(MenuPage("ItemsPage").activeSelf);
+			Assert.False(MenuPage("List").activeSelf);
+		}
+
+		[Fact]
+		public void DishMenuKeyOpensTheMenuStraightOnTheCookingPage()
+		{
+			Common();
+			Field();
+			Tap(KeyCode.N);
+			EngineHost.Step(2);
+
+			Assert.True(MenuPage("CookingPage").activeSelf);
+			Assert.False(MenuPage("List").activeSelf);
+		}
+
+
+		// ---------- 3. action log ----------
+
+		[Fact]
+		public void ActionLogStacksNewestOnTopDropsTheOldestAndClearsAfterTheVisibleTime()
+		{
+			var panel = EngineHost.CreatePrefab("ActionLogPanel");
+			panel.AddComponent<RectTransform>();
+			panel.AddComponent<CanvasGroup>();
+			var logPanel = panel.AddComponent<ActionLogPanel>();
+			Set(logPanel, "logText", Label("Text", panel.transform));
+			Set(logPanel, "panelImage", panel.AddComponent<Image>());
+			Set(logPanel, "itemIcon", Img("Icon", panel.transform));
+			var go = new GameObject("ActionLog");
+			go.SetActive(false);
+			Set(go.AddComponent<ActionLogWindow>(), "ActionLogPanel", panel);
+			go.SetActive(true);
+			var window = ActionLogWindow.Instance;
+
+			foreach (string log in new[] { "one", "two", "three", "four", "five" })
+			{
+				window.AddLog(log);
+				EngineHost.Step(10);
+			}
+			EngineHost.Step(60);
+			var panels = window.GetComponentsInChildren<ActionLogPanel>();
+			// three resting slots and one on its way out; the oldest is gone
+			Assert.Equal(new[] { "two", "three", "four", "five" }, Array.ConvertAll(panels, p => p.transform.Find("Text").GetComponent<Text>().text));
+			Assert.True(panels[3].transform.localPosition.y > panels[2].transform.localPosition.y);
+			Assert.Equal(0f, panels[0].GetComponent<CanvasGroup>().alpha, 3);
+
+			EngineHost.Step(60 * 6);
+			Assert.Empty(window.GetComponentsInChildren<ActionLogPanel>());
+		}
+
+
+		[Fact]
+		public void StatusPagesShowFromTheirProgressAndTurnWithThePageKeysWithinTheirRange()
+		{
+			Common();
+			Field();
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10239;
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			var status = MenuPage("Status").GetComponent<MenuPageViewController>();
+			Assert.False(status.transform.Find("View").gameObject.activeSelf);
+			Tap(KeyCode.E);
+			EngineHost.Step(40);
+			Assert.Equal(0, status.PageIndex);
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(2);
+
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10240;
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			status = MenuPage("Status").GetComponent<MenuPageViewController>();
+			Assert.True(status.transform.Find("View").gameObject.activeSelf);
+			Assert.False(status.transform.Find("Left/Arrow").gameObject.activeSelf);
+			Assert.True(status.transform.Find("Right/Arrow").gameObject.activeSelf);
+
+			foreach (KeyCode key in new[] { KeyCode.E, KeyCode.E, KeyCode.E, KeyCode.Q })
+			{
+				Tap(key);
+				EngineHost.Step(40);
+			}
+			Assert.Equal(1, status.PageIndex);
+			Assert.Equal(new Vector3(-1000f, 0f, 0f), status.transform.localPosition);
+			Assert.True(status.transform.Find("Left/Arrow").gameObject.activeSelf);
+			Assert.False(status.transform.Find("Layer1").gameObject.activeSelf);
+			Assert.True(status.transform.Find("Layer0").gameObject.activeSelf);
+		}
+
+		// ---------- 4. help tips ----------
+
+		/// <summary>Stands for the prefab's inspector wiring: the hide animation's end closes the tips dialog.</summary>
+		sealed class TipsHideWiring : MonoBehaviour
+		{
+			void Awake()
+			{
+				this.GetComponent<GUIAnimationController>().HideComplete.AddListener(this.GetComponent<MenuTipsDialog>().HideComplete);
+			}
+		}
+
+		static GameObject TipsDialogPrefab()
+		{
+			var flame = EngineHost.CreatePrefab("HelpFlame");
+			flame.AddComponent<RectTransform>();
+			var help = flame.AddComponent<MenuHelpFlame>();
+			Set(help, "titleText", Label("Title", flame.transform));
+			Set(help, "images", new[] { Img("Image", flame.transform) });
+			Set(help, "context", Label("Context", flame.transform));
+			Set(help, "countText", Label("Count", flame.transform));
+			Set(help, "cursorR", Rect("Right", flame.transform).gameObject);
+			Set(help, "cursorL", Rect("Left", flame.transform).gameObject);
+
+			var prefab = EngineHost.CreatePrefab("TipsDialog");
+			prefab.AddComponent<RectTransform>();
+			var group = prefab.AddComponent<CanvasGroup>();
+			prefab.AddComponent<GUIAnimationController>();
+			Set(prefab.AddComponent<GUIAnimationScale>(), "animationData", new[]
+			{
+				new GUIAnimationScale.GUIAnimationScaleData { animationType = GUIAnimation.AnimationType.AnimationTypeOnStart, scaleFrom = Vector2.zero, duration = 0.2f },
+				new GUIAnimationScale.GUIAnimationScaleData { animationType = GUIAnimation.AnimationType.AnimationTypeHide, scaleTo = Vector2.zero, duration = 0.2f },
+			});
+			var dialog = prefab.AddComponent<MenuTipsDialog>();
+			Set(dialog, "dialogPrefab", flame);
+			Set(dialog, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(dialog, "uiKeyInfo", Asset<MenuControllerKey>(k => { k.keys = new ControllerUIData.Key[0]; k.textIds = new string[0]; }));
+			Set(dialog, "canvasGroup", group);
+			prefab.AddComponent<TipsHideWiring>();
+			return prefab;
+		}
+
+		static HelpTips Tip(string id, HelpTips.TriggerType trigger, string closedTarget = null)
+		{
+			return Asset<HelpTips>(t =>
+			{
+				t.localizedName = new LocalizedTextReference(MenuText, id);
+				t.trigger = trigger;
+				t.startProgress = 0;
+				t.endProgress = 100000;
+				t.closedTargetID = closedTarget;
+			});
+		}
+
+		static string TipsTitle()
+		{
+			var dialog = UnityEngine.Object.FindObjectOfType<MenuTipsDialog>();
+			return dialog == null ? null : dialog.GetComponentInChildren<MenuHelpFlame>().transform.Find("Title").GetComponent<Text>().text;
+		}
+
+		[Fact]
+		public void HelpTipShowsWhenThePlayerComesNearThenItsFollowUpAndBothAreListedForTheHelpPage()
+		{
+			var common = Common();
+			Set(DialogueManager.Instance, "tipsDialog", TipsDialogPrefab());
+			var player = Field();
+			var cafe = Tip("Tips_Cafe", HelpTips.TriggerType.Generic);
+			var menu = Tip("Tips_Menu", HelpTips.TriggerType.TipsClosed, "Tips_Cafe");
+			var tips = new GameObject("Tips");
+			tips.SetActive(false);
+			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { cafe, menu }));
+			tips.AddComponent<HelpTipsManager>();
+			tips.SetActive(true);
+			var trigger = new GameObject("TipsArea");
+			trigger.transform.position = new Vector3(10f, 0f, 0f);
+			trigger.SetActive(false);
+			Set(trigger.AddComponent<HelpTipsTriggerGeneral>(), "tipsData", cafe);
+			trigger.SetActive(true);
+			EngineHost.Step(3);
+			Assert.Null(TipsTitle());
+
+			player.transform.position = new Vector3(6f, 0f, 0f);
+			EngineHost.Step(2);
+			Assert.Equal("Cafe", TipsTitle());
+			Assert.True(PauseManager.IsPaused);
+			EngineHost.Step(30);
+
+			Tap(KeyCode.Return);
+			EngineHost.Step(30);
+			Assert.Equal("Menu", TipsTitle());
+			Tap(KeyCode.Return);
+			EngineHost.Step(30);
+
+			Assert.Null(TipsTitle());
+			Assert.False(PauseManager.IsPaused);
+			Assert.Equal(new[] { cafe, menu }, HelpTipsConditionRepository.Instance.GetVisibleTips());
+		}
+
+
+		// ---------- sort and filter ----------
+
+		static ItemDataDish Dish(string id, DishType type, int rank)
+		{
+			var recipe = Asset<Recipe>(r => { r.localizedName = new LocalizedTextReference(MenuText, id); r.dishType = type; });
+			var dish = new Dish();
+			Set(dish, "recipe", recipe);
+			Set(dish, "rank", rank);
+			return new ItemDataDish(dish);
+		}
+
+		[Fact]
+		public void DishListFiltersByTypeAndSortsByNameOrRankThenByTheOtherKey()
+		{
+			Common();
+			var main = Asset<DishType>();
+			var side = Asset<DishType>();
+			var stew = Dish("Dish_Stew", main, 3);
+			var salad = Dish("Dish_Salad", side, 1);
+			var cake = Dish("Dish_Cake", main, 2);
+			var stew2 = Dish("Dish_Stew", main, 1);
+			var all = new[] { stew, salad, cake, stew2 };
+
+			Assert.Same(all, MenuFilterService.CategoryRecipeFilter(all, null));
+			var mains = MenuFilterService.CategoryRecipeFilter(all, main);
+			Assert.Equal(new[] { stew, cake, stew2 }, mains);
+
+			MenuSortService.ItemDataDishSort(mains, MenuSortText.SortType.Name);
+			Assert.Equal(new[] { cake, stew2, stew }, mains);
+			MenuSortService.ItemDataDishSort(all, MenuSortText.SortType.Rank);
+			Assert.Equal(new[] { salad, stew2, cake, stew }, all);
+		}
+
+
+		// ---------- 6. staff roll ----------
+
+		[Fact]
+		public void StaffRollBuildsTextBlocksFromTheRegionsTextAndScrollsThemUpToTheEnd()
+		{
+			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>());
+			BuildInformation.instance = null;
+			Resources.Register("BRIMELIN/StaffRollUS", new UnityEngine.TextAsset("Director\nA\n\nMusic\nB\n\n\nThanks"));
+			var textPrefab = EngineHost.CreatePrefab("StaffText");
+			textPrefab.AddComponent<RectTransform>();
+			textPrefab.AddComponent<Text>();
+			var root = Rect("StaffRoll", null);
+			root.gameObject.SetActive(false);
+			var scaler = root.gameObject.AddComponent<CanvasScaler>();
+			scaler.referenceResolution = new Vector2(1920f, 1080f);
+			var view = Rect("View", root).gameObject.AddComponent<TextScrollView>();
+			var content = Rect("Content", view.transform);
+			content.gameObject.AddComponent<VerticalLayoutGroup>();
+			Set(content.gameObject.AddComponent<GUIAnimationMove>(), "animationData", new[]
+			{
+				new GUIAnimationMove.GUIAnimationMoveData { animationType = GUIAnimation.AnimationType.AnimationTypeShow, duration = 10f },
+			});
+			Set(view, "content", content);
+			Set(view, "textPrefab", textPrefab);
+			var scroller = root.gameObject.AddComponent<StaffRollTextScroller>();
+			Set(scroller, "canvasScaler", scaler);
+			Set(scroller, "textScrollView", view);
+			Set(scroller, "regionPaddings", new[] { new RectOffset(), new RectOffset(), new RectOffset(), new RectOffset(), new RectOffset() });
+			root.gameObject.SetActive(true);
+			EngineHost.Step(3);
+
+			var blocks = content.GetComponentsInChildren<Text>();
+			Assert.Equal(new[] { "Director\nA", "Music\nB", "\n", "Thanks" }, Array.ConvertAll(blocks, t => t.text));
+			float start = content.localPosition.y;
+			Assert.True(start < 0f);
+			EngineHost.Step(60 * 11);
+			Assert.True(content.localPosition.y > 64f);
+
+			scroller.OnStaffrollEnd();
+			EngineHost.Step(90);
+			Assert.Equal(0f, blocks[3].color.a, 3);
+		}
+
+
+		// ---------- 7. GUI animations ----------
+
+		[Fact]
+		public void AnimationManagerReportsShowAndHideCompleteOnceTheSlowestPanelHasFinished()
+		{
+			var root = Rect("Screen", null);
+			root.gameObject.SetActive(false);
+			var fadePanel = Img("Fade", root);
+			Set(fadePanel.gameObject.AddComponent<GUIAnimationFade>(), "animationData", new[]
+			{
+				new GUIAnimationFade.GUIAnimationFadeData { animationType = GUIAnimation.AnimationType.AnimationTypeShow, duration = 0.5f, imageAlphaForm = 0f, imageAlphaTo = 1f },
+				new GUIAnimationFade.GUIAnimationFadeData { animationType = GUIAnimation.AnimationType.AnimationTypeHide, duration = 0.5f, imageAlphaForm = 1f, imageAlphaTo = 0f },
+			});
+			var movePanel = Img("Move", root);
+			Set(movePanel.gameObject.AddComponent<GUIAnimationMove>(), "animationData", new[]
+			{
+				new GUIAnimationMove.GUIAnimationMoveData { animationType = GUIAnimation.AnimationType.AnimationTypeShow, duration = 1f, moveFrom = new Vector3(0f, -100f, 0f), moveTo = Vector3.zero },
+				new GUIAnimationMove.GUIAnimationMoveData { animationType = GUIAnimation.AnimationType.AnimationTypeHide, duration = 1f, moveFrom = Vector3.zero, moveTo = new Vector3(0f, -100f, 0f) },
+			});
+			var manager = root.gameObject.AddComponent<GUIAnimationManager>();
+			var controllers = new[] { fadePanel.gameObject.AddComponent<GUIAnimationController>(), movePanel.gameObject.AddComponent<GUIAnimationController>() };
+			Set(manager, "animControllers", controllers);
+			int shown = 0, hidden = 0;
+			var showComplete = new UnityEngine.Events.UnityEvent();
+			showComplete.AddListener(() => shown++);
+			var hideComplete = new UnityEngine.Events.UnityEvent();
+			hideComplete.AddListener(() => hidden++);
+			Set(manager, "allShowAnimAwake", new UnityEngine.Events.UnityEvent());
+			Set(manager, "allHideAnimAwake", new UnityEngine.Events.UnityEvent());
+			Set(manager, "allShowAnimComplete", showComplete);
+			Set(manager, "allHideAnimComplete", hideComplete);
+			foreach (var controller in controllers)
+			{
+				controller.ShowComplete.AddListener(manager.ShowComplete);
+				controller.HideComplete.AddListener(manager.HideComplete);
+			}
+			root.gameObject.SetActive(true);
+			EngineHost.Step();
+
+			manager.ShowAll();
+			EngineHost.Step(45);
+			Assert.Equal(1f, fadePanel.color.a, 3);
+			Assert.Equal(0, shown);
+			Assert.False(manager.IsIdle());
+			EngineHost.Step(30);
+			Assert.Equal(1, shown);
+			Assert.True(manager.IsIdle());
+			Assert.Equal(Vector3.zero, movePanel.transform.localPosition);
+
+			manager.HideAll(true);
+			EngineHost.Step(75);
+			Assert.Equal(1, hidden);
+			Assert.False(fadePanel.gameObject.activeSelf);
+			Assert.False(movePanel.gameObject.activeSelf);
+			Assert.Equal(1, shown);
+		}
+
+
+		static MenuHelpFlame HelpFlame(Transform parent)
+		{
+			var flame = Rect("HelpFlame", parent).gameObject.AddComponent<MenuHelpFlame>();
+			Set(flame, "titleText", Label("Title", flame.transform));
+			Set(flame, "images", new[] { Img("Image", flame.transform) });
+			Set(flame, "context", Label("Context", flame.transform));
+			Set(flame, "countText", Label("Count", flame.transform));
+			Set(flame, "cursorR", Rect("Right", flame.transform).gameObject);
+			Set(flame, "cursorL", Rect("Left", flame.transform).gameObject);
+			return flame;
+		}
+
+		static MenuScrollBar ScrollBar(Transform parent)
+		{
+			var bar = Rect("ScrollBar", parent).gameObject.AddComponent<MenuScrollBar>();
+			Set(bar, "start", Img("Start", bar.transform).rectTransform);
+			Set(bar, "end", Img("End", bar.transform).rectTransform);
+			Set(bar, "bar", Rect("Bar", bar.transform));
+			return bar;
+		}
+
+		/// <summary>The help page of the main menu: the list of seen tips, their text and the sort order.</summary>
+		static void HelpPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
+		{
+			var itemPrefab = EngineHost.CreatePrefab("HelpItem");
+			itemPrefab.AddComponent<RectTransform>();
+			var element = itemPrefab.AddComponent<MenuItemElement>();
+			Set(element, "nameText", Label("Name", itemPrefab.transform));
+			Set(element, "image", Img("Image", itemPrefab.transform));
+			var help = page.AddComponent<MainMenuHelpListManager>();
+			Set(help, "commonCanvas", canvas);
+			Set(help, "mainMenuManager", menu);
+			Set(help, "helpListObj", Rect("HelpList", page.transform).gameObject);
+			Set(help, "helpFlame", HelpFlame(page.transform));
+			var sort = Rect("Sort", page.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Old, MenuSortText.SortType.New });
+			Set(help, "sortText", sort);
+			Set(help, "helpTextPath", MenuText);
+			Set(help, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(help, "scrollBar", ScrollBar(page.transform));
+			Set(help, "itemPrefab", itemPrefab);
+			Set(help, "itemParent", Rect("Items", page.transform));
+			Set(help, "cursor", Rect("Cursor", page.transform));
+		}
+
+		static string[] HelpListed()
+		{
+			var names = new List<string>();
+			foreach (var item in MenuPage("HelpPage").transform.Find("Items").GetComponentsInChildren<MenuItemElement>())
+			{
+				names.Add(item.NameText.text);
+			}
+			return names.ToArray();
+		}
+
+		[Fact]
+		public void HelpPageListsTheSeenTipsInTheOrderSeenAndTheSortKeyTurnsItToNewestFirst()
+		{
+			Common();
+			Field();
+			var tips = new GameObject("Tips");
+			tips.SetActive(false);
+			var cafe = Tip("Tips_Cafe", HelpTips.TriggerType.IntoCafe);
+			var menu = Tip("Tips_Menu", HelpTips.TriggerType.Generic);
+			var hidden = Tip("Tips_Hidden", HelpTips.TriggerType.Generic);
+			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { menu, cafe, hidden }));
+			tips.SetActive(true);
+			var repository = HelpTipsConditionRepository.Instance;
+			repository.RegisterDisplayedTips(repository.Find(cafe));
+			repository.RegisterDisplayedTips(repository.Find(menu));
+
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+			Assert.True(MenuPage("HelpPage").activeSelf);
+			Assert.Equal(new[] { "Cafe", "Menu" }, HelpListed());
+			Assert.Equal("Cafe", MenuPage("HelpPage").transform.Find("HelpFlame/Title").GetComponent<Text>().text);
+
+			Tap(KeyCode.R);
+			Assert.Equal(new[] { "Menu", "Cafe" }, HelpListed());
+
+			Tap(KeyCode.Backspace);
+			Assert.False(MenuPage("HelpPage").activeSelf);
+			Assert.True(MenuPage("List").activeSelf);
+		}
+
+
+		// ---------- 6. gallery ----------
+
+		const string GalleryScenePath = "Assets/BRIMELIN/Scenes/UI/Gallery.unity";
+
+		static SceneList Scenes(string path)
+		{
+			return Asset<SceneList>(l => l.ScenePaths.Add(path));
+		}
+
+		static void StoryShot(string name)
+		{
+			string bundle = "menusprites/story/" + name;
+			AssetBundle.Register(AssetBundleEntity.GetPath(bundle), Utility.GetAssetBundleAssetPath(bundle, "png"), Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+		}
+
+		static void BuildGallery()
+		{
+			var root = Rect("Gallery", null);
+			root.gameObject.SetActive(false);
+			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
+			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
+			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
+			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
+			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
+			Set(changer, "buttonImage", new Image[0]);
+			Set(changer, "buttonText", new Text[0]);
+			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
+			Set(canvas, "inputUIChanger", changer);
+			var itemPrefab = EngineHost.CreatePrefab("StoryItem");
+			itemPrefab.AddComponent<RectTransform>();
+			var element = itemPrefab.AddComponent<MenuItemElement>();
+			Set(element, "nameText", Label("Name", itemPrefab.transform));
+			Set(element, "image", Img("Image", itemPrefab.transform));
+			var stories = Rect("Stories", root).gameObject.AddComponent<MenuStoryListController>();
+			Set(stories, "storyName", Label("StoryName", stories.transform));
+			Set(stories, "storyText", Label("StoryText", stories.transform));
+			var sort = Rect("Sort", stories.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.New, MenuSortText.SortType.Old });
+			Set(stories, "sortText", sort);
+			Set(stories, "screenShot", Img("Shot", stories.transform));
+			Set(stories, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(stories, "scrollBar", ScrollBar(stories.transform));
+			Set(stories, "itemPrefab", itemPrefab);
+			Set(stories, "itemParent", Rect("Items", stories.transform));
+			Set(stories, "cursor", Rect("Cursor", stories.transform));
+			var view = root.gameObject.AddComponent<MenuGalleryView>();
+			Set(view, "storyController", stories);
+			Set(view, "canvasSetter", canvas);
+			root.gameObject.SetActive(true);
+		}
+
+		static string[] StoriesListed()
+		{
+			var names = new List<string>();
+			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName("Gallery").GetRootGameObjects())
+			{
+				foreach (var item in root.transform.Find("Stories/Items").GetComponentsInChildren<MenuItemElement>())
+				{
+					names.Add(item.NameText.text);
+				}
+			}
+			return names.ToArray();
+		}
+
+		[Fact]
+		public void GalleryReplaysAFinishedStoryAndReturnsToTheCafeAtTheAlbum()
+		{
+			Common();
+			Field();
+			var game = GameObject.Find("Game");
+			game.AddComponent<Weather>();
+			game.AddComponent<GallerySceneManager>();
+			var quest = QuestConditionRepository.Instance.QuestMain;
+			var tasks = new List<QuestTask>();
+			foreach (string id in new[] { "Meet", "Cook", "Fly" })
+			{
+				var scene = Scenes("Assets/BRIMELIN/Scenes/Story/Story" + id + ".unity");
+				tasks.Add(Asset<QuestTask>(t => { t.progress = 100 * (tasks.Count + 1); t.localizedName = new LocalizedTextReference(MenuText, id); t.scenes = new List<SceneList> { scene }; }));
+				EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Story/Story" + id + ".unity", s => new GameObject("Story" + id));
+				StoryShot(id.ToLower());
+			}
+			StoryShot("picturegallery");
+			quest.list = tasks;
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 250;
+			SceneSequencer.Instance.cafeDailyScene = Scenes("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity");
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity", s => new GameObject("Counter"));
+			EngineHost.RegisterScene(GalleryScenePath, s => BuildGallery());
+			SceneSequencer.AddScene(GalleryScenePath);
+			EngineHost.Step(3);
+
+			// newest first, the story not yet reached on top as a locked picture
+			Assert.Equal(new[] { "Locked", "Cooking together", "First meeting" }, StoriesListed());
+			Assert.True(PauseManager.IsPaused);
+			Tap(KeyCode.Return);
+			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
+
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			Assert.True(GallerySceneManager.Instance.IsGalleryMode);
+			Assert.False(PauseManager.IsPaused);
+			for (int i = 0; i < 600 && (GameObject.Find("StoryCook") == null || SceneSequencer.Instance.IsLoading); i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.NotNull(GameObject.Find("StoryCook"));
+			Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Gallery").isLoaded);
+
+			// the story's conversation ends (ConversationStarter hands it on): back to the cafe, at the album
+			GallerySceneManager.Instance.ConversationOnFinished();
+			Assert.Equal("Album", SceneSequencer.Instance.PlayerStartPointName);
+			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
+			for (int i = 0; i < 600 && GameObject.Find("Counter") == null; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.NotNull(GameObject.Find("Counter"));
+		}
+
+
+		static void ChangeSceneTo(string name)
+		{
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Test/" + name + ".unity", s => new GameObject(name));
+			SceneSequencer.Instance.StartChangeScene(Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Test/" + name + ".unity")));
+			for (int i = 0; i < 600 && (GameObject.Find(name) == null || SceneSequencer.Instance.IsLoading); i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			// the fade-in runs to its end
+			EngineHost.Step(120);
+		}
+
+		[Fact]
+		public void DialogForTheEndOfTheStoryWaitsUntilTheStoryHasEndedAndTheNextSceneFadedIn()
+		{
+			Common();
+			var answers = new List<int>();
+			DialogueManager.Instance.CreateHorizontalDialog("after story", "Yes", "No", 0, answers.Add, Vector3.zero, DialogueManager.Timing.OnEventSceneFinished);
+			ChangeSceneTo("Story01");
+			Assert.Empty(OpenDialogs());
+
+			// the quest's last story scene has ended (QuestExecuter.OnEixtScene)
+			DialogReserver.EventSceneFinished();
+			ChangeSceneTo("Cafe01");
+			Assert.Equal("after story", Message(Assert.Single(OpenDialogs())));
+			Tap(KeyCode.Return);
+			Assert.Equal(new[] { 0 }, answers);
 		}
 
 		// ---------- 5. achievements ----------

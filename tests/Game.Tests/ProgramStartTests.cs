@@ -176,6 +176,94 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LoadGameListsTheSaveAndLoadsTheSavedScene()
+		{
+			Boot();
+			SaveSlot3(20001);
+			Boot();
+			Assert.Equal("Load Game", Selected());
+			Type("decide");
+			var slots = UnityEngine.Object.FindObjectOfType<MenuSaveDataInfoView>();
+			Assert.Equal(GameSavedata.Mode.LoadGame, GameSavedata.Instance.CurrentMode);
+			Assert.Equal(3, Assert.Single(slots.MenuItems).FileNo);
+			Type("decide");
+			StepUntil(() => SceneManager.GetActiveScene().name == "Cafe01" && !SceneSequencer.Instance.IsLoading);
+			Assert.Equal(3, GameSavedata.Instance.SaveFileNo);
+			Assert.Equal(20001, QuestConditionRepository.Instance.QuestMainProgress);
+			Assert.False(SceneManager.GetSceneByName("Title").isLoaded);
+		}
+
+		// Saves slot 3 from the running game: a named player, the story at the given progress.
+		static void SaveSlot3(int progress)
+		{
+			CharacterConditionRepository.Instance.Find(TitleScenes.Boy).ArrangementName = "Ray";
+			QuestConditionRepository.Instance.QuestMainCondition.progress = progress;
+			GameSavedata.Instance.SaveFileNo = 3;
+			GameSaveThread.Instance.StartSave();
+			StepUntil(() => !GameSaveThread.Instance.InProcess);
+			EngineHost.Reset();
+		}
+
+		[Fact]
+		public void NewGameOnAUsedSlotAsksBeforeOverwriting()
+		{
+			Boot();
+			SaveSlot3(20001);
+			Boot();
+			Type("left");
+			Type("decide");
+			Type("down");
+			Type("down");
+			Type("decide");
+			Assert.NotNull(Dialog());
+			Type("decide");
+			Assert.Null(Dialog());
+			Assert.False(SceneManager.GetSceneByName("CharacterSelect").isLoaded);
+			Type("decide");
+			Type("right");
+			Type("decide");
+			Assert.Equal(3, GameSavedata.Instance.SaveFileNo);
+			Assert.True(SceneManager.GetSceneByName("CharacterSelect").isLoaded);
+		}
+
+		[Fact]
+		public void CancelStepsBackFromCharacterSelectToTheSlotsAndToTheTitle()
+		{
+			Boot();
+			Type("decide");
+			Type("decide");
+			Assert.True(SceneManager.GetSceneByName("CharacterSelect").isLoaded);
+			Type("cancel");
+			Assert.False(SceneManager.GetSceneByName("CharacterSelect").isLoaded);
+			Assert.True(SceneManager.GetSceneByName("SaveDataSelect").isLoaded);
+			Assert.False(GameObject.Find("GameTitle").GetComponent<Canvas>().enabled);
+			Type("cancel");
+			Assert.False(SceneManager.GetSceneByName("SaveDataSelect").isLoaded);
+			Assert.True(GameObject.Find("GameTitle").GetComponent<Canvas>().enabled);
+			Type("right");
+			Assert.Equal("Option", Selected());
+		}
+
+		[Fact]
+		public void ABrokenSaveLoadsTheTitleAgain()
+		{
+			Boot();
+			SaveSlot3(20001);
+			string file = SaveFolder + "Save0003.dat";
+			byte[] bytes = File.ReadAllBytes(file);
+			Array.Clear(bytes, bytes.Length / 2, bytes.Length / 2);
+			File.WriteAllBytes(file, bytes);
+			Boot();
+			Type("decide");
+			Type("decide");
+			StepUntil(() => UnityEngine.Object.FindObjectOfType<DialoguePopup>() != null);
+			Type("decide");
+			StepUntil(() => !SceneSequencer.Instance.IsLoading && SceneManager.GetSceneByName("Title").isLoaded && TitleUp());
+			Assert.Equal("FieldTitle", SceneManager.GetActiveScene().name);
+			Assert.NotEqual(20001, QuestConditionRepository.Instance.QuestMainProgress);
+		}
+
+		[Fact]
 		public void OptionsOpenOverTheTitleAndCloseBackToIt()
 		{
 			Boot();

@@ -112,6 +112,7 @@ namespace Game.Tests
 			common.AddComponent<PresentItemService>();
 			Set(common.AddComponent<HelpTipsConditionRepository>(), "tipsList", ScriptableObject.CreateInstance<HelpTipsList>());
 			common.AddComponent<HelpTipsManager>();
+			common.AddComponent<AchievementService>();
 			common.AddComponent<AchievementUnlocker>().quests = new AchievementUnlocker.AchievementQuestTask[0];
 			common.AddComponent<GallerySceneManager>();
 			common.AddComponent<DragonStatus>();
@@ -214,7 +215,6 @@ namespace Game.Tests
 			{
 				EngineHost.Step();
 			}
-			if (this.Exceptions.Count > 0) System.IO.File.WriteAllText("/tmp/j16-exc.txt", string.Join("\n----\n", this.Exceptions));
 			Assert.False(busy());
 		}
 
@@ -263,15 +263,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AStoryPlaysItsScenesInTurnThenJumpsTheClockAndGoesOn()
+		public void AStoryPlaysItsScenesInTurnThenJumpsTheClockRewardsAndGoesOn()
 		{
-			var said = new List<string>();
-			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) => b.AddCommand<Fungus.Say>().storyText = "one"));
-			EngineHost.RegisterScene(Story2Path, StoryScene((b, stage) => b.AddCommand<Fungus.Say>().storyText = "two"));
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) => Line<MoveTo>(b, c => { c._targetObject = stage; c._toPosition = Vector3.one; c._duration = 2f; })));
+			EngineHost.RegisterScene(Story2Path, StoryScene((b, stage) => Line<MoveTo>(b, c => { c._targetObject = stage; c._toPosition = Vector3.one; c._duration = 2f; })));
 			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath), List("Story02", Story2Path));
 			story.elapsedTime = new GameTime(TimeSpan.FromHours(3));
 			Common(Task(10000), story, Task(30000), Task(90000));
 			story.nextScene = this.cafe;
+			Recipe stew = Asset<Recipe>("Stew");
+			stew.localizedName = new LocalizedTextReference(null, "#Stew");
+			story.presentRecipes.Add(new RecipeAndFragment() { recipe = stew, fragmentNo = 4 });
+			Speakers();
+			Rewards(stew);
+			PresentItemService.Instance.recipeText = new LocalizedTextReference(null, "#{0} learned");
+			AchievementUnlocker.Instance.quests = new[] { new AchievementUnlocker.AchievementQuestTask() { task = story, id = AchievementID.PopularShop } };
 			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
 			GameTimer.Instance.ResetGameTime(2, 9, 0, 0);
 
@@ -288,7 +294,12 @@ namespace Game.Tests
 			Assert.Equal(12, GameTimer.Instance.GameTime.Hours);
 			Assert.Equal(12, new TimeSpan(QuestConditionRepository.Instance.QuestMainCondition.storyConvesationFinishedTime.Ticks).Hours);
 			Assert.False(SceneSequencer.Instance.IsEventScene);
-			StepWhile(() => false);
+			Assert.True(AchievementService.Instance.IsUnlocked(AchievementID.PopularShop));
+			// the task's recipe once the cafe has faded in
+			Assert.False(RecipeConditionRepository.Instance.Find(stew).Available);
+			StepWhile(() => TransitionFadeScreen.Instance.fadeMode != TransitionFadeScreen.FadeMode.FadeIn || !TransitionFadeScreen.Instance.finished);
+			Assert.True(RecipeConditionRepository.Instance.Find(stew).Available);
+			Assert.Single(ActionLogWindow.Instance.GetComponentsInChildren<ActionLogPanel>());
 		}
 
 		// The daily flowchart: the Daily block gathers candidates with the given commands; a block per name
@@ -431,7 +442,7 @@ namespace Game.Tests
 
 			QuestConditionRepository.Instance.QuestMainCondition.progress = 20001;
 			SceneSequencer.Instance.StartCafeMorning();
-			StepWhile(() => SceneSequencer.Instance.IsLoading || !SceneSequencer.Instance.IsLoading && GameObject.Find("Mayor(Clone)") != null, 60);
+			StepWhile(() => SceneSequencer.Instance.IsLoading || GameObject.Find("Mayor(Clone)") != null, 60);
 			Assert.Null(mayor.GetEntity());
 		}
 
@@ -501,7 +512,13 @@ namespace Game.Tests
 				table.Add(pairs[i], pairs[i + 1]);
 			}
 			AssetBundle.Register(AssetBundleEntity.GetPath("localize/texts/en"), "assets/brimelin/localize/texts/en/" + path + ".asset", table);
-			// the texts open their bundles once, at the first start of the game
+			Texts();
+			return textPath;
+		}
+
+		// The texts open their bundles once, at the first start of the game.
+		static void Texts()
+		{
 			Resources.Register(BuildInformation.resourcePath, ScriptableObject.CreateInstance<BuildInformation>());
 			foreach (var s in new[] { Tuple.Create(typeof(LocalizedTextRepository), "initialized"), Tuple.Create(typeof(LocalizedTextRepository), "textDictionary"), Tuple.Create(typeof(LocaleRepository), "initialized") })
 			{
@@ -509,17 +526,25 @@ namespace Game.Tests
 				field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : null);
 			}
 			LocalizedTextRepository.Initialize();
-			return textPath;
 		}
 
 		// The characters, their names and the conversation's text parameters, and the message window.
 		static Utage.UguiNovelText Speakers(params Character[] all)
 		{
+			return Speakers(null, all);
+		}
+
+		static Utage.UguiNovelText Speakers(PresentRecipeList gifts, params Character[] all)
+		{
+			// the text parser's hook is static and its owner lives for the whole run: back to a first start
+			Utage.TextParser.CallbackCalcExpression = null;
 			GameObject names = new GameObject("Characters");
 			names.SetActive(false);
 			CharacterList characters = Asset<CharacterList>("Characters");
 			characters.list.AddRange(all);
-			Set(names.AddComponent<CharacterRepository>(), "characterList", characters);
+			CharacterRepository repository = names.AddComponent<CharacterRepository>();
+			Set(repository, "characterList", characters);
+			Set(repository, "presentRecipes", gifts);
 			names.AddComponent<CharacterConditionRepository>();
 			names.AddComponent<CharacterRollDefiner>();
 			names.AddComponent<ConversationParameter>();
@@ -714,6 +739,188 @@ namespace Game.Tests
 			Assert.Same(pivot.transform, cameraObject.transform.parent);
 			Assert.Equal(new Vector3(0f, 2f, -4f), cameraObject.transform.position);
 			ForgetConversationListeners();
+		}
+
+		// What a reward goes through: the recipes and their records, the action log, the sound player
+		// (its options come with the message windows).
+		static void Rewards(params Recipe[] recipes)
+		{
+			Texts();
+			GameObject common = new GameObject("Rewards");
+			common.SetActive(false);
+			RecipeList list = Asset<RecipeList>("Recipes");
+			list.list.AddRange(recipes);
+			RecipeRepository repository = common.AddComponent<RecipeRepository>();
+			Set(repository, "recipeList", list);
+			Set(repository, "unidentifiedNames", Asset<LocalizedTextPath>("Unidentified"));
+			common.AddComponent<RecipeConditionRepository>();
+			common.AddComponent<SEPlayer>();
+			common.AddComponent<AssetBundleRepository>();
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablese"), "assets/brimelin/audios/nonplayablese/voice.wav", AudioClip.Create("Voice", 100, 1, 44100, false));
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", "Silence", "wav"), AudioClip.Create("Silence", 100, 1, 44100, false));
+			GameObject panel = EngineHost.CreatePrefab("ActionLogPanel");
+			panel.AddComponent<CanvasGroup>();
+			ActionLogPanel logPanel = panel.AddComponent<ActionLogPanel>();
+			Set(logPanel, "logText", new GameObject("Text").AddComponent<UnityEngine.UI.Text>());
+			Set(logPanel, "panelImage", panel.AddComponent<UnityEngine.UI.Image>());
+			Set(logPanel, "itemIcon", new GameObject("Icon").AddComponent<UnityEngine.UI.Image>());
+			ActionLogWindow log = common.AddComponent<ActionLogWindow>();
+			Set(log, "ActionLogPanel", panel);
+			ActionLogSprite sprites = Asset<ActionLogSprite>("LogSprites");
+			Set(sprites, "recipePieceIcons", new Sprite[4]);
+			Set(log, "actionLogSprite", sprites);
+			PresentItemService.Instance.recipeFragmentText = new LocalizedTextReference(null, "#{0} piece {1}");
+			common.SetActive(true);
+		}
+
+		[Fact]
+		public void ACharacterGivesARecipePieceOnceAfterTheTalkThatOffersIt()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Recipe stew = Asset<Recipe>("Stew");
+			stew.localizedName = new LocalizedTextReference(null, "#Stew");
+			Rewards(stew);
+			Character baker = Chara("Baker");
+			BRIMELIN.PresentRecipe gift = Asset<BRIMELIN.PresentRecipe>("BakersStew");
+			gift.requirement = new PresentRequirement() { character = baker };
+			gift.conversationBlockName = "Gift";
+			gift.rewards = new List<RecipeAndFragment>() { new RecipeAndFragment() { recipe = stew, fragmentNo = 1 } };
+			PresentRecipeList gifts = Asset<PresentRecipeList>("Gifts");
+			gifts.list.Add(gift);
+			Speakers(gifts, baker);
+			GameObject npc = Npc(baker);
+			Conversation conversation = DailyConversation(npc, daily => daily.AddCommand<SelectionPresentRecipe>(), "Gift");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+			Assert.Equal(1, Runs(conversation, "Gift"));
+			Assert.True(RecipeConditionRepository.Instance.Find(stew).FragmentUnlocked(1));
+			Assert.False(RecipeConditionRepository.Instance.Find(stew).FragmentUnlocked(0));
+			Assert.Single(ActionLogWindow.Instance.GetComponentsInChildren<ActionLogPanel>());
+
+			// the piece is had: the next talk does not offer it again
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+			Assert.Equal(1, Runs(conversation, "Gift"));
+		}
+
+		[Fact]
+		public void AfterAStoryThePlayerStandsAtTheTasksStartPointInTheModelForTheScene()
+		{
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) => b.AddCommand<Fungus.Say>()));
+			GameObject[] models = Array.ConvertAll(new[] { "BoyCafe", "BoyField", "GirlCafe", "GirlField" }, EngineHost.CreatePrefab);
+			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath));
+			story.playerStartPointName = "BedSide";
+			Common(Task(10000), story, Task(30000), Task(90000));
+			// the cafe scene: its start points and the player
+			PlayerController player = null;
+			EngineHost.RegisterScene(CafePath, scene =>
+			{
+				new GameObject("DefaultStartPoint").AddComponent<PlayerStartPoint>();
+				GameObject bedSide = new GameObject("BedSide");
+				bedSide.transform.position = new Vector3(4f, 0f, 2f);
+				bedSide.AddComponent<PlayerStartPoint>();
+				GameObject go = new GameObject("Player");
+				go.SetActive(false);
+				go.tag = "Player";
+				new GameObject("NavMeshAgent").AddComponent<UnityEngine.AI.NavMeshAgent>().transform.SetParent(go.transform);
+				go.AddComponent<PlayerModelSelector>();
+				player = go.AddComponent<PlayerController>();
+				Set(player, "modelPrefabs", models);
+				go.SetActive(true);
+			});
+			story.nextScene = this.cafe;
+			Character boy = Chara("Boy");
+			Character girl = Chara("Girl");
+			Speakers(boy, girl);
+			CharacterRollDefiner.Instance.boyCharacter = boy;
+			CharacterRollDefiner.Instance.girlCharacter = girl;
+			CharacterRollDefiner.Instance.SetPlayerGirl();
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+
+			SceneSequencer.Instance.StartChangeScene(QuestExecuter.Instance.OnEixtScene(this.cafe));
+			StepWhile(() => SceneManager.GetActiveScene().name != "Cafe01" || SceneSequencer.Instance.IsLoading);
+
+			Assert.Equal(new Vector3(4f, 0f, 2f), player.transform.position);
+			Assert.NotNull(player.transform.Find("GirlCafe"));
+			Assert.Equal(2, player.transform.childCount);   // its agent and one model
+			Assert.False(player.IsEnableControll);
+		}
+
+		static TimeSlot Slot(int from, int to)
+		{
+			TimeSlot slot = Asset<TimeSlot>(from + "-" + to);
+			slot.startTime = new GameTime(TimeSpan.FromHours(from));
+			slot.endTime = new GameTime(TimeSpan.FromHours(to));
+			return slot;
+		}
+
+		[Fact]
+		public void CandidatesComeFromTheFirstFittingTimeSlotTheCurrentTaskAndEveryFittingWeather()
+		{
+			QuestTask task = Task(20000);
+			task.dailyConversationBlocks = new[] { "Errand", "", "NoSuchBlock" };
+			Common(Task(10000), task, Task(30000), Task(90000));
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+			GameTimer.Instance.ResetGameTime(1, 9, 0, 0);
+			Weather.Instance.SetWeather(WeatherType.Sunny);
+			Player();
+			GameObject npc = Npc(Chara("Baker"));
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionTimeSlot time = daily.AddCommand<SelectionTimeSlot>();
+				time.blocks.Add(new SelectionTimeSlot.TimeSlotBlock() { timeSlot = Slot(18, 6), blockName = "Night" });
+				time.blocks.Add(new SelectionTimeSlot.TimeSlotBlock() { timeSlot = Slot(6, 11), blockName = "Morning" });
+				time.blocks.Add(new SelectionTimeSlot.TimeSlotBlock() { timeSlot = Slot(6, 18), blockName = "Day" });
+				daily.AddCommand<SelectionQuestDailyConversations>();
+				SelectionWeather weather = daily.AddCommand<SelectionWeather>();
+				weather.weatherBlocks.Add(new SelectionWeather.WeatherBlock() { weather = WeatherType.Sunny, blockName = "Sun" });
+				weather.weatherBlocks.Add(new SelectionWeather.WeatherBlock() { weather = WeatherType.Rainy, blockName = "Rain" });
+				weather.weatherBlocks.Add(new SelectionWeather.WeatherBlock() { weather = WeatherType.Sunny, blockName = "Sunshine" });
+				// the talk's staging takes a moment before the pick
+				Line<MoveTo>(daily, c => { c._targetObject = npc; c._toPosition = Vector3.one; c._duration = 1f; });
+			}, "Night", "Morning", "Day", "Errand", "Sun", "Rain", "Sunshine");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(10);
+
+			ConversationSelector selector = conversation.GetComponent<ConversationSelector>();
+			Assert.Equal(new[] { "Morning", "Errand", "Sun", "Sunshine" }, selector.list.ConvertAll(c => c.blockName));
+			StepWhile(() => ConversationSequencer.InConversation);
+		}
+
+		[Fact]
+		public void AStoryReplayedFromTheAlbumCanBeCutShortAndGoesBackToTheCafe()
+		{
+			Fungus.Block main = null;
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) =>
+			{
+				main = b;
+				Line<MoveTo>(b, c => { c._targetObject = stage; c._toPosition = Vector3.one; c._duration = 30f; });
+			}));
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 30001;
+			Speakers();
+			GameObject keys = new GameObject("KeyBinds");
+			Set(keys.AddComponent<KeyBindConditionRepository>(), "initialized", true);
+			cInput.SetKey("DebugLShift", "LeftShift");
+			cInput.SetKey("Cancel", "Escape");
+			Weather.Instance.SetWeather(WeatherType.Rainy);
+
+			// the album's play button on the first story
+			GallerySceneManager.Instance.PlayGallery(new[] { List("Story01", StoryPath) }, 20000);
+			StepWhile(() => main == null || !main.IsExecuting());
+			EngineHost.Step(30);
+			Assert.True(ConversationSequencer.IsStoryConversation);
+
+			EngineInput.Press(KeyCode.LeftShift);
+			EngineInput.Press(KeyCode.Escape);
+			StepWhile(() => SceneManager.GetActiveScene().name != "Cafe01" || SceneSequencer.Instance.IsLoading);
+
+			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
+			Assert.Equal(WeatherType.Rainy, Weather.Instance.CurrentWeather);
+			Assert.Equal(30001, QuestConditionRepository.Instance.QuestMainProgress);
+			Assert.False(main.IsExecuting());
 		}
 	}
 }

@@ -408,5 +408,273 @@ namespace Game.Tests
 			Assert.Equal(460f, ((RectTransform)go.transform).sizeDelta.y, 3);
 			Screen.SetResolution(1920, 1080, true);
 		}
+	
+		// ---- developer tools (a development build; IMGUI draws nothing, its buttons are pressed by label) ----
+
+		/// <summary>A development build with the debug window owner of the common scene.</summary>
+		static IMGUIWindowOwner DevelopmentBuild()
+		{
+			EngineHost.DebugBuild = true;
+			Spawn<SceneSequencer>();
+			return Spawn<IMGUIWindowOwner>();
+		}
+
+		static void Key(KeyCode key)
+		{
+			EngineInput.Press(key);
+			EngineHost.Step();
+			EngineInput.Release(key);
+			EngineHost.Step();
+		}
+
+		static void Click(params string[] labels)
+		{
+			foreach (string label in labels)
+			{
+				IMGUIHost.Click(label);
+				EngineHost.Step();
+			}
+		}
+
+		[Fact]
+		public void GameTimerWindowAndKeysChangeHowFastTimeRuns()
+		{
+			var owner = DevelopmentBuild();
+			var timer = Spawn<GameTimer>();
+			EngineHost.Step();
+			Assert.False(owner.VisibleWindows);
+
+			Key(KeyCode.F5);
+			Assert.True(owner.VisibleWindows);
+			Click(">>");
+			Assert.Equal(101f, timer.LocalTimeScale);
+			Click("-", "-");
+			Assert.Equal(99f, timer.LocalTimeScale);
+			Click("0.0");
+			Assert.Equal(0f, timer.LocalTimeScale);
+
+			Key(KeyCode.F3);
+			Assert.Equal(2f, Time.timeScale);
+			Key(KeyCode.F2);
+			Assert.Equal(1f, Time.timeScale);
+
+			// F5 again leaves the last page: the windows close
+			Key(KeyCode.F5);
+			Assert.False(owner.VisibleWindows);
+			Click("1.0");
+			Assert.Equal(0f, timer.LocalTimeScale);
+		}
+
+		[Fact]
+		public void InventoryMonitorAddsAndTakesFoodOfTheChosenKind()
+		{
+			DevelopmentBuild();
+			var foods = Asset<FoodstuffList>("Foods", l => l.list.AddRange(new[] { Asset<Foodstuff>("Apple"), Asset<Foodstuff>("Fish") }));
+			var values = Asset<FoodstuffAddedValueList>("Values", l => l.list.Add(Asset<FoodstuffAddedValue>("Plain")));
+			Build<FoodstuffRepository>(c => Set(c, "foodstuffList", foods));
+			Build<FoodstuffAddedValueRepository>(c => Set(c, "addedValues", values));
+			Spawn<FoodstuffConditionRepository>();
+			var inventory = Build<ItemInventory>(c => Set(c, "foodstuffAddedValueList", values));
+			Build<ItemInventoryMonitor>(c => Set(c, "addValueList", values));
+			EngineHost.Step();
+			Key(KeyCode.F5);
+
+			// the window has two ">" buttons, added value then food: the second press in a frame moves the food
+			IMGUIHost.Click(">");
+			IMGUIHost.Click(">");
+			EngineHost.Step();
+			Click("+10", "+10", "-1");
+			var fish = inventory.FindFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(foods.list[1], values.list[0])), false);
+			Assert.Equal(19, fish.Count);
+			Assert.Equal(0, inventory.FindFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(foods.list[0], values.list[0])), false).Count);
+			Assert.Empty(inventory.PlayerFoodstuffList);
+
+			Click("player", "+1");
+			Assert.Single(inventory.PlayerFoodstuffList);
+		}
+
+		[Fact]
+		public void BuildInformationShowsInADevelopmentBuildAndGoesInARelease()
+		{
+			BuildInformation.instance = null;
+			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>("BuildInformation", b =>
+			{
+				b.date = "2026-12-18";
+				b.buildNumber = "#42";
+				b.branchName = "main";
+				b.revision = "abc";
+			}));
+			Text Panel()
+			{
+				var panel = new GameObject("DebugPanel");
+				var go = new GameObject("BuildInfo");
+				go.transform.SetParent(panel.transform);
+				go.AddComponent<CalculateFPS>();
+				var text = go.AddComponent<Text>();
+				text.enabled = false;
+				Build<BuildInformationDrawer>(c => Set(c, "text", text), go);
+				return text;
+			}
+
+			Panel();
+			EngineHost.Step();
+			Assert.Null(GameObject.Find("DebugPanel"));
+
+			EngineHost.DebugBuild = true;
+			var shown = Panel();
+			EngineHost.Step(30);
+			Assert.True(shown.enabled);
+			Assert.Contains("FPS", shown.text);
+			Assert.EndsWith("2026-12-18 #42 main abc", shown.text);
+			Key(KeyCode.F1);
+			Assert.False(shown.enabled);
+		}
+
+		[Fact]
+		public void NotesTimingMakerRecordsTheArrowKeysWhileTheMusicPlaysToCsv()
+		{
+			var music = new GameObject("Music").AddComponent<AudioSource>();
+			music.clip = AudioClip.Create("Song", 44100 * 60, 1, 44100, false);
+			string name = "notes-" + System.Guid.NewGuid().ToString("N");
+			var maker = Build<NotesTimingMaker>(c => { Set(c, "audioSource", music); Set(c, "fileName", name); });
+			Key(KeyCode.UpArrow);
+			music.Play();
+			EngineHost.Step(30);
+			Key(KeyCode.LeftArrow);
+			EngineHost.Step(30);
+			EngineInput.Press(KeyCode.UpArrow);
+			EngineInput.Press(KeyCode.DownArrow);
+			EngineHost.Step();
+
+			maker.WriteNotesTiming();
+			string file = System.IO.Path.Combine(Application.dataPath, name + ".csv");
+			var lines = System.IO.File.ReadAllLines(file);
+			System.IO.File.Delete(file);
+			Assert.Equal(3, lines.Length);
+			Assert.StartsWith((int)KeyCode.LeftArrow + ",", lines[0]);
+			Assert.StartsWith((int)KeyCode.UpArrow + ",", lines[1]);
+			Assert.StartsWith((int)KeyCode.DownArrow + ",", lines[2]);
+			float first = float.Parse(lines[0].Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
+			float last = float.Parse(lines[2].Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
+			Assert.InRange(first, 0.4f, 0.6f);
+			Assert.InRange(last - first, 0.45f, 0.6f);
+		}
+	
+		[Fact]
+		public void NavMeshMoverSendsItsAgentToTheTargetOnItsKey()
+		{
+			var target = new GameObject("Target");
+			target.transform.position = new Vector3(4, 0, 3);
+			var mover = Build<NavMeshMover>(c => Set(c, "target", target));
+			var agent = mover.GetComponent<UnityEngine.AI.NavMeshAgent>();
+			EngineHost.Step(5);
+			Assert.False(agent.hasPath);
+
+			Key(KeyCode.C);
+			Assert.Equal(new Vector3(4, 0, 3), agent.destination);
+			target.transform.position = new Vector3(-2, 0, 1);
+			EngineHost.Step(5);
+			Assert.Equal(new Vector3(4, 0, 3), agent.destination);
+			Key(KeyCode.C);
+			Assert.Equal(new Vector3(-2, 0, 1), agent.destination);
+		}
+	
+		[Fact]
+		public void CameraRigLockSwitchesTheRigOnF5InADevelopmentBuild()
+		{
+			var camera = new GameObject("CameraRig");
+			var rig = camera.AddComponent<UnityStandardAssets.Cameras.FreeLookCam>();
+			camera.AddComponent<SwitchCameraRigLock>();
+			EngineHost.Step();
+			Key(KeyCode.F5);
+			Assert.True(rig.enabled);
+
+			EngineHost.DebugBuild = true;
+			var devCamera = new GameObject("DevCameraRig");
+			var devRig = devCamera.AddComponent<UnityStandardAssets.Cameras.FreeLookCam>();
+			devCamera.AddComponent<SwitchCameraRigLock>();
+			EngineHost.Step();
+			Key(KeyCode.F5);
+			Assert.False(devRig.enabled);
+			Key(KeyCode.F5);
+			Assert.True(devRig.enabled);
+		}
+
+		[Fact]
+		public void EmotionCharaTestPutsAModelOnEveryStand()
+		{
+			var model = EngineHost.CreatePrefab("Chara");
+			model.transform.localScale = new Vector3(2, 2, 2);
+			var stage = new GameObject("Stage");
+			stage.SetActive(false);
+			for (int i = 0; i < 3; i++)
+			{
+				var stand = new GameObject("Stand" + i);
+				stand.transform.SetParent(stage.transform);
+				stand.transform.position = new Vector3(i * 2, 0, 0);
+				stand.transform.eulerAngles = new Vector3(0, 90, 0);
+			}
+			Set(stage.AddComponent<EmotionCharaTest>(), "modelPrefab", model);
+			stage.SetActive(true);
+
+			for (int i = 0; i < 3; i++)
+			{
+				var chara = stage.transform.GetChild(i).Find("Chara(Clone)");
+				Assert.NotNull(chara);
+				Assert.Equal(new Vector3(i * 2, 0, 0), chara.position);
+				Assert.Equal(90f, chara.eulerAngles.y, 3);
+				Assert.Equal(Vector3.one, chara.localScale);
+			}
+		}
+
+		[Fact]
+		public void AchievementTestTogglesAnAchievementOnAndOffThroughSteam()
+		{
+			var service = Spawn<AchievementService>();
+			Spawn<AchievementTest>();
+			EngineHost.Step(2);
+
+			Click("HardWorker");
+			Assert.True(service.IsUnlocked(AchievementID.HardWorker));
+			Steamworks.SteamUserStats.GetAchievement("HardWorker", out bool onSteam);
+			Assert.True(onSteam);
+			Assert.False(service.IsUnlocked(AchievementID.PopularShop));
+
+			Click("HardWorker");
+			Assert.False(service.IsUnlocked(AchievementID.HardWorker));
+			Steamworks.SteamUserStats.GetAchievement("HardWorker", out onSteam);
+			Assert.False(onSteam);
+		}
+	
+		[Fact]
+		public void DebugCommandsSetTheClockStopItAndBreedTheDragon()
+		{
+			Spawn<SceneSequencer>();
+			var timer = Spawn<GameTimer>();
+			var dragon = Spawn<DragonStatus>();
+			EngineHost.Step();
+			var flowchart = Spawn<Fungus.Flowchart>();
+			var block = flowchart.AddBlock("Debug");
+			block.AddCommand<BRIMELIN.FungusIntegration.ResetGameTime>().targetHours = 6;
+			block.AddCommand<BRIMELIN.FungusIntegration.ToggleStopGameTime>();
+			block.AddCommand<BRIMELIN.FungusIntegration.DragonBred>();
+			block.AddCommand<BRIMELIN.FungusIntegration.DragonNotTired>();
+
+			flowchart.ExecuteBlock("Debug");
+			EngineHost.Step(60);
+
+			// 09:00 on day 0: the next 06:00 is the next morning, and the clock stands there
+			Assert.Equal(new TimeSpan(1, 6, 0, 0), timer.GameTime);
+			Assert.Equal(0f, timer.LocalTimeScale);
+			Assert.Equal(dragon.GetHealthMax(), dragon.GetHealth());
+			Assert.True(dragon.GetHealthMax() > 0);
+			dragon.DecHealth(10);
+			Assert.Equal(dragon.GetHealthMax(), dragon.GetHealth());
+
+			flowchart.AddBlock("Run").AddCommand<BRIMELIN.FungusIntegration.ToggleStopGameTime>();
+			flowchart.ExecuteBlock("Run");
+			EngineHost.Step(60);
+			Assert.Equal(new TimeSpan(1, 6, 0, 30), timer.GameTime);
+		}
 	}
 }

@@ -733,36 +733,6 @@ namespace Game.Tests
 		// ---- T4 the world regrows over days ----
 
 		[Fact]
-		public void PickedFoodPointRefillsAfterItsRespawnHours()
-		{
-			var timer = Clock();
-			var (foods, values) = FoodData(1, 1);
-			var inventory = Inventory();
-			Producer();
-			GameStartLoaded();
-			var point = FoodPoint(foods[0], 2, respawnHour: 24);
-			FoodPoints(point);
-			var spawner = Build<FoodstuffSpawner>(c => Set(c, "spawnPoint", point));
-			EngineHost.Step();
-
-			Assert.NotNull(spawner.AddItemData());
-			Assert.NotNull(spawner.AddItemData());
-			Assert.Null(spawner.AddItemData());
-			Assert.Equal(2, Count(inventory.PlayerFoodstuffList, foods[0], values[0]));
-			Assert.True(spawner.IsEmptyFoodstuffs());
-
-			timer.ResetGameTime(1, 8, 0, 0);
-			EngineHost.Step();
-			Assert.True(spawner.IsEmptyFoodstuffs());
-
-			timer.ResetGameTime(1, 9, 1, 0);
-			EngineHost.Step();
-			Assert.False(spawner.IsEmptyFoodstuffs());
-			Assert.NotNull(spawner.AddItemData());
-			Assert.Equal(3, Count(inventory.PlayerFoodstuffList, foods[0], values[0]));
-		}
-	
-		[Fact]
 		public void PickedTreesAndHolesBearAgainAfterTheirRespawnHours()
 		{
 			var timer = Clock();

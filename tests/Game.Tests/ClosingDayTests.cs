@@ -72,7 +72,7 @@ namespace Game.Tests
 
 		class Cafe
 		{
-			public Character regular, gourmet;
+			public Character regular, gourmet, dragon;
 			public Dish stew, salad;
 			public Quest main;
 		}
@@ -115,6 +115,7 @@ namespace Game.Tests
 			});
 			Recipe stew = Asset<Recipe>("Stew");
 			Recipe salad = Asset<Recipe>("Salad");
+			stew.cookable = salad.cookable = true;
 			Single<RecipeRepository>(r => Set(r, "recipeList", List<RecipeList, Recipe>(stew, salad)));
 			Single<RecipeConditionRepository>();
 			Single<DailyCollectionHolder>(h => Set(h, "categoryList", List<FoodstuffCategoryFirstList, FoodstuffCategoryFirst>()));
@@ -123,7 +124,8 @@ namespace Game.Tests
 			cafe.main = main;
 			cafe.regular = Customer("Regular", 1f);
 			cafe.gourmet = Customer("Gourmet", 2f);
-			Single<CharacterRepository>(r => Set(r, "characterList", List<CharacterList, Character>(cafe.regular, cafe.gourmet)));
+			cafe.dragon = Asset<Character>("Dragon");
+			Single<CharacterRepository>(r => Set(r, "characterList", List<CharacterList, Character>(cafe.regular, cafe.gourmet, cafe.dragon)));
 			Single<CharacterConditionRepository>();
 
 			Single<OrderRepository>();
@@ -188,7 +190,7 @@ namespace Game.Tests
 
 		void NoExceptions()
 		{
-			Assert.Empty(this.Exceptions);
+			Assert.True(this.Exceptions.Count == 0, string.Join("\n", this.Exceptions));
 		}
 
 		// ---- job 1: close the day ----
@@ -273,6 +275,31 @@ namespace Game.Tests
 			return ((Component)part).GetComponent<Text>().text;
 		}
 
+		/// <summary>The staff's condition: their picture, the emotion and the condition text of the one calm condition.</summary>
+		static MenuStaffWorksStatus StaffView(Transform parent)
+		{
+			MenuStaffWorksStatus staff = Part<MenuStaffWorksStatus>(parent, "Staff");
+			Set(staff, "textReference", new LocalizedTextReference(null, string.Empty));
+			GameObject frame = new GameObject("ConditionFrame");
+			frame.transform.SetParent(staff.transform);
+			Part<Text>(frame.transform, "ConditionText");
+			Set(staff, "staffConditionFlame", frame);
+			Set(staff, "staffsImage", Part<Image>(staff.transform, "Staffs"));
+			Image emotion = Part<Image>(staff.transform, "Emotion");
+			emotion.gameObject.AddComponent<GUIAnimationController>();
+			Set(staff, "emotionImage", emotion);
+			MenuStaffConditionData calm = ScriptableObject.CreateInstance<MenuStaffConditionData>();
+			calm.troubleCountUpper = 9;
+			calm.evaluationScoreUpper = 100;
+			calm.textID = "#StaffCalm";
+			calm.fileNameSE = "None";
+			calm.loopTime = 10f;
+			MenuStaffConditionDataList conditions = ScriptableObject.CreateInstance<MenuStaffConditionDataList>();
+			Set(conditions, "staffConditionDataList", new[] { calm });
+			Set(staff, "conditionDataList", conditions);
+			return staff;
+		}
+
 		/// <summary>The key bindings of the running game (keyboard: Backspace cancels).</summary>
 		static void BuildKeyBindings()
 		{
@@ -343,25 +370,7 @@ namespace Game.Tests
 			Set(works, "spriteSetter", Trend(works.transform));
 			Set(result, "cafeWorksView", works);
 
-			MenuStaffWorksStatus staff = Part<MenuStaffWorksStatus>(view.transform, "Staff");
-			Set(staff, "textReference", new LocalizedTextReference(null, string.Empty));
-			GameObject frame = new GameObject("ConditionFrame");
-			frame.transform.SetParent(staff.transform);
-			Part<Text>(frame.transform, "ConditionText");
-			Set(staff, "staffConditionFlame", frame);
-			Set(staff, "staffsImage", Part<Image>(staff.transform, "Staffs"));
-			Image emotion = Part<Image>(staff.transform, "Emotion");
-			emotion.gameObject.AddComponent<GUIAnimationController>();
-			Set(staff, "emotionImage", emotion);
-			MenuStaffConditionData calm = ScriptableObject.CreateInstance<MenuStaffConditionData>();
-			calm.troubleCountUpper = 9;
-			calm.evaluationScoreUpper = 100;
-			calm.textID = "#StaffCalm";
-			calm.fileNameSE = "None";
-			calm.loopTime = 10f;
-			MenuStaffConditionDataList conditions = ScriptableObject.CreateInstance<MenuStaffConditionDataList>();
-			Set(conditions, "staffConditionDataList", new[] { calm });
-			Set(staff, "conditionDataList", conditions);
+			MenuStaffWorksStatus staff = StaffView(view.transform);
 			Set(result, "staffWorksView", staff);
 
 			MenuCustomerVoiceStatus voice = Part<MenuCustomerVoiceStatus>(view.transform, "Voice");
@@ -550,6 +559,61 @@ namespace Game.Tests
 			Assert.Equal(7, GameTimer.Instance.GameTime.Hours);
 		}
 
+		// ---- job 2: the status screen ----
+
+		[Fact]
+		public void TheStatusScreenShowsTodaysPlayerWorksCollectionTotalsStaffConditionAndReputation()
+		{
+			Cafe cafe = BuildCafe(1000f, 1000f);
+			Single<CharacterRollDefiner>();
+			Single<DragonStatus>();
+			FoodstuffRepository foods = Single<FoodstuffRepository>(r => Set(r, "foodstuffList", List<FoodstuffList, Foodstuff>(Asset<Foodstuff>("Sugar"), Asset<Foodstuff>("Carrot"))));
+			FoodstuffAddedValueList added = List<FoodstuffAddedValueList, FoodstuffAddedValue>(Asset<FoodstuffAddedValue>("Plain"));
+			Single<FoodstuffAddedValueRepository>(r => Set(r, "addedValues", added));
+			Single<FoodstuffConditionRepository>(r => Set(r, "foodstuffRepository", foods));
+			Single<ItemInventory>(r => Set(r, "foodstuffAddedValueList", added));
+			EngineHost.Step();
+			CafeWorksStatus.Instance.PlayerOrderCount = 2;
+			CafeWorksStatus.Instance.PlayerServeCount = 3;
+			CafeWorksStatus.Instance.PlayerCleanCount = 1;
+
+			GameObject screen = new GameObject("Status");
+			screen.SetActive(false);
+			MenuStatusView status = screen.AddComponent<MenuStatusView>();
+			MenuDragonStatus dragon = Part<MenuDragonStatus>(screen.transform, "Dragon");
+			Set(dragon, "dragonHealthGauge", Part<DragonHealthGaugeFilter>(dragon.transform, "Health"));
+			Set(dragon, "dragonName", Part<Text>(dragon.transform, "Name"));
+			Set(dragon, "charaDragon", cafe.dragon);
+			Set(dragon, "manureCount", Part<Text>(dragon.transform, "Manure"));
+			Set(status, "dragonView", dragon);
+			MenuCollectionStatus collection = Part<MenuCollectionStatus>(screen.transform, "Collection");
+			foreach (string counter in new[] { "foodCollectedCounter", "foodTotalCounter", "pieceCollectedCounter", "pieceTotalCounter", "fixedRecipeCounter", "recipeTotalCounter" })
+			{
+				Set(collection, counter, Part<Text>(collection.transform, counter));
+			}
+			Set(status, "collectionView", collection);
+			Set(status, "cafeWorkView", WorksCounter(screen.transform, "Works"));
+			Set(status, "staffsConditionView", StaffView(screen.transform));
+			MenuCafeStatus cafeView = Part<MenuCafeStatus>(screen.transform, "Cafe");
+			HealthGauge gauge = Part<HealthGauge>(cafeView.transform, "Gauge");
+			Set(gauge, "gaugeUI", Part<Image>(gauge.transform, "Fill"));
+			Set(cafeView, "reputationGauge", gauge);
+			Set(status, "cafeView", cafeView);
+			screen.SetActive(true);
+			EngineHost.Step();
+
+			NoExceptions();
+			MenuCafeWorksCounter works = screen.GetComponentInChildren<MenuCafeWorksCounter>();
+			Assert.Equal("2", Shown(works, "orderCounter"));
+			Assert.Equal("6", Shown(works, "totalCounter"));
+			Assert.Equal("/ 2", Shown(collection, "foodTotalCounter"));
+			Assert.Equal("/ 8", Shown(collection, "pieceTotalCounter"));
+			Assert.Equal("#StaffCalm", screen.GetComponentInChildren<MenuStaffWorksStatus>().GetComponentInChildren<Text>().text);
+			// reputation 10 of the story's standard 1000
+			Assert.Equal(0.01f, gauge.GaugeUI.fillAmount, 3);
+			Assert.Equal("#Dragon", Shown(dragon, "dragonName"));
+		}
+
 		// ---- job 2: the rankings page ----
 
 		static MenuPointSetter Points(Transform parent, int count)
@@ -693,6 +757,40 @@ namespace Game.Tests
 			SceneSequencer.Instance.IsEventScene = false;
 			EngineHost.Step();
 			Assert.True(chairs.activeSelf);
+		}
+
+		[Fact]
+		public void TheCafeShowsSunShaftsOnSunnyDaytimeAndHidesDragonDressingWhileTheGrownDragonIsAwake()
+		{
+			BuildCafe(1000f, 1000f);
+			Single<Weather>();
+			DragonStatus dragon = Single<DragonStatus>();
+			EngineHost.Step();
+			// as a loaded game holds it
+			Set(dragon, "currentDragonPhase", DragonStatus.DragonPhase.Young);
+			GameObject shafts = new GameObject("SunShafts");
+			GameObject nest = new GameObject("EmptyNest");
+			CafeObjSwitcher switcher = Spawn<CafeObjSwitcher>();
+			Set(switcher, "eventDeactives", new GameObject[0]);
+			Set(switcher, "dragonActives", new[] { nest });
+			Set(switcher, "sunShaftsActives", new[] { shafts });
+			GameTimer.Instance.ResetGameTime(0, 12, 0, 0);
+
+			EngineHost.Step();
+			Assert.True(shafts.activeSelf);
+			Assert.False(nest.activeSelf);
+
+			dragon.IsSleep = true;
+			GameTimer.Instance.ResetGameTime(0, 18, 0, 0);
+			EngineHost.Step();
+			Assert.False(shafts.activeSelf);
+			Assert.True(nest.activeSelf);
+
+			GameTimer.Instance.ResetGameTime(1, 12, 0, 0);
+			Weather.Instance.SetWeather(WeatherType.Rainy);
+			EngineHost.Step();
+			Assert.False(shafts.activeSelf);
+			NoExceptions();
 		}
 
 		// ---- rules the day's evaluation rests on ----

@@ -166,7 +166,7 @@ namespace Game.Tests
 
 		void NoExceptions()
 		{
-			Assert.Empty(this.Exceptions);
+			Assert.True(this.Exceptions.Count == 0, string.Join("\n", this.Exceptions));
 		}
 
 		/// <summary>The recipe's own stock, cook, chef and inventory services as the cafe scene holds them.</summary>
@@ -526,6 +526,7 @@ namespace Game.Tests
 			{
 				new KeyBind { action = "Action", key = "E" }, new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" },
 				new KeyBind { action = "Sort", key = "Z" }, new KeyBind { action = "MoveCursorUp", key = "UpArrow" }, new KeyBind { action = "MoveCursorDown", key = "DownArrow" },
+				new KeyBind { action = "MoveCursorRight", key = "RightArrow" }, new KeyBind { action = "MoveCursorLeft", key = "LeftArrow" },
 			};
 			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
 			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
@@ -773,7 +774,16 @@ namespace Game.Tests
 			Set(reviews, "sortText", sort);
 			Set(reviews, "evalToPoint", evaluationToPoint);
 			GameObject review = EngineHost.CreatePrefab("Review");
-			review.AddComponent<ReviewListElement>();
+			ReviewListElement reviewElement = review.AddComponent<ReviewListElement>();
+			Set(reviewElement, "charaImage", review.AddComponent<Image>());
+			Set(reviewElement, "dishImage", Part<Image>(review.transform, "Dish"));
+			foreach (string text in new[] { "charaName", "comment", "orderDay" })
+			{
+				Set(reviewElement, text, Part<Text>(review.transform, text));
+			}
+			Set(reviewElement, "cursorParent", Part<RectTransform>(review.transform, "CursorParent"));
+			Set(reviewElement, "pointSetter", RankStars(review.transform).GetComponentInChildren<MenuPointSetter>());
+			Set(reviewElement, "scaleParent", Part<RectTransform>(review.transform, "Scale").gameObject);
 			ListFrame(reviews, review);
 			reviewObject.SetActive(true);
 
@@ -1053,6 +1063,170 @@ namespace Game.Tests
 			Assert.False(changer.gameObject.activeSelf);
 			Assert.Same(stew, CafeMenu.Instance[0]);
 			Assert.Null(CafeMenu.Instance[1]);
+		}
+
+		// ---- issue 12, job 2: the reviews of a menu dish ----
+
+		[Fact]
+		public void TheReviewsOfTheSelectedMenuDishShowEachPastOrdersEvaluationInTurn()
+		{
+			Kitchen k = BuildKitchen();
+			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
+			BuildField(k);
+			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
+			Set(salad, "recipe", k.salad);
+			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
+			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { salad, stew, null, null, null, null, null, null, null, null }));
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			dialog.AddComponent<AnsweredDialogue>();
+			MainMenuCafeMenuManager page = BuildCafeMenuPage(dialog);
+			Evaluation none = Asset<Evaluation>("None");
+			Evaluation fair = Asset<Evaluation>("Fair");
+			Evaluation good = Asset<Evaluation>("Good");
+			EvaluationToPoint evaluationToPoint = page.GetComponentInChildren<EvaluationToPoint>(true);
+			Set(evaluationToPoint, "evaluationList", List<EvaluationList, Evaluation>(none, fair, good));
+			Character guest = Asset<Character>("Guest");
+			guest.customerType = Asset<CustomerType>("Regular");
+			Single<CharacterRepository>(r =>
+			{
+				Set(r, "characterList", List<CharacterList, Character>(guest));
+				Set(r, "defaultCharacter", guest);
+			});
+			Single<ConversationParameter>();
+			foreach (var eaten in new[] { Tuple.Create(stew, good), Tuple.Create(salad, fair), Tuple.Create(stew, fair) })
+			{
+				Order order = new Order();
+				order.customer = guest;
+				order.ateDish = eaten.Item1;
+				order.result = Order.OrderResult.AteDish;
+				order.evaluation = eaten.Item2;
+				OrderHistory.Instance.Add(order);
+			}
+
+			// the page's review panel: an icon per order, and the stars of the one under the cursor
+			GameObject panel = new GameObject("Reviews");
+			panel.SetActive(false);
+			CafeMenuReviewManager reviews = panel.AddComponent<CafeMenuReviewManager>();
+			CafeMenuController controller = page.GetComponentInChildren<CafeMenuController>(true);
+			Set(reviews, "commonCanvas", page.GetComponentInChildren<MenuCommonCanvasSetter>(true));
+			Set(reviews, "cafeMenuList", controller.GetComponentInChildren<CafeMenuList>(true));
+			CafeMenuReviewIcons icons = Part<CafeMenuReviewIcons>(panel.transform, "Icons");
+			Set(icons, "cursor", Part<RectTransform>(icons.transform, "Cursor"));
+			Set(icons, "parent", Part<RectTransform>(icons.transform, "Parent"));
+			Set(icons, "iconMask", Part<RectTransform>(icons.transform, "Mask"));
+			GameObject icon = EngineHost.CreatePrefab("ReviewIcon");
+			icon.AddComponent<Image>();
+			Set(icons, "iconPrefab", icon);
+			Set(reviews, "reviweIcons", icons);
+			CafeMenuPersonalEvaluation stars = Part<CafeMenuPersonalEvaluation>(panel.transform, "Stars");
+			MenuPointSetter points = RankStars(stars.transform).GetComponentInChildren<MenuPointSetter>(true);
+			Set(stars, "pointSetter", points);
+			Set(stars, "textEvaluation", Part<Text>(stars.transform, "Text"));
+			Set(stars, "evaluationToPoint", evaluationToPoint);
+			Set(reviews, "personalEvaluation", stars);
+			EngineHost.Step();
+			page.gameObject.SetActive(true);
+			EngineHost.Step();
+			// the stew's slot (under the add slot and the salad)
+			Press(KeyCode.DownArrow);
+			Press(KeyCode.DownArrow);
+			Assert.Same(stew, controller.GetComponentInChildren<CafeMenuList>(true).GetSelectedDish());
+			// the page's review list: the stew's two orders, by customer
+			ReviewListElement[] listed = controller.GetComponentInChildren<MenuReviewList>(true).GetComponentsInChildren<ReviewListElement>();
+			Assert.Equal(new[] { "#Guest", "#Guest" }, Array.ConvertAll(listed, element => element.CharaName.text));
+
+			// the review button
+			reviews.Initialize();
+			EngineHost.Step();
+
+			NoExceptions();
+			Transform iconParent = (Transform)typeof(CafeMenuReviewIcons).GetField("parent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(icons);
+			Assert.Equal(2, iconParent.childCount);
+			Assert.Equal(2, Array.FindAll(points.PointUIs, image => image.enabled).Length);
+			Press(KeyCode.RightArrow);
+			Assert.Single(Array.FindAll(points.PointUIs, image => image.enabled));
+			Press(KeyCode.RightArrow);
+			Assert.Equal(2, Array.FindAll(points.PointUIs, image => image.enabled).Length);
+			NoExceptions();
+		}
+
+		[Fact]
+		public void TheReviewSceneShowsTheDishOfTheFirstOrderAndSortingTurnsToTheNewest()
+		{
+			Kitchen k = BuildKitchen();
+			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
+			BuildField(k);
+			Evaluation none = Asset<Evaluation>("None");
+			EvaluationList evaluations = List<EvaluationList, Evaluation>(none);
+			Single<OrderEvaluator>(e =>
+			{
+				Set(e, "orderEvaluationList", evaluations);
+				Set(e, "orderEvaluationNone", none);
+			});
+			Single<RecipeEvaluator>();
+			Single<OrderHistory>();
+			Single<ConversationParameter>();
+			Character guest = Asset<Character>("Guest");
+			guest.customerType = Asset<CustomerType>("Regular");
+			Single<CharacterRepository>(r =>
+			{
+				Set(r, "characterList", List<CharacterList, Character>(guest));
+				Set(r, "defaultCharacter", guest);
+			});
+			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
+			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
+			Set(salad, "recipe", k.salad);
+			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { stew, salad, null, null, null, null, null, null, null, null }));
+			foreach (Dish eaten in new[] { stew, salad })
+			{
+				Order order = new Order();
+				order.customer = guest;
+				order.ateDish = eaten;
+				order.result = Order.OrderResult.AteDish;
+				order.evaluation = none;
+				OrderHistory.Instance.Add(order);
+			}
+
+			// the review scene: the review list, the reviewed dish's detail, the header
+			GameObject scene = new GameObject("Review");
+			scene.SetActive(false);
+			MenuReviewListManager manager = scene.AddComponent<MenuReviewListManager>();
+			Set(manager, "textReference", new LocalizedTextReference(null, "#"));
+			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(scene.transform, "CommonCanvas");
+			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
+			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
+			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
+			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			Set(manager, "commonCanvas", canvas);
+			EvaluationToPoint evaluationToPoint = scene.AddComponent<EvaluationToPoint>();
+			Set(evaluationToPoint, "evaluationList", evaluations);
+			MenuReviewList reviews = Part<MenuReviewList>(scene.transform, "Reviews");
+			MenuSortText sort = Part<MenuSortText>(reviews.transform, "Sort");
+			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Old, MenuSortText.SortType.New });
+			Set(reviews, "sortText", sort);
+			Set(reviews, "evalToPoint", evaluationToPoint);
+			GameObject review = EngineHost.CreatePrefab("Review");
+			ReviewListElement reviewElement = review.AddComponent<ReviewListElement>();
+			Set(reviewElement, "scaleParent", Part<RectTransform>(review.transform, "Scale").gameObject);
+			ListFrame(reviews, review);
+			Set(manager, "reviewList", reviews);
+			GameObject detail = UnityEngine.Object.Instantiate(MenuDishPrefab(evaluationToPoint), scene.transform);
+			Set(manager, "recipeDetail", detail.GetComponent<CafeMenuRecipeDetail>());
+			Set(manager, "orderDishHeader", new GameObject("Header"));
+			Set(manager, "commentCount", Part<Text>(scene.transform, "Count"));
+			Text dishName = (Text)typeof(MenuRecipeDetail).GetField("nameText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(detail.GetComponent<CafeMenuRecipeDetail>());
+			scene.SetActive(true);
+			EngineHost.Step();
+
+			// (a dish is named by its added value here: the stew's 5, the salad's 2)
+			NoExceptions();
+			Assert.Equal("#DishAdded5", dishName.text);
+
+			Press(KeyCode.Z);
+
+			NoExceptions();
+			Assert.Equal("#DishAdded2", dishName.text);
 		}
 
 		// ---- job 5: throw away a carried dish ----

@@ -645,22 +645,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OrderDragonToBreakAnObstacle_TooStrongForItStays()
-		{
-			FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
-			Status.ResetHealth();
-			var (rock, condition) = Obstacle(Status.PhysicalAbility + 1);
-			int health = Status.GetHealth();
-
-			FieldActionTests.Press(KeyCode.E);
-			EngineHost.Step(240);
-
-			Assert.True(rock != null);
-			Assert.False(condition.IsRemoved);
-			Assert.Equal(health - 4, Status.GetHealth());
-		}
-
-		[Fact]
 		public void HealthGauge_ShowsTheDragonsHealthAndWarnsWhenLow()
 		{
 			FieldWithDragon(new Vector3(2f, 0f, 0f));
@@ -687,6 +671,22 @@ namespace Game.Tests
 		}
 
 		// ---- the rules they rest on ----
+
+		[Fact]
+		public void OrderDragonToBreakAnObstacle_TooStrongForItStays()
+		{
+			FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
+			Status.ResetHealth();
+			var (rock, condition) = Obstacle(Status.PhysicalAbility + 1);
+			int health = Status.GetHealth();
+
+			FieldActionTests.Press(KeyCode.E);
+			EngineHost.Step(240);
+
+			Assert.True(rock != null);
+			Assert.False(condition.IsRemoved);
+			Assert.Equal(health - 4, Status.GetHealth());
+		}
 
 		[Fact]
 		public void Flap_CostsTheFlyingStaminaAndIsRefusedWithoutIt()

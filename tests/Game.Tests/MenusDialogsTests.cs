@@ -15,6 +15,8 @@ namespace Game.Tests
 	/// </summary>
 	public class MenusDialogsTests : EngineTest
 	{
+		// ---------- rig: what the Common scene holds ----------
+
 		static MenusDialogsTests()
 		{
 			if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") == null)
@@ -22,8 +24,6 @@ namespace Game.Tests
 				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "j17-persistent"));
 			}
 		}
-
-		// ---------- rig: what the Common scene holds ----------
 
 		static void Set(object target, string field, object value)
 		{
@@ -87,13 +87,6 @@ namespace Game.Tests
 			AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", file, "wav"), AudioClip.Create(file, 4410, 1, 44100, false));
 		}
 
-		static T Single<T>(GameObject go, Action<T> fill = null) where T : Component
-		{
-			T c = go.AddComponent<T>();
-			if (fill != null) fill(c);
-			return c;
-		}
-
 		/// <summary>The Common scene: input, texts, sound, pause, fade and dialogs (started by one frame).</summary>
 		static GameObject Common()
 		{
@@ -111,7 +104,8 @@ namespace Game.Tests
 				"Tips_Menu", "<title>Menu</title><content><text>Open the menu</text></content>",
 				"AllFragmentUnlocked_Message", "All the pieces!", "Dish_Stew", "Stew", "Dish_Salad", "Salad", "Dish_Cake", "Cake",
 				"StoryTitle_Meet", "First meeting", "StoryTitle_Cook", "Cooking together", "Gallery_Title", "Locked",
-				"StoryText_Meet", "They meet.", "StoryText_Cook", "They cook.", "Gallery_Text", "Not yet.");
+				"StoryText_Meet", "They meet.", "StoryText_Cook", "They cook.", "Gallery_Text", "Not yet.",
+				"HintTitle_Fly", "Hint: fly", "HintText_Fly", "Find the sky.");
 			foreach (string language in new[] { "en", "ja" })
 			{
 				AssetBundle.Register(AssetBundleEntity.GetPath("localize/texts/" + language), "assets/brimelin/localize/texts/" + language + "/ui/menu.asset", texts);
@@ -203,175 +197,39 @@ namespace Game.Tests
 			return image.gameObject.AddComponent<ColorButton>();
 		}
 
-		static GameObject YesNoDialogPrefab()
+		static MenuScrollBar ScrollBar(Transform parent)
 		{
-			var prefab = EngineHost.CreatePrefab("HorizontalDialog");
-			prefab.AddComponent<RectTransform>();
-			var dialog = prefab.AddComponent<DialogueBoxHorizontal>();
-			Set(dialog, "messageText", Label("Message", prefab.transform));
-			Set(dialog, "cursor", Rect("Cursor", prefab.transform));
-			Set(dialog, "buttons", new[] { Button("Yes", prefab.transform), Button("No", prefab.transform) });
-			return prefab;
+			var bar = Rect("ScrollBar", parent).gameObject.AddComponent<MenuScrollBar>();
+			var start = Img("Start", bar.transform).rectTransform;
+			start.sizeDelta = new Vector2(20f, 20f);
+			var end = Img("End", bar.transform).rectTransform;
+			end.sizeDelta = new Vector2(20f, 20f);
+			end.localPosition = new Vector3(0f, -500f, 0f);
+			Set(bar, "start", start);
+			Set(bar, "end", end);
+			Set(bar, "bar", Rect("Bar", bar.transform));
+			return bar;
 		}
 
-		static DialogueBoxHorizontal[] OpenDialogs()
+		static SceneList Scenes(string path)
 		{
-			return UnityEngine.Object.FindObjectsOfType<DialogueBoxHorizontal>();
+			return Asset<SceneList>(l => l.ScenePaths.Add(path));
 		}
 
-		static string Message(DialogueBase dialog)
+		static void ChangeSceneTo(string name)
 		{
-			return dialog.transform.Find("Message").GetComponent<Text>().text;
-		}
-
-		// ---------- 2. dialogs ----------
-
-		[Fact]
-		public void YesNoDialogIsAnsweredWithTheKeysAndCallsBackWithTheChosenButton()
-		{
-			Common();
-			var answers = new List<int>();
-			DialogueManager.Instance.CreateHorizontalDialog("Quit the game?", "Yes", "No", 0, answers.Add, Vector3.zero);
-			EngineHost.Step();
-			var dialog = Assert.Single(OpenDialogs());
-			Assert.Equal("Quit the game?", Message(dialog));
-			Assert.True(MouseCursor.EnableGUI);
-
-			Tap(KeyCode.RightArrow);
-			Tap(KeyCode.Return);
-
-			Assert.Equal(new[] { 1 }, answers);
-			Assert.Empty(OpenDialogs());
-			Assert.Equal(0, DialogueManager.Instance.GetCurrentDialogueCount());
-			Assert.False(MouseCursor.EnableGUI);
-		}
-
-		[Fact]
-		public void DialogsQueueByTimingAndCancelAnswersMinusOne()
-		{
-			Common();
-			var answers = new List<string>();
-			var manager = DialogueManager.Instance;
-			manager.CreateHorizontalDialog("first", "Yes", "No", 0, i => answers.Add("first " + i), Vector3.zero);
-			manager.CreateHorizontalDialog("second", "Yes", "No", 0, i => answers.Add("second " + i), Vector3.zero);
-			EngineHost.Step();
-			// NoWait waits behind the dialog on screen
-			Assert.Equal("first", Message(Assert.Single(OpenDialogs())));
-
-			Tap(KeyCode.Backspace);
-			Assert.Equal(new[] { "first -1" }, answers);
-			Assert.Equal("second", Message(Assert.Single(OpenDialogs())));
-			Tap(KeyCode.Return);
-			Assert.Equal(new[] { "first -1", "second 0" }, answers);
-			Assert.Empty(OpenDialogs());
-
-			// OnFadeInFinished waits for the fade even with no dialog on screen
-			manager.CreateHorizontalDialog("after fade", "Yes", "No", 0, i => answers.Add("after fade " + i), Vector3.zero, DialogueManager.Timing.OnFadeInFinished);
-			EngineHost.Step(2);
-			Assert.Empty(OpenDialogs());
-
-			// the next scene fades in: the reserved dialog comes up
-			EngineHost.RegisterScene("Cafe01", s => new GameObject("Counter"));
-			var sequencer = SceneSequencer.Instance;
-			sequencer.StartChangeScene(Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity")));
-			for (int i = 0; i < 600 && OpenDialogs().Length == 0; i++)
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Test/" + name + ".unity", s => new GameObject(name));
+			SceneSequencer.Instance.StartChangeScene(Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Test/" + name + ".unity")));
+			for (int i = 0; i < 600 && (GameObject.Find(name) == null || SceneSequencer.Instance.IsLoading); i++)
 			{
 				EngineHost.Step();
 				System.Threading.Thread.Sleep(1);
 			}
-			Assert.False(sequencer.IsLoading);
-			EngineHost.Step();
-			Assert.Equal("after fade", Message(Assert.Single(OpenDialogs())));
-			Tap(KeyCode.Return);
-			Assert.Equal("first -1|second 0|after fade 0", string.Join("|", answers));
+			// the fade-in runs to its end
+			EngineHost.Step(120);
 		}
 
-
-
-		static GameObject NotificationPrefab()
-		{
-			var prefab = EngineHost.CreatePrefab("NotificationDialog");
-			prefab.AddComponent<RectTransform>();
-			var dialog = prefab.AddComponent<DialogueNotification>();
-			Set(dialog, "canvasGroup", prefab.AddComponent<CanvasGroup>());
-			Set(dialog, "messageText", Label("Message", prefab.transform));
-			Set(dialog, "iconImage", Img("Icon", prefab.transform));
-			return prefab;
-		}
-
-		[Fact]
-		public void NotificationsShowOverAnOpenDialogOneAtATimeAndGoAwayByThemselves()
-		{
-			var common = Common();
-			Set(DialogueManager.Instance, "notificationDialog", NotificationPrefab());
-			Set(common.AddComponent<MenuCommonDialog>(), "textRefFieldAction", new LocalizedTextReference(MenuText, string.Empty));
-			DialogueManager.Instance.CreateHorizontalDialog("Sleep?", "Yes", "No", 0, null, Vector3.zero);
-			EngineHost.Step();
-
-			MenuCommonDialog.Instance.NotificationRecipeFragmentFilled();
-			MenuCommonDialog.Instance.NotificationRecipeFragmentFilled();
-			EngineHost.Step();
-			var shown = Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
-			Assert.Equal("All the pieces!", Message(shown));
-			Assert.Single(OpenDialogs());
-
-			EngineHost.Step(60 * 8);
-			var next = Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
-			Assert.NotSame(shown, next);
-			EngineHost.Step(60 * 8);
-			Assert.Empty(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
-			Assert.Single(OpenDialogs());
-		}
-
-
-		static GameObject NameEntryPrefab()
-		{
-			var prefab = EngineHost.CreatePrefab("TextInputPopup");
-			prefab.AddComponent<RectTransform>();
-			prefab.AddComponent<GUIAnimationController>();
-			var dialog = prefab.AddComponent<DialogueTextInput>();
-			Set(dialog, "messageText", Label("Message", prefab.transform));
-			var field = Rect("Field", prefab.transform).gameObject.AddComponent<InputField>();
-			field.placeholder = Label("Placeholder", field.transform);
-			Set(dialog, "inputField", field);
-			Set(dialog, "image", Img("Frame", prefab.transform));
-			Set(dialog, "cursor", Rect("Cursor", prefab.transform));
-			Set(dialog, "buttons", new[] { Button("OK", prefab.transform) });
-			Set(dialog, "characterLimitText", Label("Limit", prefab.transform));
-			return prefab;
-		}
-
-		[Fact]
-		public void NameEntryKeepsTheTypedNameWithinTheLimitAndDecideHandsItBack()
-		{
-			Common();
-			Set(DialogueManager.Instance, "textInputPopup", NameEntryPrefab());
-			var result = new TextInputResult();
-			var answers = new List<int>();
-			DialogueManager.Instance.CreateTextInputPopup("Your name?", "OK", answers.Add, string.Empty, 6, "Name", result);
-			EngineHost.Step();
-			var dialog = UnityEngine.Object.FindObjectOfType<DialogueTextInput>();
-			var field = dialog.GetComponentInChildren<InputField>();
-			Assert.Equal("Name", ((Text)field.placeholder).text);
-
-			// the player leaves the field empty: Decide does nothing
-			field.DeactivateInputField();
-			Tap(KeyCode.Return);
-			Assert.Empty(answers);
-
-			field.ActivateInputField();
-			field.text = "Christopher";
-			field.DeactivateInputField();
-			EngineHost.Step();
-			Assert.Equal("6/6", dialog.transform.Find("Limit").GetComponent<Text>().text);
-			Tap(KeyCode.Return);
-
-			Assert.Equal(new[] { 0 }, answers);
-			Assert.Equal("Christ", result.text);
-			Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueTextInput>());
-		}
-
-		// ---------- 1. main menu ----------
+		// ---------- 1. main menu: opened from the field, its list, status pages and help page ----------
 
 		const string MenuScenePath = "Assets/BRIMELIN/Scenes/UI/MainMenu.unity";
 
@@ -453,11 +311,12 @@ namespace Game.Tests
 			var list = Rect("List", root);
 			var items = new List<MainMenuItemElement>();
 			var manager = list.gameObject.AddComponent<MainMenuListManager>();
-			foreach (string name in new[] { "Items", "Cooking", "Help" })
+			foreach (string name in new[] { "Items", "Cooking", "Help", "Stories" })
 			{
 				var page = Rect(name + "Page", root).gameObject;
 				page.SetActive(false);
 				if (name == "Help") HelpPage(page, canvas, manager);
+				if (name == "Stories") StoryPage(page, canvas, manager);
 				var item = Rect(name, list).gameObject.AddComponent<MainMenuItemElement>();
 				item.transform.localPosition = new Vector3(0f, -100f * items.Count, 0f);
 				Set(item, "iconImage", Img("Icon", item.transform));
@@ -484,6 +343,54 @@ namespace Game.Tests
 			return null;
 		}
 
+		static MenuHelpFlame HelpFlame(Transform parent)
+		{
+			var flame = Rect("HelpFlame", parent).gameObject.AddComponent<MenuHelpFlame>();
+			Set(flame, "titleText", Label("Title", flame.transform));
+			Set(flame, "images", new[] { Img("Image", flame.transform) });
+			Set(flame, "context", Label("Context", flame.transform));
+			Set(flame, "countText", Label("Count", flame.transform));
+			Set(flame, "cursorR", Rect("Right", flame.transform).gameObject);
+			Set(flame, "cursorL", Rect("Left", flame.transform).gameObject);
+			return flame;
+		}
+
+		/// <summary>The help page of the main menu: the list of seen tips, their text and the sort order.</summary>
+		static void HelpPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
+		{
+			var itemPrefab = EngineHost.CreatePrefab("HelpItem");
+			itemPrefab.AddComponent<RectTransform>();
+			var element = itemPrefab.AddComponent<MenuItemElement>();
+			Set(element, "nameText", Label("Name", itemPrefab.transform));
+			Set(element, "image", Img("Image", itemPrefab.transform));
+			var help = page.AddComponent<MainMenuHelpListManager>();
+			Set(help, "commonCanvas", canvas);
+			Set(help, "mainMenuManager", menu);
+			Set(help, "helpListObj", Rect("HelpList", page.transform).gameObject);
+			Set(help, "helpFlame", HelpFlame(page.transform));
+			var sort = Rect("Sort", page.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Old, MenuSortText.SortType.New });
+			Set(help, "sortText", sort);
+			Set(help, "helpTextPath", MenuText);
+			Set(help, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(help, "scrollBar", ScrollBar(page.transform));
+			Set(help, "itemPrefab", itemPrefab);
+			Set(help, "itemParent", Rect("Items", page.transform));
+			Set(help, "cursor", Rect("Cursor", page.transform));
+		}
+
+		static string[] HelpListed()
+		{
+			var names = new List<string>();
+			foreach (var item in MenuPage("HelpPage").transform.Find("Items").GetComponentsInChildren<MenuItemElement>())
+			{
+				names.Add(item.NameText.text);
+			}
+			return names.ToArray();
+		}
+
 		[Fact]
 		public void MainMenuKeyOpensTheMenuOverThePausedGameAndCancelClosesItBackToTheGame()
 		{
@@ -505,8 +412,6 @@ namespace Game.Tests
 			Assert.True(player.IsEnableControll);
 			Assert.False(Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Blur>().enabled);
 		}
-
-
 
 		[Fact]
 		public void MainMenuCursorMovesDownAndDecideOpensThatItemsPage()
@@ -535,42 +440,6 @@ namespace Game.Tests
 			Assert.True(MenuPage("CookingPage").activeSelf);
 			Assert.False(MenuPage("List").activeSelf);
 		}
-
-
-		// ---------- 3. action log ----------
-
-		[Fact]
-		public void ActionLogStacksNewestOnTopDropsTheOldestAndClearsAfterTheVisibleTime()
-		{
-			var panel = EngineHost.CreatePrefab("ActionLogPanel");
-			panel.AddComponent<RectTransform>();
-			panel.AddComponent<CanvasGroup>();
-			var logPanel = panel.AddComponent<ActionLogPanel>();
-			Set(logPanel, "logText", Label("Text", panel.transform));
-			Set(logPanel, "panelImage", panel.AddComponent<Image>());
-			Set(logPanel, "itemIcon", Img("Icon", panel.transform));
-			var go = new GameObject("ActionLog");
-			go.SetActive(false);
-			Set(go.AddComponent<ActionLogWindow>(), "ActionLogPanel", panel);
-			go.SetActive(true);
-			var window = ActionLogWindow.Instance;
-
-			foreach (string log in new[] { "one", "two", "three", "four", "five" })
-			{
-				window.AddLog(log);
-				EngineHost.Step(10);
-			}
-			EngineHost.Step(60);
-			var panels = window.GetComponentsInChildren<ActionLogPanel>();
-			// three resting slots and one on its way out; the oldest is gone
-			Assert.Equal(new[] { "two", "three", "four", "five" }, Array.ConvertAll(panels, p => p.transform.Find("Text").GetComponent<Text>().text));
-			Assert.True(panels[3].transform.localPosition.y > panels[2].transform.localPosition.y);
-			Assert.Equal(0f, panels[0].GetComponent<CanvasGroup>().alpha, 3);
-
-			EngineHost.Step(60 * 6);
-			Assert.Empty(window.GetComponentsInChildren<ActionLogPanel>());
-		}
-
 
 		[Fact]
 		public void StatusPagesShowFromTheirProgressAndTurnWithThePageKeysWithinTheirRange()
@@ -606,6 +475,459 @@ namespace Game.Tests
 			Assert.True(status.transform.Find("Left/Arrow").gameObject.activeSelf);
 			Assert.False(status.transform.Find("Layer1").gameObject.activeSelf);
 			Assert.True(status.transform.Find("Layer0").gameObject.activeSelf);
+		}
+
+		static void StoryPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
+		{
+			var stories = page.AddComponent<MainMenuStoryListManager>();
+			Set(stories, "commonCanvas", canvas);
+			Set(stories, "mainMenuManager", menu);
+			var list = StoryList(page.transform);
+			list.gameObject.SetActive(false);
+			Set(stories, "storyList", list);
+		}
+
+		/// <summary>Three stories of the main quest, at progress 100, 200 and 300, each with its screenshot.</summary>
+		static List<QuestTask> Stories()
+		{
+			var tasks = new List<QuestTask>();
+			foreach (string id in new[] { "Meet", "Cook", "Fly" })
+			{
+				string path = "Assets/BRIMELIN/Scenes/Story/Story" + id + ".unity";
+				var scene = Scenes(path);
+				tasks.Add(Asset<QuestTask>(t => { t.progress = 100 * (tasks.Count + 1); t.localizedName = new LocalizedTextReference(MenuText, id); t.scenes = new List<SceneList> { scene }; }));
+				EngineHost.RegisterScene(path, s => new GameObject("Story" + id));
+				StoryShot(id.ToLower());
+			}
+			StoryShot("picturegallery");
+			StoryShot("picturehint");
+			QuestConditionRepository.Instance.QuestMain.list = tasks;
+			return tasks;
+		}
+
+		static string[] StoriesListed(string scene, string list)
+		{
+			var names = new List<string>();
+			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).GetRootGameObjects())
+			{
+				foreach (var item in root.transform.Find(list).GetComponentsInChildren<MenuItemElement>())
+				{
+					names.Add(item.NameText.text);
+				}
+			}
+			return names.ToArray();
+		}
+
+		[Fact]
+		public void StoryPageListsTheStoriesSeenAndAHintForTheNextAndSortsThemOldestFirst()
+		{
+			Common();
+			Field();
+			Stories();
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 250;
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.UpArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+
+			Assert.Equal(new[] { "Hint: fly", "Cooking together", "First meeting" }, StoriesListed("MainMenu", "StoriesPage/Stories/Items"));
+			Assert.Equal("Find the sky.", MenuPage("StoriesPage").transform.Find("Stories/StoryText").GetComponent<Text>().text);
+			Tap(KeyCode.R);
+			Assert.Equal(new[] { "Hint: fly", "First meeting", "Cooking together" }, StoriesListed("MainMenu", "StoriesPage/Stories/Items"));
+
+			Tap(KeyCode.Backspace);
+			Assert.False(MenuPage("StoriesPage").activeSelf);
+			Assert.True(MenuPage("List").activeSelf);
+		}
+
+		[Fact]
+		public void HelpPageListsTheSeenTipsInTheOrderSeenAndTheSortKeyTurnsItToNewestFirst()
+		{
+			Common();
+			Field();
+			var tips = new GameObject("Tips");
+			tips.SetActive(false);
+			var cafe = Tip("Tips_Cafe", HelpTips.TriggerType.IntoCafe);
+			var menu = Tip("Tips_Menu", HelpTips.TriggerType.Generic);
+			var hidden = Tip("Tips_Hidden", HelpTips.TriggerType.Generic);
+			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { menu, cafe, hidden }));
+			tips.SetActive(true);
+			var repository = HelpTipsConditionRepository.Instance;
+			repository.RegisterDisplayedTips(repository.Find(cafe));
+			repository.RegisterDisplayedTips(repository.Find(menu));
+
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+			Assert.True(MenuPage("HelpPage").activeSelf);
+			Assert.Equal(new[] { "Cafe", "Menu" }, HelpListed());
+			Assert.Equal("Cafe", MenuPage("HelpPage").transform.Find("HelpFlame/Title").GetComponent<Text>().text);
+
+			Tap(KeyCode.R);
+			Assert.Equal(new[] { "Menu", "Cafe" }, HelpListed());
+
+			Tap(KeyCode.Backspace);
+			Assert.False(MenuPage("HelpPage").activeSelf);
+			Assert.True(MenuPage("List").activeSelf);
+		}
+
+		[Fact]
+		public void HelpListScrollsPastItsPageWithTheCursorAndTheScrollBarFollows()
+		{
+			Common();
+			Field();
+			var tips = new GameObject("Tips");
+			tips.SetActive(false);
+			var list = new List<HelpTips>();
+			for (int i = 0; i < 9; i++) list.Add(Tip(i % 2 == 0 ? "Tips_Cafe" : "Tips_Menu", HelpTips.TriggerType.Generic));
+			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = list));
+			tips.SetActive(true);
+			foreach (var tip in list) HelpTipsConditionRepository.Instance.RegisterDisplayedTips(HelpTipsConditionRepository.Instance.Find(tip));
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+			var page = MenuPage("HelpPage").transform;
+			var bar = page.Find("ScrollBar/Bar");
+			Vector3 top = bar.localPosition;
+			Vector3 itemsTop = page.Find("Items").localPosition;
+
+			for (int i = 0; i < 8; i++)
+			{
+				Tap(KeyCode.DownArrow);
+				EngineHost.Step(20);
+			}
+			Assert.Equal("Cafe", page.Find("HelpFlame/Title").GetComponent<Text>().text);
+			Assert.True(bar.localPosition.y < top.y);
+			Assert.NotEqual(itemsTop, page.Find("Items").localPosition);
+
+			// past the last one the list comes round to the first
+			Tap(KeyCode.DownArrow);
+			EngineHost.Step(20);
+			Assert.Equal(top, bar.localPosition);
+		}
+
+		// ---------- 2. dialogs: answered with the keys, queued by their Timing ----------
+
+		static GameObject YesNoDialogPrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("HorizontalDialog");
+			prefab.AddComponent<RectTransform>();
+			var dialog = prefab.AddComponent<DialogueBoxHorizontal>();
+			Set(dialog, "messageText", Label("Message", prefab.transform));
+			Set(dialog, "cursor", Rect("Cursor", prefab.transform));
+			Set(dialog, "buttons", new[] { Button("Yes", prefab.transform), Button("No", prefab.transform) });
+			return prefab;
+		}
+
+		static DialogueBoxHorizontal[] OpenDialogs()
+		{
+			return UnityEngine.Object.FindObjectsOfType<DialogueBoxHorizontal>();
+		}
+
+		static string Message(DialogueBase dialog)
+		{
+			return dialog.transform.Find("Message").GetComponent<Text>().text;
+		}
+
+		[Fact]
+		public void YesNoDialogIsAnsweredWithTheKeysAndCallsBackWithTheChosenButton()
+		{
+			Common();
+			var answers = new List<int>();
+			DialogueManager.Instance.CreateHorizontalDialog("Quit the game?", "Yes", "No", 0, answers.Add, Vector3.zero);
+			EngineHost.Step();
+			var dialog = Assert.Single(OpenDialogs());
+			Assert.Equal("Quit the game?", Message(dialog));
+			Assert.True(MouseCursor.EnableGUI);
+
+			Tap(KeyCode.RightArrow);
+			Tap(KeyCode.Return);
+
+			Assert.Equal(new[] { 1 }, answers);
+			Assert.Empty(OpenDialogs());
+			Assert.Equal(0, DialogueManager.Instance.GetCurrentDialogueCount());
+			Assert.False(MouseCursor.EnableGUI);
+		}
+
+		[Fact]
+		public void DialogsQueueByTimingAndCancelAnswersMinusOne()
+		{
+			Common();
+			var answers = new List<string>();
+			var manager = DialogueManager.Instance;
+			manager.CreateHorizontalDialog("first", "Yes", "No", 0, i => answers.Add("first " + i), Vector3.zero);
+			manager.CreateHorizontalDialog("second", "Yes", "No", 0, i => answers.Add("second " + i), Vector3.zero);
+			EngineHost.Step();
+			// NoWait waits behind the dialog on screen
+			Assert.Equal("first", Message(Assert.Single(OpenDialogs())));
+
+			Tap(KeyCode.Backspace);
+			Assert.Equal(new[] { "first -1" }, answers);
+			Assert.Equal("second", Message(Assert.Single(OpenDialogs())));
+			Tap(KeyCode.Return);
+			Assert.Equal(new[] { "first -1", "second 0" }, answers);
+			Assert.Empty(OpenDialogs());
+
+			// OnFadeInFinished waits for the fade even with no dialog on screen
+			manager.CreateHorizontalDialog("after fade", "Yes", "No", 0, i => answers.Add("after fade " + i), Vector3.zero, DialogueManager.Timing.OnFadeInFinished);
+			EngineHost.Step(2);
+			Assert.Empty(OpenDialogs());
+
+			// the next scene fades in: the reserved dialog comes up
+			EngineHost.RegisterScene("Cafe01", s => new GameObject("Counter"));
+			var sequencer = SceneSequencer.Instance;
+			sequencer.StartChangeScene(Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity")));
+			for (int i = 0; i < 600 && OpenDialogs().Length == 0; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.False(sequencer.IsLoading);
+			EngineHost.Step();
+			Assert.Equal("after fade", Message(Assert.Single(OpenDialogs())));
+			Tap(KeyCode.Return);
+			Assert.Equal("first -1|second 0|after fade 0", string.Join("|", answers));
+		}
+
+		[Fact]
+		public void DialogForTheEndOfTheStoryWaitsUntilTheStoryHasEndedAndTheNextSceneFadedIn()
+		{
+			Common();
+			var answers = new List<int>();
+			DialogueManager.Instance.CreateHorizontalDialog("after story", "Yes", "No", 0, answers.Add, Vector3.zero, DialogueManager.Timing.OnEventSceneFinished);
+			ChangeSceneTo("Story01");
+			Assert.Empty(OpenDialogs());
+
+			// the quest's last story scene has ended (QuestExecuter.OnEixtScene)
+			DialogReserver.EventSceneFinished();
+			ChangeSceneTo("Cafe01");
+			Assert.Equal("after story", Message(Assert.Single(OpenDialogs())));
+			Tap(KeyCode.Return);
+			Assert.Equal(new[] { 0 }, answers);
+		}
+
+		static GameObject NotificationPrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("NotificationDialog");
+			prefab.AddComponent<RectTransform>();
+			var dialog = prefab.AddComponent<DialogueNotification>();
+			Set(dialog, "canvasGroup", prefab.AddComponent<CanvasGroup>());
+			Set(dialog, "messageText", Label("Message", prefab.transform));
+			Set(dialog, "iconImage", Img("Icon", prefab.transform));
+			return prefab;
+		}
+
+		[Fact]
+		public void NotificationsShowOverAnOpenDialogOneAtATimeAndGoAwayByThemselves()
+		{
+			var common = Common();
+			Set(DialogueManager.Instance, "notificationDialog", NotificationPrefab());
+			Set(common.AddComponent<MenuCommonDialog>(), "textRefFieldAction", new LocalizedTextReference(MenuText, string.Empty));
+			DialogueManager.Instance.CreateHorizontalDialog("Sleep?", "Yes", "No", 0, null, Vector3.zero);
+			EngineHost.Step();
+
+			MenuCommonDialog.Instance.NotificationRecipeFragmentFilled();
+			MenuCommonDialog.Instance.NotificationRecipeFragmentFilled();
+			EngineHost.Step();
+			var shown = Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.Equal("All the pieces!", Message(shown));
+			Assert.Single(OpenDialogs());
+
+			EngineHost.Step(60 * 8);
+			var next = Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.NotSame(shown, next);
+			EngineHost.Step(60 * 8);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.Single(OpenDialogs());
+		}
+
+		static GameObject ChoiceDialogPrefab()
+		{
+			var buttonPrefab = EngineHost.CreatePrefab("ChoiceButton");
+			buttonPrefab.AddComponent<RectTransform>();
+			buttonPrefab.AddComponent<Image>();
+			Label("Label", buttonPrefab.transform);
+			buttonPrefab.AddComponent<ColorButton>();
+			var prefab = EngineHost.CreatePrefab("ChoiceDialog");
+			prefab.AddComponent<RectTransform>();
+			var dialog = prefab.AddComponent<DialogueBox>();
+			Set(dialog, "cursor", Rect("Cursor", prefab.transform));
+			var back = Img("Back", prefab.transform);
+			back.rectTransform.sizeDelta = new Vector2(400f, 300f);
+			Set(dialog, "backGround", back);
+			var view = Rect("ScrollView", prefab.transform);
+			Set(dialog, "scrollView", view);
+			var contents = Rect("Contents", view);
+			Set(dialog, "contentsParent", contents);
+			var layout = contents.gameObject.AddComponent<VerticalLayoutGroup>();
+			layout.spacing = 8f;
+			Set(dialog, "layoutGroup", layout);
+			var up = Rect("Up", prefab.transform);
+			Img("Arrow", up);
+			var down = Rect("Down", prefab.transform);
+			Img("Arrow", down);
+			Set(dialog, "upScroll", up);
+			Set(dialog, "downScroll", down);
+			Set(dialog, "buttonPrefabs", new[] { buttonPrefab });
+			Set(dialog, "windowSprites", new[] { Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero) });
+			return prefab;
+		}
+
+		[Fact]
+		public void ChoiceListWrapsFromTheFirstToTheLastChoiceScrollingItIntoViewAndDecideAnswersIt()
+		{
+			var common = Common();
+			Set(common.GetComponent<DialogueCreator>(), "dialoguePrefab", ChoiceDialogPrefab());
+			var answers = new List<int>();
+			var element = new DialogueElement();
+			foreach (string seed in new[] { "Carrot", "Potato", "Onion", "Tomato", "Pumpkin" }) element.AddDialogueButton(seed);
+			element.SetOnEnterCallback(answers.Add);
+			DialogueManager.Instance.SetDialogue(element, DialogueManager.Timing.NoWait, DialogueManager.DialogType.Standard);
+			EngineHost.Step();
+			var contents = UnityEngine.Object.FindObjectOfType<DialogueBox>().transform.Find("ScrollView/Contents");
+			Assert.Equal(5, contents.childCount);
+			Assert.Equal(0f, contents.localPosition.y);
+
+			Tap(KeyCode.UpArrow);
+			Assert.Equal(2 * (82f + 8f), contents.localPosition.y, 3);
+			Tap(KeyCode.Return);
+
+			Assert.Equal(new[] { 4 }, answers);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueBox>());
+		}
+
+		/// <summary>Stands for the prefab's inspector wiring: the hide animation's end closes the pop-up.</summary>
+		sealed class PopupHideWiring : MonoBehaviour
+		{
+			void Awake()
+			{
+				this.GetComponent<GUIAnimationController>().HideComplete.AddListener(this.GetComponent<DialoguePopup>().HideComplete);
+			}
+		}
+
+		[Fact]
+		public void PopupIgnoresDecideUntilItsWaitIsOverThenHidesAndCallsBack()
+		{
+			Common();
+			var prefab = EngineHost.CreatePrefab("ErrorPopup");
+			prefab.AddComponent<RectTransform>();
+			prefab.AddComponent<GUIAnimationController>();
+			Set(prefab.AddComponent<GUIAnimationScale>(), "animationData", new[]
+			{
+				new GUIAnimationScale.GUIAnimationScaleData { animationType = GUIAnimation.AnimationType.AnimationTypeHide, scaleTo = Vector2.zero, duration = 0.2f },
+			});
+			var popup = prefab.AddComponent<DialoguePopup>();
+			Set(popup, "messageText", Label("Message", prefab.transform));
+			Set(popup, "image", Img("Image", prefab.transform));
+			Set(popup, "imageSprites", new Sprite[0]);
+			Set(popup, "uiKeyInfo", Asset<MenuControllerKey>(k => { k.keys = new ControllerUIData.Key[0]; k.textIds = new string[0]; }));
+			prefab.AddComponent<PopupHideWiring>();
+			var answers = new List<int>();
+			var element = new DialogueElement { MessageText = "The save file is broken.", Prefab = prefab, WatiTime = 1f };
+			element.SetOnEnterCallback(answers.Add);
+			DialogueManager.Instance.SetDialogue(element);
+			EngineHost.Step();
+			Assert.Equal("The save file is broken.", UnityEngine.Object.FindObjectOfType<DialoguePopup>().transform.Find("Message").GetComponent<Text>().text);
+			Assert.True(DialogueManager.Instance.NaviFlame.gameObject.activeSelf);
+
+			Tap(KeyCode.Return);
+			EngineHost.Step(30);
+			Assert.Empty(answers);
+
+			EngineHost.Step(60);
+			Tap(KeyCode.Return);
+			EngineHost.Step(30);
+			Assert.Equal(new[] { -1 }, answers);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialoguePopup>());
+			Assert.False(DialogueManager.Instance.NaviFlame.gameObject.activeSelf);
+		}
+
+		static GameObject NameEntryPrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("TextInputPopup");
+			prefab.AddComponent<RectTransform>();
+			prefab.AddComponent<GUIAnimationController>();
+			var dialog = prefab.AddComponent<DialogueTextInput>();
+			Set(dialog, "messageText", Label("Message", prefab.transform));
+			var field = Rect("Field", prefab.transform).gameObject.AddComponent<InputField>();
+			field.placeholder = Label("Placeholder", field.transform);
+			Set(dialog, "inputField", field);
+			Set(dialog, "image", Img("Frame", prefab.transform));
+			Set(dialog, "cursor", Rect("Cursor", prefab.transform));
+			Set(dialog, "buttons", new[] { Button("OK", prefab.transform) });
+			Set(dialog, "characterLimitText", Label("Limit", prefab.transform));
+			return prefab;
+		}
+
+		[Fact]
+		public void NameEntryKeepsTheTypedNameWithinTheLimitAndDecideHandsItBack()
+		{
+			Common();
+			Set(DialogueManager.Instance, "textInputPopup", NameEntryPrefab());
+			var result = new TextInputResult();
+			var answers = new List<int>();
+			DialogueManager.Instance.CreateTextInputPopup("Your name?", "OK", answers.Add, string.Empty, 6, "Name", result);
+			EngineHost.Step();
+			var dialog = UnityEngine.Object.FindObjectOfType<DialogueTextInput>();
+			var field = dialog.GetComponentInChildren<InputField>();
+			Assert.Equal("Name", ((Text)field.placeholder).text);
+
+			// the player leaves the field empty: Decide does nothing
+			field.DeactivateInputField();
+			Tap(KeyCode.Return);
+			Assert.Empty(answers);
+
+			field.ActivateInputField();
+			field.text = "Christopher";
+			field.DeactivateInputField();
+			EngineHost.Step();
+			Assert.Equal("6/6", dialog.transform.Find("Limit").GetComponent<Text>().text);
+			Tap(KeyCode.Return);
+
+			Assert.Equal(new[] { 0 }, answers);
+			Assert.Equal("Christ", result.text);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueTextInput>());
+		}
+
+		// ---------- 3. action log ----------
+
+		[Fact]
+		public void ActionLogStacksNewestOnTopDropsTheOldestAndClearsAfterTheVisibleTime()
+		{
+			var panel = EngineHost.CreatePrefab("ActionLogPanel");
+			panel.AddComponent<RectTransform>();
+			panel.AddComponent<CanvasGroup>();
+			var logPanel = panel.AddComponent<ActionLogPanel>();
+			Set(logPanel, "logText", Label("Text", panel.transform));
+			Set(logPanel, "panelImage", panel.AddComponent<Image>());
+			Set(logPanel, "itemIcon", Img("Icon", panel.transform));
+			var go = new GameObject("ActionLog");
+			go.SetActive(false);
+			Set(go.AddComponent<ActionLogWindow>(), "ActionLogPanel", panel);
+			go.SetActive(true);
+			var window = ActionLogWindow.Instance;
+
+			foreach (string log in new[] { "one", "two", "three", "four", "five" })
+			{
+				window.AddLog(log);
+				EngineHost.Step(10);
+			}
+			EngineHost.Step(60);
+			var panels = window.GetComponentsInChildren<ActionLogPanel>();
+			// three resting slots and one on its way out; the oldest is gone
+			Assert.Equal(new[] { "two", "three", "four", "five" }, Array.ConvertAll(panels, p => p.transform.Find("Text").GetComponent<Text>().text));
+			Assert.True(panels[3].transform.localPosition.y > panels[2].transform.localPosition.y);
+			Assert.Equal(0f, panels[0].GetComponent<CanvasGroup>().alpha, 3);
+
+			EngineHost.Step(60 * 6);
+			Assert.Empty(window.GetComponentsInChildren<ActionLogPanel>());
 		}
 
 		// ---------- 4. help tips ----------
@@ -670,7 +992,7 @@ namespace Game.Tests
 		[Fact]
 		public void HelpTipShowsWhenThePlayerComesNearThenItsFollowUpAndBothAreListedForTheHelpPage()
 		{
-			var common = Common();
+			Common();
 			Set(DialogueManager.Instance, "tipsDialog", TipsDialogPrefab());
 			var player = Field();
 			var cafe = Tip("Tips_Cafe", HelpTips.TriggerType.Generic);
@@ -705,45 +1027,139 @@ namespace Game.Tests
 			Assert.Equal(new[] { cafe, menu }, HelpTipsConditionRepository.Instance.GetVisibleTips());
 		}
 
-
-		// ---------- sort and filter ----------
-
-		static ItemDataDish Dish(string id, DishType type, int rank)
-		{
-			var recipe = Asset<Recipe>(r => { r.localizedName = new LocalizedTextReference(MenuText, id); r.dishType = type; });
-			var dish = new Dish();
-			Set(dish, "recipe", recipe);
-			Set(dish, "rank", rank);
-			return new ItemDataDish(dish);
-		}
+		// ---------- 5. achievements ----------
 
 		[Fact]
-		public void DishListFiltersByTypeAndSortsByNameOrRankThenByTheOtherKey()
+		public void FullCafeMenuUnlocksTheAchievementOnceAndStoresItOnSteam()
 		{
 			Common();
-			var main = Asset<DishType>();
-			var side = Asset<DishType>();
-			var stew = Dish("Dish_Stew", main, 3);
-			var salad = Dish("Dish_Salad", side, 1);
-			var cake = Dish("Dish_Cake", main, 2);
-			var stew2 = Dish("Dish_Stew", main, 1);
-			var all = new[] { stew, salad, cake, stew2 };
+			var unlocks = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => { if (text.StartsWith("Achievement Unlock")) unlocks.Add(text); };
+			var game = new GameObject("Game");
+			game.AddComponent<AchievementService>();
+			game.AddComponent<AchievementUnlocker>().quests = new AchievementUnlocker.AchievementQuestTask[0];
+			var menu = game.AddComponent<CafeMenu>();
+			EngineHost.Step(2);
 
-			Assert.Same(all, MenuFilterService.CategoryRecipeFilter(all, null));
-			var mains = MenuFilterService.CategoryRecipeFilter(all, main);
-			Assert.Equal(new[] { stew, cake, stew2 }, mains);
+			var dish = new Dish();
+			Set(dish, "recipe", Asset<Recipe>());
+			for (int i = 0; i < menu.Length - 1; i++) menu[i] = dish;
+			EngineHost.Step();
+			Assert.False(AchievementService.Instance.IsUnlocked(AchievementID.ColorfulMenu));
 
-			MenuSortService.ItemDataDishSort(mains, MenuSortText.SortType.Name);
-			Assert.Equal(new[] { cake, stew2, stew }, mains);
-			MenuSortService.ItemDataDishSort(all, MenuSortText.SortType.Rank);
-			Assert.Equal(new[] { salad, stew2, cake, stew }, all);
+			menu[menu.Length - 1] = dish;
+			EngineHost.Step();
+			Assert.True(AchievementService.Instance.IsUnlocked(AchievementID.ColorfulMenu));
+			Assert.True(Steamworks.SteamUserStats.IsStored("ColorfulMenu"));
+
+			menu[0] = dish;
+			EngineHost.Step();
+			Assert.Single(unlocks);
 		}
 
+		// ---------- 6. gallery and staff roll ----------
 
-		// ---------- 6. staff roll ----------
+		const string GalleryScenePath = "Assets/BRIMELIN/Scenes/UI/Gallery.unity";
+
+		static void StoryShot(string name)
+		{
+			string bundle = "menusprites/story/" + name;
+			AssetBundle.Register(AssetBundleEntity.GetPath(bundle), Utility.GetAssetBundleAssetPath(bundle, "png"), Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+		}
+
+		/// <summary>The list of the main quest's stories (the gallery and the main menu's story page hold one).</summary>
+		static MenuStoryListController StoryList(Transform parent)
+		{
+			var itemPrefab = EngineHost.CreatePrefab("StoryItem");
+			itemPrefab.AddComponent<RectTransform>();
+			var element = itemPrefab.AddComponent<MenuItemElement>();
+			Set(element, "nameText", Label("Name", itemPrefab.transform));
+			Set(element, "image", Img("Image", itemPrefab.transform));
+			var stories = Rect("Stories", parent).gameObject.AddComponent<MenuStoryListController>();
+			Set(stories, "storyName", Label("StoryName", stories.transform));
+			Set(stories, "storyText", Label("StoryText", stories.transform));
+			var sort = Rect("Sort", stories.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.New, MenuSortText.SortType.Old });
+			Set(stories, "sortText", sort);
+			Set(stories, "screenShot", Img("Shot", stories.transform));
+			Set(stories, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(stories, "scrollBar", ScrollBar(stories.transform));
+			Set(stories, "itemPrefab", itemPrefab);
+			Set(stories, "itemParent", Rect("Items", stories.transform));
+			Set(stories, "cursor", Rect("Cursor", stories.transform));
+			return stories;
+		}
+
+		static void BuildGallery()
+		{
+			var root = Rect("Gallery", null);
+			root.gameObject.SetActive(false);
+			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
+			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
+			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
+			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
+			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
+			Set(changer, "buttonImage", new Image[0]);
+			Set(changer, "buttonText", new Text[0]);
+			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
+			Set(canvas, "inputUIChanger", changer);
+			var stories = StoryList(root);
+			var view = root.gameObject.AddComponent<MenuGalleryView>();
+			Set(view, "storyController", stories);
+			Set(view, "canvasSetter", canvas);
+			root.gameObject.SetActive(true);
+		}
 
 		[Fact]
-		public void StaffRollBuildsTextBlocksFromTheRegionsTextAndScrollsThemUpToTheEnd()
+		public void GalleryReplaysAFinishedStoryAndReturnsToTheCafeAtTheAlbum()
+		{
+			Common();
+			Field();
+			var game = GameObject.Find("Game");
+			game.AddComponent<Weather>();
+			game.AddComponent<GallerySceneManager>();
+			Stories();
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 250;
+			SceneSequencer.Instance.cafeDailyScene = Scenes("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity");
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity", s => new GameObject("Counter"));
+			EngineHost.RegisterScene(GalleryScenePath, s => BuildGallery());
+			SceneSequencer.AddScene(GalleryScenePath);
+			EngineHost.Step(3);
+
+			// newest first, the story not yet reached on top as a locked picture
+			Assert.Equal(new[] { "Locked", "Cooking together", "First meeting" }, StoriesListed("Gallery", "Stories/Items"));
+			Assert.True(PauseManager.IsPaused);
+			Tap(KeyCode.Return);
+			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
+
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			Assert.True(GallerySceneManager.Instance.IsGalleryMode);
+			Assert.False(PauseManager.IsPaused);
+			for (int i = 0; i < 600 && (GameObject.Find("StoryCook") == null || SceneSequencer.Instance.IsLoading); i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.NotNull(GameObject.Find("StoryCook"));
+			Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Gallery").isLoaded);
+
+			// the story's conversation ends (ConversationStarter hands it on): back to the cafe, at the album
+			GallerySceneManager.Instance.ConversationOnFinished();
+			Assert.Equal("Album", SceneSequencer.Instance.PlayerStartPointName);
+			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
+			for (int i = 0; i < 600 && GameObject.Find("Counter") == null; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.NotNull(GameObject.Find("Counter"));
+		}
+
+		[Fact]
+		public void StaffRollShowsTheChosenCharacterBuildsTextBlocksFromTheRegionsTextAndScrollsThemUp()
 		{
 			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>());
 			BuildInformation.instance = null;
@@ -768,8 +1184,18 @@ namespace Game.Tests
 			Set(scroller, "canvasScaler", scaler);
 			Set(scroller, "textScrollView", view);
 			Set(scroller, "regionPaddings", new[] { new RectOffset(), new RectOffset(), new RectOffset(), new RectOffset(), new RectOffset() });
+			// the player chose the girl: the scene shows her, not him
+			var roles = new GameObject("Roles").AddComponent<CharacterRollDefiner>();
+			roles.boyCharacter = Asset<Character>();
+			roles.girlCharacter = Asset<Character>();
+			roles.SetPlayerGirl();
+			var scene = root.gameObject.AddComponent<StaffrollScene>();
+			Set(scene, "charaMan", Rect("Boy", root).gameObject);
+			Set(scene, "charaWoman", Rect("Girl", root).gameObject);
 			root.gameObject.SetActive(true);
 			EngineHost.Step(3);
+			Assert.False(root.Find("Boy").gameObject.activeSelf);
+			Assert.True(root.Find("Girl").gameObject.activeSelf);
 
 			var blocks = content.GetComponentsInChildren<Text>();
 			Assert.Equal(new[] { "Director\nA", "Music\nB", "\n", "Thanks" }, Array.ConvertAll(blocks, t => t.text));
@@ -782,7 +1208,6 @@ namespace Game.Tests
 			EngineHost.Step(90);
 			Assert.Equal(0f, blocks[3].color.a, 3);
 		}
-
 
 		// ---------- 7. GUI animations ----------
 
@@ -841,282 +1266,6 @@ namespace Game.Tests
 			Assert.Equal(1, shown);
 		}
 
-
-		static MenuHelpFlame HelpFlame(Transform parent)
-		{
-			var flame = Rect("HelpFlame", parent).gameObject.AddComponent<MenuHelpFlame>();
-			Set(flame, "titleText", Label("Title", flame.transform));
-			Set(flame, "images", new[] { Img("Image", flame.transform) });
-			Set(flame, "context", Label("Context", flame.transform));
-			Set(flame, "countText", Label("Count", flame.transform));
-			Set(flame, "cursorR", Rect("Right", flame.transform).gameObject);
-			Set(flame, "cursorL", Rect("Left", flame.transform).gameObject);
-			return flame;
-		}
-
-		static MenuScrollBar ScrollBar(Transform parent)
-		{
-			var bar = Rect("ScrollBar", parent).gameObject.AddComponent<MenuScrollBar>();
-			Set(bar, "start", Img("Start", bar.transform).rectTransform);
-			Set(bar, "end", Img("End", bar.transform).rectTransform);
-			Set(bar, "bar", Rect("Bar", bar.transform));
-			return bar;
-		}
-
-		/// <summary>The help page of the main menu: the list of seen tips, their text and the sort order.</summary>
-		static void HelpPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
-		{
-			var itemPrefab = EngineHost.CreatePrefab("HelpItem");
-			itemPrefab.AddComponent<RectTransform>();
-			var element = itemPrefab.AddComponent<MenuItemElement>();
-			Set(element, "nameText", Label("Name", itemPrefab.transform));
-			Set(element, "image", Img("Image", itemPrefab.transform));
-			var help = page.AddComponent<MainMenuHelpListManager>();
-			Set(help, "commonCanvas", canvas);
-			Set(help, "mainMenuManager", menu);
-			Set(help, "helpListObj", Rect("HelpList", page.transform).gameObject);
-			Set(help, "helpFlame", HelpFlame(page.transform));
-			var sort = Rect("Sort", page.transform).gameObject.AddComponent<MenuSortText>();
-			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(sort, "sortText", Label("SortText", sort.transform));
-			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Old, MenuSortText.SortType.New });
-			Set(help, "sortText", sort);
-			Set(help, "helpTextPath", MenuText);
-			Set(help, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(help, "scrollBar", ScrollBar(page.transform));
-			Set(help, "itemPrefab", itemPrefab);
-			Set(help, "itemParent", Rect("Items", page.transform));
-			Set(help, "cursor", Rect("Cursor", page.transform));
-		}
-
-		static string[] HelpListed()
-		{
-			var names = new List<string>();
-			foreach (var item in MenuPage("HelpPage").transform.Find("Items").GetComponentsInChildren<MenuItemElement>())
-			{
-				names.Add(item.NameText.text);
-			}
-			return names.ToArray();
-		}
-
-		[Fact]
-		public void HelpPageListsTheSeenTipsInTheOrderSeenAndTheSortKeyTurnsItToNewestFirst()
-		{
-			Common();
-			Field();
-			var tips = new GameObject("Tips");
-			tips.SetActive(false);
-			var cafe = Tip("Tips_Cafe", HelpTips.TriggerType.IntoCafe);
-			var menu = Tip("Tips_Menu", HelpTips.TriggerType.Generic);
-			var hidden = Tip("Tips_Hidden", HelpTips.TriggerType.Generic);
-			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { menu, cafe, hidden }));
-			tips.SetActive(true);
-			var repository = HelpTipsConditionRepository.Instance;
-			repository.RegisterDisplayedTips(repository.Find(cafe));
-			repository.RegisterDisplayedTips(repository.Find(menu));
-
-			Tap(KeyCode.M);
-			EngineHost.Step(2);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			EngineHost.Step();
-			Assert.True(MenuPage("HelpPage").activeSelf);
-			Assert.Equal(new[] { "Cafe", "Menu" }, HelpListed());
-			Assert.Equal("Cafe", MenuPage("HelpPage").transform.Find("HelpFlame/Title").GetComponent<Text>().text);
-
-			Tap(KeyCode.R);
-			Assert.Equal(new[] { "Menu", "Cafe" }, HelpListed());
-
-			Tap(KeyCode.Backspace);
-			Assert.False(MenuPage("HelpPage").activeSelf);
-			Assert.True(MenuPage("List").activeSelf);
-		}
-
-
-		// ---------- 6. gallery ----------
-
-		const string GalleryScenePath = "Assets/BRIMELIN/Scenes/UI/Gallery.unity";
-
-		static SceneList Scenes(string path)
-		{
-			return Asset<SceneList>(l => l.ScenePaths.Add(path));
-		}
-
-		static void StoryShot(string name)
-		{
-			string bundle = "menusprites/story/" + name;
-			AssetBundle.Register(AssetBundleEntity.GetPath(bundle), Utility.GetAssetBundleAssetPath(bundle, "png"), Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
-		}
-
-		static void BuildGallery()
-		{
-			var root = Rect("Gallery", null);
-			root.gameObject.SetActive(false);
-			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
-			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
-			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
-			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
-			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
-			Set(changer, "buttonImage", new Image[0]);
-			Set(changer, "buttonText", new Text[0]);
-			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
-			Set(canvas, "inputUIChanger", changer);
-			var itemPrefab = EngineHost.CreatePrefab("StoryItem");
-			itemPrefab.AddComponent<RectTransform>();
-			var element = itemPrefab.AddComponent<MenuItemElement>();
-			Set(element, "nameText", Label("Name", itemPrefab.transform));
-			Set(element, "image", Img("Image", itemPrefab.transform));
-			var stories = Rect("Stories", root).gameObject.AddComponent<MenuStoryListController>();
-			Set(stories, "storyName", Label("StoryName", stories.transform));
-			Set(stories, "storyText", Label("StoryText", stories.transform));
-			var sort = Rect("Sort", stories.transform).gameObject.AddComponent<MenuSortText>();
-			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(sort, "sortText", Label("SortText", sort.transform));
-			Set(sort, "sortOrder", new[] { MenuSortText.SortType.New, MenuSortText.SortType.Old });
-			Set(stories, "sortText", sort);
-			Set(stories, "screenShot", Img("Shot", stories.transform));
-			Set(stories, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(stories, "scrollBar", ScrollBar(stories.transform));
-			Set(stories, "itemPrefab", itemPrefab);
-			Set(stories, "itemParent", Rect("Items", stories.transform));
-			Set(stories, "cursor", Rect("Cursor", stories.transform));
-			var view = root.gameObject.AddComponent<MenuGalleryView>();
-			Set(view, "storyController", stories);
-			Set(view, "canvasSetter", canvas);
-			root.gameObject.SetActive(true);
-		}
-
-		static string[] StoriesListed()
-		{
-			var names = new List<string>();
-			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName("Gallery").GetRootGameObjects())
-			{
-				foreach (var item in root.transform.Find("Stories/Items").GetComponentsInChildren<MenuItemElement>())
-				{
-					names.Add(item.NameText.text);
-				}
-			}
-			return names.ToArray();
-		}
-
-		[Fact]
-		public void GalleryReplaysAFinishedStoryAndReturnsToTheCafeAtTheAlbum()
-		{
-			Common();
-			Field();
-			var game = GameObject.Find("Game");
-			game.AddComponent<Weather>();
-			game.AddComponent<GallerySceneManager>();
-			var quest = QuestConditionRepository.Instance.QuestMain;
-			var tasks = new List<QuestTask>();
-			foreach (string id in new[] { "Meet", "Cook", "Fly" })
-			{
-				var scene = Scenes("Assets/BRIMELIN/Scenes/Story/Story" + id + ".unity");
-				tasks.Add(Asset<QuestTask>(t => { t.progress = 100 * (tasks.Count + 1); t.localizedName = new LocalizedTextReference(MenuText, id); t.scenes = new List<SceneList> { scene }; }));
-				EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Story/Story" + id + ".unity", s => new GameObject("Story" + id));
-				StoryShot(id.ToLower());
-			}
-			StoryShot("picturegallery");
-			quest.list = tasks;
-			QuestConditionRepository.Instance.QuestMainCondition.progress = 250;
-			SceneSequencer.Instance.cafeDailyScene = Scenes("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity");
-			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity", s => new GameObject("Counter"));
-			EngineHost.RegisterScene(GalleryScenePath, s => BuildGallery());
-			SceneSequencer.AddScene(GalleryScenePath);
-			EngineHost.Step(3);
-
-			// newest first, the story not yet reached on top as a locked picture
-			Assert.Equal(new[] { "Locked", "Cooking together", "First meeting" }, StoriesListed());
-			Assert.True(PauseManager.IsPaused);
-			Tap(KeyCode.Return);
-			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
-
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			Assert.True(GallerySceneManager.Instance.IsGalleryMode);
-			Assert.False(PauseManager.IsPaused);
-			for (int i = 0; i < 600 && (GameObject.Find("StoryCook") == null || SceneSequencer.Instance.IsLoading); i++)
-			{
-				EngineHost.Step();
-				System.Threading.Thread.Sleep(1);
-			}
-			Assert.NotNull(GameObject.Find("StoryCook"));
-			Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("Gallery").isLoaded);
-
-			// the story's conversation ends (ConversationStarter hands it on): back to the cafe, at the album
-			GallerySceneManager.Instance.ConversationOnFinished();
-			Assert.Equal("Album", SceneSequencer.Instance.PlayerStartPointName);
-			Assert.False(GallerySceneManager.Instance.IsGalleryMode);
-			for (int i = 0; i < 600 && GameObject.Find("Counter") == null; i++)
-			{
-				EngineHost.Step();
-				System.Threading.Thread.Sleep(1);
-			}
-			Assert.NotNull(GameObject.Find("Counter"));
-		}
-
-
-		static void ChangeSceneTo(string name)
-		{
-			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Test/" + name + ".unity", s => new GameObject(name));
-			SceneSequencer.Instance.StartChangeScene(Asset<SceneList>(l => l.ScenePaths.Add("Assets/BRIMELIN/Scenes/Test/" + name + ".unity")));
-			for (int i = 0; i < 600 && (GameObject.Find(name) == null || SceneSequencer.Instance.IsLoading); i++)
-			{
-				EngineHost.Step();
-				System.Threading.Thread.Sleep(1);
-			}
-			// the fade-in runs to its end
-			EngineHost.Step(120);
-		}
-
-		[Fact]
-		public void DialogForTheEndOfTheStoryWaitsUntilTheStoryHasEndedAndTheNextSceneFadedIn()
-		{
-			Common();
-			var answers = new List<int>();
-			DialogueManager.Instance.CreateHorizontalDialog("after story", "Yes", "No", 0, answers.Add, Vector3.zero, DialogueManager.Timing.OnEventSceneFinished);
-			ChangeSceneTo("Story01");
-			Assert.Empty(OpenDialogs());
-
-			// the quest's last story scene has ended (QuestExecuter.OnEixtScene)
-			DialogReserver.EventSceneFinished();
-			ChangeSceneTo("Cafe01");
-			Assert.Equal("after story", Message(Assert.Single(OpenDialogs())));
-			Tap(KeyCode.Return);
-			Assert.Equal(new[] { 0 }, answers);
-		}
-
-		// ---------- 5. achievements ----------
-
-		[Fact]
-		public void FullCafeMenuUnlocksTheAchievementOnceAndStoresItOnSteam()
-		{
-			Common();
-			var unlocks = new List<string>();
-			Application.logMessageReceived += (text, stack, type) => { if (text.StartsWith("Achievement Unlock")) unlocks.Add(text); };
-			var game = new GameObject("Game");
-			game.AddComponent<AchievementService>();
-			game.AddComponent<AchievementUnlocker>().quests = new AchievementUnlocker.AchievementQuestTask[0];
-			var menu = game.AddComponent<CafeMenu>();
-			EngineHost.Step(2);
-
-			var dish = new Dish();
-			Set(dish, "recipe", Asset<Recipe>());
-			for (int i = 0; i < menu.Length - 1; i++) menu[i] = dish;
-			EngineHost.Step();
-			Assert.False(AchievementService.Instance.IsUnlocked(AchievementID.ColorfulMenu));
-
-			menu[menu.Length - 1] = dish;
-			EngineHost.Step();
-			Assert.True(AchievementService.Instance.IsUnlocked(AchievementID.ColorfulMenu));
-			Assert.True(Steamworks.SteamUserStats.IsStored("ColorfulMenu"));
-
-			menu[0] = dish;
-			EngineHost.Step();
-			Assert.Single(unlocks);
-		}
-
 		// ---------- 8. quit ----------
 
 		[Fact]
@@ -1127,6 +1276,39 @@ namespace Game.Tests
 			Assert.False(EngineHost.IsQuitRequested);
 			Tap(KeyCode.Escape);
 			Assert.True(EngineHost.IsQuitRequested);
+		}
+
+		// ---------- rules: filter and sort of the menu lists ----------
+
+		static ItemDataDish Dish(string id, DishType type, int rank)
+		{
+			var recipe = Asset<Recipe>(r => { r.localizedName = new LocalizedTextReference(MenuText, id); r.dishType = type; });
+			var dish = new Dish();
+			Set(dish, "recipe", recipe);
+			Set(dish, "rank", rank);
+			return new ItemDataDish(dish);
+		}
+
+		[Fact]
+		public void DishListFiltersByTypeAndSortsByNameOrRankThenByTheOtherKey()
+		{
+			Common();
+			var main = Asset<DishType>();
+			var side = Asset<DishType>();
+			var stew = Dish("Dish_Stew", main, 3);
+			var salad = Dish("Dish_Salad", side, 1);
+			var cake = Dish("Dish_Cake", main, 2);
+			var stew2 = Dish("Dish_Stew", main, 1);
+			var all = new[] { stew, salad, cake, stew2 };
+
+			Assert.Same(all, MenuFilterService.CategoryRecipeFilter(all, null));
+			var mains = MenuFilterService.CategoryRecipeFilter(all, main);
+			Assert.Equal(new[] { stew, cake, stew2 }, mains);
+
+			MenuSortService.ItemDataDishSort(mains, MenuSortText.SortType.Name);
+			Assert.Equal(new[] { cake, stew2, stew }, mains);
+			MenuSortService.ItemDataDishSort(all, MenuSortText.SortType.Rank);
+			Assert.Equal(new[] { salad, stew2, cake, stew }, all);
 		}
 	}
 }

@@ -122,8 +122,6 @@ namespace Game.Tests
 			EngineHost.Step();
 		}
 
-		// Idle -StartConversation-> daily quest check -> a story scene, or the daily flowchart (its start
-		// block, the candidate the selector picks) -> rewards -> Finished; StopConversation stops the blocks.
 		// The conversation events are static, and the camera that listens to them lives for the whole run
 		// (it never lets go): back to a first start.
 		static void ForgetConversationListeners()
@@ -134,6 +132,8 @@ namespace Game.Tests
 			}
 		}
 
+		// Idle -StartConversation-> daily quest check -> a story scene, or the daily flowchart (its start
+		// block, the candidate the selector picks) -> rewards -> Finished; StopConversation stops the blocks.
 		static void ConversationSequencerWithFsm(GameObject common)
 		{
 			PlayMakerFSM fsm = common.AddComponent<PlayMakerFSM>();
@@ -483,11 +483,11 @@ namespace Game.Tests
 			FsmGameObject windowGo = v.GetFsmGameObject("window");
 			windowGo.Value = windowObject;
 			FsmInt length = v.GetFsmInt("length");
-			FsmGameObject speaker = v.GetFsmGameObject("speakerObj");
+			FsmGameObject speaker = v.GetFsmGameObject("talker");
 			Fsm f = fsm.Fsm;
 			f.AddState("Idle", new Do(x => v.GetFsmBool("finished").Value = true));
 			f.AddState("SetText", new UtageNovelTextSet() { text = textObject, message = v.GetFsmString("message"), resultTextLength = length, LengthOfView = 0 },
-				new FitMessageWindowSize() { text = textObject, messageWindow = windowGo });
+				new FitMessageWindowSize() { text = textObject, messageWindow = windowGo }, new ConversationGetSpeaker() { result = speaker });
 			f.AddState("Type", new StartLipSync() { speaker = speaker }, new TypeOut() { text = textObject, length = length });
 			f.AddState("Wait", new StopLipSync() { speaker = speaker }, new MessageWindowWaitAnyKey() { sendEvent = new FsmEvent("NEXT") });
 			f.AddTransition(null, "StartMessage", "SetText");
@@ -921,6 +921,77 @@ namespace Game.Tests
 			Assert.Equal(WeatherType.Rainy, Weather.Instance.CurrentWeather);
 			Assert.Equal(30001, QuestConditionRepository.Instance.QuestMainProgress);
 			Assert.False(main.IsExecuting());
+		}
+
+		[Fact]
+		public void ATalkWaitsForOneTweenItLeftRunningAndStopsAnother()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Player();
+			GameObject npc = Npc(Chara("Baker"));
+			GameObject sign = new GameObject("Sign");
+			sign.transform.position = new Vector3(0f, 1f, 0f);
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Turn", overProgress = 0, underProgress = 90000 });
+			});
+			Fungus.Block turn = conversation.conversationFlow.AddBlock("Turn");
+			Line<RotateTo>(turn, c => { c._targetObject = npc; c._toRotation = new Vector3(0f, 90f, 0f); c._duration = 1f; c.waitUntilFinished = false; });
+			Line<ShakePosition>(turn, c => { c._targetObject = sign; c.amount = new Vector3(0.2f, 0f, 0f); c._duration = 10f; c.waitUntilFinished = false; });
+			Line<WaitTween>(turn, c => c.target = npc);
+			Line<StopTween>(turn, c => c.target = sign);
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(20);
+			Assert.IsType<WaitTween>(turn.activeCommand);
+			StepWhile(() => ConversationSequencer.InConversation, 60);
+
+			Assert.Equal(90f, npc.transform.eulerAngles.y, 2);
+			Assert.Null(sign.GetComponent<iTween>());
+		}
+
+		[Fact]
+		public void AnNpcsOwnConversationIsMadeFromItsPrefabAndKnowsItsSpeaker()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Player();
+			GameObject bubble = EngineHost.CreatePrefab("Note");
+			bubble.AddComponent<ParticleSystem>();
+			EmotionEffect note = Asset<EmotionEffect>("Note");
+			note.prefab = bubble;
+			// the conversation prefab: its flowchart points its bubbles at the variable "self"
+			GameObject prefab = EngineHost.CreatePrefab("BakerTalk");
+			Conversation template = prefab.AddComponent<Conversation>();
+			prefab.AddComponent<ConversationSelector>();
+			GameObject flow = new GameObject("Flowchart");
+			flow.transform.SetParent(prefab.transform);
+			template.conversationFlow = flow.AddComponent<Fungus.Flowchart>();
+			Fungus.GameObjectVariable self = template.conversationFlow.AddVariable<Fungus.GameObjectVariable>("self");
+			SelectionQuestProgress progress = template.conversationFlow.AddBlock("Daily").AddCommand<SelectionQuestProgress>();
+			progress.quest = this.main;
+			progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Hum", overProgress = 0, underProgress = 90000 });
+			Line<Emotion>(template.conversationFlow.AddBlock("Hum"), c => { c.target = new Fungus.GameObjectData() { gameObjectRef = self }; c.emotionEffect = note; });
+
+			GameObject town = new GameObject("Town");
+			GameObject camera = new GameObject("Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>().transform.position = new Vector3(0f, 1f, -5f);
+			GameObject npc = Npc(Chara("Baker"));
+			npc.transform.SetParent(town.transform);
+			npc.SetActive(false);
+			ConversationTrigger trigger = npc.AddComponent<ConversationTrigger>();
+			trigger.conversationPrefab = prefab;
+			npc.SetActive(true);
+			EngineHost.Step();
+
+			Assert.True(FieldActionConversation.Talk(npc, trigger.conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+
+			Assert.NotSame(template, trigger.conversation);
+			Assert.Equal(1, Runs(trigger.conversation, "Hum"));
+			Assert.Same(npc, Assert.Single(town.GetComponentsInChildren<EmotionEffectEntity>()).ReferenceObj);
 		}
 	}
 }

@@ -676,5 +676,103 @@ namespace Game.Tests
 			EngineHost.Step(60);
 			Assert.Equal(new TimeSpan(1, 6, 0, 30), timer.GameTime);
 		}
+	
+		[Fact]
+		public void StoryAutoPlayerOpensTheFirstStorySceneAndWalksTheStory()
+		{
+			SceneList Story(string name)
+			{
+				EngineHost.RegisterScene(name, scene => new GameObject(name + "Stage"));
+				return Scenes("Assets/BRIMELIN/Scenes/Story/" + name + ".unity");
+			}
+			QuestTask Task(params SceneList[] scenes)
+			{
+				return Asset<QuestTask>("Task", t => t.scenes = new List<SceneList>(scenes));
+			}
+			var s1 = Story("Story1");
+			var s2 = Story("Story2");
+			var s3 = Story("Story3");
+			var s4 = Story("Story4");
+			var main = Asset<Quest>("Main", q => q.list.AddRange(new[] { Task(s1), Task(), Task(s2, s3) }));
+			var side = Asset<Quest>("Side", q => q.list.Add(Task(s4)));
+			Build<GameStartPrefabInstantiator>(c => Set(c, "assetBundleNames", new List<string>()));
+			Build<QuestRepository>(c => Set(c, "quests", new List<Quest> { main, side }));
+			var sequencer = Sequencer();
+			Spawn<GameTimer>();
+			new GameObject("AutoPlayer").AddComponent(typeof(SceneSequencer).Assembly.GetType("BRIMELIN.StoryConversationAutoPlayer"));
+			EngineHost.Step();
+			StepWhile(() => sequencer.IsLoading || !TransitionFadeScreen.Instance.finished);
+
+			Assert.NotNull(GameObject.Find("Story1Stage"));
+			Assert.True(ConversationSequencer.IsDebugAutoPlay);
+			// what each story scene's starter asks for when its talk ends
+			var next = new List<SceneList>();
+			for (int i = 0; i < 4; i++)
+			{
+				next.Add(ConversationSequencer.DebugAutoPlayNextScene());
+			}
+			Assert.Equal(new[] { s2, s3, s4, s1 }, next);
+		}
+	
+		[Fact]
+		public void DishTestShowsTheChosenCookableDishOnItsPlate()
+		{
+			Recipe Recipe(string name, bool cookable)
+			{
+				return Asset<Recipe>(name, r =>
+				{
+					r.importName = name;
+					r.cookable = cookable;
+					r.dishPrefab = EngineHost.CreatePrefab(name + "Dish");
+					r.plate = Asset<Plate>(name + "Plate", p => p.platePrefab = EngineHost.CreatePrefab(name + "Plate"));
+				});
+			}
+			var recipes = Asset<RecipeList>("Recipes", l => l.list.AddRange(new[] { Recipe("Stew", true), Recipe("Secret", false), Recipe("Salad", true) }));
+			Build<RecipeRepository>(c => Set(c, "recipeList", recipes));
+			Spawn<DishTestContorol>();
+			EngineHost.Step();
+			Assert.NotNull(GameObject.Find("StewDish(Clone)"));
+			Assert.Equal(new Vector3(0, 0.38f, 0), GameObject.Find("StewPlate(Clone)").transform.position);
+
+			Click("002\nSalad");
+			EngineHost.Step();
+			Assert.Null(GameObject.Find("StewDish(Clone)"));
+			Assert.Null(GameObject.Find("StewPlate(Clone)"));
+			Assert.NotNull(GameObject.Find("SaladDish(Clone)"));
+			Assert.NotNull(GameObject.Find("SaladPlate(Clone)"));
+		}
+	
+		[Fact]
+		public void QuestMonitorStepsTheStoryProgressTaskByTask()
+		{
+			DevelopmentBuild();
+			Spawn<CafeReputation>();
+			var executer = Spawn<QuestExecuter>();
+			var main = Asset<Quest>("Main");
+			foreach (int progress in new[] { 100, 200, 300 })
+			{
+				main.list.Add(Asset<QuestTask>("Task" + progress, t => t.progress = progress));
+			}
+			Build<QuestRepository>(c => Set(c, "quests", new List<Quest> { main }));
+			var quests = Build<QuestConditionRepository>(c => Set(c, "questMain", main));
+			quests.QuestMainCondition.progress = 100;
+			Build<QuestConditionMonitor>(c => Set(c, "targetQuest", main));
+			// the clock's window comes after the monitor's (its "<<", ">>", "-", "+" would take the presses first)
+			Spawn<GameTimer>();
+			EngineHost.Step();
+			Key(KeyCode.F5);
+
+			var seen = new List<int>();
+			foreach (string button in new[] { ">>", "+", "<<", "-" })
+			{
+				Click(button);
+				seen.Add(quests.QuestMainCondition.progress);
+			}
+			Assert.Equal(new[] { 200, 201, 200, 199 }, seen);
+
+			bool enabled = executer.EnableStartStoryConversation;
+			Click("Enable");
+			Assert.Equal(!enabled, executer.EnableStartStoryConversation);
+		}
 	}
 }

@@ -12,21 +12,6 @@ namespace Game.Tests
 	{
 		// ---- the objects a scene or an asset would hold, built in code ----
 
-		/// <summary>Sets a serialized field as the scene/asset data would.</summary>
-		static void Set(object target, string field, object value)
-		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		/// <summary>A component whose serialized fields are filled before it wakes up, as when a scene loads.</summary>
 		static T Build<T>(Action<T> data, GameObject go = null) where T : Component
 		{

@@ -39,20 +39,6 @@ namespace Game.Tests
 			return a;
 		}
 
-		static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		static SharedNpcState S(NpcState s) { return new SharedNpcState { Value = s }; }
 
 		sealed class Cafe

@@ -12,20 +12,6 @@ namespace Game.Tests
 	{
 		// ---- data a scene / the asset files would hold ----
 
-		static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new ArgumentException(field);
-		}
-
 		static T Asset<T>(string name) where T : ScriptableObject
 		{
 			T asset = ScriptableObject.CreateInstance<T>();

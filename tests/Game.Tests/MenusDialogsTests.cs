@@ -17,28 +17,6 @@ namespace Game.Tests
 	{
 		// ---------- rig: what the Common scene holds ----------
 
-		static MenusDialogsTests()
-		{
-			if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "j17-persistent"));
-			}
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		static T Asset<T>(Action<T> fill = null) where T : ScriptableObject
 		{
 			T asset = ScriptableObject.CreateInstance<T>();

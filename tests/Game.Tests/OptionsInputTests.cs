@@ -12,29 +12,7 @@ namespace Game.Tests
 {
 	public class OptionsInputTests : EngineTest
 	{
-		static OptionsInputTests()
-		{
-			if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "j9-persistent"));
-			}
-		}
-
 		// ---------- rig: what the Common scene and the option scene would hold ----------
-
-		static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
 
 		static void SetStatic(Type type, string field, object value)
 		{

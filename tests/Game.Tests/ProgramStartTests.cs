@@ -13,14 +13,6 @@ namespace Game.Tests
 	// game's bindings, frames stepped until the screen is up.
 	public class ProgramStartTests : EngineTest, IDisposable
 	{
-		static ProgramStartTests()
-		{
-			if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "j7-persistent"));
-			}
-		}
-
 		public ProgramStartTests()
 		{
 			DeleteSaves();

@@ -11,25 +11,6 @@ namespace Game.Tests
 {
 	public class SaveLoadTests : EngineTest, IDisposable
 	{
-		static string tempRoot;
-
-		// The engine stand-in reads its folders once, on first use: point them at a temp folder before any test runs.
-		[ModuleInitializer]
-		internal static void UseTempDataFolders()
-		{
-			if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") != null)
-			{
-				return;
-			}
-			tempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
-			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(tempRoot, "Data"));
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(tempRoot, "persistent"));
-			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
-			{
-				try { Directory.Delete(tempRoot, true); } catch (IOException) { }
-			};
-		}
-
 		// The save folder: persistentDataPath/<steam user id>/
 		static string SaveFolder
 		{

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -10,8 +13,27 @@ namespace Game.Tests
 {
 	public abstract class EngineTest : IDisposable
 	{
+		static string tempRoot;
+
 		/// <summary>Exceptions the game's messages and coroutines threw (the loop logs them and carries on).</summary>
 		protected readonly List<string> Exceptions = new List<string>();
+
+		// The engine stand-in reads its folders once, on first use: point them at a temp folder before any test runs.
+		[ModuleInitializer]
+		internal static void UseTempDataFolders()
+		{
+			if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") != null)
+			{
+				return;
+			}
+			tempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(tempRoot, "Data"));
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(tempRoot, "persistent"));
+			AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+			{
+				try { Directory.Delete(tempRoot, true); } catch (IOException) { }
+			};
+		}
 
 		protected EngineTest()
 		{
@@ -38,6 +60,21 @@ namespace Game.Tests
 		protected static T Spawn<T>(string name = null) where T : Component
 		{
 			return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+		}
+
+		/// <summary>Sets a serialized field as the scene or asset data would (private fields of base classes too).</summary>
+		protected static void Set(object target, string field, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -670,6 +670,57 @@ namespace Game.Tests
 			Assert.Equal(Color.red, fill.color);
 		}
 
+		[Fact]
+		public void StaminaGauge_ShowsTheRiddenDragonsStaminaOnceUsed_AndWarnsWhenAFlapIsNoLongerPossible()
+		{
+			var dragon = FieldWithDragon(new Vector3(1f, 0f, 0f), YoungDragonPrefab());
+			FieldActionTests.Child<HeadTop>(dragon.gameObject, "HeadTop");
+			Status.ResetHealth();
+			var hud = new GameObject("DragonGauge");
+			var gauge = FieldActionTests.Child<DragonStaminaGauge>(hud, "StaminaGauge");
+			var icon = FieldActionTests.Child<UnityEngine.UI.Image>(gauge.gameObject, "Icon");
+			var gauges = new[] { FieldActionTests.Child<UnityEngine.UI.Image>(gauge.gameObject, "Gauge0"), FieldActionTests.Child<UnityEngine.UI.Image>(gauge.gameObject, "Gauge1") };
+			var iconDefault = Sprite.Create(new Texture2D(8, 8), new Rect(0f, 0f, 8f, 8f), Vector2.zero);
+			var iconWarning = Sprite.Create(new Texture2D(8, 8), new Rect(0f, 0f, 8f, 8f), Vector2.zero);
+			var balloon = new DragonStaminaGauge.StaminaBalloon { fillAmountMin = 0.1f, fillAmountMax = 0.9f };
+			Set(gauge, "icon", icon);
+			Set(gauge, "iconDefault", iconDefault);
+			Set(gauge, "iconWarning", iconWarning);
+			Set(gauge, "flame", FieldActionTests.Child<UnityEngine.UI.Image>(gauge.gameObject, "Flame"));
+			Set(gauge, "flameBack", FieldActionTests.Child<UnityEngine.UI.Image>(gauge.gameObject, "FlameBack"));
+			Set(gauge, "gauges", gauges);
+			Set(gauge, "balloons", new[] { balloon, balloon, balloon, balloon });
+			Set(gauge, "gaugesInfo", new[] { new DragonStaminaGauge.StaminaGaugeInfo { phase = DragonStatus.DragonPhase.Young, gaugesColor = new[] { Color.green, Color.blue } } });
+			var controller = hud.AddComponent<DragonGaugeController>();
+			Set(controller, "staminaGauge", gauge);
+			Set(controller, "visibleAttachment", hud.AddComponent<MenuUIVisibleAttachment>());
+			EngineHost.Step(10);
+			Assert.False(gauge.gameObject.activeSelf);
+
+			var ride = dragon.GetComponentInChildren<DragonRideControlManager>();
+			ride.ChangeControl();
+			EngineHost.Step(60);
+			Assert.False(gauge.gameObject.activeSelf);
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(10);
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(40);
+
+			// of 100, about 80 left: the first of two balloons full, the second at its share of the rest
+			Assert.True(gauge.gameObject.activeSelf);
+			float second = Status.GetStamina() / 50f - 1f;
+			Assert.Equal(0.9f, gauges[0].fillAmount, 3);
+			Assert.Equal(0.1f + 0.8f * second, gauges[1].fillAmount, 2);
+			Assert.Equal(Color.blue, gauges[1].color);
+			Assert.Same(iconDefault, icon.sprite);
+
+			Status.DecStamina(Status.GetStamina() - 10f);
+			EngineHost.Step(40);
+			Assert.False(gauges[1].gameObject.activeSelf);
+			Assert.Equal(Color.red, gauges[0].color);
+			Assert.Same(iconWarning, icon.sprite);
+		}
+
 		// ---- the rules they rest on ----
 
 		[Fact]
@@ -767,6 +818,51 @@ namespace Game.Tests
 			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Green, 0);
 			Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
 			Assert.Equal(new[] { 0, 10, 5, 0, 0 }, Status.BodyColorStrage);
+		}
+
+		/// <summary>
+		/// Stands for the data that applies the next body colour (no class in src does: the members it uses are public and
+		/// have no caller): the dragon takes on its next colour and the achievement unlocker hears of the change.
+		/// </summary>
+		static void ApplyNextBodyColour()
+		{
+			Status.CurrentBodyColor = Status.NextBodyColor;
+			SingletonMonoBehaviour<AchievementUnlocker>.Instance.OnChangedDragonColor();
+		}
+
+		[Fact]
+		public void ColourDrift_TheAppliedNextColourIsTheDragonsColour_AndTurningBlueByDishesUnlocksTheAchievement()
+		{
+			BabyDragon();
+			var game = new GameObject("Achievements");
+			game.AddComponent<AchievementService>();
+			var unlocker = game.AddComponent<AchievementUnlocker>();
+			Set(unlocker, "dishInfluenceDragonColors", new[]
+			{
+				new AchievementUnlocker.DishInfluenceDragonColor
+				{
+					startColor = DragonStatus.BodyPrimaryColorId.Red,
+					unlockColors = new[] { DragonStatus.BodyPrimaryColorId.Blue, DragonStatus.BodyPrimaryColorId.Green },
+				},
+			});
+			EngineHost.Step(1);
+
+			for (int i = 0; i < 15; i++)
+			{
+				Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
+			}
+			ApplyNextBodyColour();
+			Assert.Equal(5, Status.CurrentBodyColor);
+			Assert.False(AchievementService.Instance.IsUnlocked(AchievementID.DishInfluence));
+
+			for (int i = 0; i < 3; i++)
+			{
+				Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
+			}
+			ApplyNextBodyColour();
+			Assert.Equal((int)DragonStatus.BodyPrimaryColorId.Blue, Status.CurrentBodyColor);
+			Assert.Equal((int)DragonStatus.BodyPrimaryColorId.Red, Status.StartBodyColor);
+			Assert.True(AchievementService.Instance.IsUnlocked(AchievementID.DishInfluence));
 		}
 	}
 }

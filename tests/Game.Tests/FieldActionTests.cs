@@ -992,6 +992,122 @@ namespace Game.Tests
 			Assert.False(talk.IsRunning);
 		}
 
+		[Fact]
+		public void CatchAWildBird_TamesItAndTheBirdGoesAway()
+		{
+			Field();
+			Sounds("JingleImportant");
+			var tamedPoint = ScriptableObject.CreateInstance<AnimalSpawnPoint>();
+			var wildPoint = ScriptableObject.CreateInstance<AnimalSpawnPoint>();
+			var animalPoints = ScriptableObject.CreateInstance<AnimalSpawnPointList>();
+			animalPoints.list = new List<AnimalSpawnPoint> { tamedPoint, wildPoint };
+			Make<AnimalConditionRepository>(("animalSpawnPointList", animalPoints), ("animalConditions", new List<AnimalCondition>()));
+			SingletonMonoBehaviour<GameTimer>.Instance.ResetGameTime(1, 22, 0, 0);
+			var bird = new GameObject("Tamagodori");
+			bird.transform.position = new Vector3(0.6f, 0f, 0f);
+			bird.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			bird.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("Tamagodori", new AnimationClip("Idle", 1f, true), new AnimationClip("Move", 1f, true), new AnimationClip("Get", 0.5f));
+			var tamagodori = bird.AddComponent<Tamagodori>();
+			tamagodori.Spawner = new GameObject("AnimalSpawner").AddComponent<FieldAnimalSpawner>();
+			tamagodori.SpawnPoint = wildPoint;
+			var catchPoint = PointObject("CatchPoint", new Vector3(0.6f, 0f, 0f));
+			catchPoint.transform.SetParent(bird.transform);
+			var action = catchPoint.AddComponent<FieldActionPointCatch>();
+			catchPoint.AddComponent<FieldActionGuide>();
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(action.IsRunning);
+			EngineHost.Step(60);
+
+			Assert.True(tamagodori == null);
+			Assert.True(SingletonMonoBehaviour<AnimalConditionRepository>.Instance.GetCondition(wildPoint).IsTamed);
+			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		/// <summary>Stands for the prefab's inspector wiring: the hide animation's end closes the farm's info dialog.</summary>
+		sealed class PlantInfoHideWiring : MonoBehaviour
+		{
+			void Awake()
+			{
+				this.GetComponent<GUIAnimationController>().HideComplete.AddListener(this.GetComponent<DialoguePopupPlantInfo>().OnHideComplete);
+			}
+		}
+
+		/// <summary>The farm's info dialog as its prefab holds it: header, gauge, three buttons (harvest, manure, cancel), cursor, hide animation.</summary>
+		static GameObject PlantInfoDialogPrefab()
+		{
+			var prefab = EngineHost.CreatePrefab("DialogPlantInfo");
+			prefab.AddComponent<GUIAnimationController>();
+			var popup = prefab.AddComponent<DialoguePopupPlantInfo>();
+			prefab.AddComponent<PlantInfoHideWiring>();
+			var keys = ScriptableObject.CreateInstance<MenuControllerKey>();
+			keys.keys = new ControllerUIData.Key[0];
+			keys.textIds = new string[0];
+			Set(popup, "uiKeyInfo", keys);
+			var gauge = Child<HealthGauge>(prefab, "Gauge");
+			Set(gauge, "gaugeUI", Child<Image>(gauge.gameObject, "Fill"));
+			Set(gauge, "secondGugeUI", Child<Image>(gauge.gameObject, "SecondFill"));
+			Set(popup, "gauge", gauge);
+			Set(popup, "cursor", Child<RectTransform>(prefab, "Cursor"));
+			Set(popup, "headerText", Child<Text>(prefab, "Header"));
+			Set(popup, "iconImage", Child<Image>(prefab, "Icon"));
+			Set(popup, "plantIcons", new Sprite[2]);
+			var buttons = new ColorButton[3];
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				var button = Child<RectTransform>(prefab, "Button" + i).gameObject;
+				button.AddComponent<Image>();
+				buttons[i] = button.AddComponent<ColorButton>();
+			}
+			Set(popup, "buttons", buttons);
+			return prefab;
+		}
+
+		[Fact]
+		public void UseManureOnAPlant_SpendsOneAndShortensTheGrowthByADay()
+		{
+			Field();
+			SetField(SingletonMonoBehaviour<FoodstuffConditionRepository>.Instance, "harvestablePickupCount", 1);
+			var dialogs = SingletonMonoBehaviour<DialogueManager>.Instance;
+			var navi = Child<NaviFlameUI>(dialogs.gameObject, "Navi");
+			Set(navi, "buttonImage", new Image[0]);
+			Set(navi, "buttonText", new Text[0]);
+			Set(dialogs, "naviFlame", navi);
+			Set(dialogs, "useDragonManureDialogBox", GetField(SingletonMonoBehaviour<DialogueCreator>.Instance, "dialoguePrefab"));
+			Make<MenuBlurController>();
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+			UnityEngine.Object.Destroy(point.gameObject);
+			var farm = PointObject("Farm", new Vector3(0.5f, 0f, 0f));
+			farm.AddComponent<PlantSpawner>();
+			var plant = farm.AddComponent<FieldActionPlant>();
+			SetField(plant, "infoDialoguePrefab", PlantInfoDialogPrefab());
+			EngineHost.Step(10);
+			SingletonMonoBehaviour<GameTimer>.Instance.ResetGameTime(2, 9, 0, 0);
+			EngineHost.Step(2);
+			var crops = SingletonMonoBehaviour<FoodstuffSpawnConditionRepository>.Instance.Find(PlantType.Crops);
+			float grown = crops.ProduceElapsedMinutes();
+			Inventory.DragonManure.Count = 1;
+
+			PressAction();
+			EngineHost.Step(2);
+			Press(KeyCode.Return);
+			AnsweredDialogue.Answer(0);
+			EngineHost.Step(2);
+			Assert.Equal(grown + 24 * 60, crops.ProduceElapsedMinutes(), 0);
+			EngineHost.Step(70);
+			Press(KeyCode.Backspace);
+			EngineHost.Step(30);
+
+			Assert.Equal(0, Inventory.DragonManure.Count);
+			Assert.Equal(0, dialogs.GetCurrentDialogueCount());
+			Assert.False(PauseManager.IsPaused);
+			Assert.False(plant.IsRunning);
+		}
+
 		// ---- the rules they rest on ----
 
 		[Fact]

@@ -993,5 +993,200 @@ namespace Game.Tests
 			Assert.Equal(1, Runs(trigger.conversation, "Hum"));
 			Assert.Same(npc, Assert.Single(town.GetComponentsInChildren<EmotionEffectEntity>()).ReferenceObj);
 		}
-	}
+	
+		// ---------------------------------------------------------------- the remaining daily selections
+
+		// The cafe's yardsticks: its standard reputations per story stage and the order evaluations.
+		static void CafeStandards(GameObject common)
+		{
+			StandardReputationList standards = Asset<StandardReputationList>("Standards");
+			standards.list.Add(new StandardReputation() { mainQuestProgress = 0, reputation = 10f, satisfaction = 5f, badReputationConversation = "BadName", goodReputationConversation = "GoodName", badSatisfactionConversation = "Unhappy", goodSatisfactionConversation = "Happy" });
+			standards.list.Add(new StandardReputation() { mainQuestProgress = 30000, reputation = 50f, satisfaction = 40f, badReputationConversation = "LaterBadName", goodReputationConversation = "LaterGoodName", badSatisfactionConversation = "LaterUnhappy", goodSatisfactionConversation = "LaterHappy" });
+			CafeEvaluator evaluator = common.AddComponent<CafeEvaluator>();
+			Set(evaluator, "standardReputationList", standards);
+			Set(evaluator, "highestReputationConversation", new CafeEvaluator.ReputationConversation() { blockName = "Famous", reputation = 100f });
+			Set(evaluator, "highestSatisfactionConversation", new CafeEvaluator.SatisfactionConversation() { blockName = "Delighted", satisfaction = 100f });
+			EvaluationList evaluations = Asset<EvaluationList>("Evaluations");
+			Evaluation bad = Asset<Evaluation>("Bad");
+			bad.lower = -100;
+			bad.upper = 49;
+			Evaluation good = Asset<Evaluation>("Good");
+			good.lower = 50;
+			good.upper = 100;
+			good.good = true;
+			evaluations.list.Add(bad);
+			evaluations.list.Add(good);
+			Set(common.AddComponent<OrderEvaluator>(), "orderEvaluationList", evaluations);
+			common.AddComponent<OrderHistory>();
+		}
+
+		static Order Ate(Recipe recipe, int day, int hour, int point)
+		{
+			Dish dish = new Dish();
+			Set(dish, "recipe", recipe);
+			GameTime time = new GameTime(new TimeSpan(day, hour, 0, 0));
+			return new Order() { ateDish = dish, result = Order.OrderResult.AteDish, serveTime = time, evaluateTime = time, evaluatedPoint = point };
+		}
+
+		[Fact]
+		public void TheCafesReputationAndTodaysOrdersPutTheirTalksAmongTheCandidates()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			GameObject cafe = new GameObject("Cafe");
+			CafeStandards(cafe);
+			Utage.TextParser.CallbackCalcExpression = null;
+			cafe.AddComponent<ConversationParameter>();
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+			CafeReputation.Instance.Reputation = 20f;
+			GameTimer.Instance.ResetGameTime(2, 9, 0, 0);
+			Recipe stew = Asset<Recipe>("Stew");
+			Recipe pie = Asset<Recipe>("Pie");
+			// yesterday: pies; today: three stews well liked, one pie poorly
+			foreach (Order order in new[] { Ate(pie, 1, 12, 90), Ate(pie, 1, 13, 90), Ate(pie, 1, 14, 90), Ate(pie, 1, 15, 90), Ate(stew, 2, 7, 80), Ate(pie, 2, 7, 0), Ate(stew, 2, 8, 60), Ate(stew, 2, 8, 70) })
+			{
+				OrderHistory.Instance.Add(order);
+			}
+			Player();
+			GameObject npc = Npc(Chara("Baker"));
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				daily.AddCommand<SelectionReputation>();
+				Line<SelectionTimeSlotCafeReputation>(daily, c => { c.timeSlot = Slot(6, 11); c.goodConversation = "MorningGood"; c.badConversation = "MorningBad"; });
+				Line<SelectionTimeSlotCafeReputation>(daily, c => { c.timeSlot = Slot(11, 18); c.goodConversation = "DayGood"; c.badConversation = "DayBad"; });
+				Line<SelectionOrderEvaluationAverage>(daily, c => { c.goodConversationBlock = "Praise"; c.badConversationBlock = "Complaint"; c.orderCount = 4; });
+				Line<SelectionMostAteDish>(daily, c => c.conversations = new List<SelectionMostAteDish.StaffMostAteDishConversation>()
+				{
+					new SelectionMostAteDish.StaffMostAteDishConversation() { blockName = "Fan", orderCountOver = 2 },
+					new SelectionMostAteDish.StaffMostAteDishConversation() { blockName = "BigFan", orderCountOver = 4 },
+				});
+				Line<MoveTo>(daily, c => { c._targetObject = npc; c._toPosition = Vector3.one; c._duration = 1f; });
+			}, "GoodName", "MorningGood", "Praise", "Fan");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(10);
+
+			Assert.Equal(new[] { "GoodName", "MorningGood", "Praise", "Fan" }, conversation.GetComponent<ConversationSelector>().list.ConvertAll(c => c.blockName));
+			Assert.Same(stew, ConversationParameter.Instance.dishNameRecipe);
+			StepWhile(() => ConversationSequencer.InConversation);
+		}
+
+		[Fact]
+		public void ACustomersPersonalityMoodStateAndStayPutTheirTalksAmongTheCandidates()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			CafeStandards(new GameObject("Cafe"));
+			Character guest = Chara("Guest");
+			guest.personality = Asset<Personality>("Shy");
+			guest.personality.conversationBlockName = "ShyTalk";
+			Character other = Chara("Lodger");
+			Speakers(guest, other);
+			CharacterConditionRepository.Instance.Find(guest).Satisfaction = 3f;
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 20001;
+			SojournSpanList spans = Asset<SojournSpanList>("Spans");
+			spans.list = new List<SojournSpan>() { new SojournSpan() { character = other, questMainProgress = 10000 }, new SojournSpan() { character = guest, questMainProgress = 20000 }, new SojournSpan() { character = other, questMainProgress = 30000 } };
+			new GameObject("Sojourn").AddComponent<SojournCustomerSpawner>().spanList = spans;
+			NpcConversationBase hungry = Asset<NpcConversationBase>("Hungry");
+			hungry.blockName = "HungryTalk";
+			NpcState waiting = Asset<NpcState>("WaitOrder");
+			waiting.conversations = new List<NpcConversationBase>() { null, hungry };
+			// the customer as it stands in the cafe (its walking is not at stake)
+			GameObject npc = new GameObject("Guest");
+			npc.SetActive(false);
+			npc.AddComponent<ConversationActor>().character = guest;
+			Npc customer = npc.AddComponent<Npc>();
+			customer.enabled = false;
+			customer.character = guest;
+			customer.SetState(waiting);
+			npc.SetActive(true);
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				daily.AddCommand<SelectionPersonality>();
+				daily.AddCommand<SelectionSatisfaction>();
+				daily.AddCommand<SelectionNpcState>();
+				daily.AddCommand<SelectionSojournCustomer>();
+				Line<MoveTo>(daily, c => { c._targetObject = npc; c._toPosition = Vector3.one; c._duration = 1f; });
+			}, "ShyTalk", "LaterUnhappy", "HungryTalk", "TroubleProgress");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(10);
+
+			Assert.Equal(new[] { "ShyTalk", "LaterUnhappy", "HungryTalk", "TroubleProgress" }, conversation.GetComponent<ConversationSelector>().list.ConvertAll(c => c.blockName));
+			StepWhile(() => ConversationSequencer.InConversation);
+		}
+
+		static StaffOperation[] Operations(int successes, int count)
+		{
+			StaffOperation[] operations = new StaffOperation[count];
+			for (int i = 0; i < count; i++)
+			{
+				operations[i] = Asset<StaffOperation>("Operation" + i);
+				operations[i].success = i < successes;
+			}
+			return operations;
+		}
+
+		[Fact]
+		public void AStaffsWorkloadTheStaffsRecentWorkAndTheirTroublesPutTheirTalksAmongTheCandidates()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Staff chef = Asset<Staff>("Chef");
+			chef.goodOperationConversation = "ChefDoesWell";
+			Staff waiter = Asset<Staff>("Waiter");
+			waiter.troubleConversation = "WaiterInTrouble";
+			waiter.badOperationConversation = "WaiterDoesBadly";
+			GameObject sweat = EngineHost.CreatePrefab("Sweat");
+			sweat.AddComponent<ParticleSystem>();
+			waiter.troubleEmotion = Asset<EmotionEffect>("Sweat");
+			waiter.troubleEmotion.prefab = sweat;
+			GameObject cafe = new GameObject("Cafe");
+			cafe.SetActive(false);
+			StaffConditionRepository staffs = cafe.AddComponent<StaffConditionRepository>();
+			staffs.staffs = Asset<StaffList>("Staffs");
+			staffs.staffs.list.AddRange(new[] { chef, waiter });
+			staffs.chef = chef;
+			Set(cafe.AddComponent<DishEvaluator>(), "unconfirmedDish", new Dish());
+			OrderRepository orders = cafe.AddComponent<OrderRepository>();
+			OrderList kitchen = Asset<OrderList>("Kitchen");
+			kitchen.chef = true;
+			OrderList hall = Asset<OrderList>("Hall");
+			cafe.AddComponent<OrderListEntity>().orderList = kitchen;
+			cafe.AddComponent<OrderListEntity>().orderList = hall;
+			Set(orders, "orderLists", new List<OrderList>() { kitchen, hall });
+			cafe.SetActive(true);
+			// four orders wait in the kitchen, two for the hall, one of them in the waiter's hands
+			for (int i = 0; i < 6; i++)
+			{
+				(i < 4 ? kitchen : hall).List.Add(new OrderReference(orders.CreateOrder()));
+			}
+			staffs.Find(chef).operationHistory.AddRange(Operations(7, 10));
+			staffs.Find(waiter).operationHistory.AddRange(Operations(0, 4));
+			staffs.Find(waiter).SetTrouble(true);
+			Player();
+			GameObject npc = new GameObject("Waiter");
+			npc.SetActive(false);
+			npc.AddComponent<ConversationActor>().character = Chara("Waiter");
+			npc.AddComponent<Npc>().enabled = false;
+			npc.AddComponent<StaffEntity>().staff = waiter;
+			npc.AddComponent<OrderContractor>().SetOrder(orders.GetList()[5], false);
+			npc.SetActive(true);
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionStaffBusyness busyness = daily.AddCommand<SelectionStaffBusyness>();
+				busyness.conversations.Add(new SelectionStaffBusyness.StaffBusynessConversation() { BlockName = "Idle", orderCountLess = 2 });
+				busyness.conversations.Add(new SelectionStaffBusyness.StaffBusynessConversation() { BlockName = "Busy", orderCountLess = 4 });
+				busyness.conversations.Add(new SelectionStaffBusyness.StaffBusynessConversation() { BlockName = "Swamped", orderCountLess = -1 });
+				daily.AddCommand<SelectionStaffOperation>();
+				daily.AddCommand<SelectionStaffTrouble>();
+				Line<MoveTo>(daily, c => { c._targetObject = npc; c._toPosition = Vector3.one; c._duration = 1f; });
+			}, "Busy", "ChefDoesWell", "WaiterInTrouble");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(10);
+
+			Assert.Equal(new[] { "Busy", "ChefDoesWell", "WaiterInTrouble" }, conversation.GetComponent<ConversationSelector>().list.ConvertAll(c => c.blockName));
+			StepWhile(() => ConversationSequencer.InConversation);
+			// after the talk the waiter shows the trouble again
+			Assert.Same(npc, Assert.Single(UnityEngine.Object.FindObjectsOfType<EmotionEffectEntity>()).ReferenceObj);
+		}
+}
 }

@@ -728,6 +728,213 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void StaffCafeAndGraphicsMonitorsChangeWhatTheirButtonsName()
+		{
+			DevelopmentBuild();
+			Staff Worker(string name)
+			{
+				return Asset<Staff>(name, s =>
+				{
+					s.importName = name;
+					s.level = Asset<StaffLevel>(name + "Level", l => l.list = new List<StaffStatusByLevel>
+					{
+						new StaffStatusByLevel { level = 1, requirementExperiences = 0 },
+						new StaffStatusByLevel { level = 2, requirementExperiences = 100 },
+						new StaffStatusByLevel { level = 3, requirementExperiences = 300 },
+					});
+				});
+			}
+			var staffs = Asset<StaffList>("Staffs", l => l.list.AddRange(new[] { Worker("Anna"), Worker("Ben") }));
+			var repository = Build<StaffConditionRepository>(r => r.staffs = staffs);
+			var characters = Asset<CharacterList>("Characters", l => l.list.AddRange(new[] { Asset<Character>("Cid"), Asset<Character>("Dot") }));
+			Build<CharacterRepository>(r => Set(r, "characterList", characters));
+			var guests = Spawn<CharacterConditionRepository>();
+			Spawn<CafeReputation>().AverageCustomerSatisfaction = 42f;
+			var standards = Asset<StandardReputationList>("Standards", l => l.list.Add(new StandardReputation()));
+			Build<CafeEvaluator>(e => Set(e, "standardReputationList", standards));
+			var main = Asset<Quest>("Main", q => q.list.Add(Asset<QuestTask>("Task")));
+			Build<QuestRepository>(c => Set(c, "quests", new List<Quest> { main }));
+			Build<QuestConditionRepository>(c => Set(c, "questMain", main));
+			Spawn<StaffConditionMonitor>();
+			Spawn<CafeConditionMonitor>();
+			Spawn<GraphicsOptionsMonitor>();
+			EngineHost.Step();
+			Key(KeyCode.F5);
+
+			// staff page: pick Ben, a level up, then a level up and one point (the level's "+" comes first)
+			var anna = repository.GetList()[0];
+			var ben = repository.GetList()[1];
+			Click(">", "+");
+			Assert.Equal(100, ben.ExperiencePoint);
+			IMGUIHost.Click("+");
+			IMGUIHost.Click("+");
+			EngineHost.Step();
+			Assert.Equal(301, ben.ExperiencePoint);
+			Click("Ben ", "Trouble");
+			Assert.False(ben.EnableCafeWork);
+			Assert.True(ben.InTrouble);
+			Assert.Equal(0, anna.ExperiencePoint);
+			Assert.True(anna.EnableCafeWork);
+			// the cafe window hands the average satisfaction to every guest
+			Click("全員の満足度へ反映");
+			Assert.All(guests.GetList(), g => Assert.Equal(42f, g.Satisfaction));
+
+			// graphics page
+			Key(KeyCode.F5);
+			Click("Window", "ForceEnable", "8", ">", "Applay");
+			Assert.Equal(AnisotropicFiltering.ForceEnable, QualitySettings.anisotropicFiltering);
+			Assert.Equal(8, QualitySettings.antiAliasing);
+			Assert.Equal(1600, Screen.width);
+			Assert.False(Screen.fullScreen);
+			Screen.SetResolution(1920, 1080, true);
+		}
+
+		/// <summary>A character model whose event animation changer plays the given base clips.</summary>
+		static EventSceneAnimationChanger Model(GameObject owner, params string[] clips)
+		{
+			var model = new GameObject("Model");
+			model.transform.SetParent(owner.transform);
+			var animations = Array.ConvertAll(clips, c => new AnimationClip(c, 1f, true));
+			model.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("Npc",
+				new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f));
+			var changer = model.AddComponent<EventSceneAnimationChanger>();
+			Set(changer, "animationList", Asset<AnimationList>("Animations", l => l.baseAnimations = animations));
+			return changer;
+		}
+
+		[Fact]
+		public void TestReactionSceneMakesEveryActorReactOnItsKey()
+		{
+			var manager = new GameObject("Reactors");
+			manager.SetActive(false);
+			var dancer = new GameObject("Dancer");
+			dancer.transform.SetParent(manager.transform);
+			var dance = Model(dancer, "Ann@Idle01", "Ann@Dance", "Ann@Bow");
+			dancer.AddComponent<TestReactionAnimation>();
+			var guest = new GameObject("Guest");
+			guest.transform.SetParent(manager.transform);
+			guest.transform.position = new Vector3(0, 0, -5);
+			var sit = Model(guest, "Bob@Idle01", "Bob@Sit", "Bob@Eat01", "Bob@Drink");
+			var chair = new GameObject("Chair").transform;
+			chair.position = new Vector3(3, 0, 0);
+			chair.eulerAngles = new Vector3(0, 90, 0);
+			Set(guest.AddComponent<ChairOffsetHelper>(), "chairOffset", Asset<ChairOffset>("Offset", o => o.medium = new Vector2(0.2f, 0.5f)));
+			Set(guest.AddComponent<TestReactionSit>(), "sitAttachPoint", chair);
+			manager.AddComponent<TestReactionManager>();
+			manager.SetActive(true);
+			EngineHost.Step();
+
+			Key(KeyCode.R);
+			Assert.Equal("Ann@Dance", dance.CurrentBaseClipName);
+			Assert.Equal("Bob@Sit", sit.CurrentBaseClipName);
+			Assert.Equal(3.2f, guest.transform.position.x, 4);
+			Assert.Equal(0.5f, guest.transform.position.y, 4);
+			Assert.Equal(90f, guest.transform.eulerAngles.y, 3);
+
+			var seen = new List<string>();
+			for (int i = 0; i < 4; i++)
+			{
+				Key(KeyCode.R);
+				seen.Add(sit.CurrentBaseClipName);
+			}
+			// no second eating clip: that step keeps the last one; after drinking the guest stands up where it was
+			Assert.Equal(new[] { "Bob@Eat01", "Bob@Eat01", "Bob@Drink", "Bob@Idle01" }, seen);
+			Assert.Equal(new Vector3(0, 0, -5), guest.transform.position);
+			// the dancer went round its clips: Dance, Bow, Idle01, Dance, Bow
+			Assert.Equal("Ann@Bow", dance.CurrentBaseClipName);
+		}
+
+		[Fact]
+		public void FlyThroughLetsThePlayerFlyTheWayTheCameraLooks()
+		{
+			var owner = DevelopmentBuild();
+			MainCamera(Vector3.zero).transform.eulerAngles = new Vector3(30, 90, 0);
+			var player = new GameObject("Player");
+			var body = player.AddComponent<Rigidbody>();
+			var collider = player.AddComponent<BoxCollider>();
+			var agent = player.AddComponent<UnityEngine.AI.NavMeshAgent>();
+			player.AddComponent<FlyThroughController>();
+			EngineHost.Step();
+			var window = owner.GetEntry(0);
+			Assert.False(window.visible);
+
+			Key(KeyCode.F);
+			Assert.True(window.visible);
+			Assert.False(collider.enabled);
+			Assert.False(agent.enabled);
+			Assert.False(body.useGravity);
+
+			// X speeds up along the camera's level forward (+x); the stick's up and down lifts
+			EngineInput.Press(KeyCode.X);
+			EngineInput.SetAxis("MoveVertical", 1f);
+			EngineHost.Step(60);
+			EngineInput.Release(KeyCode.X);
+			EngineInput.SetAxis("MoveVertical", 0f);
+			EngineHost.Step();
+			Assert.True(player.transform.position.x > 1f);
+			Assert.Equal(0f, player.transform.position.z, 3);
+			Assert.InRange(player.transform.position.y, 4f, 6f);
+			Assert.Equal(90f, player.transform.eulerAngles.y, 0);
+
+			Key(KeyCode.F);
+			Assert.False(window.visible);
+			Assert.True(collider.enabled);
+			Assert.True(agent.enabled);
+			Assert.True(body.useGravity);
+		}
+
+		[Fact]
+		public void AnimationViewerPlaysTheClipsPickedInItsWindows()
+		{
+			DevelopmentBuild();
+			MainCamera(new Vector3(0, 1, -3));
+			AnimationViewerCharacter Character(string name, Transform viewer, bool active)
+			{
+				var go = new GameObject(name);
+				go.transform.SetParent(viewer);
+				go.SetActive(false);
+				var character = go.AddComponent<AnimationViewerCharacter>();
+				var controller = new RuntimeAnimatorController("Viewer", new AnimationClip("ViewerBase", 1f),
+					new AnimationClip("ViewerFace00", 1f), new AnimationClip("ViewerFace01", 1f), new AnimationClip("ViewerEye00", 1f));
+				controller.AddLayer("Face", 1f, "ViewerFace00");
+				controller.AddLayer("Eye", 1f, "ViewerEye00");
+				Set(character, "baseController", controller);
+				Set(character, "animationList", Asset<AnimationList>(name + "Animations", l =>
+				{
+					l.baseAnimations = new[] { new AnimationClip(name + "@Idle", 2f, true), new AnimationClip(name + "@Walk", 1f, true) };
+					l.faceAnimations = new[] { new AnimationClip("SmileOff", 1f), new AnimationClip("SmileOn", 1f) };
+					l.eyeAnimations = new[] { new AnimationClip("Open", 1f) };
+				}));
+				go.SetActive(active);
+				return character;
+			}
+			var viewer = new GameObject("Viewer");
+			viewer.SetActive(false);
+			var ann = Character("Ann", viewer.transform, false);
+			var bob = Character("Bob", viewer.transform, true);
+			viewer.AddComponent<AnimationViewerController>();
+			viewer.SetActive(true);
+			EngineHost.Step();
+			Assert.False(ann.gameObject.activeSelf);
+
+			Click("Bob@Walk", "Face", "SmileOn");
+			var animator = bob.GetComponent<Animator>();
+			Assert.Equal("Bob@Walk", ((AnimatorOverrideController)animator.runtimeAnimatorController)["ViewerBase"].name);
+			Assert.True(animator.GetCurrentAnimatorStateInfo(1).IsName("ViewerFace01"));
+			Assert.Equal(1, bob.GetLayerParam(AnimationViewerCharacter.Layer.Base).animationIndex);
+
+			// the other character starts over from its first clips; the stick turns the stage
+			Click("Ann");
+			Assert.True(ann.gameObject.activeSelf);
+			Assert.False(bob.gameObject.activeSelf);
+			Assert.Equal("Ann@Idle", ((AnimatorOverrideController)ann.GetComponent<Animator>().runtimeAnimatorController)["ViewerBase"].name);
+			EngineInput.SetAxis("MoveHorizontal", -1f);
+			EngineHost.Step(10);
+			EngineInput.SetAxis("MoveHorizontal", 0f);
+			Assert.InRange(viewer.transform.eulerAngles.y, 19f, 23f);
+		}
+
+		[Fact]
 		public void QuestMonitorStepsTheStoryProgressTaskByTask()
 		{
 			DevelopmentBuild();

@@ -635,7 +635,8 @@ namespace UnityEngine
 
 		internal static void SendLoop(Phase phase)
 		{
-			foreach (Component c in ScriptedSnapshot())
+			// As in Unity, a behaviour enabled during the pass gets its first call on the next pass.
+			foreach (Component c in System.Array.FindAll(ScriptedSnapshot(), s => s.m_EnabledState && s.m_Started))
 			{
 				if (c.m_Destroyed || !c.m_EnabledState || !c.m_Started)
 				{

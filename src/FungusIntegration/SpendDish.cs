@@ -26,7 +26,7 @@ namespace BRIMELIN.FungusIntegration
 
             UnityEngine.Debug.Log("元レシピ名=" + recipeName);
 
-            ItemDataDish item = new ItemDataDish(producedDish, num.Value);
+            ItemDataDish item = System.Array.Find(SingletonMonoBehaviour<ItemInventory>.Instance.DishList, d => d.Dish == producedDish);
             SingletonMonoBehaviour<ItemInventory>.Instance.RemoveDish(item);
             Continue();
         }

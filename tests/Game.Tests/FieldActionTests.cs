@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using BRIMELIN;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -432,7 +433,8 @@ namespace Game.Tests
 			spawnPoint = SpawnPoint(apple, fixedNum, respawnHour);
 			Core(new[] { spawnPoint }, apple);
 			Player(ground, new AnimationClip("Boy@PickUp", 0.5f), new AnimationClip("Boy@Collect", 0.5f), new AnimationClip("Boy@Call", 0.5f),
-				new AnimationClip("Boy@Friendship01", 0.5f), new AnimationClip("Boy@Friendship03", 0.5f), new AnimationClip("Boy@Feed01", 0.5f), new AnimationClip("Boy@PickUp02", 0.5f));
+				new AnimationClip("Boy@Friendship01", 0.5f), new AnimationClip("Boy@Friendship03", 0.5f), new AnimationClip("Boy@Feed01", 0.5f), new AnimationClip("Boy@PickUp02", 0.5f),
+				new AnimationClip("Boy@FishingStart", 0.5f), new AnimationClip("Boy@FishingLoop", 1f, true), new AnimationClip("Boy@FishingRaise", 0.5f), new AnimationClip("Boy@Idle01", 0.5f));
 			Manager();
 			EngineHost.Step(10);
 			return apple;
@@ -992,15 +994,11 @@ namespace Game.Tests
 			Assert.False(talk.IsRunning);
 		}
 
-		[Fact]
-		public void CatchAWildBird_TamesItAndTheBirdGoesAway()
+		/// <summary>A bird of the field asleep at night (as its spawner leaves it), with its catch point; the first spawn point's bird starts tamed.</summary>
+		static Tamagodori Bird(bool tamed)
 		{
-			Field();
-			Sounds("JingleImportant");
-			var tamedPoint = ScriptableObject.CreateInstance<AnimalSpawnPoint>();
-			var wildPoint = ScriptableObject.CreateInstance<AnimalSpawnPoint>();
 			var animalPoints = ScriptableObject.CreateInstance<AnimalSpawnPointList>();
-			animalPoints.list = new List<AnimalSpawnPoint> { tamedPoint, wildPoint };
+			animalPoints.list = new List<AnimalSpawnPoint> { ScriptableObject.CreateInstance<AnimalSpawnPoint>(), ScriptableObject.CreateInstance<AnimalSpawnPoint>() };
 			Make<AnimalConditionRepository>(("animalSpawnPointList", animalPoints), ("animalConditions", new List<AnimalCondition>()));
 			SingletonMonoBehaviour<GameTimer>.Instance.ResetGameTime(1, 22, 0, 0);
 			var bird = new GameObject("Tamagodori");
@@ -1009,11 +1007,22 @@ namespace Game.Tests
 			bird.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("Tamagodori", new AnimationClip("Idle", 1f, true), new AnimationClip("Move", 1f, true), new AnimationClip("Get", 0.5f));
 			var tamagodori = bird.AddComponent<Tamagodori>();
 			tamagodori.Spawner = new GameObject("AnimalSpawner").AddComponent<FieldAnimalSpawner>();
-			tamagodori.SpawnPoint = wildPoint;
+			tamagodori.SpawnPoint = animalPoints.list[tamed ? 0 : 1];
 			var catchPoint = PointObject("CatchPoint", new Vector3(0.6f, 0f, 0f));
 			catchPoint.transform.SetParent(bird.transform);
-			var action = catchPoint.AddComponent<FieldActionPointCatch>();
+			catchPoint.AddComponent<FieldActionPointCatch>();
 			catchPoint.AddComponent<FieldActionGuide>();
+			return tamagodori;
+		}
+
+		[Fact]
+		public void CatchAWildBird_TamesItAndTheBirdGoesAway()
+		{
+			Field();
+			Sounds("JingleImportant");
+			var tamagodori = Bird(tamed: false);
+			var wildPoint = ((AnimalSpawnPointList)GetField(SingletonMonoBehaviour<AnimalConditionRepository>.Instance, "animalSpawnPointList")).list[1];
+			var action = tamagodori.GetComponentInChildren<FieldActionPointCatch>();
 			EngineHost.Step(10);
 
 			PressAction();
@@ -1023,6 +1032,276 @@ namespace Game.Tests
 			Assert.True(tamagodori == null);
 			Assert.True(SingletonMonoBehaviour<AnimalConditionRepository>.Instance.GetCondition(wildPoint).IsTamed);
 			Assert.True(GameObject.Find("Player").GetComponent<PlayerController>().IsEnableControll);
+		}
+
+		/// <summary>The food stock menu scene as it would hold it: MenuStockFood with the common canvas and the stock list (grid, tabs, scroll bar).</summary>
+		static void StockFoodMenu(Scene scene)
+		{
+			var page = new GameObject("StockFood");
+			page.SetActive(false);
+			var menu = page.AddComponent<MenuStockFood>();
+			var canvas = Child<MenuCommonCanvasSetter>(page, "CommonCanvas");
+			Set(canvas, "menuIcon", Child<Image>(canvas.gameObject, "MenuIcon"));
+			Set(canvas, "mainTitle", Child<LocalizedTextSetter>(canvas.gameObject, "MainTitle"));
+			Set(canvas, "subTitle", Child<LocalizedTextSetter>(canvas.gameObject, "SubTitle"));
+			Set(canvas, "inputUIChanger", Child<ControllerUIChanger>(canvas.gameObject, "Navi"));
+			Set(menu, "commonCanvas", canvas);
+			var stock = Child<MenuStockFoodList>(page, "StockList");
+			stock.gameObject.SetActive(false);
+			var list = Child<MenuItemFoodList>(stock.gameObject, "FoodList");
+			Set(list, "parent", Child<RectTransform>(list.gameObject, "Grid"));
+			var element = EngineHost.CreatePrefab("FoodElement");
+			var itemElement = element.AddComponent<ItemListElement>();
+			Set(itemElement, "numText", Child<Text>(element, "Num"));
+			Set(itemElement, "image", element.AddComponent<Image>());
+			Set(list, "itemElementPrefab", element);
+			var scroll = Child<MenuScrollBar>(list.gameObject, "ScrollBar");
+			foreach (var end in new[] { "start", "end", "bar" })
+			{
+				var arrow = Child<RectTransform>(scroll.gameObject, end);
+				arrow.gameObject.AddComponent<Image>();
+				Set(scroll, end, arrow);
+			}
+			Set(list, "scrollbar", scroll);
+			Set(list, "cursor", Child<RectTransform>(list.gameObject, "Cursor"));
+			Set(list, "cursorBackGround", Child<RectTransform>(list.gameObject, "CursorBack"));
+			var window = Child<SupportWindowSetter>(list.gameObject, "Window");
+			foreach (var image in new[] { "image", "flavorFlame", "backFlame" })
+			{
+				Set(window, image, Child<Image>(window.gameObject, image));
+			}
+			foreach (var text in new[] { "flavorText", "mainText", "subText" })
+			{
+				Set(window, text, Child<Text>(window.gameObject, text));
+			}
+			Set(window, "recipeRank", Child<MenuRecipeRankSetter>(window.gameObject, "RecipeRank"));
+			var foodRank = Child<MenuFoodRankSetter>(window.gameObject, "FoodRank");
+			var points = Child<MenuPointSetter>(foodRank.gameObject, "Points");
+			var stars = new Image[10];
+			for (int i = 0; i < stars.Length; i++)
+			{
+				stars[i] = Child<Image>(points.gameObject, "Star" + i);
+			}
+			Set(points, "pointUIs", stars);
+			Set(points, "parent", points.gameObject.AddComponent<RectTransform>());
+			Set(foodRank, "pointSetter", points);
+			Set(window, "foodRank", foodRank);
+			Set(list, "windowSetter", window);
+			var sort = Child<MenuSortText>(list.gameObject, "Sort");
+			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
+			Set(list, "sortText", sort);
+			Set(stock, "foodList", list);
+			var tabs = new GameObject("Tabs");
+			tabs.SetActive(false);
+			var tabIcon = tabs.AddComponent<MenuTabIconFilter>();
+			var icon = EngineHost.CreatePrefab("TabIcon");
+			icon.AddComponent<Image>();
+			Set(tabIcon, "iconPrefab", icon);
+			Set(tabIcon, "headerText", Child<Text>(tabs, "Header"));
+			var icons = ScriptableObject.CreateInstance<MenuTabIconInfoList>();
+			Set(icons, "iconsInfo", new[] { new MenuTabIconInfo { id = "MenuTabIcon_All" } });
+			Set(tabIcon, "iconsData", icons);
+			tabs.SetActive(true);
+			var changer = Child<MenuCategoryChanger>(stock.gameObject, "Category");
+			var categories = ScriptableObject.CreateInstance<MenuTabCategoryList>();
+			Set(categories, "categoryFirst", new FoodstuffCategoryFirst[] { null });
+			Set(changer, "tabIcon", tabIcon);
+			Set(changer, "categoryList", categories);
+			Set(stock, "categoryChanger", changer);
+			Set(stock, "progressHolder", Child<ProgressRangeHolder>(stock.gameObject, "ThrowRange"));
+			Set(menu, "listObj", stock);
+			page.SetActive(true);
+		}
+
+		[Fact]
+		public void StoreFoodInTheCafeStock_ThroughItsMenuAndBackToTheField()
+		{
+			var apple = Field();
+			apple.taste = ScriptableObject.CreateInstance<Taste>();
+			Make<StockFoodManager>();
+			Make<MenuBlurController>();
+			const string menuPath = "Assets/BRIMELIN/Scenes/Menu/MenuStockFood.unity";
+			EngineHost.RegisterScene(menuPath, StockFoodMenu);
+			var stateUI = EngineHost.CreatePrefab("CafeStateUI");
+			foreach (var part in new[] { "StateFlame", "StateIcon" })
+			{
+				Child<SpriteRenderer>(stateUI, part);
+			}
+			var state = stateUI.AddComponent<CafeStateUI>();
+			Set(state, "frames", new Sprite[1]);
+			Set(state, "icons", new Sprite[9]);
+			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+			UnityEngine.Object.Destroy(point.gameObject);
+			var box = PointObject("StockBox", new Vector3(0.5f, 0f, 0f));
+			Child<Transform>(box, "Mark");
+			var action = box.AddComponent<FieldActionStockFood>();
+			box.AddComponent<FieldActionGuide>();
+			Set(action, "stateUIPrefab", stateUI);
+			Set(action, "stockFoodScenePath", menuPath);
+			var player = GameObject.Find("Player").GetComponent<PlayerController>();
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(action.IsRunning);
+			for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<MenuStockFood>() == null; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			EngineHost.Step(5);
+			Assert.Equal(0, Carried(apple));
+			Assert.Equal(1, Array.Find(Inventory.StockFoodstuffList, i => i.ProducedFoodstuff.Foodstuff == apple).Count);
+			Assert.False(player.IsEnableControll);
+			Press(KeyCode.Backspace);
+			EngineHost.Step(10);
+
+			Assert.Null(UnityEngine.Object.FindObjectOfType<MenuStockFood>());
+			Assert.False(PauseManager.IsPaused);
+			Assert.False(action.IsRunning);
+			Assert.True(player.IsEnableControll);
+		}
+
+		/// <summary>The gallery scene as it would hold it: MenuGalleryView with the common canvas and the story list.</summary>
+		static void GalleryMenu(Scene scene)
+		{
+			var root = new GameObject("Gallery");
+			root.SetActive(false);
+			var canvas = Child<MenuCommonCanvasSetter>(root, "CommonCanvas");
+			Set(canvas, "menuIcon", Child<Image>(canvas.gameObject, "MenuIcon"));
+			Set(canvas, "mainTitle", Child<LocalizedTextSetter>(canvas.gameObject, "MainTitle"));
+			Set(canvas, "subTitle", Child<LocalizedTextSetter>(canvas.gameObject, "SubTitle"));
+			var changer = Child<ControllerUIChanger>(canvas.gameObject, "Navi");
+			Set(changer, "buttonImage", new Image[0]);
+			Set(changer, "buttonText", new Text[0]);
+			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
+			Set(canvas, "inputUIChanger", changer);
+			var item = EngineHost.CreatePrefab("StoryItem");
+			item.AddComponent<RectTransform>();
+			var element = item.AddComponent<MenuItemElement>();
+			Set(element, "nameText", Child<Text>(item, "Name"));
+			Set(element, "image", Child<Image>(item, "Image"));
+			var stories = Child<MenuStoryListController>(root, "Stories");
+			Set(stories, "storyName", Child<Text>(stories.gameObject, "StoryName"));
+			Set(stories, "storyText", Child<Text>(stories.gameObject, "StoryText"));
+			var sort = Child<MenuSortText>(stories.gameObject, "Sort");
+			Set(sort, "sortText", Child<Text>(sort.gameObject, "SortText"));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.New, MenuSortText.SortType.Old });
+			Set(stories, "sortText", sort);
+			Set(stories, "screenShot", Child<Image>(stories.gameObject, "Shot"));
+			var scroll = Child<MenuScrollBar>(stories.gameObject, "ScrollBar");
+			foreach (var end in new[] { "start", "end", "bar" })
+			{
+				var arrow = Child<RectTransform>(scroll.gameObject, end);
+				arrow.gameObject.AddComponent<Image>();
+				Set(scroll, end, arrow);
+			}
+			Set(stories, "scrollBar", scroll);
+			Set(stories, "itemPrefab", item);
+			Set(stories, "itemParent", Child<RectTransform>(stories.gameObject, "Items"));
+			Set(stories, "cursor", Child<RectTransform>(stories.gameObject, "Cursor"));
+			var view = root.AddComponent<MenuGalleryView>();
+			Set(view, "storyController", stories);
+			Set(view, "canvasSetter", canvas);
+			root.SetActive(true);
+		}
+
+		[Fact]
+		public void Gallery_OpensTheStoryAlbumAndGivesControlBackWhenClosed()
+		{
+			Field();
+			Make<MenuBlurController>();
+			Make<GallerySceneManager>();
+			const string galleryPath = "Assets/BRIMELIN/Scenes/UI/Gallery.unity";
+			EngineHost.RegisterScene(galleryPath, GalleryMenu);
+			SingletonMonoBehaviour<QuestConditionRepository>.Instance.QuestMain.list[0].localizedName.TextID = "Meet";
+			AssetBundle.Register(AssetBundleEntity.GetPath("menusprites/story/meet"), Utility.GetAssetBundleAssetPath("menusprites/story/meet", "png"), Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+			var album = PointObject("Album", new Vector3(0.5f, 0f, 0f));
+			var action = album.AddComponent<FieldActionGallery>();
+			album.AddComponent<FieldActionGuide>();
+			Set(action, "galleryScenePath", galleryPath);
+			var player = GameObject.Find("Player").GetComponent<PlayerController>();
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(action.IsRunning);
+			for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<MenuGalleryView>() == null; i++)
+			{
+				EngineHost.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			EngineHost.Step(5);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<MenuGalleryView>());
+			Assert.True(PauseManager.IsPaused);
+			Assert.False(player.IsEnableControll);
+			Press(KeyCode.Backspace);
+			EngineHost.Step(10);
+
+			Assert.Null(UnityEngine.Object.FindObjectOfType<MenuGalleryView>());
+			Assert.False(PauseManager.IsPaused);
+			Assert.False(action.IsRunning);
+			Assert.True(player.IsEnableControll);
+		}
+
+		/// <summary>A fishing point of the field as the scene holds it: the pond's spawner, its placing parameters, the float, fish and effect prefabs.</summary>
+		static FieldActionFishing FishingPoint(int chanceRate)
+		{
+			Make<FishActionParam>();
+			var pond = PointObject("FishingPoint", new Vector3(0.5f, 0f, 0f));
+			SetField(pond.AddComponent<FoodstuffSpawner>(), "spawnPoint", spawnPoint);
+			var param = pond.AddComponent<FishingPointParam>();
+			Set(param, "floatPosition", new Vector3(0f, 0f, 1f));
+			Set(param, "chanceGameMinutes", 1);
+			Set(param, "chanceRate", chanceRate);
+			var fishing = pond.AddComponent<FieldActionFishing>();
+			pond.AddComponent<FieldActionGuide>();
+			var floatPrefab = EngineHost.CreatePrefab("FishingFloat");
+			var floatController = new RuntimeAnimatorController("Float", new AnimationClip("Idle", 1f, true), new AnimationClip("Poke", 0.5f), new AnimationClip("Pulling", 1f));
+			floatController.SetDefaultState("Idle");
+			floatPrefab.AddComponent<Animator>().runtimeAnimatorController = floatController;
+			Set(fishing, "fishingFloatPrefab", floatPrefab);
+			Set(fishing, "fishModelPrefab", EngineHost.CreatePrefab("FishModel"));
+			foreach (var effect in new[] { "startEffectPrefab", "idleEffectPrefab", "raiseEffectPrefab" })
+			{
+				Set(fishing, effect, EngineHost.CreatePrefab(effect));
+			}
+			Set(fishing, "dialoguePrefab", GetField(SingletonMonoBehaviour<DialogueCreator>.Instance, "dialoguePrefab"));
+			var emotion = ScriptableObject.CreateInstance<EmotionEffect>();
+			emotion.prefab = EngineHost.CreatePrefab("Surprise");
+			Set(fishing, "emotionData", emotion);
+			return fishing;
+		}
+
+		[Fact]
+		public void Fishing_StrikeWhileTheFloatIsPulledLandsAFish()
+		{
+			var fish = Field(fixedNum: 1);
+			var fishing = FishingPoint(100);
+			var pond = fishing.gameObject;
+			var player = GameObject.Find("Player").GetComponent<PlayerController>();
+			EngineHost.Step(10);
+
+			PressAction();
+			Assert.True(fishing.IsRunning);
+			var floatAnimator = pond.transform.Find("FishingFloat(Clone)").GetComponent<Animator>();
+			for (int i = 0; i < 3000 && !floatAnimator.GetCurrentAnimatorStateInfo(0).IsName("Pulling"); i++)
+			{
+				EngineHost.Step();
+			}
+			Assert.True(floatAnimator.GetCurrentAnimatorStateInfo(0).IsName("Pulling"));
+			Assert.False(player.IsEnableControll);
+			PressAction();
+			EngineHost.Step(60);
+			AnsweredDialogue.Answer(0);
+			EngineHost.Step(5);
+
+			Assert.Equal(1, Carried(fish));
+			Assert.Same(fish, SingletonMonoBehaviour<FishActionParam>.Instance.fishFoodStuff.Foodstuff);
+			Assert.False(fishing.IsRunning);
+			Assert.True(player.IsEnableControll);
 		}
 
 		/// <summary>Stands for the prefab's inspector wiring: the hide animation's end closes the farm's info dialog.</summary>
@@ -1109,6 +1388,42 @@ namespace Game.Tests
 		}
 
 		// ---- the rules they rest on ----
+		[Fact]
+		public void Fishing_StrikingWithoutABiteOrJumpingOffLandsNothing()
+		{
+			var fish = Field(fixedNum: 1);
+			var fishing = FishingPoint(0);
+			var player = GameObject.Find("Player").GetComponent<PlayerController>();
+			EngineHost.Step(10);
+
+			foreach (var key in new[] { KeyCode.E, KeyCode.Space })
+			{
+				PressAction();
+				EngineHost.Step(120);
+				Assert.True(fishing.IsRunning);
+				Assert.False(player.IsEnableControll);
+				Press(key);
+				EngineHost.Step(60);
+
+				Assert.False(fishing.IsRunning);
+				Assert.True(player.IsEnableControll);
+				Assert.Equal(0, Carried(fish));
+				Assert.Equal(0, SingletonMonoBehaviour<DialogueManager>.Instance.GetCurrentDialogueCount());
+			}
+		}
+
+		[Fact]
+		public void CatchPoint_OfABirdAlreadyTamedIsRemoved()
+		{
+			Field();
+			var tamagodori = Bird(tamed: true);
+			EngineHost.Step(10);
+
+			Assert.Null(tamagodori.GetComponentInChildren<FieldActionPointCatch>());
+			Assert.Null(GameObject.Find("FieldActionPoints").GetComponent<FieldActionManager>().GetConnectedFieldAction());
+			Assert.NotNull(tamagodori);
+		}
+
 
 		[Fact]
 		public void PickUpDragonManure_WhenFull_ShowsTheLimitDialogInstead()

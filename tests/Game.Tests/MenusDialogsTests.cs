@@ -76,6 +76,7 @@ namespace Game.Tests
 			Steamworks.SteamUserStats.ResetAll();
 
 			MenuText = Asset<LocalizedTextPath>(p => p.Path = "ui/menu");
+			DishTabs = new DishType[] { null };
 			Resources.Register(BuildInformation.resourcePath, Asset<BuildInformation>());
 			BuildInformation.instance = null;
 			var texts = Table("Tips_Cafe", "<title>Cafe</title><content><text>Welcome to the cafe</text></content>",
@@ -83,7 +84,10 @@ namespace Game.Tests
 				"AllFragmentUnlocked_Message", "All the pieces!", "Dish_Stew", "Stew", "Dish_Salad", "Salad", "Dish_Cake", "Cake",
 				"StoryTitle_Meet", "First meeting", "StoryTitle_Cook", "Cooking together", "Gallery_Title", "Locked",
 				"StoryText_Meet", "They meet.", "StoryText_Cook", "They cook.", "Gallery_Text", "Not yet.",
-				"HintTitle_Fly", "Hint: fly", "HintText_Fly", "Find the sky.");
+				"HintTitle_Fly", "Hint: fly", "HintText_Fly", "Find the sky.",
+				"Food_Carrot", "Carrot", "Food_Potato", "Potato", "Food_Apple", "Apple", "Added_Plain", "{0}",
+				"FoodstuffCategoryFirst00", "All dishes", "Type_Main", "Main dishes", "Dish_Plain", "{1}{2}", "Comb_None", "",
+				"Cat_Veg", "Vegetables", "Cat_Fruit", "Fruit", "Taste_Sweet", "Sweet", "MainMenuFood_DialogText", "Throw away");
 			foreach (string language in new[] { "en", "ja" })
 			{
 				AssetBundle.Register(AssetBundleEntity.GetPath("localize/texts/" + language), "assets/brimelin/localize/texts/" + language + "/ui/menu.asset", texts);
@@ -293,6 +297,8 @@ namespace Game.Tests
 			{
 				var page = Rect(name + "Page", root).gameObject;
 				page.SetActive(false);
+				if (name == "Items") ItemsPage(page, canvas, manager);
+				if (name == "Cooking") CookingPage(page, canvas, manager);
 				if (name == "Help") HelpPage(page, canvas, manager);
 				if (name == "Stories") StoryPage(page, canvas, manager);
 				var item = Rect(name, list).gameObject.AddComponent<MainMenuItemElement>();
@@ -396,6 +402,7 @@ namespace Game.Tests
 		{
 			Common();
 			Field();
+			Pantry();
 			Tap(KeyCode.M);
 			EngineHost.Step(2);
 
@@ -412,6 +419,7 @@ namespace Game.Tests
 		{
 			Common();
 			Field();
+			Pantry();
 			Tap(KeyCode.N);
 			EngineHost.Step(2);
 
@@ -589,6 +597,387 @@ namespace Game.Tests
 			Tap(KeyCode.DownArrow);
 			EngineHost.Step(20);
 			Assert.Equal(top, bar.localPosition);
+		}
+
+		// ---------- 1. main menu: the items page (carried food by category) ----------
+
+		static Foodstuff Food(string id, FoodstuffCategoryFirst category, Taste taste, int rank)
+		{
+			return Asset<Foodstuff>(f => { f.localizedName = new LocalizedTextReference(MenuText, id); f.categoryFirst = category; f.taste = taste; f.rank = rank; });
+		}
+
+		/// <summary>The food data and the inventory the field holds: carrot and potato (vegetables), apple (fruit).</summary>
+		static Foodstuff[] Pantry()
+		{
+			var veg = Asset<FoodstuffCategoryFirst>(c => c.localizedName = new LocalizedTextReference(MenuText, "Cat_Veg"));
+			var fruit = Asset<FoodstuffCategoryFirst>(c => c.localizedName = new LocalizedTextReference(MenuText, "Cat_Fruit"));
+			var sweet = Asset<Taste>(t => t.localizedName = new LocalizedTextReference(MenuText, "Taste_Sweet"));
+			var foods = new[] { Food("Food_Carrot", veg, sweet, 1), Food("Food_Potato", veg, sweet, 2), Food("Food_Apple", fruit, sweet, 3) };
+			var plain = Asset<FoodstuffAddedValue>(v => { v.name = "AddedValue01"; v.localizedName = new LocalizedTextReference(MenuText, "Added_Plain"); });
+			var added = Asset<FoodstuffAddedValueList>(l => l.list = new List<FoodstuffAddedValue> { plain });
+			var go = new GameObject("Pantry");
+			go.SetActive(false);
+			Set(go.AddComponent<FoodstuffRepository>(), "foodstuffList", Asset<FoodstuffList>(l => l.list = new List<Foodstuff>(foods)));
+			Set(go.AddComponent<FoodstuffAddedValueRepository>(), "addedValues", added);
+			go.AddComponent<FoodstuffConditionRepository>();
+			Set(go.AddComponent<ItemInventory>(), "foodstuffAddedValueList", added);
+			go.SetActive(true);
+			EngineHost.Step();
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(foods[0], plain), 3), true);
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(foods[1], plain), 1), true);
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(foods[2], plain), 2), true);
+			return foods;
+		}
+
+		static MenuPointSetter Points(Transform parent)
+		{
+			var points = Rect("Points", parent).gameObject.AddComponent<MenuPointSetter>();
+			var stars = new Image[10];
+			for (int i = 0; i < stars.Length; i++) stars[i] = Img("Star" + i, points.transform);
+			Set(points, "pointUIs", stars);
+			Set(points, "parent", points.GetComponent<RectTransform>());
+			return points;
+		}
+
+		/// <summary>The items page: the grid of carried food, its info window, the category tabs and the sort text.</summary>
+		static void ItemsPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
+		{
+			var list = FoodGrid(page.transform);
+			// the tabs sit beside the page (awake with the scene)
+			var changer = FoodTabs("ItemsTabs", page.transform.parent);
+
+			var food = page.AddComponent<MainMenuFoodListManager>();
+			Set(food, "mainMenuManager", menu);
+			Set(food, "menuFoodObj", Rect("FoodObj", page.transform).gameObject);
+			Set(food, "commonCanvas", canvas);
+			Set(food, "itemFoodList", list);
+			Set(food, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(food, "categoryChanger", changer);
+			// throwing food away is allowed at every progress (no span holds it back)
+			var holder = Rect("ThrowRange", page.transform).gameObject.AddComponent<ProgressRangeHolder>();
+			holder.ranges = new ProgressRange[0];
+			Set(food, "progressHolder", holder);
+		}
+
+		static MenuItemFoodList FoodGrid(Transform parent)
+		{
+			var element = EngineHost.CreatePrefab("FoodElement");
+			element.AddComponent<RectTransform>();
+			var itemElement = element.AddComponent<ItemListElement>();
+			Set(itemElement, "numText", Label("Num", element.transform));
+			Set(itemElement, "image", element.AddComponent<Image>());
+			var list = Rect("FoodList", parent).gameObject.AddComponent<MenuItemFoodList>();
+			Set(list, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(list, "parent", Rect("Grid", list.transform));
+			Set(list, "itemElementPrefab", element);
+			Set(list, "scrollbar", ScrollBar(list.transform));
+			Set(list, "cursor", Rect("Cursor", list.transform));
+			Set(list, "cursorBackGround", Rect("CursorBack", list.transform));
+			var window = Rect("Window", list.transform).gameObject.AddComponent<SupportWindowSetter>();
+			foreach (string image in new[] { "image", "flavorFlame", "backFlame" }) Set(window, image, Img(image, window.transform));
+			foreach (string text in new[] { "flavorText", "mainText", "subText" }) Set(window, text, Label(text, window.transform));
+			Set(window, "recipeRank", Rect("RecipeRank", window.transform).gameObject.AddComponent<MenuRecipeRankSetter>());
+			var foodRank = Rect("FoodRank", window.transform).gameObject.AddComponent<MenuFoodRankSetter>();
+			Set(foodRank, "pointSetter", Points(foodRank.transform));
+			Set(window, "foodRank", foodRank);
+			Set(list, "windowSetter", window);
+			var sort = Rect("Sort", list.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Name, MenuSortText.SortType.Count });
+			Set(list, "sortText", sort);
+			return list;
+		}
+
+		static MenuCategoryChanger FoodTabs(string name, Transform parent)
+		{
+			var tabs = Rect(name, parent).gameObject;
+			var tabIcon = tabs.AddComponent<MenuTabIconFilter>();
+			var icon = EngineHost.CreatePrefab("TabIcon");
+			icon.AddComponent<RectTransform>();
+			icon.AddComponent<Image>();
+			Set(tabIcon, "iconPrefab", icon);
+			Set(tabIcon, "parent", tabs.transform);
+			Set(tabIcon, "headerText", Label("Header", tabs.transform));
+			Set(tabIcon, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(tabIcon, "iconsData", Asset<MenuTabIconInfoList>(l => Set(l, "iconsInfo", new[] { new MenuTabIconInfo { id = "Cat_Veg" }, new MenuTabIconInfo { id = "Cat_Fruit" } })));
+			var changer = tabs.AddComponent<MenuCategoryChanger>();
+			Set(changer, "tabIcon", tabIcon);
+			Set(changer, "categoryList", Asset<MenuTabCategoryList>(l => Set(l, "categoryFirst", ItemTabs)));
+			return changer;
+		}
+
+		static FoodstuffCategoryFirst[] ItemTabs;
+
+		static void OpenItemsPage(FoodstuffCategoryFirst[] categories)
+		{
+			ItemTabs = categories;
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+		}
+
+		static string[] FoodListed()
+		{
+			var counts = new List<string>();
+			foreach (var item in MenuPage("ItemsPage").transform.Find("FoodList/Grid").GetComponentsInChildren<ItemListElement>())
+			{
+				counts.Add(item.NumText.text);
+			}
+			return counts.ToArray();
+		}
+
+		static string FoodShown()
+		{
+			return MenuPage("ItemsPage").transform.Find("FoodList/Window/mainText").GetComponent<Text>().text;
+		}
+
+		[Fact]
+		public void ItemsPageListsTheCarriedFoodOfATabTheCursorPicksOneAndThePageKeysTurnTheTab()
+		{
+			Common();
+			Field();
+			var foods = Pantry();
+			OpenItemsPage(new[] { foods[0].categoryFirst, foods[2].categoryFirst });
+
+			Assert.True(MenuPage("ItemsPage").activeSelf);
+			Assert.Equal(new[] { "3", "1" }, FoodListed());
+			Assert.Equal("Carrot", FoodShown());
+			Assert.Equal("Vegetables", MenuPage("ItemsTabs/Header").GetComponent<Text>().text);
+
+			Tap(KeyCode.RightArrow);
+			Assert.Equal("Potato", FoodShown());
+			Assert.Equal("×1", MenuPage("ItemsPage").transform.Find("FoodList/Window/subText").GetComponent<Text>().text);
+
+			// the sort key turns the list from name order to count order
+			Tap(KeyCode.R);
+			Assert.Equal(new[] { "1", "3" }, FoodListed());
+			Assert.Equal("Carrot", FoodShown());
+
+			Tap(KeyCode.E);
+			Assert.Equal(new[] { "2" }, FoodListed());
+			Assert.Equal("Apple", FoodShown());
+			Assert.Equal("Fruit", MenuPage("ItemsTabs/Header").GetComponent<Text>().text);
+
+			// past the last tab the page comes round to the first
+			Tap(KeyCode.E);
+			Assert.Equal(new[] { "1", "3" }, FoodListed());
+
+			Tap(KeyCode.Backspace);
+			Assert.False(MenuPage("ItemsPage").activeSelf);
+			Assert.True(MenuPage("List").activeSelf);
+		}
+
+		[Fact]
+		public void DecideOnACarriedFoodAsksAndThrowsTheWholeStackAwayUnlessTheProgressHoldsItBack()
+		{
+			var common = Common();
+			Set(common.GetComponent<DialogueCreator>(), "dialoguePrefab", ChoiceDialogPrefab());
+			Field();
+			var foods = Pantry();
+			ItemTabs = new[] { foods[0].categoryFirst };
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			var holder = MenuPage("ItemsPage/ThrowRange").GetComponent<ProgressRangeHolder>();
+			holder.ranges = new[] { new ProgressRange { overProgress = 0, underProgress = int.MaxValue } };
+			Tap(KeyCode.Return);
+			Tap(KeyCode.Return);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueBox>());
+			Assert.Equal(new[] { "3", "1" }, FoodListed());
+
+			// outside the held-back span the page asks
+			Tap(KeyCode.Backspace);
+			holder.ranges = new ProgressRange[0];
+			Tap(KeyCode.Return);
+			Tap(KeyCode.RightArrow);
+
+			Tap(KeyCode.Return);
+			var contents = UnityEngine.Object.FindObjectOfType<DialogueBox>().transform.Find("ScrollView/Contents");
+			Assert.Equal("Throw away", contents.GetChild(0).Find("Label").GetComponent<Text>().text);
+			Tap(KeyCode.Return);
+
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialogueBox>());
+			Assert.Equal(new[] { "3" }, FoodListed());
+			Assert.Equal(0, ItemInventory.Instance.FindFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(foods[1], FoodstuffAddedValueRepository.Instance.Find(0)), 1), true).Count);
+			Assert.Equal(3, ItemInventory.Instance.PlayerFoodstuffList[0].Count);
+		}
+
+		// ---------- 1. the pantry's stock food screen ----------
+
+		const string StockScenePath = "Assets/BRIMELIN/Scenes/UI/StockFood.unity";
+
+		static void BuildStockFood()
+		{
+			var root = Rect("StockFood", null);
+			root.gameObject.SetActive(false);
+			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
+			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
+			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
+			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
+			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
+			Set(changer, "buttonImage", new Image[0]);
+			Set(changer, "buttonText", new Text[0]);
+			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
+			Set(canvas, "inputUIChanger", changer);
+			var stock = Rect("Stock", root).gameObject;
+			stock.SetActive(false);
+			var list = stock.AddComponent<MenuStockFoodList>();
+			Set(list, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(list, "foodList", FoodGrid(stock.transform));
+			Set(list, "categoryChanger", FoodTabs("Tabs", root));
+			var screen = root.gameObject.AddComponent<MenuStockFood>();
+			Set(screen, "commonCanvas", canvas);
+			Set(screen, "listObj", list);
+			root.gameObject.SetActive(true);
+		}
+
+		static GameObject StockScreen(string path)
+		{
+			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName("StockFood").GetRootGameObjects())
+			{
+				return root.transform.Find(path).gameObject;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void StockFoodScreenStoresTheCarriedFoodListsTheStockByTabAndCancelClosesIt()
+		{
+			var common = Common();
+			Set(DialogueManager.Instance, "notificationDialog", NotificationPrefab());
+			common.AddComponent<StockFoodManager>();
+			Clip("CafeStorage");
+			Field();
+			var foods = Pantry();
+			ItemTabs = new[] { foods[0].categoryFirst, foods[2].categoryFirst };
+			var stocked = new ItemDataFoodstuff(new ProducedFoodstuff(foods[0], FoodstuffAddedValueRepository.Instance.Find(0)), 4);
+			ItemInventory.Instance.AddFoodstuff(stocked, false);
+			EngineHost.RegisterScene(StockScenePath, s => BuildStockFood());
+			SceneSequencer.AddScene(StockScenePath);
+			EngineHost.Step(3);
+
+			// everything carried went into the stock, and a notification says so
+			Assert.Empty(ItemInventory.Instance.PlayerFoodstuffList);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<DialogueNotification>());
+			Assert.True(PauseManager.IsPaused);
+			Assert.Equal(new[] { "7", "1" }, Array.ConvertAll(StockScreen("Stock/FoodList/Grid").GetComponentsInChildren<ItemListElement>(), e => e.NumText.text));
+			Assert.Equal("Carrot", StockScreen("Stock/FoodList/Window/mainText").GetComponent<Text>().text);
+
+			Tap(KeyCode.Q);
+			Assert.Equal("Apple", StockScreen("Stock/FoodList/Window/mainText").GetComponent<Text>().text);
+			Assert.Equal("Fruit", StockScreen("Tabs/Header").GetComponent<Text>().text);
+
+			Tap(KeyCode.Backspace);
+			EngineHost.Step(2);
+			Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("StockFood").isLoaded);
+			Assert.False(PauseManager.IsPaused);
+		}
+
+		// ---------- 1. main menu: the cooking page (carried dishes by dish type) ----------
+
+		static DishType[] DishTabs = { null };
+
+		static void CookingPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
+		{
+			var element = EngineHost.CreatePrefab("DishElement");
+			element.AddComponent<RectTransform>();
+			var itemElement = element.AddComponent<ItemListElement>();
+			Set(itemElement, "numText", Label("Num", element.transform));
+			Set(itemElement, "image", element.AddComponent<Image>());
+			var list = Rect("DishList", page.transform).gameObject.AddComponent<MenuPlayerDishList>();
+			Set(list, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(list, "parent", Rect("Grid", list.transform));
+			Set(list, "itemElementPrefab", element);
+			Set(list, "scrollbar", ScrollBar(list.transform));
+			Set(list, "cursor", Rect("Cursor", list.transform));
+			Set(list, "cursorBackGround", Rect("CursorBack", list.transform));
+			var window = Rect("Window", list.transform).gameObject.AddComponent<SupportWindowSetter>();
+			foreach (string image in new[] { "image", "flavorFlame", "backFlame" }) Set(window, image, Img(image, window.transform));
+			foreach (string text in new[] { "flavorText", "mainText", "subText" }) Set(window, text, Label(text, window.transform));
+			var recipeRank = Rect("RecipeRank", window.transform).gameObject.AddComponent<MenuRecipeRankSetter>();
+			Set(recipeRank, "pointSetter", Points(recipeRank.transform));
+			Set(window, "recipeRank", recipeRank);
+			Set(window, "foodRank", Rect("FoodRank", window.transform).gameObject.AddComponent<MenuFoodRankSetter>());
+			Set(list, "windowSetter", window);
+			var sort = Rect("Sort", list.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Name, MenuSortText.SortType.Count });
+			Set(list, "sortText", sort);
+
+			// the tabs sit beside the page (awake with the scene)
+			var tabs = Rect("DishTabs", page.transform.parent).gameObject;
+			var tabIcon = tabs.AddComponent<MenuTabIconFilter>();
+			var icon = EngineHost.CreatePrefab("TabIcon");
+			icon.AddComponent<RectTransform>();
+			icon.AddComponent<Image>();
+			Set(tabIcon, "iconPrefab", icon);
+			Set(tabIcon, "parent", tabs.transform);
+			Set(tabIcon, "headerText", Label("Header", tabs.transform));
+			Set(tabIcon, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(tabIcon, "iconsData", Asset<MenuTabIconInfoList>(l => Set(l, "iconsInfo", new[] { new MenuTabIconInfo { id = "FoodstuffCategoryFirst00" }, new MenuTabIconInfo { id = "Type_Main" } })));
+			var changer = tabs.AddComponent<MenuCategoryChanger>();
+			Set(changer, "tabIcon", tabIcon);
+			Set(changer, "categoryList", Asset<MenuTabCategoryList>(l => Set(l, "dishTypeList", DishTabs)));
+
+			var cooking = page.AddComponent<MainMenuCookingListManager>();
+			Set(cooking, "mainMenuManager", menu);
+			Set(cooking, "menuCookingObj", Rect("CookingObj", page.transform).gameObject);
+			Set(cooking, "commonCanvas", canvas);
+			Set(cooking, "playerDishList", list);
+			Set(cooking, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(cooking, "categoryChanger", changer);
+		}
+
+		static ItemDataDish Carried(string id, DishType type, int count)
+		{
+			var recipe = Asset<Recipe>(r => { r.localizedName = new LocalizedTextReference(MenuText, id); r.dishType = type; r.rank = 2; r.dishColor = Asset<DishColor>(); });
+			var dish = new Dish();
+			Set(dish, "recipe", recipe);
+			Set(dish, "dishAddedValue", Asset<DishAddedValue>(v => v.localizedName = new LocalizedTextReference(MenuText, "Dish_Plain")));
+			Set(dish, "tasteCombination", Asset<TasteCombination>(c => c.localizedName = new LocalizedTextReference(MenuText, "Comb_None")));
+			var item = new ItemDataDish(dish, count);
+			ItemInventory.Instance.AddDish(item);
+			return item;
+		}
+
+		static string[] ListedIn(string list)
+		{
+			var counts = new List<string>();
+			foreach (var item in MenuPage(list).GetComponentsInChildren<ItemListElement>())
+			{
+				counts.Add(item.NumText.text);
+			}
+			return counts.ToArray();
+		}
+
+		[Fact]
+		public void CookingPageListsTheCarriedDishesByNameAndThePageKeyFiltersThemByDishType()
+		{
+			Common();
+			Field();
+			Pantry();
+			var main = Asset<DishType>(t => t.localizedName = new LocalizedTextReference(MenuText, "Type_Main"));
+			DishTabs = new[] { null, main };
+			Carried("Dish_Stew", main, 1);
+			Carried("Dish_Salad", Asset<DishType>(), 2);
+			Carried("Dish_Cake", main, 3);
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+
+			Assert.Equal(new[] { "3", "2", "1" }, ListedIn("CookingPage/DishList/Grid"));
+			Assert.Equal("Cake", MenuPage("CookingPage/DishList/Window/mainText").GetComponent<Text>().text);
+			Assert.Equal("All dishes", MenuPage("DishTabs/Header").GetComponent<Text>().text);
+
+			Tap(KeyCode.E);
+			Assert.Equal(new[] { "3", "1" }, ListedIn("CookingPage/DishList/Grid"));
+			Assert.Equal("Main dishes", MenuPage("DishTabs/Header").GetComponent<Text>().text);
+			Tap(KeyCode.RightArrow);
+			Assert.Equal("Stew", MenuPage("CookingPage/DishList/Window/mainText").GetComponent<Text>().text);
+			Assert.Equal("×1", MenuPage("CookingPage/DishList/Window/subText").GetComponent<Text>().text);
 		}
 
 		// ---------- 2. dialogs: answered with the keys, queued by their Timing ----------

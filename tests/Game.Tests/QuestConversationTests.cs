@@ -1188,5 +1188,211 @@ namespace Game.Tests
 			// after the talk the waiter shows the trouble again
 			Assert.Same(npc, Assert.Single(UnityEngine.Object.FindObjectsOfType<EmotionEffectEntity>()).ReferenceObj);
 		}
+
+		// ---------------------------------------------------------------- story commands that change the game
+
+		[Fact]
+		public void AStoryChangesTheMusicTheCafesLookAndTheDragonsColourAndReadsItsGrowth()
+		{
+			AudioClip sorrow = AudioClip.Create("BgmEventSorrow", 100, 1, 44100, false);
+			// a story's own tunes come in the bundles the stage loads ahead
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/nonplayablebgm/bgmeventsorrow"), Utility.GetAssetBundleAssetPath("audios/nonplayablebgm/bgmeventsorrow", "wav"), sorrow);
+			GameObject renovated = EngineHost.CreatePrefab("CafeStage2");
+			AssetBundle.Register(AssetBundleEntity.GetPath("models/cafe"), Utility.GetAssetBundleAssetPath("models/cafe", "CafeStage2", "prefab"), renovated);
+			CafeExterior stage2 = Asset<CafeExterior>("Stage2");
+			stage2.assetBundleName = "models/cafe";
+			stage2.fileName = "CafeStage2";
+			ObjectRelay relay = Asset<ObjectRelay>("CafeExteriorRelay");
+			Fungus.IntegerVariable phase = null;
+			Fungus.Block main = null;
+			GameObject building = null;
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) =>
+			{
+				main = b;
+				// the story plays before the cafe's building with its old look
+				building = new GameObject("CafeBuilding");
+				building.SetActive(false);
+				building.AddComponent<ObjectRelayer>().relay = relay;
+				new GameObject("CafeStage1").transform.SetParent(building.transform);
+				building.SetActive(true);
+				phase = b.GetFlowchart().AddVariable<Fungus.IntegerVariable>("phase");
+				Line<PlayBGM>(b, c => c.key = BGMKeyName.BgmEventSorrow);
+				Line<ReplaceCafeExterior>(b, c => c.cafeExterior = stage2);
+				Line<SetDragonBodyColor>(b, c => c.bodyColor = DragonStatus.BodyPrimaryColor.Blue);
+				Line<GetDragonPhase>(b, c => c.variable = new Fungus.IntegerData() { integerRef = phase });
+			}));
+			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath));
+			Common(Task(10000), story, Task(30000), Task(90000));
+			story.nextScene = this.field;
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
+			Set(DragonStatus.Instance, "currentDragonPhase", DragonStatus.DragonPhase.Young);
+			// the resident sound and the cafe's look
+			GameObject resident = SceneSequencer.Instance.gameObject;
+			resident.AddComponent<AssetBundleRepository>();
+			BGMPlayer music = resident.AddComponent<BGMPlayer>();
+			resident.AddComponent<CafeExteriorSpawner>().cafeExteriorRelay = relay;
+
+			SceneSequencer.Instance.StartChangeScene(QuestExecuter.Instance.OnEixtScene(this.cafe));
+			StepWhile(() => main == null || main.GetExecutionCount() == 0 || main.IsExecuting());
+
+			AudioSource track = Assert.Single(music.GetComponents<AudioSource>());
+			Assert.Same(sorrow, track.clip);
+			Assert.True(track.isPlaying);
+			EngineHost.Step();
+			Assert.Equal("CafeStage2(Clone)", Assert.Single(building.GetComponentsInChildren<Transform>(), t => t != building.transform).name);
+			Assert.Equal(new[] { 6, 6, 6 }, new[] { DragonStatus.Instance.StartBodyColor, DragonStatus.Instance.CurrentBodyColor, DragonStatus.Instance.NextBodyColor });
+			Assert.Equal((int)DragonStatus.DragonPhase.Young, phase.Value);
+			StepWhile(() => SceneManager.GetActiveScene().name != "Field" || SceneSequencer.Instance.IsLoading, 600);
+		}
+
+		static T Named<T>(string name) where T : ImportableObjectBase
+		{
+			T asset = Asset<T>(name);
+			asset.localizedName = new LocalizedTextReference(null, "#" + name);
+			return asset;
+		}
+
+		[Fact]
+		public void ATalkGivesFoodstuffsCountsThemTakesTheDishItAskedForAndReadsTheCooking()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Texts();
+			Foodstuff apple = Named<Foodstuff>("Apple");
+			apple.categoryFirst = Named<FoodstuffCategoryFirst>("Fruit");
+			apple.categorySecond = Named<FoodstuffCategorySecond>("Tree");
+			apple.taste = Named<Taste>("Sweet");
+			apple.mouthfeel = Named<Mouthfeel>("Crisp");
+			FoodstuffAddedValueList grades = Asset<FoodstuffAddedValueList>("Grades");
+			for (int i = 0; i < 3; i++)
+			{
+				FoodstuffAddedValue grade = Named<FoodstuffAddedValue>("Grade" + i);
+				grade.addedValue = i;
+				grades.list.Add(grade);
+			}
+			// the pantry: foodstuffs, their grades, what the player holds, the cook's last result
+			GameObject pantry = new GameObject("Pantry");
+			pantry.SetActive(false);
+			FoodstuffList foodstuffs = Asset<FoodstuffList>("Foodstuffs");
+			foodstuffs.list.Add(apple);
+			Set(pantry.AddComponent<FoodstuffRepository>(), "foodstuffList", foodstuffs);
+			Set(pantry.AddComponent<FoodstuffAddedValueRepository>(), "addedValues", grades);
+			pantry.AddComponent<FoodstuffConditionRepository>();
+			Set(pantry.AddComponent<ItemInventory>(), "foodstuffAddedValueList", grades);
+			pantry.AddComponent<CookActionParam>().CookResult = 2;
+			Utage.TextParser.CallbackCalcExpression = null;
+			pantry.AddComponent<ConversationParameter>();
+			pantry.SetActive(true);
+			EngineHost.Step();
+			Recipe stew = Named<Recipe>("Stew");
+			Recipe pie = Named<Recipe>("Pie");
+			Func<Recipe, Dish> cooked = recipe =>
+			{
+				Dish dish = new Dish();
+				Set(dish, "recipe", recipe);
+				return dish;
+			};
+			ItemInventory.Instance.AddDish(new ItemDataDish(cooked(pie)));
+			ItemInventory.Instance.AddDish(new ItemDataDish(cooked(stew)));
+			// the talk's block: two good apples for the stew the character asked for
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			Fungus.BooleanVariable enough = flowchart.AddVariable<Fungus.BooleanVariable>("enough");
+			Fungus.IntegerVariable result = flowchart.AddVariable<Fungus.IntegerVariable>("result");
+			Fungus.Block trade = flowchart.AddBlock("Trade");
+			Line<BRIMELIN.FungusIntegration.PresentFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, grades.list[1]); c.num = new Fungus.IntegerData(2); });
+			Line<HasFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, null); c.num = new Fungus.IntegerData(2); c.resultVariable = new Fungus.BooleanData() { booleanRef = enough }; });
+			Line<SpendDish>(trade, c => c.producedDish = cooked(stew));
+			Line<GetCookResult>(trade, c => c.cookResult = new Fungus.IntegerData() { integerRef = result });
+
+			flowchart.ExecuteBlock("Trade");
+			EngineHost.Step();
+
+			Assert.False(flowchart.HasExecutingBlocks());
+			Assert.Equal(2, Assert.Single(ItemInventory.Instance.PlayerFoodstuffList).Count);
+			Assert.True(enough.Value);
+			Assert.Same(pie, Assert.Single(ItemInventory.Instance.DishList).Dish.Recipe);
+			Assert.Equal(2, result.Value);
+		}
+
+		[Fact]
+		public void AStoryHandsOverRecipePiecesTheWholeRecipeAndAScaleFragment()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Recipe stew = Named<Recipe>("Stew");
+			Rewards(stew);
+			Speakers();
+			new GameObject("Items").AddComponent<ItemConditionRepository>();
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			Fungus.BooleanVariable learn = flowchart.AddVariable<Fungus.BooleanVariable>("learn");
+			learn.Value = true;
+			Fungus.BooleanVariable afterPiece = flowchart.AddVariable<Fungus.BooleanVariable>("afterPiece");
+			Fungus.BooleanVariable afterAll = flowchart.AddVariable<Fungus.BooleanVariable>("afterAll");
+			Fungus.Block gifts = flowchart.AddBlock("Gifts");
+			Line<BRIMELIN.FungusIntegration.PresentRecipe>(gifts, c => { c.recipe = stew; c.fragmentNo = new Fungus.IntegerData(2); c.isAvailable = new Fungus.BooleanData() { booleanRef = learn }; });
+			Line<IsRecipeAvailable>(gifts, c => { c.recipe = stew; c.result = new Fungus.BooleanData() { booleanRef = afterPiece }; });
+			Line<BRIMELIN.FungusIntegration.PresentRecipe>(gifts, c => { c.recipe = stew; c.fragmentNo = new Fungus.IntegerData(4); c.isAvailable = new Fungus.BooleanData() { booleanRef = learn }; });
+			Line<IsRecipeAvailable>(gifts, c => { c.recipe = stew; c.result = new Fungus.BooleanData() { booleanRef = afterAll }; });
+			Line<PresentScalesFragment>(gifts, c => c.fragmentNo = new Fungus.IntegerData(3));
+
+			flowchart.ExecuteBlock("Gifts");
+			EngineHost.Step();
+
+			Assert.False(flowchart.HasExecutingBlocks());
+			Assert.False(afterPiece.Value);
+			Assert.True(afterAll.Value);
+			Assert.True(RecipeConditionRepository.Instance.Find(stew).AllFragmentUnlocked);
+			ScalesFragmentsCondition scales = ItemConditionRepository.Instance.GetScalesFragmentsCondition();
+			Assert.True(scales.FragmentUnlocked(3));
+			Assert.False(scales.FragmentUnlocked(2));
+		}
+
+		// ---------------------------------------------------------------- PlayMaker actions
+
+		[Fact]
+		public void ACharactersStateMachineChimesFadesOutAndCallsThePlayerToATalk()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Rewards();
+			Speakers();
+			AudioClip chime = AudioClip.Create("Chime", 441000, 1, 44100, false);
+			AssetBundle.Register(AssetBundleEntity.GetPath("audios/se"), Utility.GetAssetBundleAssetPath("audios/se", "Chime", "wav"), chime);
+			// the character's conversation prefab
+			GameObject prefab = EngineHost.CreatePrefab("BakerCall");
+			Conversation template = prefab.AddComponent<Conversation>();
+			prefab.AddComponent<ConversationSelector>();
+			GameObject flow = new GameObject("Flowchart");
+			flow.transform.SetParent(prefab.transform);
+			template.conversationFlow = flow.AddComponent<Fungus.Flowchart>();
+			template.conversationFlow.AddVariable<Fungus.GameObjectVariable>("self");
+			SelectionQuestProgress progress = template.conversationFlow.AddBlock("Daily").AddCommand<SelectionQuestProgress>();
+			progress.quest = this.main;
+			progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Hello", overProgress = 0, underProgress = 90000 });
+			template.conversationFlow.AddBlock("Hello").AddCommand<Fungus.Say>().storyText = "Hello";
+			// the character with its trigger and its state machine: chime -> fade out -> call
+			GameObject npc = Npc(Chara("Baker"));
+			npc.SetActive(false);
+			ConversationTrigger trigger = npc.AddComponent<ConversationTrigger>();
+			trigger.conversationPrefab = prefab;
+			PlayMakerFSM fsm = npc.AddComponent<PlayMakerFSM>();
+			FsmObject triggerObject = fsm.FsmVariables.GetFsmObject("trigger");
+			triggerObject.Value = trigger;
+			Fsm f = fsm.Fsm;
+			f.AddState("Chime", new BRIMELIN.PlaymakerIntegration.Fungus.PlaySE() { fileName = "Chime" });
+			f.AddState("Fade", new BRIMELIN.PlaymakerIntegration.Fungus.FadeOut());
+			f.AddState("Call", new BRIMELIN.PlaymakerIntegration.StartConversation() { conversationTrigger = triggerObject });
+			f.AddState("Done");
+			f.AddTransition("Chime", Fsm.FinishedEventName, "Fade");
+			f.AddTransition("Fade", Fsm.FinishedEventName, "Call");
+			f.AddTransition("Call", Fsm.FinishedEventName, "Done");
+			npc.SetActive(true);
+
+			EngineHost.Step();
+			Assert.Contains(SEPlayer.Instance.GetComponentsInChildren<AudioSource>(), source => source.isPlaying);
+			Assert.Equal("Fade", fsm.ActiveStateName);
+			StepWhile(() => fsm.ActiveStateName == "Fade");
+			Assert.Equal(TransitionFadeScreen.FadeMode.FadeOut, TransitionFadeScreen.Instance.fadeMode);
+			Assert.True(TransitionFadeScreen.Instance.finished);
+			StepWhile(() => fsm.ActiveStateName != "Done" || ConversationSequencer.InConversation);
+			Assert.Equal(1, Runs(trigger.conversation, "Hello"));
+		}
 }
 }

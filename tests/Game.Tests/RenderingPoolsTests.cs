@@ -227,6 +227,14 @@ namespace Game.Tests
 			// hatching on, outlines off in this build
 			Assert.Equal(1f, Shader.GetGlobalFloat(RaldaVo.Constants.TBT_ENABLE_HATCHING));
 			Assert.Equal(0f, Shader.GetGlobalFloat(RaldaVo.Constants.TBT_ENABLE_OUTLINE));
+
+			// each time the camera renders: where it is, the screen size and the parameters as they are now
+			camera.transform.position = new Vector3(1, 2, 3);
+			param.LightOffsetRate = 0.7f;
+			camera.Render();
+			Assert.Equal(new Vector4(1, 2, 3, 1), Shader.GetGlobalVector(RaldaVo.Constants.TBT_CAMERA_POS));
+			Assert.Equal(new Vector4(camera.pixelRect.width, camera.pixelRect.height, 1, 1), Shader.GetGlobalVector(RaldaVo.Constants.TBT_SCREEN_WH));
+			Assert.Equal(0.7f, Shader.GetGlobalFloat("_LightOffset"));
 		}
 
 		[Fact]
@@ -932,6 +940,89 @@ namespace Game.Tests
 			EngineHost.Step(10);
 			EngineInput.SetAxis("MoveHorizontal", 0f);
 			Assert.InRange(viewer.transform.eulerAngles.y, 19f, 23f);
+		}
+
+		[Fact]
+		public void PlantModelGrowsStageByStageWithTheGameClock()
+		{
+			Build<GameStartPrefabInstantiator>(c => Set(c, "assetBundleNames", new List<string>()));
+			Spawn<SceneSequencer>();
+			var timer = Spawn<GameTimer>();
+			Build<FoodstuffRepository>(c => Set(c, "foodstuffList", Asset<FoodstuffList>("Foods")));
+			Build<FoodstuffAddedValueRepository>(c => Set(c, "addedValues", Asset<FoodstuffAddedValueList>("Values")));
+			Spawn<FoodstuffConditionRepository>();
+			var production = Asset<PlantProduction>("Production", p => p.counts = new int[0]);
+			var plants = Build<FoodstuffSpawnConditionRepository>(r =>
+			{
+				Set(r, "plantProductionList", Asset<PlantProductionList>("Productions", l => l.list.Add(production)));
+				Set(r, "plantProduceHour", 4);
+			});
+			var field = new GameObject("Field");
+			field.SetActive(false);
+			Set(field.AddComponent<PlantGrowthMonitor>(), "type", PlantType.Crops);
+			var models = new[] { EngineHost.CreatePrefab("Seed"), EngineHost.CreatePrefab("Sprout"), EngineHost.CreatePrefab("Crop") };
+			var model = field.AddComponent<PlantGrowthModel>();
+			Set(model, "monitor", field.GetComponent<PlantGrowthMonitor>());
+			Set(model, "modelParent", field.transform);
+			Set(model, "models", models);
+			field.SetActive(true);
+
+			// the first pick-up of a crop sets the field growing: 4 hours over three models
+			timer.ResetGameTime(1, 8, 0, 0);
+			plants.CheckHarvestable(PlantType.Crops);
+			var seen = new List<string>();
+			foreach (int hour in new[] { 9, 10, 11, 13 })
+			{
+				timer.ResetGameTime(1, hour, 0, 0);
+				EngineHost.Step(2);
+				Assert.Equal(1, field.transform.childCount);
+				seen.Add(field.transform.GetChild(0).name);
+			}
+			Assert.Equal(new[] { "Seed(Clone)", "Sprout(Clone)", "Sprout(Clone)", "Crop(Clone)" }, seen);
+		}
+
+		[Fact]
+		public void CharacterMonitorFixesTheSeatAndRegradesTheGuestsLastOrder()
+		{
+			DevelopmentBuild();
+			Spawn<GameTimer>();
+			Character Guest(string name)
+			{
+				return Asset<Character>(name, c => c.customerType = Asset<CustomerType>("Regular"));
+			}
+			var cid = Guest("Cid");
+			var dot = Guest("Dot");
+			Build<CharacterRepository>(r => Set(r, "characterList", Asset<CharacterList>("Characters", l => l.list.AddRange(new[] { cid, dot }))));
+			Spawn<CharacterConditionRepository>();
+			var grades = new[] { Asset<Evaluation>("Bad"), Asset<Evaluation>("Good"), Asset<Evaluation>("Great") };
+			Build<OrderEvaluator>(e => Set(e, "orderEvaluationList", Asset<EvaluationList>("Grades", l => l.list.AddRange(grades))));
+			var order = new Order { customer = dot, evaluation = grades[1], evaluateTime = new GameTime(new TimeSpan(0, 9, 30, 0)) };
+			Spawn<OrderHistory>().Add(order);
+			var seats = Asset<NpcNavigationGroup>("CustomerSeat");
+			seats.Add(Asset<NpcNavigationPoint>("Seat1"));
+			seats.Add(Asset<NpcNavigationPoint>("Seat2"));
+			Build<CharacterConditionMonitor>(m => m.customerSeatGroup = seats);
+			EngineHost.Step();
+			Key(KeyCode.F5);
+
+			// the window's ">" buttons: guest, then seat (while fixed), then the last order's grade
+			Click(">", "席固定");
+			Assert.True(CharacterConditionMonitor.EnableDebugFixedCustomerSeat);
+			Assert.Same(seats.GetList()[0], CharacterConditionMonitor.FixedCustomerSeatPoint);
+			IMGUIHost.Click(">");
+			IMGUIHost.Click(">");
+			EngineHost.Step();
+			Assert.Same(seats.GetList()[1], CharacterConditionMonitor.FixedCustomerSeatPoint);
+			Assert.Same(grades[1], order.evaluation);
+			for (int i = 0; i < 3; i++)
+			{
+				IMGUIHost.Click(">");
+			}
+			EngineHost.Step();
+			Assert.Same(grades[2], order.evaluation);
+
+			Click("席固定");
+			Assert.False(CharacterConditionMonitor.EnableDebugFixedCustomerSeat);
 		}
 
 		[Fact]

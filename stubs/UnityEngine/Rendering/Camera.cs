@@ -169,7 +169,8 @@ namespace UnityEngine
 			gameObject.layer = other.gameObject.layer;
 		}
 
-		/// <summary>"Renders" the camera: raises onPreRender and onPostRender with current set to it.</summary>
+		/// <summary>"Renders" the camera: raises onPreRender and onPostRender with current set to it, and sends
+		/// OnPreRender/OnPostRender to the enabled scripts on the camera's object, as Unity does.</summary>
 		public void Render()
 		{
 			Camera previous = current;
@@ -177,11 +178,25 @@ namespace UnityEngine
 			try
 			{
 				onPreRender?.Invoke(this);
+				this.SendRenderMessage("OnPreRender");
 				onPostRender?.Invoke(this);
+				this.SendRenderMessage("OnPostRender");
 			}
 			finally
 			{
 				current = previous;
+			}
+		}
+
+		void SendRenderMessage(string name)
+		{
+			foreach (var behaviour in this.GetComponents<MonoBehaviour>())
+			{
+				var method = behaviour && behaviour.isActiveAndEnabled ? Messages.FindByName(behaviour.GetType(), name) : null;
+				if (method != null && method.GetParameters().Length == 0)
+				{
+					Messages.Send(behaviour, method);
+				}
 			}
 		}
 

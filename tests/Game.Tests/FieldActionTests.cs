@@ -1114,6 +1114,26 @@ namespace Game.Tests
 			page.SetActive(true);
 		}
 
+		/// <summary>The cafe's food stock box as the scene holds it: its mark (first child) for the "!" state UI prefab.</summary>
+		static FieldActionStockFood StockBox(string menuPath)
+		{
+			var stateUI = EngineHost.CreatePrefab("CafeStateUI");
+			foreach (var part in new[] { "StateFlame", "StateIcon" })
+			{
+				Child<SpriteRenderer>(stateUI, part);
+			}
+			var state = stateUI.AddComponent<CafeStateUI>();
+			Set(state, "frames", new Sprite[1]);
+			Set(state, "icons", new Sprite[9]);
+			var box = PointObject("StockBox", new Vector3(0.5f, 0f, 0f));
+			Child<Transform>(box, "Mark");
+			var action = box.AddComponent<FieldActionStockFood>();
+			box.AddComponent<FieldActionGuide>();
+			Set(action, "stateUIPrefab", stateUI);
+			Set(action, "stockFoodScenePath", menuPath);
+			return action;
+		}
+
 		[Fact]
 		public void StoreFoodInTheCafeStock_ThroughItsMenuAndBackToTheField()
 		{
@@ -1123,25 +1143,12 @@ namespace Game.Tests
 			Make<MenuBlurController>();
 			const string menuPath = "Assets/BRIMELIN/Scenes/Menu/MenuStockFood.unity";
 			EngineHost.RegisterScene(menuPath, StockFoodMenu);
-			var stateUI = EngineHost.CreatePrefab("CafeStateUI");
-			foreach (var part in new[] { "StateFlame", "StateIcon" })
-			{
-				Child<SpriteRenderer>(stateUI, part);
-			}
-			var state = stateUI.AddComponent<CafeStateUI>();
-			Set(state, "frames", new Sprite[1]);
-			Set(state, "icons", new Sprite[9]);
 			var point = FoodstuffPoint(spawnPoint, new Vector3(0.5f, 0f, 0f));
 			EngineHost.Step(10);
 			PressAction();
 			EngineHost.Step(40);
 			UnityEngine.Object.Destroy(point.gameObject);
-			var box = PointObject("StockBox", new Vector3(0.5f, 0f, 0f));
-			Child<Transform>(box, "Mark");
-			var action = box.AddComponent<FieldActionStockFood>();
-			box.AddComponent<FieldActionGuide>();
-			Set(action, "stateUIPrefab", stateUI);
-			Set(action, "stockFoodScenePath", menuPath);
+			var action = StockBox(menuPath);
 			var player = GameObject.Find("Player").GetComponent<PlayerController>();
 			EngineHost.Step(10);
 
@@ -1388,6 +1395,46 @@ namespace Game.Tests
 		}
 
 		// ---- the rules they rest on ----
+		[Fact]
+		public void StockBoxMark_ShowsWhenTheSceneStartsWithTheQuestFoodCarriedButNotStocked()
+		{
+			var apple = Field();
+			Sounds("TutorialArrow");
+			new GameObject("TransitionFadeScreen").AddComponent<TransitionFadeScreen>();
+			Make<QuestExecuter>();
+			Make<GameSaveThread>();
+			var task = SingletonMonoBehaviour<QuestConditionRepository>.Instance.MainQuestCurrentTask;
+			task.food = apple;
+			task.foodNum = 1;
+			var sequencer = SingletonMonoBehaviour<SceneSequencer>.Instance;
+			sequencer.AddDontDestroyScene(SceneManager.GetActiveScene().name);
+			var cafe = ScriptableObject.CreateInstance<SceneList>();
+			cafe.ScenePaths.Add("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity");
+			sequencer.cafeDailyScene = cafe;
+			FieldActionStockFood box = null;
+			EngineHost.RegisterScene("Assets/BRIMELIN/Scenes/Cafe/Cafe01.unity", scene => box = StockBox("Assets/BRIMELIN/Scenes/Menu/MenuStockFood.unity"));
+			bool Mark()
+			{
+				box = null;
+				sequencer.StartChangeScene(cafe);
+				for (int i = 0; i < 600 && (box == null || sequencer.IsLoading); i++)
+				{
+					EngineHost.Step();
+					System.Threading.Thread.Sleep(1);
+				}
+				EngineHost.Step(60);
+				return box.GetComponentInChildren<CafeStateUI>(true).gameObject.activeSelf;
+			}
+
+			Assert.False(Mark());
+			var point = FoodstuffPoint(spawnPoint, new Vector3(-0.3f, 0f, 0f));
+			EngineHost.Step(10);
+			PressAction();
+			EngineHost.Step(40);
+			Assert.Equal(1, Carried(apple));
+			Assert.True(Mark());
+		}
+
 		[Fact]
 		public void Fishing_StrikingWithoutABiteOrJumpingOffLandsNothing()
 		{

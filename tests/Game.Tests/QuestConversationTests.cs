@@ -1252,17 +1252,16 @@ namespace Game.Tests
 			return asset;
 		}
 
-		[Fact]
-		public void ATalkGivesFoodstuffsCountsThemTakesTheDishItAskedForAndReadsTheCooking()
+		// The pantry: an apple in three grades, what the player holds, the cook's last result.
+		static Foodstuff Pantry(out FoodstuffAddedValueList grades)
 		{
-			Common(Task(10000), Task(20000), Task(30000), Task(90000));
 			Texts();
 			Foodstuff apple = Named<Foodstuff>("Apple");
 			apple.categoryFirst = Named<FoodstuffCategoryFirst>("Fruit");
 			apple.categorySecond = Named<FoodstuffCategorySecond>("Tree");
 			apple.taste = Named<Taste>("Sweet");
 			apple.mouthfeel = Named<Mouthfeel>("Crisp");
-			FoodstuffAddedValueList grades = Asset<FoodstuffAddedValueList>("Grades");
+			grades = Asset<FoodstuffAddedValueList>("Grades");
 			for (int i = 0; i < 3; i++)
 			{
 				FoodstuffAddedValue grade = Named<FoodstuffAddedValue>("Grade" + i);
@@ -1279,10 +1278,18 @@ namespace Game.Tests
 			pantry.AddComponent<FoodstuffConditionRepository>();
 			Set(pantry.AddComponent<ItemInventory>(), "foodstuffAddedValueList", grades);
 			pantry.AddComponent<CookActionParam>().CookResult = 2;
-			Utage.TextParser.CallbackCalcExpression = null;
-			pantry.AddComponent<ConversationParameter>();
 			pantry.SetActive(true);
 			EngineHost.Step();
+			return apple;
+		}
+
+		[Fact]
+		public void ATalkGivesFoodstuffsCountsThemTakesTheDishItAskedForAndReadsTheCooking()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			FoodstuffAddedValueList grades;
+			Foodstuff apple = Pantry(out grades);
+			Speakers();
 			Recipe stew = Named<Recipe>("Stew");
 			Recipe pie = Named<Recipe>("Pie");
 			Func<Recipe, Dish> cooked = recipe =>
@@ -1393,6 +1400,47 @@ namespace Game.Tests
 			Assert.True(TransitionFadeScreen.Instance.finished);
 			StepWhile(() => fsm.ActiveStateName != "Done" || ConversationSequencer.InConversation);
 			Assert.Equal(1, Runs(trigger.conversation, "Hello"));
+		}
+
+		[Fact]
+		public void ACharacterGivesFoodstuffsAfterTheTalkThatOffersThemThenWaitsItsDays()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			FoodstuffAddedValueList grades;
+			Foodstuff apple = Pantry(out grades);
+			Rewards();
+			PresentItemService.Instance.foodstuffText = new LocalizedTextReference(null, "#{0} got");
+			Character baker = Chara("Baker");
+			BRIMELIN.PresentFoodstuff gift = Asset<BRIMELIN.PresentFoodstuff>("BakersApples");
+			gift.requirement = new PresentRequirement() { character = baker };
+			gift.conversationBlockName = "Apples";
+			gift.days = 3;
+			gift.reward = new ItemDataFoodstuff(new ProducedFoodstuff(apple, grades.list[1]), 2);
+			baker.PresentFoodstuffs.Add(gift);
+			Speakers(baker);
+			GameTimer.Instance.ResetGameTime(2, 9, 0, 0);
+			GameObject npc = Npc(baker);
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				Fungus.BooleanVariable offered = daily.GetFlowchart().AddVariable<Fungus.BooleanVariable>("offered");
+				Line<SelectionPresentFoodstuff>(daily, c => c.existPresentFoodstuff = new Fungus.BooleanData() { booleanRef = offered });
+			}, "Apples");
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+			Assert.Equal(1, Runs(conversation, "Apples"));
+			Assert.Equal(2, Assert.Single(ItemInventory.Instance.PlayerFoodstuffList).Count);
+			Assert.Single(ActionLogWindow.Instance.GetComponentsInChildren<ActionLogPanel>());
+
+			// two days on it is still too soon; on the third it gives again
+			GameTimer.Instance.ResetGameTime(4, 9, 0, 0);
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+			GameTimer.Instance.ResetGameTime(5, 9, 0, 0);
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			StepWhile(() => ConversationSequencer.InConversation);
+			Assert.Equal(2, Runs(conversation, "Apples"));
+			Assert.Equal(4, Assert.Single(ItemInventory.Instance.PlayerFoodstuffList).Count);
 		}
 }
 }

@@ -19,20 +19,6 @@ namespace Game.Tests
 	{
 		// ---------------------------------------------------------------- world
 
-		static T Set<T>(T target, string field, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return target;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		static T Asset<T>(string name) where T : ScriptableObject
 		{
 			T asset = ScriptableObject.CreateInstance<T>();
@@ -1105,12 +1091,19 @@ namespace Game.Tests
 				daily.AddCommand<SelectionNpcState>();
 				daily.AddCommand<SelectionSojournCustomer>();
 				Line<MoveTo>(daily, c => { c._targetObject = npc; c._toPosition = Vector3.one; c._duration = 1f; });
-			}, "ShyTalk", "LaterUnhappy", "HungryTalk", "TroubleProgress");
+			}, "ShyTalk", "LaterUnhappy", "HungryTalk", "TroubleProgress", "PersonalityB00");
 
 			Assert.True(FieldActionConversation.Talk(npc, conversation));
 			EngineHost.Step(10);
 
 			Assert.Equal(new[] { "ShyTalk", "LaterUnhappy", "HungryTalk", "TroubleProgress" }, conversation.GetComponent<ConversationSelector>().list.ConvertAll(c => c.blockName));
+			StepWhile(() => ConversationSequencer.InConversation);
+
+			// a personality whose talk this flowchart lacks falls back to the default one
+			guest.personality.conversationBlockName = "BoldTalk";
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(10);
+			Assert.Equal("PersonalityB00", conversation.GetComponent<ConversationSelector>().list[0].blockName);
 			StepWhile(() => ConversationSequencer.InConversation);
 		}
 
@@ -1441,6 +1434,55 @@ namespace Game.Tests
 			StepWhile(() => ConversationSequencer.InConversation);
 			Assert.Equal(2, Runs(conversation, "Apples"));
 			Assert.Equal(4, Assert.Single(ItemInventory.Instance.PlayerFoodstuffList).Count);
+		}
+
+		/// <summary>The restoration dialog's window: its button closes it and answers.</summary>
+		sealed class RestorationDialog : DialogueBase
+		{
+			public override void OnEnterButton(int index)
+			{
+				SingletonMonoBehaviour<DialogueManager>.Instance.RemoveDialogue(this);
+				this.dialogueElement.OnEnterButton(index);
+			}
+		}
+
+		[Fact]
+		public void AStoryRestoresEachRecipeWhosePiecesAreAllFoundOneDialogAtATime()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Recipe stew = Named<Recipe>("Stew");
+			Recipe pie = Named<Recipe>("Pie");
+			stew.cookable = pie.cookable = true;
+			Rewards(stew, pie);
+			Speakers();
+			PresentItemService.Instance.recipeText = new LocalizedTextReference(null, "#{0} learned");
+			GameObject dialogs = new GameObject("DialogueManager");
+			dialogs.SetActive(false);
+			dialogs.AddComponent<PauseManager>();
+			Set(dialogs.AddComponent<DialogueCreator>(), "parent", dialogs.transform);
+			GameObject window = EngineHost.CreatePrefab("RestorationDialog");
+			window.AddComponent<RestorationDialog>();
+			Set(dialogs.AddComponent<DialogueManager>(), "restorationDialog", window);
+			dialogs.SetActive(true);
+			RecipeConditionRepository.Instance.Find(stew).UnlockAllFragment();
+			RecipeConditionRepository.Instance.Find(pie).SetFragment(0, true);
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			flowchart.AddBlock("Restore").AddCommand<RecipeUnlocked>();
+
+			flowchart.ExecuteBlock("Restore");
+			EngineHost.Step(3);
+			Assert.True(PauseManager.IsPaused);
+			DialogueBase dialog = DialogueManager.Instance.GetLastItemInList();
+			Assert.Equal(stew.GetLocalizedName(), dialog.DialogueElement.MessageText);
+			Assert.False(RecipeConditionRepository.Instance.Find(stew).Available);
+
+			dialog.OnEnterButton(0);
+			EngineHost.Step(3);
+			Assert.False(flowchart.HasExecutingBlocks());
+			Assert.False(PauseManager.IsPaused);
+			Assert.True(RecipeConditionRepository.Instance.Find(stew).Available);
+			Assert.False(RecipeConditionRepository.Instance.Find(pie).Available);
+			Assert.Single(ActionLogWindow.Instance.GetComponentsInChildren<ActionLogPanel>());
 		}
 }
 }

@@ -1234,6 +1234,25 @@ namespace Game.Tests
 			return go.AddComponent<T>();
 		}
 
+		/// <summary>A menu's support window: the selected item's icon, texts and rank stars.</summary>
+		static SupportWindowSetter SupportWindow(Transform parent)
+		{
+			SupportWindowSetter window = Part<SupportWindowSetter>(parent, "Window");
+			foreach (string image in new[] { "image", "flavorFlame", "backFlame" })
+			{
+				Set(window, image, Part<Image>(window.transform, image));
+			}
+			foreach (string text in new[] { "flavorText", "mainText", "subText" })
+			{
+				Set(window, text, Part<Text>(window.transform, text));
+			}
+			Set(window, "recipeRank", RankStars(window.transform));
+			MenuFoodRankSetter foodRank = Part<MenuFoodRankSetter>(window.transform, "FoodRank");
+			Set(foodRank, "pointSetter", RankStars(foodRank.transform).GetComponentInChildren<MenuPointSetter>(true));
+			Set(window, "foodRank", foodRank);
+			return window;
+		}
+
 		static MenuRecipeRankSetter RankStars(Transform parent)
 		{
 			MenuRecipeRankSetter rank = Part<MenuRecipeRankSetter>(parent, "Rank");
@@ -1303,18 +1322,7 @@ namespace Game.Tests
 			Set(list, "scrollbar", scroll);
 			Set(list, "cursor", Part<RectTransform>(list.transform, "Cursor"));
 			Set(list, "cursorBackGround", Part<RectTransform>(list.transform, "CursorBack"));
-			SupportWindowSetter window = Part<SupportWindowSetter>(list.transform, "Window");
-			foreach (string image in new[] { "image", "flavorFlame", "backFlame" })
-			{
-				Set(window, image, Part<Image>(window.transform, image));
-			}
-			foreach (string text in new[] { "flavorText", "mainText", "subText" })
-			{
-				Set(window, text, Part<Text>(window.transform, text));
-			}
-			Set(window, "recipeRank", RankStars(window.transform));
-			Set(window, "foodRank", Part<MenuFoodRankSetter>(window.transform, "FoodRank"));
-			Set(list, "windowSetter", window);
+			Set(list, "windowSetter", SupportWindow(list.transform));
 			MenuSortText sort = Part<MenuSortText>(list.transform, "Sort");
 			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
 			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
@@ -1395,6 +1403,187 @@ namespace Game.Tests
 			Assert.Equal(2 + 1, low.Rank);
 			Assert.Equal(2 + 5, best.Rank);
 			Assert.Same(k.dishAddedValues[5], best.AddedValue);
+		}
+
+		const string RecipeListScene = "Assets/BRIMELIN/Scenes/Menu/RecipeList.unity";
+
+		/// <summary>The recipe list scene: the list, its detail panes and the food detail with its cook button.</summary>
+		static RecipeListManager BuildRecipeListScene(GameObject dialog)
+		{
+			GameObject root = new GameObject("RecipeList");
+			root.SetActive(false);
+			RecipeListManager list = root.AddComponent<RecipeListManager>();
+			GameObject item = EngineHost.CreatePrefab("RecipeItem");
+			MenuItemElement element = item.AddComponent<MenuItemElement>();
+			Set(element, "textReference", new LocalizedTextReference(null, "#"));
+			Set(element, "nameText", Part<Text>(item.transform, "Name"));
+			Set(element, "image", item.AddComponent<Image>());
+			Set(element, "tagText", Part<Text>(item.transform, "Tag"));
+			Set(element, "tagImage", Part<Image>(item.transform, "TagImage"));
+			Set(element, "tagSprites", new Sprite[4]);
+			ListFrame(list, item);
+			Set(list, "moveObjParent", new GameObject("Move"));
+			Set(list, "cookScenePath", CookScene);
+			Set(list, "dialogPrefab", dialog);
+			Set(list, "textReference", new LocalizedTextReference(null, "#"));
+			MenuSortText sort = Part<MenuSortText>(root.transform, "Sort");
+			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
+			Set(list, "sortText", sort);
+			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(root.transform, "CommonCanvas");
+			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
+			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
+			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
+			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			Set(list, "menuCommonCanvas", canvas);
+			GUIAnimationManager guiAnim = Part<GUIAnimationManager>(root.transform, "GuiAnim");
+			Set(guiAnim, "animControllers", new GUIAnimationController[0]);
+			foreach (string e in new[] { "allShowAnimAwake", "allHideAnimAwake", "allShowAnimComplete", "allHideAnimComplete" })
+			{
+				Set(guiAnim, e, new UnityEngine.Events.UnityEvent());
+			}
+			Set(list, "guiAnimManager", guiAnim);
+			MenuSingleWordMemo memo = Part<MenuSingleWordMemo>(root.transform, "Memo");
+			Set(memo, "textReference", new LocalizedTextReference(null, "#"));
+			Set(memo, "singleWordText", memo.gameObject.AddComponent<Text>());
+			Set(list, "singleWordMemo", memo);
+			MenuUseFoodsDetail useFoods = Part<MenuUseFoodsDetail>(root.transform, "UseFoods");
+			useFoods.gameObject.SetActive(false);
+			Set(list, "useFoodDetail", useFoods);
+			MenuTabIconSetter tabs = Part<MenuTabIconSetter>(root.transform, "Tabs");
+			GameObject icon = EngineHost.CreatePrefab("TabIcon");
+			icon.AddComponent<Image>();
+			Set(tabs, "iconPrefab", icon);
+			Set(tabs, "headerText", Part<Text>(tabs.transform, "Header"));
+			MenuTabIconInfoList icons = ScriptableObject.CreateInstance<MenuTabIconInfoList>();
+			Set(icons, "iconsInfo", new[] { new MenuTabIconInfo { id = "BaseRecipe" }, new MenuTabIconInfo { id = "LatestRecipe" }, new MenuTabIconInfo { id = "CafeRecipe" } });
+			Set(tabs, "iconsData", icons);
+			Set(list, "recipeTabIcon", tabs);
+			MenuRecipeDetail detail = Part<MenuRecipeDetail>(root.transform, "RecipeDetail");
+			Set(detail, "recipeListManager", list);
+			Set(detail, "textReference", new LocalizedTextReference(null, "#"));
+			Set(detail, "nameText", Part<Text>(detail.transform, "Name"));
+			Set(detail, "image", Part<Image>(detail.transform, "Image"));
+			Set(detail, "recipeRank", RankStars(detail.transform));
+			Set(detail, "cookTempertureText", Part<Text>(detail.transform, "Temperature"));
+			Set(detail, "fixedFoodText", Part<Text>(detail.transform, "FixedFood"));
+			Set(detail, "fixedFoodIcons", new[] { Part<Image>(detail.transform, "Food0"), Part<Image>(detail.transform, "Food1"), Part<Image>(detail.transform, "Food2"), Part<Image>(detail.transform, "Food3") });
+			Set(list, "recipeDetail", detail);
+			MenuFoodDetail food = Part<MenuFoodDetail>(root.transform, "FoodDetail");
+			food.enabled = false;
+			Set(food, "recipeListManager", list);
+			Set(food, "recipeDetail", detail);
+			MenuRecipeContentsFood contents = Part<MenuRecipeContentsFood>(food.transform, "Contents");
+			FoodStruct[] slots = new FoodStruct[5];
+			for (int i = 0; i < slots.Length; i++)
+			{
+				slots[i] = Part<FoodStruct>(contents.transform, "Food" + i);
+				Set(slots[i], "replacement", (RecipeItemInfo.FoodReplacement)i);
+				Set(slots[i], "foodImage", slots[i].gameObject.AddComponent<Image>());
+				Set(slots[i], "foodFlame", Part<Image>(slots[i].transform, "Flame"));
+			}
+			Set(contents, "foods", slots);
+			Set(food, "contentsFood", contents);
+			Set(food, "itemWindow", SupportWindow(food.transform));
+			ColorButton cookButton = Part<RectTransform>(food.transform, "CookButton").gameObject.AddComponent<ColorButton>();
+			cookButton.gameObject.AddComponent<MouseOverlapMenu>();
+			Set(food, "cookButton", cookButton);
+			Set(food, "moveObjParent", new GameObject("FoodMove"));
+			Set(food, "cursorController", Cursor(food.transform).GetComponent<MenuCursorController>());
+			ControllerUIChanger navi = Part<ControllerUIChanger>(food.transform, "Navi");
+			Set(food, "uiChanger", navi);
+			// the stock's foods to set in the slots
+			GameObject foodsObject = new GameObject("FoodList");
+			foodsObject.SetActive(false);
+			foodsObject.transform.SetParent(root.transform);
+			FoodListManager foods = foodsObject.AddComponent<FoodListManager>();
+			Set(foods, "recipeListManager", list);
+			Set(foods, "menuFoodDetail", food);
+			Set(foods, "uiChanger", navi);
+			MenuCategoryChanger foodTabs = DishTabs(foodsObject.transform);
+			MenuTabCategoryList foodCategories = ScriptableObject.CreateInstance<MenuTabCategoryList>();
+			Set(foodCategories, "categoryFirst", new FoodstuffCategoryFirst[] { null });
+			Set(foodTabs, "categoryList", foodCategories);
+			Set(foods, "categoryChanger", foodTabs);
+			MenuItemFoodList grid = Part<MenuItemFoodList>(Part<RectTransform>(foodsObject.transform, "PlayerFoodList"), "ListMenuSquareForCafe");
+			Part<RectTransform>(grid.transform, "ItemFlame");
+			Set(grid, "parent", Part<RectTransform>(grid.transform, "Grid"));
+			GameObject cell = EngineHost.CreatePrefab("FoodElement");
+			ItemListElement cellElement = cell.AddComponent<ItemListElement>();
+			Set(cellElement, "numText", Part<Text>(cell.transform, "Num"));
+			Set(cellElement, "image", cell.AddComponent<Image>());
+			Set(grid, "itemElementPrefab", cell);
+			Set(grid, "scrollbar", ScrollBar(grid.transform));
+			Set(grid, "cursor", Part<RectTransform>(grid.transform, "Cursor"));
+			Set(grid, "cursorBackGround", Part<RectTransform>(grid.transform, "CursorBack"));
+			Set(grid, "checkMark", Part<Image>(grid.transform, "CheckMark"));
+			Set(grid, "windowSetter", SupportWindow(grid.transform));
+			MenuSortText foodSort = Part<MenuSortText>(grid.transform, "Sort");
+			Set(foodSort, "sortText", foodSort.gameObject.AddComponent<Text>());
+			Set(foodSort, "sortOrder", new[] { MenuSortText.SortType.ID });
+			Set(grid, "sortText", foodSort);
+			Set(foods, "itemFoodList", grid);
+			Set(food, "foodListManager", foods);
+			Set(list, "foodDetail", food);
+			root.SetActive(true);
+			return list;
+		}
+
+		[Fact]
+		public void ActionAtTheKitchenOpensTheRecipeListWhereDecideAndYesStartTheCookSceneWithThePickedRecipe()
+		{
+			Kitchen k = BuildKitchen();
+			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
+			BuildField(k);
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.sugar, k.addedValues[0]), 5), false);
+			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.carrot, k.addedValues[0]), 5), false);
+			GameObject dialog = EngineHost.CreatePrefab("Dialog");
+			dialog.AddComponent<AnsweredDialogue>();
+			Set(DialogueManager.Instance.GetComponent<DialogueCreator>(), "dialoguePrefab", dialog);
+			Single<StockFoodManager>();
+			Single<CookActionParam>();
+			Single<MenuBlurController>();
+			Single<CafeMenu>(m => Set(m, "dishs", new Dish[10]));
+			Single<Weather>();
+			Single<BGMPlayer>();
+			Single<BGMManager>();
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			FieldActionCook counter = BuildCookCounter(k);
+			Set(counter, "recipeListScenePath", RecipeListScene);
+			Set(counter, "cameraPoint", new GameObject("CameraPoint").transform);
+			GameObject room = new GameObject("RoomController");
+			room.SetActive(false);
+			Set(room.AddComponent<RoomCameraController>(), "floorClipRects", new[] { room.AddComponent<RoomClipRect>() });
+			room.SetActive(true);
+			RecipeListManager list = null;
+			EngineHost.RegisterScene(RecipeListScene, scene => list = BuildRecipeListScene(dialog));
+			bool cookLoaded = false;
+			EngineHost.RegisterScene(CookScene, scene => cookLoaded = true);
+			EngineHost.Step();
+			// the player stands at the counter: the field action manager connects it
+			counter.IsActive = true;
+			EngineHost.Step(10);
+
+			Press(KeyCode.E);
+			EngineHost.Step(60);
+			Assert.True(counter.IsRunning);
+			Assert.NotNull(list);
+			// the salad is first: down to the stew, Decide opens its foods with the cursor on the cook button, Decide asks, Yes cooks
+			Assert.Same(k.salad, list.GetCurrentRecipe().Recipe);
+			Press(KeyCode.DownArrow);
+			Assert.Same(k.recipe, list.GetCurrentRecipe().Recipe);
+			Press(KeyCode.Return);
+			EngineHost.Step(60);
+			Press(KeyCode.Return);
+			EngineHost.Step(5);
+			DialogueManager.Instance.GetLastItemInList().OnEnterButton(0);
+			EngineHost.Step(5);
+
+			NoExceptions();
+			Assert.True(cookLoaded);
+			Assert.Same(k.recipe, CookActionParam.Instance.CookRecipe);
 		}
 	}
 }

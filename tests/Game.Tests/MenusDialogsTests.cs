@@ -1645,6 +1645,105 @@ namespace Game.Tests
 			Assert.True(EngineHost.IsQuitRequested);
 		}
 
+		// ---------- 7. the cafe review scene shows the customer through the menu model render ----------
+
+		[Fact]
+		public void ReviewSceneShowsTheCustomerOfTheOrderAsAModelOnTheMenuModelLayerFacingTheCamera()
+		{
+			Common();
+			var none = Asset<Evaluation>(e => { e.lower = -100; e.upper = 100; });
+			var evaluations = Asset<EvaluationList>(l => l.list = new List<Evaluation> { none });
+			var cafe = new GameObject("Cafe");
+			cafe.SetActive(false);
+			Set(cafe.AddComponent<OrderEvaluator>(), "orderEvaluationList", evaluations);
+			cafe.AddComponent<RecipeEvaluator>();
+			cafe.AddComponent<DishEvaluator>();
+			cafe.AddComponent<OrderHistory>();
+			cafe.SetActive(true);
+			// the customer's holder: a body with its animator and renderer
+			var holder = EngineHost.CreatePrefab("Guest");
+			var body = new GameObject("Body");
+			body.transform.SetParent(holder.transform);
+			body.AddComponent<Animator>();
+			body.AddComponent<MeshRenderer>();
+			var dish = new Dish();
+			Set(dish, "recipe", Asset<Recipe>(r => { r.localizedName = new LocalizedTextReference(MenuText, "Dish_Stew"); r.dishTemperature = Asset<DishTemperature>(); }));
+			Set(dish, "dishAddedValue", Asset<DishAddedValue>(v => v.localizedName = new LocalizedTextReference(MenuText, "Dish_Plain")));
+			Set(dish, "tasteCombination", Asset<TasteCombination>(c => c.localizedName = new LocalizedTextReference(MenuText, "Comb_None")));
+			Set(dish, "usedFoodstuffs", new ProducedFoodstuff[0]);
+			OrderHistory.Instance.Add(new Order { customer = Asset<Character>(c => c.characterHolder = holder), ateDish = dish, result = Order.OrderResult.AteDish, evaluation = none });
+
+			var scene = Rect("Review", null).gameObject;
+			scene.SetActive(false);
+			var manager = scene.AddComponent<MenuReviewListManager>();
+			Set(manager, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			var canvas = Rect("Common", scene.transform).gameObject.AddComponent<MenuCommonCanvasSetter>();
+			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
+			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
+			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
+			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
+			Set(changer, "buttonImage", new Image[0]);
+			Set(changer, "buttonText", new Text[0]);
+			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
+			Set(canvas, "inputUIChanger", changer);
+			Set(manager, "commonCanvas", canvas);
+			var toPoint = scene.AddComponent<EvaluationToPoint>();
+			Set(toPoint, "evaluationList", evaluations);
+			var reviews = Rect("Reviews", scene.transform).gameObject.AddComponent<MenuReviewList>();
+			var sort = Rect("Sort", reviews.transform).gameObject.AddComponent<MenuSortText>();
+			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(sort, "sortText", Label("SortText", sort.transform));
+			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Old, MenuSortText.SortType.New });
+			Set(reviews, "sortText", sort);
+			Set(reviews, "evalToPoint", toPoint);
+			var element = EngineHost.CreatePrefab("ReviewElement");
+			element.AddComponent<RectTransform>();
+			Set(element.AddComponent<ReviewListElement>(), "scaleParent", Rect("Scale", element.transform).gameObject);
+			Set(reviews, "scrollBar", ScrollBar(reviews.transform));
+			Set(reviews, "itemParent", Rect("Items", reviews.transform));
+			Set(reviews, "cursor", Rect("Cursor", reviews.transform));
+			Set(reviews, "cursorBack", Rect("CursorBack", reviews.transform));
+			Set(reviews, "itemPrefab", element);
+			Set(manager, "reviewList", reviews);
+			var detail = Rect("Detail", scene.transform).gameObject.AddComponent<CafeMenuRecipeDetail>();
+			Set(detail, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(detail, "nameText", Label("Name", detail.transform));
+			Set(detail, "image", Img("Image", detail.transform));
+			var rank = Rect("Rank", detail.transform).gameObject.AddComponent<MenuRecipeRankSetter>();
+			Set(rank, "pointSetter", Points(rank.transform));
+			Set(detail, "recipeRank", rank);
+			Set(detail, "cookTempertureText", Label("Temperature", detail.transform));
+			Set(detail, "workmanship", Points(detail.transform));
+			Set(detail, "totalEvaluation", Points(detail.transform));
+			Set(detail, "evaluationToPoint", toPoint);
+			Set(detail, "slightlyIcon", new GameObject("Slightly"));
+			Set(detail, "shortageIcon", new GameObject("Shortage"));
+			Set(manager, "recipeDetail", detail);
+			Set(manager, "orderDishHeader", new GameObject("Header"));
+			Set(manager, "commentCount", Label("Count", scene.transform));
+			var render = new GameObject("ModelRender").AddComponent<MenuModelRender>();
+			render.transform.SetParent(scene.transform);
+			var camera = new GameObject("ModelCamera");
+			camera.AddComponent<Camera>();
+			camera.SetActive(false);
+			Set(render, "modelCamera", camera.GetComponent<Camera>());
+			Set(manager, "modelRenderer", render);
+			scene.SetActive(true);
+			EngineHost.Step();
+
+			// placed before the camera, turned to face it, on the menu model layer
+			Assert.Equal(1, render.transform.childCount);
+			var model = render.transform.GetChild(0);
+			Assert.Equal("Guest(Clone)", model.name);
+			Assert.Equal(new Vector3(0f, -0.5f, 2f), model.localPosition);
+			Assert.Equal(Quaternion.identity, model.localRotation);
+			Assert.Equal(LayerMask.NameToLayer("MenuModel"), model.Find("Body").gameObject.layer);
+			Assert.False(camera.activeSelf);
+			EngineHost.Step();
+			Assert.True(camera.activeSelf);
+			Assert.Equal(AnimatorCullingMode.BasedOnRenderers, model.GetComponentInChildren<Animator>().cullingMode);
+		}
+
 		// ---------- rules: filter and sort of the menu lists ----------
 
 		static ItemDataDish Dish(string id, DishType type, int rank)

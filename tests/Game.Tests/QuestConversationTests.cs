@@ -599,6 +599,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterATradeTheCharacterSaysOnlyTheLineForTheAnswerGiven()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Character baker = Chara("Baker");
+			Utage.UguiNovelText text = Speakers(Chara("Ann"), baker);
+			CharacterConditionRepository.Instance.Find(baker).ArrangementName = "Mr. Bun";
+			GameObject npc = Npc(baker);
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Line", overProgress = 0, underProgress = 90000 });
+			});
+			conversation.localizedText = new LocalizedTextReference(Lines("conversation/" + npc.name, "Line01", "Thanks!", "Line02", "Pity."), string.Empty);
+			Fungus.Block line = conversation.conversationFlow.AddBlock("Line");
+			Line<TradeYes>(line, c => c.textID = "Line01");
+			Line<TradeNo>(line, c => c.textID = "Line02");
+			// the answer TradeSelect took from the player's dialog
+			ConvesationTrade.result = ConvesationTrade.TradeResult.No;
+
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			EngineHost.Step(20);
+			Assert.Equal("Pity.", new Utage.TextData(text.text).NoneMetaString);
+			Assert.IsType<TradeNo>(line.activeCommand);
+			EngineInput.Press(KeyCode.Space);
+			StepWhile(() => ConversationSequencer.InConversation, 10);
+			Assert.False(ConversationSequencer.InConversation);
+		}
+
+		[Fact]
 		public void NamesFollowTheChosenPlayerAndTheHelperSpeaksUnderItsOwnName()
 		{
 			Common(Task(10000), Task(20000), Task(30000), Task(90000));
@@ -1083,9 +1113,23 @@ namespace Game.Tests
 			customer.enabled = false;
 			customer.character = guest;
 			customer.SetState(waiting);
+			guest.customerType = Asset<CustomerType>("Regular");
+			guest.customerType.spawnable = true;
+			BehaviorDesigner.Runtime.BehaviorTree shopping = npc.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>();
+			shopping.BehaviorName = "Shopping";
+			Set(customer, "currentBehaviorTree", shopping);
 			npc.SetActive(true);
+			Fungus.BooleanVariable isCustomer = null, isWaiting = null;
+			Fungus.StringVariable behavior = null;
 			Conversation conversation = DailyConversation(npc, daily =>
 			{
+				// the speaker's own facts, read into the flowchart's variables
+				isCustomer = daily.GetFlowchart().AddVariable<Fungus.BooleanVariable>("isCustomer");
+				isWaiting = daily.GetFlowchart().AddVariable<Fungus.BooleanVariable>("isWaiting");
+				behavior = daily.GetFlowchart().AddVariable<Fungus.StringVariable>("behavior");
+				Line<SpeakerIsCustomer>(daily, c => c.variable = new Fungus.BooleanData() { booleanRef = isCustomer });
+				Line<SpeakerStateCompare>(daily, c => { c.npcState = waiting; c.variable = new Fungus.BooleanData() { booleanRef = isWaiting }; });
+				Line<SpeakerGetBehaviorName>(daily, c => c.variable = new Fungus.StringData() { stringRef = behavior });
 				daily.AddCommand<SelectionPersonality>();
 				daily.AddCommand<SelectionSatisfaction>();
 				daily.AddCommand<SelectionNpcState>();
@@ -1097,6 +1141,9 @@ namespace Game.Tests
 			EngineHost.Step(10);
 
 			Assert.Equal(new[] { "ShyTalk", "LaterUnhappy", "HungryTalk", "TroubleProgress" }, conversation.GetComponent<ConversationSelector>().list.ConvertAll(c => c.blockName));
+			Assert.True(isCustomer.Value);
+			Assert.True(isWaiting.Value);
+			Assert.Equal("Shopping", behavior.Value);
 			StepWhile(() => ConversationSequencer.InConversation);
 
 			// a personality whose talk this flowchart lacks falls back to the default one
@@ -1162,8 +1209,13 @@ namespace Game.Tests
 			npc.AddComponent<StaffEntity>().staff = waiter;
 			npc.AddComponent<OrderContractor>().SetOrder(orders.GetList()[5], false);
 			npc.SetActive(true);
+			Fungus.BooleanVariable isStaff = null, inTrouble = null;
 			Conversation conversation = DailyConversation(npc, daily =>
 			{
+				isStaff = daily.GetFlowchart().AddVariable<Fungus.BooleanVariable>("isStaff");
+				inTrouble = daily.GetFlowchart().AddVariable<Fungus.BooleanVariable>("inTrouble");
+				Line<SpeakerIsStaff>(daily, c => c.variable = new Fungus.BooleanData() { booleanRef = isStaff });
+				Line<SpeakerInTrouble>(daily, c => c.variable = new Fungus.BooleanData() { booleanRef = inTrouble });
 				SelectionStaffBusyness busyness = daily.AddCommand<SelectionStaffBusyness>();
 				busyness.conversations.Add(new SelectionStaffBusyness.StaffBusynessConversation() { BlockName = "Idle", orderCountLess = 2 });
 				busyness.conversations.Add(new SelectionStaffBusyness.StaffBusynessConversation() { BlockName = "Busy", orderCountLess = 4 });
@@ -1177,6 +1229,8 @@ namespace Game.Tests
 			EngineHost.Step(10);
 
 			Assert.Equal(new[] { "Busy", "ChefDoesWell", "WaiterInTrouble" }, conversation.GetComponent<ConversationSelector>().list.ConvertAll(c => c.blockName));
+			Assert.True(isStaff.Value);
+			Assert.True(inTrouble.Value);
 			StepWhile(() => ConversationSequencer.InConversation);
 			// after the talk the waiter shows the trouble again
 			Assert.Same(npc, Assert.Single(UnityEngine.Object.FindObjectsOfType<EmotionEffectEntity>()).ReferenceObj);
@@ -1343,6 +1397,100 @@ namespace Game.Tests
 			ScalesFragmentsCondition scales = ItemConditionRepository.Instance.GetScalesFragmentsCondition();
 			Assert.True(scales.FragmentUnlocked(3));
 			Assert.False(scales.FragmentUnlocked(2));
+		}
+
+		[Fact]
+		public void AStorysFlashTurnsJoltsAndShakesPlayOutAndTheStoryGoesOn()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			GameObject camera = new GameObject("Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			GameObject bubble = EngineHost.CreatePrefab("Surprise");
+			bubble.AddComponent<ParticleSystem>();
+			EmotionEffect surprise = Asset<EmotionEffect>("Surprise");
+			surprise.prefab = bubble;
+			GameObject stage = new GameObject("Stage");
+			GameObject actor = new GameObject("Baker");
+			actor.transform.SetParent(stage.transform);
+			GameObject door = new GameObject("Door");
+			door.transform.position = new Vector3(5f, 0f, 0f);
+			GameObject sign = new GameObject("Sign");
+			RenderSettings.ambientLight = Color.white;
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			Fungus.Block main = flowchart.AddBlock("Main");
+			Line<AmbientLightBlink>(main, c => { c.ambientLightColor = Color.red; c.blinkCount = 1; c.blinkInterval = 0.1f; });
+			Line<Emotion>(main, c => { c.target = actor; c.emotionEffect = surprise; c.loop = true; });
+			Line<ClearEmotion>(main, c => c.target = actor);
+			Line<MoveFrom>(main, c => { c._targetObject = actor; c._fromPosition = new Vector3(0f, 0f, -3f); c._duration = 0.2f; });
+			Line<LookTo>(main, c => { c._targetObject = actor; c._toTransform = door.transform; c._duration = 0.2f; });
+			Line<RotateFrom>(main, c => { c._targetObject = sign; c._fromRotation = new Vector3(0f, 45f, 0f); c._duration = 0.2f; });
+			Line<PunchPosition>(main, c => { c._targetObject = door; c.amount = Vector3.up; c._duration = 0.5f; c.waitUntilFinished = false; });
+			Line<PunchRotation>(main, c => { c._targetObject = door; c.amount = new Vector3(0f, 30f, 0f); c._duration = 0.5f; c.waitUntilFinished = false; });
+			Line<PunchScale>(main, c => { c._targetObject = door; c.amount = Vector3.one; c._duration = 0.5f; c.waitUntilFinished = false; });
+			Line<ShakeRotation>(main, c => { c._targetObject = sign; c.amount = new Vector3(0f, 30f, 0f); c._duration = 0.5f; c.waitUntilFinished = false; });
+			Line<ShakeScale>(main, c => { c._targetObject = sign; c.amount = Vector3.one; c._duration = 0.5f; c.waitUntilFinished = false; });
+
+			flowchart.ExecuteBlock("Main");
+			EngineHost.Step();
+			Assert.Equal(Color.red, RenderSettings.ambientLight);
+			Assert.Empty(stage.GetComponentsInChildren<EmotionEffectEntity>());
+			Assert.IsType<MoveFrom>(main.activeCommand);
+			Assert.InRange(actor.transform.position.z, -3f, -0.1f);
+			StepWhile(() => !(main.activeCommand is RotateFrom));
+			Assert.Equal(Vector3.zero, actor.transform.position);
+			Assert.Equal(90f, actor.transform.eulerAngles.y, 1);
+			Assert.Equal(Color.white, RenderSettings.ambientLight);
+			StepWhile(() => flowchart.HasExecutingBlocks());
+			Assert.Equal(0f, sign.transform.eulerAngles.y, 1);
+			EngineHost.Step(3);
+			Assert.NotEqual(0f, door.transform.position.y);
+			Assert.NotEqual(0f, door.transform.eulerAngles.y);
+			Assert.NotEqual(Vector3.one, door.transform.localScale);
+			Assert.NotEqual(Vector3.one, sign.transform.localScale);
+			StepWhile(() => door.GetComponent<iTween>() != null || sign.GetComponent<iTween>() != null);
+			Assert.Equal(new Vector3(5f, 0f, 0f), door.transform.position);
+			Assert.Equal(Vector3.one, door.transform.localScale);
+			Assert.Equal(Vector3.one, sign.transform.localScale);
+		}
+
+		[Fact]
+		public void TheDebugFlowchartDressesAndRecoloursTheDragonOpensTheFlavoursAndSwapsThePlayer()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Recipe stew = Named<Recipe>("Stew");
+			stew.hiddenFlavorRequirementChefCookedCount = 5;
+			Rewards(stew);
+			Character boy = Chara("Boy");
+			Character girl = Chara("Girl");
+			Speakers(boy, girl);
+			CharacterRollDefiner.Instance.boyCharacter = boy;
+			CharacterRollDefiner.Instance.girlCharacter = girl;
+			CharacterRollDefiner.Instance.NewGame();
+			DragonStatus.Instance.CurrentBodyColor = 19;
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			Fungus.Block debug = flowchart.AddBlock("Debug");
+			debug.AddCommand<DebugDragonEquipment>();
+			debug.AddCommand<DebugDragonRecoloring>();
+			debug.AddCommand<HiddenFlavorAllUnlocked>();
+			// the menu's entries whose work is switched off: they only pass on
+			debug.AddCommand<DishAllUnlocked>();
+			debug.AddCommand<DragonManureUnlocked>();
+			debug.AddCommand<FoodstuffAllUnlocked>();
+			debug.AddCommand<HelpTipsAllUnlocked>();
+			debug.AddCommand<RecipeAllUnlocked>();
+			debug.AddCommand<SetSelectDragon>();
+			debug.AddCommand<ChangePlayerCharacter>();
+
+			flowchart.ExecuteBlock("Debug");
+			EngineHost.Step();
+
+			Assert.Equal(new[] { 0, 0 }, new[] { DragonStatus.Instance.CurrentHeadEquipment, DragonStatus.Instance.CurrentNeckEquipment });
+			Assert.Equal(new[] { 0, 0 }, new[] { DragonStatus.Instance.CurrentBodyColor, DragonStatus.Instance.NextBodyColor });
+			Assert.True(RecipeConditionRepository.Instance.Find(stew).AvailableHiddenFlavor);
+			Assert.Same(girl, CharacterRollDefiner.Instance.playerCharacter);
+			StepWhile(() => SceneManager.GetActiveScene().name != "Cafe01" || SceneSequencer.Instance.IsLoading, 600);
+			Assert.Equal("Cafe01", SceneManager.GetActiveScene().name);
 		}
 
 		// ---------------------------------------------------------------- PlayMaker actions

@@ -1744,6 +1744,73 @@ namespace Game.Tests
 			Assert.Equal(AnimatorCullingMode.BasedOnRenderers, model.GetComponentInChildren<Animator>().cullingMode);
 		}
 
+		// ---------- 7. the character select screen emphasises the chosen character's image ----------
+
+		static MenuCharacterImage CharaImage(string name, Transform parent)
+		{
+			var image = Img(name, parent).gameObject.AddComponent<MenuCharacterImage>();
+			Set(image, "character", image.GetComponent<Image>());
+			foreach (string part in new[] { "outline", "outlineEffect", "overlay" }) Set(image, part, Img(part, image.transform));
+			return image;
+		}
+
+		static MenuCharaSelectView CharaView(string name, Transform parent)
+		{
+			var view = Rect(name, parent).gameObject.AddComponent<MenuCharaSelectView>();
+			var cursor = Rect("Cursor", view.transform).gameObject.AddComponent<MenuCursorController>();
+			var prefab = EngineHost.CreatePrefab("MenuCursor");
+			prefab.AddComponent<RectTransform>();
+			var look = prefab.AddComponent<MenuCursor>();
+			Set(look, "cursor", Img("Cursor", prefab.transform));
+			foreach (string layer in new[] { "cursorOverlay", "cursorEffect" })
+			{
+				var image = Img(layer, prefab.transform);
+				Set(image.gameObject.AddComponent<GUIAnimationFade>(), "animationData", new GUIAnimationFade.GUIAnimationFadeData[0]);
+				Set(look, layer, image);
+			}
+			Set(cursor, "cursorPrefab", prefab);
+			Set(view, "cursor", cursor);
+			Set(view, "buttonLeft", Button("Left", view.transform));
+			Set(view, "buttonRight", Button("Right", view.transform));
+			Set(view, "nameTextLeft", Label("NameLeft", view.transform));
+			Set(view, "nameTextRight", Label("NameRight", view.transform));
+			return view;
+		}
+
+		[Fact]
+		public void CharacterSelectOutlinesAndEnlargesTheChosenCharacterAndShadesTheOther()
+		{
+			Common();
+			var save = new GameObject("Save");
+			save.AddComponent<GameSavedata>();
+			var root = Rect("CharacterSelect", null).gameObject;
+			root.SetActive(false);
+			var select = root.AddComponent<MenuCharaSelect>();
+			Set(select, "headerText", Label("Header", root.transform));
+			Set(select, "charaSelectView", CharaView("SelectView", root.transform));
+			var check = CharaView("CheckView", root.transform);
+			check.gameObject.SetActive(false);
+			Set(select, "checkPlayerView", check);
+			Set(select, "textReference", new LocalizedTextReference(MenuText, string.Empty));
+			Set(select, "naviFlame", Navi(Rect("Navi", root.transform)));
+			Set(select, "uiKeyInfo", Asset<MenuControllerKey>());
+			var brother = CharaImage("Brother", root.transform);
+			var sister = CharaImage("Sister", root.transform);
+			Set(select, "brother", brother);
+			Set(select, "sister", sister);
+			Set(select, "selectViewPositions", new[] { new Vector3(-200f, 0f, 0f), new Vector3(200f, 0f, 0f) });
+			root.SetActive(true);
+			EngineHost.Step();
+
+			Func<MenuCharacterImage, string> look = image => string.Format("{0} {1} {2}{3}{4}", image.transform.localPosition.x, image.transform.localScale.x,
+				image.transform.Find("outline").GetComponent<Image>().enabled ? "O" : "-", image.transform.Find("outlineEffect").GetComponent<Image>().enabled ? "O" : "-", image.Overlay.enabled ? "S" : "-");
+			Assert.Equal("-200 1 OO-", look(brother));
+			Assert.Equal("200 0.95 --S", look(sister));
+			Tap(KeyCode.RightArrow);
+			Assert.Equal("-200 0.95 --S", look(brother));
+			Assert.Equal("200 1 OO-", look(sister));
+		}
+
 		// ---------- rules: filter and sort of the menu lists ----------
 
 		static ItemDataDish Dish(string id, DishType type, int rank)

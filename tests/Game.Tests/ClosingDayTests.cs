@@ -5,6 +5,7 @@ using BRIMELIN;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.CafeData;
 
 namespace Game.Tests
 {
@@ -13,39 +14,6 @@ namespace Game.Tests
 		const string DailyResultScene = "Assets/BRIMELIN/Scenes/Menu/MenuDailyResult.unity";
 
 		// ---- data a scene / the asset files would hold ----
-
-		static T Asset<T>(string name) where T : ScriptableObject
-		{
-			T asset = ScriptableObject.CreateInstance<T>();
-			asset.name = name;
-			ImportableObjectBase named = asset as ImportableObjectBase;
-			if (named != null)
-			{
-				named.localizedName = new LocalizedTextReference(null, "#" + name);
-			}
-			return asset;
-		}
-
-		static L List<L, T>(params T[] items) where L : ImportableObjectList<T> where T : ImportableObjectBase
-		{
-			L list = Asset<L>(typeof(L).Name);
-			list.list = new List<T>(items);
-			return list;
-		}
-
-		/// <summary>Singleton components, built inactive so their fields are set before Awake.</summary>
-		static T Single<T>(Action<T> setup = null) where T : Component
-		{
-			GameObject go = new GameObject(typeof(T).Name);
-			go.SetActive(false);
-			T c = go.AddComponent<T>();
-			if (setup != null)
-			{
-				setup(c);
-			}
-			go.SetActive(true);
-			return c;
-		}
 
 		static CafeWorksEvaluation Grade(int lower, int upper, int score)
 		{

@@ -5,45 +5,13 @@ using BRIMELIN;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.CafeData;
 
 namespace Game.Tests
 {
 	public class CookingTests : EngineTest
 	{
 		// ---- data a scene / the asset files would hold ----
-
-		static T Asset<T>(string name) where T : ScriptableObject
-		{
-			T asset = ScriptableObject.CreateInstance<T>();
-			asset.name = name;
-			ImportableObjectBase named = asset as ImportableObjectBase;
-			if (named != null)
-			{
-				named.localizedName = new LocalizedTextReference(null, "#" + name);
-			}
-			return asset;
-		}
-
-		static L List<L, T>(params T[] items) where L : ImportableObjectList<T> where T : ImportableObjectBase
-		{
-			L list = Asset<L>(typeof(L).Name);
-			list.list = new List<T>(items);
-			return list;
-		}
-
-		/// <summary>Singleton components, built inactive so their fields are set before Awake.</summary>
-		static T Single<T>(Action<T> setup = null) where T : Component
-		{
-			GameObject go = new GameObject(typeof(T).Name);
-			go.SetActive(false);
-			T c = go.AddComponent<T>();
-			if (setup != null)
-			{
-				setup(c);
-			}
-			go.SetActive(true);
-			return c;
-		}
 
 		class Kitchen
 		{
@@ -819,17 +787,16 @@ namespace Game.Tests
 			EngineHost.Step();
 		}
 
-		[Fact]
-		public void TheLastCookedDishIsAddedOnTopOfTheCafeMenuAndARemovalAfterConfirmingClosesUpTheMenu()
+		/// <summary>The cafe menu page opened over a menu holding the salad, with the stew cooked last (each is its recipe's last dish).</summary>
+		MainMenuCafeMenuManager OpenCafeMenuPage(out Kitchen k, out Dish salad, out Dish stew)
 		{
-			Kitchen k = BuildKitchen();
+			k = BuildKitchen();
 			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
 			BuildField(k);
-			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
+			Dish menuDish = salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
 			Set(salad, "recipe", k.salad);
-			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { salad, null, null, null, null, null, null, null, null, null }));
-			// the stew was cooked last; the salad on the menu is its recipe's last dish too
-			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
+			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { menuDish, null, null, null, null, null, null, null, null, null }));
+			stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
 			RecipeConditionRepository.Instance.Find(k.recipe).LastMadeDish = stew;
 			RecipeConditionRepository.Instance.Find(k.salad).LastMadeDish = salad;
 			GameObject dialog = EngineHost.CreatePrefab("Dialog");
@@ -838,6 +805,15 @@ namespace Game.Tests
 			EngineHost.Step();
 			page.gameObject.SetActive(true);
 			EngineHost.Step();
+			return page;
+		}
+
+		[Fact]
+		public void TheLastCookedDishIsAddedOnTopOfTheCafeMenuAndARemovalAfterConfirmingClosesUpTheMenu()
+		{
+			Kitchen k;
+			Dish salad, stew;
+			MainMenuCafeMenuManager page = OpenCafeMenuPage(out k, out salad, out stew);
 
 			// the top slot adds: the latest dishes not on the menu yet are offered, and one is taken
 			Press(KeyCode.Return);
@@ -1008,21 +984,9 @@ namespace Game.Tests
 		[Fact]
 		public void ReplacingAMenuDishAsksFirstAndOnlyYesPutsTheNewDishInItsSlot()
 		{
-			Kitchen k = BuildKitchen();
-			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
-			BuildField(k);
-			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
-			Set(salad, "recipe", k.salad);
-			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { salad, null, null, null, null, null, null, null, null, null }));
-			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
-			RecipeConditionRepository.Instance.Find(k.recipe).LastMadeDish = stew;
-			RecipeConditionRepository.Instance.Find(k.salad).LastMadeDish = salad;
-			GameObject dialog = EngineHost.CreatePrefab("Dialog");
-			dialog.AddComponent<AnsweredDialogue>();
-			MainMenuCafeMenuManager page = BuildCafeMenuPage(dialog);
-			EngineHost.Step();
-			page.gameObject.SetActive(true);
-			EngineHost.Step();
+			Kitchen k;
+			Dish salad, stew;
+			MainMenuCafeMenuManager page = OpenCafeMenuPage(out k, out salad, out stew);
 			CafeMenuChanger changer = page.GetComponentInChildren<CafeMenuChanger>(true);
 
 			// one down is the salad's slot: the changer offers the stew; taking it asks first, "no" keeps the salad

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using BRIMELIN;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	/// <summary>The cafe's data assets and resident objects as the scenes and asset files would hold them.</summary>
+	public static class CafeData
+	{
+		public static T Asset<T>(string name) where T : ScriptableObject
+		{
+			T asset = ScriptableObject.CreateInstance<T>();
+			asset.name = name;
+			ImportableObjectBase named = asset as ImportableObjectBase;
+			if (named != null)
+			{
+				named.localizedName = new LocalizedTextReference(null, "#" + name);
+			}
+			return asset;
+		}
+
+		public static L List<L, T>(params T[] items) where L : ImportableObjectList<T> where T : ImportableObjectBase
+		{
+			L list = Asset<L>(typeof(L).Name);
+			list.list = new List<T>(items);
+			return list;
+		}
+
+		/// <summary>Singleton components, built inactive so their fields are set before Awake.</summary>
+		public static T Single<T>(Action<T> setup = null) where T : Component
+		{
+			GameObject go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			T c = go.AddComponent<T>();
+			if (setup != null)
+			{
+				setup(c);
+			}
+			go.SetActive(true);
+			return c;
+		}
+	}
+}

@@ -740,6 +740,11 @@ namespace Game.Tests
 				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Close", overProgress = 0, underProgress = 90000 });
 			});
 			Line<MoveTo>(conversation.conversationFlow.AddBlock("Close"), c => { c._targetObject = cameraObject; c._toPosition = new Vector3(1f, 1.5f, 1f); c._duration = 1f; });
+			// the story's staged camera, switched on by its line
+			GameObject staged = new GameObject("CloseUp");
+			staged.SetActive(false);
+			staged.AddComponent<Camera>().fieldOfView = 30f;
+			staged.AddComponent<ConversationCamera>();
 			EngineHost.Step();
 
 			Assert.True(FieldActionConversation.Talk(npc, conversation));
@@ -748,13 +753,142 @@ namespace Game.Tests
 			Assert.False(freeLook.enabled);
 			Assert.False(wallClip.enabled);
 			Assert.InRange(cameraObject.transform.position.x, 0.2f, 0.8f);
+			staged.SetActive(true);
+			EngineHost.Step();
+			Assert.Equal(30f, camera.fieldOfView);
 
 			StepWhile(() => ConversationSequencer.InConversation);
 			Assert.True(freeLook.enabled);
 			Assert.True(wallClip.enabled);
 			Assert.Same(pivot.transform, cameraObject.transform.parent);
 			Assert.Equal(new Vector3(0f, 2f, -4f), cameraObject.transform.position);
+			Assert.Equal(60f, camera.fieldOfView);
 			ForgetConversationListeners();
+		}
+
+		[Fact]
+		public void AStoryWalksTheActorInItsClipWhoseEventsChangeTheFaceThenStandsItIdle()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			GameObject actor = new GameObject("Baker");
+			GameObject model = new GameObject("Model");
+			model.SetActive(false);
+			model.transform.SetParent(actor.transform);
+			AnimationClip walk = new AnimationClip("Baker@Walk", 0.5f, true);
+			walk.AddEvent(new AnimationEvent() { time = 0.1f, functionName = "ChangeEmotion", stringParameter = "Smile" });
+			AnimationClip idle = new AnimationClip("Baker@Idle", 1f, true);
+			Animator animator = model.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController("Npc", idle, new AnimationClip("EventBaseClip0", 1f), new AnimationClip("EventBaseClip1", 1f), new AnimationClip("EventFaceClip", 1f));
+			AnimationList list = ScriptableObject.CreateInstance<AnimationList>();
+			list.baseAnimations = new[] { idle, walk };
+			list.faceAnimations = new[] { new AnimationClip("Face@Normal", 1f), new AnimationClip("Face@Smile", 1f) };
+			list.eyeAnimations = new[] { new AnimationClip("Eye@Normal", 1f), new AnimationClip("Eye@Smile", 1f) };
+			EventSceneAnimationChanger changer = model.AddComponent<EventSceneAnimationChanger>();
+			Set(changer, "animationList", list);
+			model.AddComponent<CharacterAnimationEventsReceiver>();
+			model.SetActive(true);
+			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
+			Line<MoveTo>(flowchart.AddBlock("Main"), c =>
+			{
+				c._targetObject = actor;
+				c._toPosition = new Vector3(0f, 0f, 2f);
+				c._duration = 1f;
+				c.startAnimation = "@Walk";
+				c.startAnimationOption.normalizedTime = 0f;
+				c.stopAnimation = "@Idle";
+				c.stopAnimationOption.normalizedTime = 0f;
+			});
+			EngineHost.Step();
+
+			flowchart.ExecuteBlock("Main");
+			EngineHost.Step(10);
+			Assert.Same(walk, changer.CurrentBaseClip);
+			Assert.Equal("Baker@Walk", animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
+			Assert.Equal("Smile", changer.CurrentFaceClipName);
+			Assert.Equal(1, animator.GetInteger("EyeClipIndex"));
+			StepWhile(() => flowchart.HasExecutingBlocks());
+			Assert.Equal("Baker@Idle", changer.CurrentBaseClipName);
+			Assert.Same(idle, animator.GetCurrentAnimatorClipInfo(0)[0].clip);
+		}
+
+		[Fact]
+		public void TheCafesCameraFollowsThePlayerAcrossTheFloorUpToItsWallsAndHoldsStillInATalk()
+		{
+			Common(Task(10000), Task(20000), Task(30000), Task(90000));
+			Speakers();
+			GameObject player = new GameObject("Player");
+			player.tag = "Player";
+			GameObject cameraObject = new GameObject("MainCamera");
+			cameraObject.tag = "MainCamera";
+			Camera camera = cameraObject.AddComponent<Camera>();
+			camera.aspect = 16f / 9f;
+			cameraObject.transform.position = new Vector3(0f, 2f, -8f);
+			RoomClipRect floor = new GameObject("Floor").AddComponent<RoomClipRect>();
+			Set(floor, "value", new Rect(-20f, 0f, 40f, 10f));
+			GameObject rig = new GameObject("RoomCamera");
+			rig.SetActive(false);
+			RoomCameraController room = rig.AddComponent<RoomCameraController>();
+			Set(room, "floorClipRects", new[] { floor });
+			Set(room, "isDebugDraw", false);
+			Set(room, "target", player);
+			rig.SetActive(true);
+			float halfView = camera.ViewportToWorldPoint(new Vector3(1f, 0f, 8f)).x - cameraObject.transform.position.x;
+
+			player.transform.position = new Vector3(10f, 0f, 0f);
+			EngineHost.Step();
+			Assert.Equal(10f - halfView * 0.6f, cameraObject.transform.position.x, 3);
+			Assert.Equal(-8f, cameraObject.transform.position.z, 3);
+			player.transform.position = new Vector3(19f, 0f, 0f);
+			EngineHost.Step();
+			Assert.Equal(20f - halfView, cameraObject.transform.position.x, 3);
+
+			// a talk holds the camera where it is; its end lets it follow again
+			GameObject npc = Npc(Chara("Baker"));
+			Conversation conversation = DailyConversation(npc, daily =>
+			{
+				SelectionQuestProgress progress = daily.AddCommand<SelectionQuestProgress>();
+				progress.quest = this.main;
+				progress.blocks.Add(new SelectionQuestProgress.QuestProgressRange() { blockName = "Step", overProgress = 0, underProgress = 90000 });
+			});
+			Line<MoveTo>(conversation.conversationFlow.AddBlock("Step"), c => { c._targetObject = npc; c._toPosition = Vector3.one; c._duration = 0.5f; });
+			Assert.True(FieldActionConversation.Talk(npc, conversation));
+			player.transform.position = new Vector3(0f, 0f, 0f);
+			EngineHost.Step();
+			Assert.True(ConversationSequencer.InConversation);
+			Assert.Equal(20f - halfView, cameraObject.transform.position.x, 3);
+			StepWhile(() => ConversationSequencer.InConversation);
+			EngineHost.Step();
+			Assert.Equal(halfView * 0.6f, cameraObject.transform.position.x, 3);
+			ForgetConversationListeners();
+		}
+
+		[Fact]
+		public void TheFieldCameraTurnsAsTheOptionsSayAndItsResetKeyPutsItBehindThePlayer()
+		{
+			GameObject player = new GameObject("Player");
+			player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+			new GameObject("KeyBinds").AddComponent<KeyBindConditionRepository>();
+			Set(KeyBindConditionRepository.Instance, "initialized", true);
+			cInput.SetKey("CameraReset", "R");
+			new GameObject("Options").AddComponent<OptionInfo>().IsCameraLRReverse = true;
+			GameObject rig = new GameObject("FreeLookCameraRig");
+			rig.SetActive(false);
+			UnityStandardAssets.Cameras.FreeLookCam freeLook = rig.AddComponent<UnityStandardAssets.Cameras.FreeLookCam>();
+			freeLook.SetTarget(player.transform);
+			rig.AddComponent<FreeLookCamInfoSetter>();
+			rig.AddComponent<FreeLookCamAngleReset>();
+			rig.SetActive(true);
+			EngineHost.Step();
+			Assert.Equal(OptionInfo.Instance.CameraRotateSpeed, freeLook.TurnSpeed);
+
+			EngineInput.SetAxis("Mouse X", 10f);
+			EngineHost.Step(2);
+			EngineInput.SetAxis("Mouse X", 0f);
+			float turned = rig.transform.eulerAngles.y;
+			Assert.InRange(turned, 180f, 359f);
+			EngineInput.Press(KeyCode.R);
+			EngineHost.Step(2);
+			Assert.Equal(90f, rig.transform.eulerAngles.y, 1);
 		}
 
 		// What a reward goes through: the recipes and their records, the action log, the sound player

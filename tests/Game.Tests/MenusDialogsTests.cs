@@ -263,11 +263,9 @@ namespace Game.Tests
 			return arrow;
 		}
 
-		/// <summary>The main menu scene: the common frame, the status pages, the list of items and a page for each.</summary>
-		static void BuildMainMenu()
+		/// <summary>A menu scene's common frame: icon, titles and the controller navigation bar.</summary>
+		static MenuCommonCanvasSetter CommonCanvas(Transform root)
 		{
-			var root = Rect("MainMenu", null);
-			root.gameObject.SetActive(false);
 			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
 			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
 			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
@@ -277,6 +275,15 @@ namespace Game.Tests
 			Set(changer, "buttonText", new Text[0]);
 			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
 			Set(canvas, "inputUIChanger", changer);
+			return canvas;
+		}
+
+		/// <summary>The main menu scene: the common frame, the status pages, the list of items and a page for each.</summary>
+		static void BuildMainMenu()
+		{
+			var root = Rect("MainMenu", null);
+			root.gameObject.SetActive(false);
+			var canvas = CommonCanvas(root);
 			var status = Rect("Status", root).gameObject.AddComponent<MenuPageViewController>();
 			Set(status, "viewObj", Rect("View", status.transform).gameObject);
 			Set(status, "leftArrow", Arrow("Left", status.transform));
@@ -811,15 +818,7 @@ namespace Game.Tests
 		{
 			var root = Rect("StockFood", null);
 			root.gameObject.SetActive(false);
-			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
-			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
-			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
-			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
-			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
-			Set(changer, "buttonImage", new Image[0]);
-			Set(changer, "buttonText", new Text[0]);
-			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
-			Set(canvas, "inputUIChanger", changer);
+			var canvas = CommonCanvas(root);
 			var stock = Rect("Stock", root).gameObject;
 			stock.SetActive(false);
 			var list = stock.AddComponent<MenuStockFoodList>();
@@ -1463,15 +1462,7 @@ namespace Game.Tests
 		{
 			var root = Rect("Gallery", null);
 			root.gameObject.SetActive(false);
-			var canvas = Rect("Common", root).gameObject.AddComponent<MenuCommonCanvasSetter>();
-			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
-			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
-			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
-			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
-			Set(changer, "buttonImage", new Image[0]);
-			Set(changer, "buttonText", new Text[0]);
-			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
-			Set(canvas, "inputUIChanger", changer);
+			var canvas = CommonCanvas(root);
 			var stories = StoryList(root);
 			var view = root.gameObject.AddComponent<MenuGalleryView>();
 			Set(view, "storyController", stories);

@@ -306,6 +306,22 @@ namespace Game.Tests
 			cInput.SetKey("CookActionLeft", "LeftArrow");
 		}
 
+		/// <summary>A recipe's food slots (the four slots, then the secret one when there are five).</summary>
+		static MenuRecipeContentsFood ContentsFood(Transform parent, int count)
+		{
+			MenuRecipeContentsFood contents = Part<MenuRecipeContentsFood>(parent, "Contents");
+			FoodStruct[] slots = new FoodStruct[count];
+			for (int i = 0; i < slots.Length; i++)
+			{
+				slots[i] = Part<FoodStruct>(contents.transform, "Food" + i);
+				Set(slots[i], "replacement", (RecipeItemInfo.FoodReplacement)i);
+				Set(slots[i], "foodImage", slots[i].gameObject.AddComponent<Image>());
+				Set(slots[i], "foodFlame", Part<Image>(slots[i].transform, "Frame"));
+			}
+			Set(contents, "foods", slots);
+			return contents;
+		}
+
 		[Fact]
 		public void CookingPlaysTheChartGradesThePressesAndPutsTheDishInTheInventory()
 		{
@@ -927,16 +943,7 @@ namespace Game.Tests
 			MenuUseFoodsDetail useFoods = Part<MenuUseFoodsDetail>(page.transform, "UseFoods");
 			useFoods.gameObject.SetActive(false);
 			Set(manager, "useFoodDetail", useFoods);
-			MenuRecipeContentsFood contents = Part<MenuRecipeContentsFood>(page.transform, "Contents");
-			FoodStruct[] foods = new FoodStruct[4];
-			for (int i = 0; i < foods.Length; i++)
-			{
-				foods[i] = Part<FoodStruct>(contents.transform, "Food" + i);
-				Set(foods[i], "replacement", (RecipeItemInfo.FoodReplacement)i);
-				Set(foods[i], "foodImage", foods[i].gameObject.AddComponent<Image>());
-				Set(foods[i], "foodFlame", Part<Image>(foods[i].transform, "Frame"));
-			}
-			Set(contents, "foods", foods);
+			MenuRecipeContentsFood contents = ContentsFood(page.transform, 4);
 			Set(manager, "contentsFood", contents);
 			return manager;
 		}
@@ -1437,16 +1444,7 @@ namespace Game.Tests
 			food.enabled = false;
 			Set(food, "recipeListManager", list);
 			Set(food, "recipeDetail", detail);
-			MenuRecipeContentsFood contents = Part<MenuRecipeContentsFood>(food.transform, "Contents");
-			FoodStruct[] slots = new FoodStruct[5];
-			for (int i = 0; i < slots.Length; i++)
-			{
-				slots[i] = Part<FoodStruct>(contents.transform, "Food" + i);
-				Set(slots[i], "replacement", (RecipeItemInfo.FoodReplacement)i);
-				Set(slots[i], "foodImage", slots[i].gameObject.AddComponent<Image>());
-				Set(slots[i], "foodFlame", Part<Image>(slots[i].transform, "Flame"));
-			}
-			Set(contents, "foods", slots);
+			MenuRecipeContentsFood contents = ContentsFood(food.transform, 5);
 			Set(food, "contentsFood", contents);
 			Set(food, "itemWindow", SupportWindow(food.transform));
 			ColorButton cookButton = Part<RectTransform>(food.transform, "CookButton").gameObject.AddComponent<ColorButton>();

@@ -69,6 +69,7 @@ namespace Example
 				Thread.Sleep(16);
 			}
 			Console.WriteLine(EngineHost.IsQuitRequested ? "quit" : "end of input");
+			EngineHost.Shutdown();
 			return 0;
 		}
 

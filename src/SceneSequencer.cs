@@ -386,16 +386,12 @@ namespace BRIMELIN
 
 		public void StartChangeScene(SceneList sceneList)
 		{
-			mode = Mode.SceneTransition;
-			targetSceneList = sceneList;
-			StartChangeSceneInner();
+			StartChangeSceneInner(Mode.SceneTransition, sceneList);
 		}
 
 		public void StartChangeSceneStoryConversationAfter(SceneList sceneList)
 		{
-			mode = Mode.StoryConversationAfter;
-			targetSceneList = sceneList;
-			StartChangeSceneInner();
+			StartChangeSceneInner(Mode.StoryConversationAfter, sceneList);
 		}
 
 		/// <summary>
@@ -403,9 +399,7 @@ namespace BRIMELIN
 		/// </summary>
 		public void StartLoadGame()
 		{
-			mode = Mode.LoadSavedGame;
-			targetSceneList = null;
-			StartChangeSceneInner();
+			StartChangeSceneInner(Mode.LoadSavedGame, null);
 		}
 		/// <summary>
 		/// targetSceneList is not set here; LoadScene replaces it with the list
@@ -413,36 +407,33 @@ namespace BRIMELIN
 		/// </summary>
 		public void StartNewGame()
 		{
-			mode = Mode.NewGame;
-			StartChangeSceneInner();
+			StartChangeSceneInner(Mode.NewGame, targetSceneList);
 		}
 		/// <summary>
 		/// LoadScene sets this same target again for this mode and also resets NPCs.
 		/// </summary>
 		public void StartCafeMorning()
 		{
-			mode = Mode.CafeMorning;
-			targetSceneList = cafeDailyScene;
-			StartChangeSceneInner();
+			StartChangeSceneInner(Mode.CafeMorning, cafeDailyScene);
 		}
 		public void StartTitle()
 		{
-			mode = Mode.Title;
-			targetSceneList = titleScene;
-			StartChangeSceneInner();
+			StartChangeSceneInner(Mode.Title, titleScene);
 		}
 
 		/// <summary>
 		/// A request made while a load is running is logged as an error and dropped; it is not
 		/// queued.
 		/// </summary>
-		private void StartChangeSceneInner()
+		private void StartChangeSceneInner(Mode mode, SceneList sceneList)
 		{
 			if (IsLoading)
 			{
 				SceneSequencer.LogErrorFormat("SceneSequencer::StartChangeScene Now loading");
 				return;
 			}
+			this.mode = mode;
+			targetSceneList = sceneList;
 
 			StartCoroutine(LoadScene());
 		}

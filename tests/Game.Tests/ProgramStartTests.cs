@@ -207,7 +207,7 @@ namespace Game.Tests
 			Type("down");
 			Type("down");
 			Type("decide");
-			Assert.NotNull(Dialog());
+			Assert.Equal("Overwrite this save?", Dialog().DialogueElement.MessageText);
 			Type("decide");
 			Assert.Null(Dialog());
 			Assert.False(SceneManager.GetSceneByName("CharacterSelect").isLoaded);
@@ -284,8 +284,23 @@ namespace Game.Tests
 
 			Type("decide");
 			Type("right");
+			var worker = (System.Threading.Thread)TitleScenes.Get(TitleScenes.Get(BackgroundWorkThread.Instance, "thread"), "thread");
 			Type("decide", 60);
 			Assert.True(EngineHost.IsQuitRequested);
+			Assert.False(worker.IsAlive);
+		}
+
+		[Fact]
+		public void ASceneChangeAskedForDuringAnotherIsRefused()
+		{
+			Boot();
+			var loaded = new System.Collections.Generic.List<string>();
+			SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
+			SceneSequencer.Instance.StartChangeScene(TitleScenes.CafeDaily);
+			SceneSequencer.Instance.StartChangeScene(TitleScenes.FieldDaily);
+			StepUntil(() => !SceneSequencer.Instance.IsLoading);
+			Assert.Equal(new[] { "Cafe01" }, loaded);
+			Assert.Same(TitleScenes.CafeDaily, SceneSequencer.Instance.CurrenSceneList);
 		}
 
 		[Fact]

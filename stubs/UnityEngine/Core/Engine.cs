@@ -693,8 +693,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Destroys everything (with OnDisable/OnDestroy) and forgets all state.</summary>
-		internal static void Reset()
+		/// <summary>Destroys every object, with OnDisable/OnDestroy, as Unity does when the player quits.</summary>
+		internal static void DestroyAll()
 		{
 			List<GameObject> roots = new List<GameObject>();
 			lock (Sync)
@@ -720,6 +720,12 @@ namespace UnityEngine
 			{
 				DestroyNow(o);
 			}
+		}
+
+		/// <summary>Destroys everything (with OnDisable/OnDestroy) and forgets all state.</summary>
+		internal static void Reset()
+		{
+			DestroyAll();
 			lock (Sync)
 			{
 				foreach (Object o in s_OtherObjects)

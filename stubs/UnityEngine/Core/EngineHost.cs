@@ -16,7 +16,7 @@ namespace UnityEngine
 		/// <summary>Runs as a development build (Debug.isDebugBuild true, the game's debug tools on); false, a release build, unless the host sets it.</summary>
 		public static bool DebugBuild { get; set; }
 
-		/// <summary>True once the game called Application.Quit; Step then runs no more frames.</summary>
+		/// <summary>True once the game called Application.Quit; Step then runs no more frames and the world is torn down.</summary>
 		public static bool IsQuitRequested
 		{
 			get { return QuitRequested; }
@@ -45,10 +45,20 @@ namespace UnityEngine
 				}
 				Engine.RunFrame(FrameTime);
 			}
-			if (QuitRequested && !s_QuitSent)
+			if (QuitRequested)
+			{
+				Shutdown();
+			}
+		}
+
+		/// <summary>Ends the game as Unity does when the player quits: OnApplicationQuit, then every object destroyed (OnDisable, OnDestroy). Step calls it once the game called Application.Quit; a host that stops for another reason calls it itself.</summary>
+		public static void Shutdown()
+		{
+			if (!s_QuitSent)
 			{
 				s_QuitSent = true;
 				Engine.SendApplicationQuit();
+				Engine.DestroyAll();
 			}
 		}
 

@@ -34,6 +34,7 @@ namespace BRIMELIN
 
         public override void SetUIKey()
         {
+            dialogueManager = DialogueManager.Instance;
             if ( uiKeyInfo )
             {
                 dialogueManager.NaviFlame.gameObject.SetActive( true );

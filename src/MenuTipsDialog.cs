@@ -30,6 +30,7 @@ namespace BRIMELIN
 
         public override void SetUIKey()
         {
+            this.dialogueManager = SingletonMonoBehaviour<DialogueManager>.Instance;
             if (MenuCommonCanvasSetter.IsVisible == false)
             {
                 this.dialogueManager.NaviFlame.SetNavi(this.uiKeyInfo);

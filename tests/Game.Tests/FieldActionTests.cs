@@ -613,7 +613,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PickUpScalesFragment_SetsItsBitOnce()
+		public void PickUpScalesFragment_SetsItsBitOnceAndAFoundPieceIsGoneWhenThePlayerComesBack()
 		{
 			Field();
 			var go = PointObject("ScalesFragmentPoint", new Vector3(0.5f, 0f, 0f));
@@ -628,6 +628,13 @@ namespace Game.Tests
 			Assert.True(scales.FragmentUnlocked(2));
 			Assert.False(scales.FragmentUnlocked(1));
 			Assert.False(point.IsLocalEnable);
+
+			// the field loaded again: the found piece's point takes itself away
+			var again = PointObject("ScalesFragmentPoint", new Vector3(0.5f, 0f, 0f));
+			SetField(again.AddComponent<ScalesFragmentSpawner>(), "fragmentNo", 2);
+			PickUp(again);
+			EngineHost.Step(10);
+			Assert.True(again == null);
 		}
 
 		[Fact]

@@ -81,6 +81,7 @@ namespace Game.Tests
 			BuildInformation.instance = null;
 			var texts = Table("Tips_Cafe", "<title>Cafe</title><content><text>Welcome to the cafe</text></content>",
 				"Tips_Menu", "<title>Menu</title><content><text>Open the menu</text></content>",
+				"Tips_Stock", "<title>Stock</title><content><text>Store your food</text></content>",
 				"AllFragmentUnlocked_Message", "All the pieces!", "Dish_Stew", "Stew", "Dish_Salad", "Salad", "Dish_Cake", "Cake",
 				"StoryTitle_Meet", "First meeting", "StoryTitle_Cook", "Cooking together", "Gallery_Title", "Locked",
 				"StoryText_Meet", "They meet.", "StoryText_Cook", "They cook.", "Gallery_Text", "Not yet.",
@@ -1179,7 +1180,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PopupIgnoresDecideUntilItsWaitIsOverThenHidesAndCallsBack()
+		public void PopupQueuedBehindADialogShowsAfterItsAnswerIgnoresDecideUntilItsWaitIsOverThenHidesAndCallsBack()
 		{
 			Common();
 			var prefab = EngineHost.CreatePrefab("ErrorPopup");
@@ -1196,21 +1197,27 @@ namespace Game.Tests
 			Set(popup, "uiKeyInfo", Asset<MenuControllerKey>(k => { k.keys = new ControllerUIData.Key[0]; k.textIds = new string[0]; }));
 			prefab.AddComponent<PopupHideWiring>();
 			var answers = new List<int>();
+			DialogueManager.Instance.CreateHorizontalDialog("Load this save?", "Yes", "No", 0, answers.Add, Vector3.zero);
 			var element = new DialogueElement { MessageText = "The save file is broken.", Prefab = prefab, WatiTime = 1f };
 			element.SetOnEnterCallback(answers.Add);
 			DialogueManager.Instance.SetDialogue(element);
+			EngineHost.Step();
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DialoguePopup>());
+			Tap(KeyCode.Return);
+			Assert.Equal(new[] { 0 }, answers);
+			Assert.Empty(OpenDialogs());
 			EngineHost.Step();
 			Assert.Equal("The save file is broken.", UnityEngine.Object.FindObjectOfType<DialoguePopup>().transform.Find("Message").GetComponent<Text>().text);
 			Assert.True(DialogueManager.Instance.NaviFlame.gameObject.activeSelf);
 
 			Tap(KeyCode.Return);
 			EngineHost.Step(30);
-			Assert.Empty(answers);
+			Assert.Equal(new[] { 0 }, answers);
 
 			EngineHost.Step(60);
 			Tap(KeyCode.Return);
 			EngineHost.Step(30);
-			Assert.Equal(new[] { -1 }, answers);
+			Assert.Equal(new[] { 0, -1 }, answers);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<DialoguePopup>());
 			Assert.False(DialogueManager.Instance.NaviFlame.gameObject.activeSelf);
 		}
@@ -1351,28 +1358,32 @@ namespace Game.Tests
 
 		static string TipsTitle()
 		{
-			var dialog = UnityEngine.Object.FindObjectOfType<MenuTipsDialog>();
+			var dialog = DialogueManager.Instance.GetLastItemInList() as MenuTipsDialog;
 			return dialog == null ? null : dialog.GetComponentInChildren<MenuHelpFlame>().transform.Find("Title").GetComponent<Text>().text;
 		}
 
 		[Fact]
-		public void HelpTipShowsWhenThePlayerComesNearThenItsFollowUpAndBothAreListedForTheHelpPage()
+		public void HelpTipsShowOneAtATimeWhenThePlayerComesNearThenTheFollowUpAndAllAreListedForTheHelpPage()
 		{
 			Common();
 			Set(DialogueManager.Instance, "tipsDialog", TipsDialogPrefab());
 			var player = Field();
 			var cafe = Tip("Tips_Cafe", HelpTips.TriggerType.Generic);
+			var stock = Tip("Tips_Stock", HelpTips.TriggerType.Generic);
 			var menu = Tip("Tips_Menu", HelpTips.TriggerType.TipsClosed, "Tips_Cafe");
 			var tips = new GameObject("Tips");
 			tips.SetActive(false);
-			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { cafe, menu }));
+			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { cafe, stock, menu }));
 			tips.AddComponent<HelpTipsManager>();
 			tips.SetActive(true);
-			var trigger = new GameObject("TipsArea");
-			trigger.transform.position = new Vector3(10f, 0f, 0f);
-			trigger.SetActive(false);
-			Set(trigger.AddComponent<HelpTipsTriggerGeneral>(), "tipsData", cafe);
-			trigger.SetActive(true);
+			foreach (HelpTips tip in new[] { cafe, stock })
+			{
+				var trigger = new GameObject("TipsArea");
+				trigger.transform.position = new Vector3(10f, 0f, 0f);
+				trigger.SetActive(false);
+				Set(trigger.AddComponent<HelpTipsTriggerGeneral>(), "tipsData", tip);
+				trigger.SetActive(true);
+			}
 			EngineHost.Step(3);
 			Assert.Null(TipsTitle());
 
@@ -1384,13 +1395,17 @@ namespace Game.Tests
 
 			Tap(KeyCode.Return);
 			EngineHost.Step(30);
+			// the follow-up comes up over the tip that waited behind the first
 			Assert.Equal("Menu", TipsTitle());
+			Tap(KeyCode.Return);
+			EngineHost.Step(30);
+			Assert.Equal("Stock", TipsTitle());
 			Tap(KeyCode.Return);
 			EngineHost.Step(30);
 
 			Assert.Null(TipsTitle());
 			Assert.False(PauseManager.IsPaused);
-			Assert.Equal(new[] { cafe, menu }, HelpTipsConditionRepository.Instance.GetVisibleTips());
+			Assert.Equal(new[] { cafe, stock, menu }, HelpTipsConditionRepository.Instance.GetVisibleTips());
 		}
 
 		// ---------- 5. achievements ----------

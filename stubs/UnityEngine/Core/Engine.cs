@@ -589,15 +589,12 @@ namespace UnityEngine
 					s_PendingStart = new List<Component>();
 				}
 				pending.Sort(CompareOrder);
+				// Destroyed before the pass (a duplicate singleton in its Awake): no Start, as in Unity; a Destroy during the pass waits for the frame's end.
+				pending.RemoveAll(c => c.m_DestroyPending || c.m_GameObject.m_DestroyPending);
 				foreach (Component c in pending)
 				{
 					if (c.m_Started || c.m_Destroyed || !c.m_EnabledState)
 					{
-						continue;
-					}
-					if (c.m_DestroyPending || c.m_GameObject.m_DestroyPending)
-					{
-						// Destroyed before its first frame (a duplicate singleton): no Start, as in Unity.
 						continue;
 					}
 					c.m_Started = true;

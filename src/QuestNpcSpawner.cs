@@ -93,7 +93,7 @@ namespace BRIMELIN
                     {
                         if (questNpc.character.ExistGameObject(ConversationActor.ActorPriority.NpcAI))
                         {
-                            return;
+                            continue;
                         }
                     }
                 }

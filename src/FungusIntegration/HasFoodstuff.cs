@@ -99,9 +99,9 @@ namespace BRIMELIN.FungusIntegration
             int totalCount = 0;
             // AddedValue=None 全ての付加価値
             FoodstuffAddedValueRepository repository = SingletonMonoBehaviour<FoodstuffAddedValueRepository>.Instance;
-            // The range starts at AddedValueMin and stops before AddedValueMax; for example, min 0
-            // and max 3 checks the values 0, 1 and 2.
-            for (int i = repository.AddedValueMin; i < repository.AddedValueMax; i++)
+            // The range runs from AddedValueMin through AddedValueMax; for example, min 0 and max 2
+            // checks the values 0, 1 and 2.
+            for (int i = repository.AddedValueMin; i <= repository.AddedValueMax; i++)
             {
                 FoodstuffAddedValue addedValue = repository.Find(i);
                 ProducedFoodstuff addedProducedFoodstuff = new ProducedFoodstuff(producedFoodstuff.Foodstuff, addedValue);

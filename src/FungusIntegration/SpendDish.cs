@@ -26,8 +26,11 @@ namespace BRIMELIN.FungusIntegration
 
             UnityEngine.Debug.Log("元レシピ名=" + recipeName);
 
-            ItemDataDish item = System.Array.Find(SingletonMonoBehaviour<ItemInventory>.Instance.DishList, d => d.Dish == producedDish);
-            SingletonMonoBehaviour<ItemInventory>.Instance.RemoveDish(item);
+            for (int i = 0; i < num.Value; i++)
+            {
+                ItemDataDish item = System.Array.Find(SingletonMonoBehaviour<ItemInventory>.Instance.DishList, d => d.Dish == producedDish);
+                SingletonMonoBehaviour<ItemInventory>.Instance.RemoveDish(item);
+            }
             Continue();
         }
 

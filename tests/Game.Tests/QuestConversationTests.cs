@@ -413,7 +413,15 @@ namespace Game.Tests
 			mayor.overProgress = 20000;
 			mayor.underProgress = 30000;
 			mayor.uniqueNpcPrefab = EngineHost.CreatePrefab("Mayor");
+			// the baker, listed first, already walks the cafe as a customer: it is left there
+			Character baker = Chara("Baker");
+			QuestNpc bakerQuest = Asset<QuestNpc>("BakerQuest");
+			bakerQuest.character = baker;
+			bakerQuest.overProgress = 10000;
+			bakerQuest.underProgress = 30000;
+			EngineHost.RegisterScene(CafePath, s => Npc(baker).GetComponent<ConversationActor>().priority = ConversationActor.ActorPriority.NpcAI);
 			QuestNpcList list = Asset<QuestNpcList>("QuestNpcs");
+			list.list.Add(bakerQuest);
 			list.list.Add(mayor);
 			GameObject npcs = new GameObject("Npcs");
 			npcs.AddComponent<NpcSystem>();
@@ -425,6 +433,7 @@ namespace Game.Tests
 			StepWhile(() => SceneManager.GetActiveScene().name != "Cafe01" || SceneSequencer.Instance.IsLoading);
 			Assert.NotNull(GameObject.Find("Mayor(Clone)"));
 			Assert.NotNull(mayor.GetEntity());
+			Assert.Null(bakerQuest.GetEntity());
 
 			QuestConditionRepository.Instance.QuestMainCondition.progress = 20001;
 			SceneSequencer.Instance.StartCafeMorning();
@@ -1465,7 +1474,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATalkGivesFoodstuffsCountsThemTakesTheDishItAskedForAndReadsTheCooking()
+		public void ATalkGivesFoodstuffsCountsThemTakesTheDishesItAskedForAndReadsTheCooking()
 		{
 			Common(Task(10000), Task(20000), Task(30000), Task(90000));
 			FoodstuffAddedValueList grades;
@@ -1480,15 +1489,18 @@ namespace Game.Tests
 				return dish;
 			};
 			ItemInventory.Instance.AddDish(new ItemDataDish(cooked(pie)));
-			ItemInventory.Instance.AddDish(new ItemDataDish(cooked(stew)));
-			// the talk's block: two good apples for the stew the character asked for
+			for (int i = 0; i < 3; i++)
+			{
+				ItemInventory.Instance.AddDish(new ItemDataDish(cooked(stew)));
+			}
+			// the talk's block: two apples of the top grade for two of the three stews the character asked for
 			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
 			Fungus.BooleanVariable enough = flowchart.AddVariable<Fungus.BooleanVariable>("enough");
 			Fungus.IntegerVariable result = flowchart.AddVariable<Fungus.IntegerVariable>("result");
 			Fungus.Block trade = flowchart.AddBlock("Trade");
-			Line<BRIMELIN.FungusIntegration.PresentFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, grades.list[1]); c.num = new Fungus.IntegerData(2); });
+			Line<BRIMELIN.FungusIntegration.PresentFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, grades.list[2]); c.num = new Fungus.IntegerData(2); });
 			Line<HasFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, null); c.num = new Fungus.IntegerData(2); c.resultVariable = new Fungus.BooleanData() { booleanRef = enough }; });
-			Line<SpendDish>(trade, c => c.producedDish = cooked(stew));
+			Line<SpendDish>(trade, c => { c.producedDish = cooked(stew); c.num = new Fungus.IntegerData(2); });
 			Line<GetCookResult>(trade, c => c.cookResult = new Fungus.IntegerData() { integerRef = result });
 
 			flowchart.ExecuteBlock("Trade");
@@ -1497,7 +1509,7 @@ namespace Game.Tests
 			Assert.False(flowchart.HasExecutingBlocks());
 			Assert.Equal(2, Assert.Single(ItemInventory.Instance.PlayerFoodstuffList).Count);
 			Assert.True(enough.Value);
-			Assert.Same(pie, Assert.Single(ItemInventory.Instance.DishList).Dish.Recipe);
+			Assert.Equal(new[] { pie, stew }, Array.ConvertAll(ItemInventory.Instance.DishList, d => d.Dish.Recipe));
 			Assert.Equal(2, result.Value);
 		}
 

@@ -19,6 +19,8 @@ namespace BRIMELIN
 
         private OrderInfo[] orderList;
         private Dish currentDish;
+        // Only the cafe menu page chooses a dish; the review scene never does and lists the whole history in its sort order.
+        private bool isDishReview;
 
         public int OrderCount
         {
@@ -41,6 +43,7 @@ namespace BRIMELIN
         {
             // 選択中のレシピを記憶させて、再生成時も使用する
             currentDish = dish;
+            isDishReview = true;
 
             SetMenuItem();
         }
@@ -127,7 +130,7 @@ namespace BRIMELIN
                 orderList[i].orderIndex = i;
             }
 
-            CreateArrayLength = ReviewCountMax;
+            CreateArrayLength = isDishReview ? ReviewCountMax : historyCount;
         }
 
         // 履歴から欲しい一部を取り出して、現在のレシピの結果だけ表示
@@ -145,7 +148,7 @@ namespace BRIMELIN
             }
 
             // 現在のレシピに当てはまる
-            var recentInfo = GetRecentOrderInfo();
+            var recentInfo = isDishReview ? GetRecentOrderInfo() : orderList;
             // 一件もないまま選んだらスキップ
             if (recentInfo == null)
             {

@@ -34,7 +34,7 @@ namespace BRIMELIN
 			{
 				return null;
 			}
-			var copyComponent = obj.GetComponentInChildren(type) as MonoBehaviour;
+			var copyComponent = obj.GetComponentInChildren(type, true) as MonoBehaviour;
 			if(copyComponent == null )
 			{
 				return null;

@@ -1448,6 +1448,7 @@ namespace Game.Tests
 			var holder = EngineHost.CreatePrefab("MobHolder");
 			var recipe = holder.AddComponent<MobPartsRecipe>();
 			recipe.hairIndex = 3;
+			recipe.noseIndex = 4;
 			recipe.skinColor = 1;
 			holder.AddComponent<MobSpawner>().mobHolderPrefab = body;
 			return holder;
@@ -1464,6 +1465,27 @@ namespace Game.Tests
 			npc.character = mob;   // the scene NPC's character (set in the scene before it starts)
 
 			EngineHost.Step(2);
+			AssertMobBody(npc);
+		}
+
+		[Fact]
+		public void PooledMobCustomerKeepsTheHoldersFixedChoices()
+		{
+			var cafe = BuildCafe(1);
+			cafe.customer.characterHolder = MobHolder();
+			var pool = CustomerPool(1, "Customer");
+			var npc = Pooled(pool)[0];
+			var st = CustomerTree(cafe, pool, npc);
+
+			// the pooled NPC is still inactive while its body is made
+			CharacterNpcSpawnService.Spawn(pool, cafe.customer, cafe.entrance, "Customer", st.enter);
+			EngineHost.Step(2);
+			AssertMobBody(npc);
+		}
+
+		/// <summary>The NPC's mob body: one part of each kind, the holder's hair, nose and skin colour, a mob's scale.</summary>
+		static void AssertMobBody(Npc npc)
+		{
 			var bodies = npc.GetComponentsInChildren<MobPartsSetter>(true);
 			Assert.Single(bodies);
 			var body = bodies[0];
@@ -1473,6 +1495,7 @@ namespace Game.Tests
 				Assert.InRange(body.transform.Find(root).childCount, 0, 1);
 			}
 			Assert.Equal("Hair3", body.transform.Find("Hair").GetChild(0).name);
+			Assert.Equal("Nose4", body.transform.Find("Nose").GetChild(0).name);
 			var block = new MaterialPropertyBlock();
 			body.transform.Find("Skin").GetComponent<Renderer>().GetPropertyBlock(block);
 			Assert.Equal("body0b", block.GetTexture("_MainTex").name);   // skin colour 1 of the holder's recipe

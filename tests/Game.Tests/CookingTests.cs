@@ -703,6 +703,23 @@ namespace Game.Tests
 			return go;
 		}
 
+		/// <summary>A review list's row: the customer's image, name, comment and stars, and the cursor's place.</summary>
+		static GameObject ReviewPrefab()
+		{
+			GameObject review = EngineHost.CreatePrefab("Review");
+			ReviewListElement reviewElement = review.AddComponent<ReviewListElement>();
+			Set(reviewElement, "charaImage", review.AddComponent<Image>());
+			Set(reviewElement, "dishImage", Part<Image>(review.transform, "Dish"));
+			foreach (string text in new[] { "charaName", "comment", "orderDay" })
+			{
+				Set(reviewElement, text, Part<Text>(review.transform, text));
+			}
+			Set(reviewElement, "cursorParent", Part<RectTransform>(review.transform, "CursorParent"));
+			Set(reviewElement, "pointSetter", RankStars(review.transform).GetComponentInChildren<MenuPointSetter>());
+			Set(reviewElement, "scaleParent", Part<RectTransform>(review.transform, "Scale").gameObject);
+			return review;
+		}
+
 		/// <summary>The main menu's cafe-menu page: the ten-slot list, its reviews, counter, chef comment and dialogs.</summary>
 		static MainMenuCafeMenuManager BuildCafeMenuPage(GameObject dialog)
 		{
@@ -743,18 +760,7 @@ namespace Game.Tests
 			Set(sort, "sortOrder", new[] { MenuSortText.SortType.New });
 			Set(reviews, "sortText", sort);
 			Set(reviews, "evalToPoint", evaluationToPoint);
-			GameObject review = EngineHost.CreatePrefab("Review");
-			ReviewListElement reviewElement = review.AddComponent<ReviewListElement>();
-			Set(reviewElement, "charaImage", review.AddComponent<Image>());
-			Set(reviewElement, "dishImage", Part<Image>(review.transform, "Dish"));
-			foreach (string text in new[] { "charaName", "comment", "orderDay" })
-			{
-				Set(reviewElement, text, Part<Text>(review.transform, text));
-			}
-			Set(reviewElement, "cursorParent", Part<RectTransform>(review.transform, "CursorParent"));
-			Set(reviewElement, "pointSetter", RankStars(review.transform).GetComponentInChildren<MenuPointSetter>());
-			Set(reviewElement, "scaleParent", Part<RectTransform>(review.transform, "Scale").gameObject);
-			ListFrame(reviews, review);
+			ListFrame(reviews, ReviewPrefab());
 			reviewObject.SetActive(true);
 
 			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
@@ -1108,7 +1114,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheReviewSceneShowsTheDishOfTheFirstOrderAndSortingTurnsToTheNewest()
+		public void TheReviewSceneListsTheOrderHistoryAndTheCursorAndSortMoveThroughItsRows()
 		{
 			Kitchen k = BuildKitchen();
 			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
@@ -1125,20 +1131,22 @@ namespace Game.Tests
 			Single<ConversationParameter>();
 			Character guest = Asset<Character>("Guest");
 			guest.customerType = Asset<CustomerType>("Regular");
+			Character mia = Asset<Character>("Mia");
+			mia.customerType = guest.customerType;
 			Single<CharacterRepository>(r =>
 			{
-				Set(r, "characterList", List<CharacterList, Character>(guest));
+				Set(r, "characterList", List<CharacterList, Character>(guest, mia));
 				Set(r, "defaultCharacter", guest);
 			});
 			Dish stew = Produce(k, 1f, new ProducedFoodstuff(k.sugar, k.addedValues[0]));
 			Dish salad = Produce(k, 0.5f, new ProducedFoodstuff(k.carrot, k.addedValues[0]));
 			Set(salad, "recipe", k.salad);
 			Single<CafeMenu>(m => Set(m, "dishs", new Dish[] { stew, salad, null, null, null, null, null, null, null, null }));
-			foreach (Dish eaten in new[] { stew, salad })
+			foreach (var eaten in new[] { Tuple.Create(guest, stew), Tuple.Create(mia, salad) })
 			{
 				Order order = new Order();
-				order.customer = guest;
-				order.ateDish = eaten;
+				order.customer = eaten.Item1;
+				order.ateDish = eaten.Item2;
 				order.result = Order.OrderResult.AteDish;
 				order.evaluation = none;
 				OrderHistory.Instance.Add(order);
@@ -1163,10 +1171,7 @@ namespace Game.Tests
 			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Old, MenuSortText.SortType.New });
 			Set(reviews, "sortText", sort);
 			Set(reviews, "evalToPoint", evaluationToPoint);
-			GameObject review = EngineHost.CreatePrefab("Review");
-			ReviewListElement reviewElement = review.AddComponent<ReviewListElement>();
-			Set(reviewElement, "scaleParent", Part<RectTransform>(review.transform, "Scale").gameObject);
-			ListFrame(reviews, review);
+			ListFrame(reviews, ReviewPrefab());
 			Set(manager, "reviewList", reviews);
 			GameObject detail = UnityEngine.Object.Instantiate(MenuDishPrefab(evaluationToPoint), scene.transform);
 			Set(manager, "recipeDetail", detail.GetComponent<CafeMenuRecipeDetail>());
@@ -1176,14 +1181,25 @@ namespace Game.Tests
 			scene.SetActive(true);
 			EngineHost.Step();
 
+			// a row per order of the history, oldest first; the cursor on the first row shows its dish
 			// (a dish is named by its added value here: the stew's 5, the salad's 2)
 			NoExceptions();
+			Func<string[]> rows = () => Array.ConvertAll(reviews.GetComponentsInChildren<ReviewListElement>(), element => element.CharaName.text);
+			Assert.Equal(new[] { "#Guest", "#Mia" }, rows());
 			Assert.Equal("#DishAdded5", dishName.text);
 
+			Press(KeyCode.DownArrow);
+
+			Assert.Equal("#Mia", reviews.GetCurrentElement().CharaName.text);
+			Assert.Equal("#DishAdded2", dishName.text);
+
+			// newest first: the rows turn over and the cursor's second row is the stew's order
 			Press(KeyCode.Z);
 
 			NoExceptions();
-			Assert.Equal("#DishAdded2", dishName.text);
+			Assert.Equal(new[] { "#Mia", "#Guest" }, rows());
+			Assert.Equal("#Guest", reviews.GetCurrentElement().CharaName.text);
+			Assert.Equal("#DishAdded5", dishName.text);
 		}
 
 		// ---- job 5: throw away a carried dish ----

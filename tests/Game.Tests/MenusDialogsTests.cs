@@ -1665,6 +1665,12 @@ namespace Game.Tests
 			cafe.AddComponent<RecipeEvaluator>();
 			cafe.AddComponent<DishEvaluator>();
 			cafe.AddComponent<OrderHistory>();
+			cafe.AddComponent<GameTimer>();
+			cafe.AddComponent<ConversationParameter>();
+			var guest = Asset<Character>(c => c.customerType = Asset<CustomerType>());
+			var characters = cafe.AddComponent<CharacterRepository>();
+			Set(characters, "characterList", Asset<CharacterList>(l => l.list = new List<Character> { guest }));
+			Set(characters, "defaultCharacter", guest);
 			cafe.SetActive(true);
 			// the customer's holder: a body with its animator and renderer
 			var holder = EngineHost.CreatePrefab("Guest");
@@ -1677,7 +1683,8 @@ namespace Game.Tests
 			Set(dish, "dishAddedValue", Asset<DishAddedValue>(v => v.localizedName = new LocalizedTextReference(MenuText, "Dish_Plain")));
 			Set(dish, "tasteCombination", Asset<TasteCombination>(c => c.localizedName = new LocalizedTextReference(MenuText, "Comb_None")));
 			Set(dish, "usedFoodstuffs", new ProducedFoodstuff[0]);
-			OrderHistory.Instance.Add(new Order { customer = Asset<Character>(c => c.characterHolder = holder), ateDish = dish, result = Order.OrderResult.AteDish, evaluation = none });
+			guest.characterHolder = holder;
+			OrderHistory.Instance.Add(new Order { customer = guest, ateDish = dish, result = Order.OrderResult.AteDish, evaluation = none });
 
 			var scene = Rect("Review", null).gameObject;
 			scene.SetActive(false);
@@ -1704,7 +1711,12 @@ namespace Game.Tests
 			Set(reviews, "evalToPoint", toPoint);
 			var element = EngineHost.CreatePrefab("ReviewElement");
 			element.AddComponent<RectTransform>();
-			Set(element.AddComponent<ReviewListElement>(), "scaleParent", Rect("Scale", element.transform).gameObject);
+			var row = element.AddComponent<ReviewListElement>();
+			Set(row, "scaleParent", Rect("Scale", element.transform).gameObject);
+			Set(row, "charaImage", Img("Chara", element.transform));
+			Set(row, "charaName", Label("Name", element.transform));
+			Set(row, "comment", Label("Comment", element.transform));
+			Set(row, "pointSetter", Points(element.transform));
 			Set(reviews, "scrollBar", ScrollBar(reviews.transform));
 			Set(reviews, "itemParent", Rect("Items", reviews.transform));
 			Set(reviews, "cursor", Rect("Cursor", reviews.transform));

@@ -1474,12 +1474,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ATalkGivesFoodstuffsCountsThemTakesTheDishesItAskedForAndReadsTheCooking()
+		public void AStoryGivesFoodstuffsCountsThemTakesTheDishesItAskedForAndReadsTheCooking()
 		{
-			Common(Task(10000), Task(20000), Task(30000), Task(90000));
-			FoodstuffAddedValueList grades;
-			Foodstuff apple = Pantry(out grades);
-			Speakers();
+			FoodstuffAddedValueList grades = null;
+			Foodstuff apple = null;
 			Recipe stew = Named<Recipe>("Stew");
 			Recipe pie = Named<Recipe>("Pie");
 			Func<Recipe, Dish> cooked = recipe =>
@@ -1488,29 +1486,40 @@ namespace Game.Tests
 				Set(dish, "recipe", recipe);
 				return dish;
 			};
+			// the story's block: two apples of the top grade for two of the three stews the character asked for
+			Fungus.BooleanVariable enough = null;
+			Fungus.IntegerVariable result = null;
+			Fungus.Block trade = null;
+			EngineHost.RegisterScene(StoryPath, StoryScene((b, stage) =>
+			{
+				trade = b;
+				enough = b.GetFlowchart().AddVariable<Fungus.BooleanVariable>("enough");
+				result = b.GetFlowchart().AddVariable<Fungus.IntegerVariable>("result");
+				Line<BRIMELIN.FungusIntegration.PresentFoodstuff>(b, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, grades.list[2]); c.num = new Fungus.IntegerData(2); });
+				Line<HasFoodstuff>(b, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, null); c.num = new Fungus.IntegerData(2); c.resultVariable = new Fungus.BooleanData() { booleanRef = enough }; });
+				Line<SpendDish>(b, c => { c.producedDish = cooked(stew); c.num = new Fungus.IntegerData(2); });
+				Line<GetCookResult>(b, c => c.cookResult = new Fungus.IntegerData() { integerRef = result });
+			}));
+			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath));
+			Common(Task(10000), story, Task(30000), Task(90000));
+			story.nextScene = this.field;
+			apple = Pantry(out grades);
+			Speakers();
 			ItemInventory.Instance.AddDish(new ItemDataDish(cooked(pie)));
 			for (int i = 0; i < 3; i++)
 			{
 				ItemInventory.Instance.AddDish(new ItemDataDish(cooked(stew)));
 			}
-			// the talk's block: two apples of the top grade for two of the three stews the character asked for
-			Fungus.Flowchart flowchart = new GameObject("Flowchart").AddComponent<Fungus.Flowchart>();
-			Fungus.BooleanVariable enough = flowchart.AddVariable<Fungus.BooleanVariable>("enough");
-			Fungus.IntegerVariable result = flowchart.AddVariable<Fungus.IntegerVariable>("result");
-			Fungus.Block trade = flowchart.AddBlock("Trade");
-			Line<BRIMELIN.FungusIntegration.PresentFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, grades.list[2]); c.num = new Fungus.IntegerData(2); });
-			Line<HasFoodstuff>(trade, c => { c.producedFoodstuff = new ProducedFoodstuff(apple, null); c.num = new Fungus.IntegerData(2); c.resultVariable = new Fungus.BooleanData() { booleanRef = enough }; });
-			Line<SpendDish>(trade, c => { c.producedDish = cooked(stew); c.num = new Fungus.IntegerData(2); });
-			Line<GetCookResult>(trade, c => c.cookResult = new Fungus.IntegerData() { integerRef = result });
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 10001;
 
-			flowchart.ExecuteBlock("Trade");
-			EngineHost.Step();
+			SceneSequencer.Instance.StartChangeScene(QuestExecuter.Instance.OnEixtScene(this.cafe));
+			StepWhile(() => trade == null || trade.GetExecutionCount() == 0 || trade.IsExecuting());
 
-			Assert.False(flowchart.HasExecutingBlocks());
 			Assert.Equal(2, Assert.Single(ItemInventory.Instance.PlayerFoodstuffList).Count);
 			Assert.True(enough.Value);
 			Assert.Equal(new[] { pie, stew }, Array.ConvertAll(ItemInventory.Instance.DishList, d => d.Dish.Recipe));
 			Assert.Equal(2, result.Value);
+			StepWhile(() => SceneManager.GetActiveScene().name != "Field" || SceneSequencer.Instance.IsLoading, 600);
 		}
 
 		[Fact]

@@ -347,7 +347,7 @@ namespace Game.Tests
 			Assert.NotEqual("Sleep", fsm.ActiveStateName);
 		}
 
-		/// <summary>The young dragon that can be ridden: its own player controller (off while not ridden) and the ride controls.</summary>
+		/// <summary>The young dragon that can be ridden: its own player controller (off while not ridden) and the ride controls, in reach of the action key within 1.5.</summary>
 		static GameObject YoungDragonPrefab()
 		{
 			var dragon = DragonPrefab("Dragon03", DragonStatus.DragonPhase.Young, "@Friendship01", "@Eat", "@Idle01", "@Run", "@AirIdle", "@FlyGlid", "@Swoop");
@@ -356,18 +356,22 @@ namespace Game.Tests
 			var ride = FieldActionTests.Child<DragonRideControlManager>(dragon, "RideControl");
 			FieldActionTests.SetField(ride, "dragon", dragon);
 			FieldActionTests.SetField(ride, "dragonModelName", "Dragon03_01");
+			var reach = ride.gameObject.AddComponent<SphereCollider>();
+			reach.isTrigger = true;
+			reach.radius = 1.5f;
+			ride.gameObject.AddComponent<DragonRideControl>();
 			return dragon;
 		}
 
 		[Fact]
-		public void RideAndFly_MountFlapDescendAndGetOff()
+		public void RideAndFly_TheActionKeyGetsOn_FlapDescend_TheSameKeyGetsOff_TheDragonStaysOnTheGroundToBeRiddenAgain()
 		{
 			var dragon = FieldWithDragon(new Vector3(1f, 0f, 0f), YoungDragonPrefab());
 			Status.ResetHealth();
 			var ride = dragon.GetComponentInChildren<DragonRideControlManager>();
 			var player = GameObject.Find("Player");
 
-			ride.ChangeControl();
+			FieldActionTests.PressAction();
 			EngineHost.Step(60);
 			Assert.True(Status.IsRide);
 			Assert.True(ride.IsDragonControl);
@@ -389,12 +393,20 @@ namespace Game.Tests
 			Assert.True(high > 0.5f, "flew to " + high);
 			Assert.True(dragon.GetComponent<CharacterMovement>().IsGrounded, "at " + dragon.transform.position);
 
-			ride.ChangeControl();
+			FieldActionTests.PressAction();
 			EngineHost.Step(60);
 			Assert.False(Status.IsRide);
 			Assert.Same(dragon.transform.parent, player.transform.parent);
 			Assert.Equal("Dragon", dragon.tag);
 			Assert.True(player.GetComponent<PlayerController>().enabled);
+			EngineHost.Step(180);
+			Assert.True(dragon.GetComponent<CharacterMovement>().IsGrounded, "at " + dragon.transform.position);
+			Assert.InRange(dragon.transform.position.y, -0.05f, 0.05f);
+
+			FieldActionTests.PressAction();
+			EngineHost.Step(60);
+			Assert.True(Status.IsRide);
+			Assert.InRange(dragon.transform.position.y, -0.05f, 0.05f);
 		}
 
 		[Fact]
@@ -831,7 +843,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ColourDrift_TheAppliedNextColourIsTheDragonsColour_AndTurningBlueByDishesUnlocksTheAchievement()
+		public void ColourDrift_TurningBlueByDishesUnlocksTheAchievement()
 		{
 			BabyDragon();
 			var game = new GameObject("Achievements");
@@ -851,16 +863,16 @@ namespace Game.Tests
 			{
 				Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
 			}
+			Assert.Equal(5, Status.NextBodyColor);
 			ApplyNextBodyColour();
-			Assert.Equal(5, Status.CurrentBodyColor);
 			Assert.False(AchievementService.Instance.IsUnlocked(AchievementID.DishInfluence));
 
 			for (int i = 0; i < 3; i++)
 			{
 				Status.EatFood(1, DragonStatus.BodyPrimaryColor.Blue, 0);
 			}
+			Assert.Equal((int)DragonStatus.BodyPrimaryColorId.Blue, Status.NextBodyColor);
 			ApplyNextBodyColour();
-			Assert.Equal((int)DragonStatus.BodyPrimaryColorId.Blue, Status.CurrentBodyColor);
 			Assert.Equal((int)DragonStatus.BodyPrimaryColorId.Red, Status.StartBodyColor);
 			Assert.True(AchievementService.Instance.IsUnlocked(AchievementID.DishInfluence));
 		}

@@ -63,7 +63,9 @@ namespace UnityEngine.AI
 
 	/// <summary>
 	/// Moves its transform in a straight line toward the destination at speed each frame, stopping
-	/// at stoppingDistance. The path is ready (pathPending false) at the agent's next frame.
+	/// at stoppingDistance, and keeps it at the height of the surface it was placed (enabled) or warped
+	/// on, as a baked flat mesh holds the body (and its rigidbody's fall) against gravity. The path is
+	/// ready (pathPending false) at the agent's next frame.
 	/// </summary>
 	public sealed class NavMeshAgent : Behaviour
 	{
@@ -71,6 +73,7 @@ namespace UnityEngine.AI
 		bool pending;
 		bool pathReady;
 		Vector3 currentVelocity;
+		float surfaceHeight;
 
 		public float speed { get; set; } = 3.5f;
 		public float angularSpeed { get; set; } = 120f;
@@ -154,6 +157,7 @@ namespace UnityEngine.AI
 		public bool Warp(Vector3 newPosition)
 		{
 			this.transform.position = newPosition;
+			this.surfaceHeight = newPosition.y;
 			this.ResetPath();
 			this.currentVelocity = Vector3.zero;
 			return true;
@@ -177,6 +181,11 @@ namespace UnityEngine.AI
 
 		public void CompleteOffMeshLink()
 		{
+		}
+
+		void OnEnable()
+		{
+			this.surfaceHeight = this.transform.position.y;
 		}
 
 		void OnDisable()
@@ -214,11 +223,23 @@ namespace UnityEngine.AI
 				float slower = Mathf.Max(0f, this.currentVelocity.magnitude - this.acceleration * dt);
 				this.currentVelocity = this.currentVelocity.normalized * slower;
 			}
-			if (!this.updatePosition || move.sqrMagnitude <= 0f)
+			if (!this.updatePosition)
 			{
 				return;
 			}
-			this.transform.position = position + move;
+			// The surface holds the body: a rigidbody keeps no velocity into it.
+			var body = this.GetComponent<Rigidbody>();
+			if (body != null && body.velocity.y < 0f)
+			{
+				body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
+			}
+			var placed = position + move;
+			placed.y = this.surfaceHeight;
+			if (placed == position)
+			{
+				return;
+			}
+			this.transform.position = placed;
 			var flat = new Vector3(move.x, 0f, move.z);
 			if (this.updateRotation && flat.sqrMagnitude > 1e-8f)
 			{

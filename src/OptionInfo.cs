@@ -170,6 +170,7 @@ namespace BRIMELIN {
             QualitySettingHelper.CopyQualitySettingsToOptionInfo();
             CustomQuality = false;
             QualitySettings.SetQualityLevel(3);
+            QualityLevel = 3;
         }
 
 #region ISavedataSerializer
@@ -216,7 +217,7 @@ namespace BRIMELIN {
                 qualityLevel = Mathf.Clamp(sd.qualityLevel, 0, (int)QualitySettingHelper.QualityLevel.Custom);
                 vSync = sd.vSync;
                 textureQuality = Mathf.Clamp(sd.textureQuality, 0, 2);
-                antiAliasing = Mathf.Clamp(sd.antiAliasing, 0, 3);
+                antiAliasing = Mathf.Clamp(sd.antiAliasing, 0, 8);
                 softParticles = sd.softParticles;
                 shadowQuality = sd.shadowQuality;
                 customQuality = sd.customQuality;

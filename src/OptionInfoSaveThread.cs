@@ -90,9 +90,11 @@ namespace BRIMELIN
 				return;
 			}
 
+			bool playersReady = !SingletonMonoBehaviour<BGMPlayer>.IsNullInstance && !SingletonMonoBehaviour<SEPlayer>.IsNullInstance;
 			SavefileService.Initialize();
 			if (!SavefileService.Exists(OptionFileName))
 			{
+				optionInfo.SetDefault(playersReady);
 				optionInfo.FirstStart();
 				return;
 			}
@@ -114,7 +116,7 @@ namespace BRIMELIN
 				return;
 			}
 
-			if (!SingletonMonoBehaviour<BGMPlayer>.IsNullInstance && !SingletonMonoBehaviour<SEPlayer>.IsNullInstance)
+			if (playersReady)
 			{
 				optionInfo.SetBGMVolume(optionInfo.BGMVolume);
 				optionInfo.SetSEVolume(optionInfo.SEVolume);

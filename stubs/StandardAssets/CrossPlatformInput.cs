@@ -36,7 +36,7 @@ namespace UnityStandardAssets.CrossPlatformInput.CnControlInput
 
 		public static bool GetButtonUp(string name)
 		{
-			return Input.GetButtonUp(name);
+			return cInput.GetButtonUp(name) || Input.GetButtonUp(name);
 		}
 	}
 }

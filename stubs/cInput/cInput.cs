@@ -127,6 +127,16 @@ namespace UnityEngine
 
 		public static bool GetButtonDown(string action)
 		{
+			return AnySlot(action, slot => slot.axis != null ? slot.current && !slot.previous : slot.key != KeyCode.None && Input.GetKeyDown(slot.key));
+		}
+
+		public static bool GetButtonUp(string action)
+		{
+			return AnySlot(action, slot => slot.axis != null ? !slot.current && slot.previous : slot.key != KeyCode.None && Input.GetKeyUp(slot.key));
+		}
+
+		private static bool AnySlot(string action, Func<Slot, bool> test)
+		{
 			Binding binding;
 			if (!bindings.TryGetValue(action, out binding))
 			{
@@ -134,7 +144,7 @@ namespace UnityEngine
 			}
 			foreach (Slot slot in binding.slots)
 			{
-				if (slot.axis != null ? slot.current && !slot.previous : slot.key != KeyCode.None && Input.GetKeyDown(slot.key))
+				if (test(slot))
 				{
 					return true;
 				}
@@ -253,7 +263,7 @@ namespace UnityEngine
 			return Mathf.Max(SlotValue(binding.slots[0]), SlotValue(binding.slots[1]));
 		}
 
-		// Start of a frame: the pressed state of axis-bound keys, for GetButtonDown.
+		// Start of a frame: the pressed state of axis-bound keys, for GetButtonDown and GetButtonUp.
 		private static void UpdateAxisButtons()
 		{
 			foreach (Binding binding in bindings.Values)

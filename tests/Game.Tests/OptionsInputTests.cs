@@ -376,7 +376,7 @@ namespace Game.Tests
 		// ---------- 1. options screen ----------
 
 		[Fact]
-		public void SoundPageRaisesBgmVolumeAndLeavingSavesTheChangedOptions()
+		public void FirstStartPlaysAtTheSoundPageVolumesAndRaisingBgmThereIsSavedOnLeaving()
 		{
 			Common();
 			var scene = Options();
@@ -386,6 +386,9 @@ namespace Game.Tests
 			Tap(KeyCode.Return);
 			Assert.True(scene.sound.gameObject.activeSelf);
 			Assert.False(scene.top.gameObject.activeSelf);
+			Assert.Equal(7, scene.sound.MenuItems[0].ValueIndex);
+			Assert.Equal(0.7f, BGMPlayer.Instance.MasterVolume, 3);
+			Assert.Equal(0.7f, SEPlayer.Instance.SEMasterVolume, 3);
 
 			Tap(KeyCode.RightArrow);
 			Assert.Equal(0.8f, OptionInfo.Instance.BGMVolume, 3);
@@ -551,20 +554,8 @@ namespace Game.Tests
 			Assert.False(File.Exists(SavefileService.GetFullPath(OptionInfoSaveThread.OptionFileName)));
 		}
 
-		[Fact]
-		public void SavedOptionsAndKeysAreRestoredAtTheNextStart()
+		static void StartAgainWithTheSavedOptions()
 		{
-			Common();
-			Options();
-			OpenKeyBindPage();
-			Rebind(KeyCode.I);
-			Tap(KeyCode.Backspace);
-			Tap(KeyCode.UpArrow);
-			Tap(KeyCode.UpArrow);
-			Tap(KeyCode.Return);
-			Tap(KeyCode.LeftArrow);
-			LeaveOptionsAndWaitForTheSave();
-
 			EngineHost.Reset();
 			EngineHost.LoadScene("Test");
 			keepSavedOptions = true;
@@ -577,9 +568,42 @@ namespace Game.Tests
 				keepSavedOptions = false;
 			}
 			EngineHost.Step(2);
+		}
+
+		[Fact]
+		public void SavedOptionsKeysQualityAndAntiAliasingAreRestoredAtTheNextStart()
+		{
+			Common();
+			Options();
+			OpenKeyBindPage();
+			Rebind(KeyCode.I);
+			Tap(KeyCode.Backspace);
+			Tap(KeyCode.UpArrow);
+			Tap(KeyCode.UpArrow);
+			Tap(KeyCode.Return);
+			Tap(KeyCode.LeftArrow);
+			LeaveOptionsAndWaitForTheSave();
+
+			StartAgainWithTheSavedOptions();
 			Assert.Equal("I", cInput.GetText("MoveForward", 2));
 			Assert.Equal(0.6f, OptionInfo.Instance.BGMVolume, 3);
 			Assert.Equal(0.6f, BGMPlayer.Instance.MasterVolume, 3);
+			Assert.Equal(3, QualitySettings.GetQualityLevel());
+
+			// advanced graphics: anti-aliasing up to 8x
+			Options();
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			for (int i = 0; i < 4; i++) Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			for (int i = 0; i < 3; i++) Tap(KeyCode.RightArrow);
+			Tap(KeyCode.Backspace);
+			LeaveOptionsAndWaitForTheSave();
+
+			StartAgainWithTheSavedOptions();
+			Assert.Equal(8, QualitySettings.antiAliasing);
 		}
 
 		// ---------- 2. pause menu ----------
@@ -999,13 +1023,13 @@ namespace Game.Tests
 		public void SoundEffectsPlayOnTheirSourceAtTheSeVolumeTimesTheScale()
 		{
 			Common();
-			OptionInfo.Instance.SetSEVolume(0.5f);
 			SEPlayer.Instance.SEVolumeScale = 0.5f;
 			var dragon = new GameObject("Dragon");
 			var source = dragon.AddComponent<AudioSource>();
 			var sound = dragon.AddComponent<MotionEffectPlaySound>();
 			Set(sound, "soundsInfo", new[] { new MotionEffectPlaySound.SoundInfo { type = "Flap", fileName = "DragonFlap" } });
 			EngineHost.Step();
+			OptionInfo.Instance.SetSEVolume(0.5f);
 			sound.MotionEffectEvents("Land");
 			Assert.False(source.isPlaying);
 			sound.MotionEffectEvents("Flap");
@@ -1049,19 +1073,29 @@ namespace Game.Tests
 		{
 			FieldSound(12, WeatherType.Sunny);
 			var sea = new GameObject("Sea").AddComponent<AreaEnvironmentAudio>();
-			var zoneA = new GameObject("ZoneA");
-			var zoneB = new GameObject("ZoneB");
-			var player = new GameObject("Player").AddComponent<CapsuleCollider>();
+			// two trigger zones side by side under the sea object: x -1..1 and 1..3
+			foreach (float x in new[] { 0f, 2f })
+			{
+				var zone = new GameObject("Zone");
+				zone.transform.SetParent(sea.transform, false);
+				zone.transform.position = new Vector3(x, 0f, 0f);
+				zone.AddComponent<BoxCollider>().isTrigger = true;
+				zone.AddComponent<CollisionEventSender>();
+			}
+			var player = new GameObject("Player");
 			player.tag = "Player";
-			// what the zones' trigger relay (not in the sources) hands on to the parent
-			sea.OnChildTriggerEnter(player, zoneA);
-			sea.OnChildTriggerEnter(player, zoneB);
+			player.AddComponent<CapsuleCollider>();
+			player.AddComponent<Rigidbody>().isKinematic = true;
+			player.transform.position = new Vector3(-10f, 0f, 0f);
+			EngineHost.Step(2);
+			Assert.Equal(SEPlayer.Key.kNone, Playing(SEPlayer.LoopChannel.kEnvironmentSea));
+			player.transform.position = new Vector3(1f, 0f, 0f);
 			EngineHost.Step(2);
 			Assert.Equal(SEPlayer.Key.kEnvSea, Playing(SEPlayer.LoopChannel.kEnvironmentSea));
-			sea.OnChildTriggerExit(player, zoneA);
+			player.transform.position = new Vector3(2.8f, 0f, 0f);
 			EngineHost.Step(2);
 			Assert.Equal(SEPlayer.Key.kEnvSea, Playing(SEPlayer.LoopChannel.kEnvironmentSea));
-			sea.OnChildTriggerExit(player, zoneB);
+			player.transform.position = new Vector3(10f, 0f, 0f);
 			EngineHost.Step(120);
 			Assert.Equal(SEPlayer.Key.kNone, Playing(SEPlayer.LoopChannel.kEnvironmentSea));
 		}

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's event system (UnityEngine.EventSystems.UIBehaviour, EventSystem, BaseInputModule,
 // StandaloneInputModule, BaseEventData, IEventSystemHandler, ExecuteEvents): no pointer input is simulated;
-// ExecuteEvents.Execute really calls the handlers on the target object, as Unity does.
+// ExecuteEvents.Execute really calls the handlers on the target object (ExecuteHierarchy on the first of it and its
+// parents that has one), as Unity does.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -100,6 +101,19 @@ namespace UnityEngine.EventSystems
 				handled = true;
 			}
 			return handled;
+		}
+
+		/// <summary>Executes on <paramref name="root"/> or, failing that, on the nearest parent with a handler; that object, or null.</summary>
+		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+		{
+			for (Transform current = root != null ? root.transform : null; current != null; current = current.parent)
+			{
+				if (Execute(current.gameObject, eventData, callbackFunction))
+				{
+					return current.gameObject;
+				}
+			}
+			return null;
 		}
 	}
 }

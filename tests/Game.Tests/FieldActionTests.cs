@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using BRIMELIN;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,29 +18,12 @@ namespace Game.Tests
 
 		internal static T SetField<T>(T target, string field, object value)
 		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return target;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
+			return Example.TitleScenes.Set(target, field, value);
 		}
 
 		internal static object GetField(object target, string field)
 		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					return info.GetValue(target);
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
+			return Example.TitleScenes.Get(target, field);
 		}
 
 		/// <summary>Stands for a dialog prefab: the test answers it as the player would press a button.</summary>

@@ -326,13 +326,19 @@ namespace Game.Tests
 			root.gameObject.SetActive(true);
 		}
 
-		static GameObject MenuPage(string name)
+		/// <summary>An object of a loaded scene, by its path below the scene's root.</summary>
+		static GameObject InScene(string scene, string path)
 		{
-			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName("MainMenu").GetRootGameObjects())
+			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).GetRootGameObjects())
 			{
-				return root.transform.Find(name).gameObject;
+				return root.transform.Find(path).gameObject;
 			}
 			return null;
+		}
+
+		static GameObject MenuPage(string name)
+		{
+			return InScene("MainMenu", name);
 		}
 
 		static MenuHelpFlame HelpFlame(Transform parent)
@@ -669,12 +675,21 @@ namespace Game.Tests
 
 		static MenuItemFoodList FoodGrid(Transform parent)
 		{
-			var element = EngineHost.CreatePrefab("FoodElement");
+			var list = ItemGrid<MenuItemFoodList>("Food", parent);
+			var foodRank = list.GetComponentInChildren<MenuFoodRankSetter>(true);
+			Set(foodRank, "pointSetter", Points(foodRank.transform));
+			return list;
+		}
+
+		/// <summary>A grid of items (<paramref name="kind"/>List, of <paramref name="kind"/>Element) with its info window (ranks without points) and sort text.</summary>
+		static T ItemGrid<T>(string kind, Transform parent) where T : Component
+		{
+			var element = EngineHost.CreatePrefab(kind + "Element");
 			element.AddComponent<RectTransform>();
 			var itemElement = element.AddComponent<ItemListElement>();
 			Set(itemElement, "numText", Label("Num", element.transform));
 			Set(itemElement, "image", element.AddComponent<Image>());
-			var list = Rect("FoodList", parent).gameObject.AddComponent<MenuItemFoodList>();
+			var list = Rect(kind + "List", parent).gameObject.AddComponent<T>();
 			Set(list, "textReference", new LocalizedTextReference(MenuText, string.Empty));
 			Set(list, "parent", Rect("Grid", list.transform));
 			Set(list, "itemElementPrefab", element);
@@ -685,9 +700,7 @@ namespace Game.Tests
 			foreach (string image in new[] { "image", "flavorFlame", "backFlame" }) Set(window, image, Img(image, window.transform));
 			foreach (string text in new[] { "flavorText", "mainText", "subText" }) Set(window, text, Label(text, window.transform));
 			Set(window, "recipeRank", Rect("RecipeRank", window.transform).gameObject.AddComponent<MenuRecipeRankSetter>());
-			var foodRank = Rect("FoodRank", window.transform).gameObject.AddComponent<MenuFoodRankSetter>();
-			Set(foodRank, "pointSetter", Points(foodRank.transform));
-			Set(window, "foodRank", foodRank);
+			Set(window, "foodRank", Rect("FoodRank", window.transform).gameObject.AddComponent<MenuFoodRankSetter>());
 			Set(list, "windowSetter", window);
 			var sort = Rect("Sort", list.transform).gameObject.AddComponent<MenuSortText>();
 			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
@@ -699,6 +712,12 @@ namespace Game.Tests
 
 		static MenuCategoryChanger FoodTabs(string name, Transform parent)
 		{
+			return Tabs(name, parent, "categoryFirst", ItemTabs, "Cat_Veg", "Cat_Fruit");
+		}
+
+		/// <summary>Category tabs: an icon a tab, named by <paramref name="iconIds"/>, over the categories set in <paramref name="categoryField"/>.</summary>
+		static MenuCategoryChanger Tabs(string name, Transform parent, string categoryField, object categories, params string[] iconIds)
+		{
 			var tabs = Rect(name, parent).gameObject;
 			var tabIcon = tabs.AddComponent<MenuTabIconFilter>();
 			var icon = EngineHost.CreatePrefab("TabIcon");
@@ -708,10 +727,10 @@ namespace Game.Tests
 			Set(tabIcon, "parent", tabs.transform);
 			Set(tabIcon, "headerText", Label("Header", tabs.transform));
 			Set(tabIcon, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(tabIcon, "iconsData", Asset<MenuTabIconInfoList>(l => Set(l, "iconsInfo", new[] { new MenuTabIconInfo { id = "Cat_Veg" }, new MenuTabIconInfo { id = "Cat_Fruit" } })));
+			Set(tabIcon, "iconsData", Asset<MenuTabIconInfoList>(l => Set(l, "iconsInfo", Array.ConvertAll(iconIds, id => new MenuTabIconInfo { id = id }))));
 			var changer = tabs.AddComponent<MenuCategoryChanger>();
 			Set(changer, "tabIcon", tabIcon);
-			Set(changer, "categoryList", Asset<MenuTabCategoryList>(l => Set(l, "categoryFirst", ItemTabs)));
+			Set(changer, "categoryList", Asset<MenuTabCategoryList>(l => Set(l, categoryField, categories)));
 			return changer;
 		}
 
@@ -834,11 +853,7 @@ namespace Game.Tests
 
 		static GameObject StockScreen(string path)
 		{
-			foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneByName("StockFood").GetRootGameObjects())
-			{
-				return root.transform.Find(path).gameObject;
-			}
-			return null;
+			return InScene("StockFood", path);
 		}
 
 		[Fact]
@@ -880,46 +895,12 @@ namespace Game.Tests
 
 		static void CookingPage(GameObject page, MenuCommonCanvasSetter canvas, MainMenuListManager menu)
 		{
-			var element = EngineHost.CreatePrefab("DishElement");
-			element.AddComponent<RectTransform>();
-			var itemElement = element.AddComponent<ItemListElement>();
-			Set(itemElement, "numText", Label("Num", element.transform));
-			Set(itemElement, "image", element.AddComponent<Image>());
-			var list = Rect("DishList", page.transform).gameObject.AddComponent<MenuPlayerDishList>();
-			Set(list, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(list, "parent", Rect("Grid", list.transform));
-			Set(list, "itemElementPrefab", element);
-			Set(list, "scrollbar", ScrollBar(list.transform));
-			Set(list, "cursor", Rect("Cursor", list.transform));
-			Set(list, "cursorBackGround", Rect("CursorBack", list.transform));
-			var window = Rect("Window", list.transform).gameObject.AddComponent<SupportWindowSetter>();
-			foreach (string image in new[] { "image", "flavorFlame", "backFlame" }) Set(window, image, Img(image, window.transform));
-			foreach (string text in new[] { "flavorText", "mainText", "subText" }) Set(window, text, Label(text, window.transform));
-			var recipeRank = Rect("RecipeRank", window.transform).gameObject.AddComponent<MenuRecipeRankSetter>();
+			var list = ItemGrid<MenuPlayerDishList>("Dish", page.transform);
+			var recipeRank = list.GetComponentInChildren<MenuRecipeRankSetter>(true);
 			Set(recipeRank, "pointSetter", Points(recipeRank.transform));
-			Set(window, "recipeRank", recipeRank);
-			Set(window, "foodRank", Rect("FoodRank", window.transform).gameObject.AddComponent<MenuFoodRankSetter>());
-			Set(list, "windowSetter", window);
-			var sort = Rect("Sort", list.transform).gameObject.AddComponent<MenuSortText>();
-			Set(sort, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(sort, "sortText", Label("SortText", sort.transform));
-			Set(sort, "sortOrder", new[] { MenuSortText.SortType.Name, MenuSortText.SortType.Count });
-			Set(list, "sortText", sort);
 
 			// the tabs sit beside the page (awake with the scene)
-			var tabs = Rect("DishTabs", page.transform.parent).gameObject;
-			var tabIcon = tabs.AddComponent<MenuTabIconFilter>();
-			var icon = EngineHost.CreatePrefab("TabIcon");
-			icon.AddComponent<RectTransform>();
-			icon.AddComponent<Image>();
-			Set(tabIcon, "iconPrefab", icon);
-			Set(tabIcon, "parent", tabs.transform);
-			Set(tabIcon, "headerText", Label("Header", tabs.transform));
-			Set(tabIcon, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			Set(tabIcon, "iconsData", Asset<MenuTabIconInfoList>(l => Set(l, "iconsInfo", new[] { new MenuTabIconInfo { id = "FoodstuffCategoryFirst00" }, new MenuTabIconInfo { id = "Type_Main" } })));
-			var changer = tabs.AddComponent<MenuCategoryChanger>();
-			Set(changer, "tabIcon", tabIcon);
-			Set(changer, "categoryList", Asset<MenuTabCategoryList>(l => Set(l, "dishTypeList", DishTabs)));
+			var changer = Tabs("DishTabs", page.transform.parent, "dishTypeList", DishTabs, "FoodstuffCategoryFirst00", "Type_Main");
 
 			var cooking = page.AddComponent<MainMenuCookingListManager>();
 			Set(cooking, "mainMenuManager", menu);
@@ -1690,15 +1671,7 @@ namespace Game.Tests
 			scene.SetActive(false);
 			var manager = scene.AddComponent<MenuReviewListManager>();
 			Set(manager, "textReference", new LocalizedTextReference(MenuText, string.Empty));
-			var canvas = Rect("Common", scene.transform).gameObject.AddComponent<MenuCommonCanvasSetter>();
-			Set(canvas, "menuIcon", Img("Icon", canvas.transform));
-			Set(canvas, "mainTitle", TextSetter("Title", canvas.transform));
-			Set(canvas, "subTitle", TextSetter("SubTitle", canvas.transform));
-			var changer = Rect("Navi", canvas.transform).gameObject.AddComponent<ControllerUIChanger>();
-			Set(changer, "buttonImage", new Image[0]);
-			Set(changer, "buttonText", new Text[0]);
-			Set(changer, "uiKeyInfo", new MenuControllerKey[0]);
-			Set(canvas, "inputUIChanger", changer);
+			var canvas = CommonCanvas(scene.transform);
 			Set(manager, "commonCanvas", canvas);
 			var toPoint = scene.AddComponent<EvaluationToPoint>();
 			Set(toPoint, "evaluationList", evaluations);

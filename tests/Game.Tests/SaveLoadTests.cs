@@ -41,27 +41,6 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Reads a serialized field, as the player sees it on the screen.</summary>
-		static object Get(object target, string field)
-		{
-			return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-		}
-
-		/// <summary>Sets a serialized field as the scene file would.</summary>
-		static T Set<T>(T target, string field, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return target;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		// The resident objects of the Common scene that saving and loading go through.
 		static GameObject Common()
 		{
@@ -576,9 +555,9 @@ namespace Game.Tests
 
 			Assert.Equal(2, view.MenuItems.Length);
 			Assert.Equal(new[] { 1, 3 }, Array.ConvertAll(view.MenuItems, x => x.FileNo));
-			Assert.Equal("2:00:00", ((UnityEngine.UI.Text)Get(view.MenuItems[1], "playTime")).text);
-			Assert.Equal("Rita / Ignis", ((UnityEngine.UI.Text)Get(view.MenuItems[1], "nameData")).text);
-			Assert.StartsWith(DateTime.Now.ToString("yyyy/MM/dd"), ((UnityEngine.UI.Text)Get(view.MenuItems[1], "saveTime")).text);
+			Assert.Equal("2:00:00", ((UnityEngine.UI.Text)Example.TitleScenes.Get(view.MenuItems[1], "playTime")).text);
+			Assert.Equal("Rita / Ignis", ((UnityEngine.UI.Text)Example.TitleScenes.Get(view.MenuItems[1], "nameData")).text);
+			Assert.StartsWith(DateTime.Now.ToString("yyyy/MM/dd"), ((UnityEngine.UI.Text)Example.TitleScenes.Get(view.MenuItems[1], "saveTime")).text);
 
 			EngineInput.Press(KeyCode.S);
 			EngineHost.Step(2);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -65,16 +64,7 @@ namespace Game.Tests
 		/// <summary>Sets a serialized field as the scene or asset data would (private fields of base classes too).</summary>
 		protected static void Set(object target, string field, object value)
 		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
+			Example.TitleScenes.Set(target, field, value);
 		}
 	}
 }

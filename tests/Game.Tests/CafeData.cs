@@ -40,5 +40,25 @@ namespace Game.Tests
 			go.SetActive(true);
 			return c;
 		}
+
+		/// <summary>The order evaluator with its evaluations, the first being the one for no evaluation.</summary>
+		public static EvaluationList OrderEvaluations(params Evaluation[] evaluations)
+		{
+			EvaluationList list = List<EvaluationList, Evaluation>(evaluations);
+			Single<OrderEvaluator>(e =>
+			{
+				Example.TitleScenes.Set(e, "orderEvaluationList", list);
+				Example.TitleScenes.Set(e, "orderEvaluationNone", evaluations[0]);
+			});
+			return list;
+		}
+
+		/// <summary>A child object carrying one component: a part of a screen.</summary>
+		public static T Part<T>(Transform parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent);
+			return go.AddComponent<T>();
+		}
 	}
 }

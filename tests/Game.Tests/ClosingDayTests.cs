@@ -191,13 +191,6 @@ namespace Game.Tests
 
 		// ---- job 1: the daily result screen ----
 
-		static T Part<T>(Transform parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent);
-			return go.AddComponent<T>();
-		}
-
 		static MenuTextCountUp Counter(Transform parent, string name)
 		{
 			MenuTextCountUp counter = Part<MenuTextCountUp>(parent, name);
@@ -375,12 +368,7 @@ namespace Game.Tests
 			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
 			Single<HelpTipsConditionRepository>(r => Set(r, "tipsList", ScriptableObject.CreateInstance<HelpTipsList>()));
 			Single<HelpTipsManager>();
-			Evaluation none = Asset<Evaluation>("None");
-			Single<OrderEvaluator>(e =>
-			{
-				Set(e, "orderEvaluationList", List<EvaluationList, Evaluation>(none));
-				Set(e, "orderEvaluationNone", none);
-			});
+			OrderEvaluations(Asset<Evaluation>("None"));
 			Single<GallerySceneManager>();
 			ObjectRelay relay = ScriptableObject.CreateInstance<ObjectRelay>();
 			relay.relayObject = new GameObject("Exterior");
@@ -618,12 +606,7 @@ namespace Game.Tests
 			Evaluation good = Asset<Evaluation>("Good");
 			good.lower = 30;
 			good.upper = 100;
-			EvaluationList evaluations = List<EvaluationList, Evaluation>(none, fair, good);
-			Single<OrderEvaluator>(e =>
-			{
-				Set(e, "orderEvaluationList", evaluations);
-				Set(e, "orderEvaluationNone", none);
-			});
+			EvaluationList evaluations = OrderEvaluations(none, fair, good);
 			Single<RecipeEvaluator>();
 			Single<DishEvaluator>();
 			EngineHost.Step();

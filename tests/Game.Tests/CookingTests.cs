@@ -723,13 +723,7 @@ namespace Game.Tests
 		/// <summary>The main menu's cafe-menu page: the ten-slot list, its reviews, counter, chef comment and dialogs.</summary>
 		static MainMenuCafeMenuManager BuildCafeMenuPage(GameObject dialog)
 		{
-			Evaluation none = Asset<Evaluation>("None");
-			EvaluationList evaluations = List<EvaluationList, Evaluation>(none);
-			Single<OrderEvaluator>(e =>
-			{
-				Set(e, "orderEvaluationList", evaluations);
-				Set(e, "orderEvaluationNone", none);
-			});
+			EvaluationList evaluations = OrderEvaluations(Asset<Evaluation>("None"));
 			Single<RecipeEvaluator>();
 			Single<OrderHistory>();
 
@@ -763,11 +757,7 @@ namespace Game.Tests
 			ListFrame(reviews, ReviewPrefab());
 			reviewObject.SetActive(true);
 
-			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
-			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
-			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
-			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
-			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			MenuCommonCanvasSetter canvas = CommonCanvas(page.transform);
 			Set(controller, "commonCanvas", canvas);
 			Set(controller, "cafeMenuList", list);
 			Set(controller, "reviewList", reviews);
@@ -881,11 +871,7 @@ namespace Game.Tests
 			names.Path = "game/recipe";
 			page.AddComponent<LocalizedText>().TextPath = names;
 			Set(manager, "textReference", new LocalizedTextReference(null, "#"));
-			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
-			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
-			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
-			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
-			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			MenuCommonCanvasSetter canvas = CommonCanvas(page.transform);
 			Set(manager, "commonCanvas", canvas);
 			Set(manager, "recipeListObj", new GameObject("RecipeList"));
 			MenuSortText sort = Part<MenuSortText>(page.transform, "Sort");
@@ -893,14 +879,7 @@ namespace Game.Tests
 			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
 			Set(manager, "sortText", sort);
 
-			GameObject item = EngineHost.CreatePrefab("RecipeItem");
-			MenuItemElement element = item.AddComponent<MenuItemElement>();
-			Set(element, "textReference", new LocalizedTextReference(null, "#"));
-			Set(element, "nameText", Part<Text>(item.transform, "Name"));
-			Set(element, "image", item.AddComponent<Image>());
-			Set(element, "tagText", Part<Text>(item.transform, "Tag"));
-			Set(element, "tagImage", Part<Image>(item.transform, "TagImage"));
-			Set(element, "tagSprites", new Sprite[4]);
+			GameObject item = RecipeItem();
 			MenuRecipePieceViewer viewer = item.AddComponent<MenuRecipePieceViewer>();
 			GameObject pieceParent = new GameObject("Pieces");
 			pieceParent.transform.SetParent(item.transform);
@@ -913,14 +892,7 @@ namespace Game.Tests
 			Set(viewer, "pieces", pieceImages);
 			ListFrame(manager, item);
 
-			MenuRecipeDetail detail = Part<MenuRecipeDetail>(page.transform, "Detail");
-			Set(detail, "textReference", new LocalizedTextReference(null, "#"));
-			Set(detail, "nameText", Part<Text>(detail.transform, "Name"));
-			Set(detail, "image", Part<Image>(detail.transform, "Image"));
-			Set(detail, "recipeRank", RankStars(detail.transform));
-			Set(detail, "cookTempertureText", Part<Text>(detail.transform, "Temperature"));
-			Set(detail, "fixedFoodText", Part<Text>(detail.transform, "FixedFood"));
-			Set(detail, "fixedFoodIcons", new[] { Part<Image>(detail.transform, "Food0"), Part<Image>(detail.transform, "Food1"), Part<Image>(detail.transform, "Food2"), Part<Image>(detail.transform, "Food3") });
+			MenuRecipeDetail detail = RecipeDetail(page.transform, "Detail");
 			Set(detail, "workmanship", Unvalued(detail.transform));
 			Set(detail, "totalEvaluation", Unvalued(detail.transform));
 			Set(manager, "recipeInfoFlame", detail);
@@ -1119,13 +1091,7 @@ namespace Game.Tests
 			Kitchen k = BuildKitchen();
 			k.recipe.dishTemperature = k.salad.dishTemperature = Asset<DishTemperature>("Hot");
 			BuildField(k);
-			Evaluation none = Asset<Evaluation>("None");
-			EvaluationList evaluations = List<EvaluationList, Evaluation>(none);
-			Single<OrderEvaluator>(e =>
-			{
-				Set(e, "orderEvaluationList", evaluations);
-				Set(e, "orderEvaluationNone", none);
-			});
+			EvaluationList evaluations = OrderEvaluations(Asset<Evaluation>("None"));
 			Single<RecipeEvaluator>();
 			Single<OrderHistory>();
 			Single<ConversationParameter>();
@@ -1148,7 +1114,7 @@ namespace Game.Tests
 				order.customer = eaten.Item1;
 				order.ateDish = eaten.Item2;
 				order.result = Order.OrderResult.AteDish;
-				order.evaluation = none;
+				order.evaluation = evaluations.list[0];
 				OrderHistory.Instance.Add(order);
 			}
 
@@ -1157,11 +1123,7 @@ namespace Game.Tests
 			scene.SetActive(false);
 			MenuReviewListManager manager = scene.AddComponent<MenuReviewListManager>();
 			Set(manager, "textReference", new LocalizedTextReference(null, "#"));
-			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(scene.transform, "CommonCanvas");
-			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
-			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
-			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
-			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			MenuCommonCanvasSetter canvas = CommonCanvas(scene.transform);
 			Set(manager, "commonCanvas", canvas);
 			EvaluationToPoint evaluationToPoint = scene.AddComponent<EvaluationToPoint>();
 			Set(evaluationToPoint, "evaluationList", evaluations);
@@ -1212,13 +1174,6 @@ namespace Game.Tests
 				SingletonMonoBehaviour<DialogueManager>.Instance.RemoveDialogue(this);
 				this.dialogueElement.OnEnterButton(index);
 			}
-		}
-
-		static T Part<T>(Transform parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent);
-			return go.AddComponent<T>();
 		}
 
 		/// <summary>A menu's support window: the selected item's icon, texts and rank stars.</summary>
@@ -1277,6 +1232,45 @@ namespace Game.Tests
 			return changer;
 		}
 
+		/// <summary>A menu scene's common frame: icon, titles and the controller navigation bar.</summary>
+		static MenuCommonCanvasSetter CommonCanvas(Transform parent)
+		{
+			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(parent, "CommonCanvas");
+			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
+			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
+			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
+			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			return canvas;
+		}
+
+		/// <summary>A recipe list's row: the name, picture and tag.</summary>
+		static GameObject RecipeItem()
+		{
+			GameObject item = EngineHost.CreatePrefab("RecipeItem");
+			MenuItemElement element = item.AddComponent<MenuItemElement>();
+			Set(element, "textReference", new LocalizedTextReference(null, "#"));
+			Set(element, "nameText", Part<Text>(item.transform, "Name"));
+			Set(element, "image", item.AddComponent<Image>());
+			Set(element, "tagText", Part<Text>(item.transform, "Tag"));
+			Set(element, "tagImage", Part<Image>(item.transform, "TagImage"));
+			Set(element, "tagSprites", new Sprite[4]);
+			return item;
+		}
+
+		/// <summary>A recipe's detail pane: name, picture, rank, temperature and the fixed foods.</summary>
+		static MenuRecipeDetail RecipeDetail(Transform parent, string name)
+		{
+			MenuRecipeDetail detail = Part<MenuRecipeDetail>(parent, name);
+			Set(detail, "textReference", new LocalizedTextReference(null, "#"));
+			Set(detail, "nameText", Part<Text>(detail.transform, "Name"));
+			Set(detail, "image", Part<Image>(detail.transform, "Image"));
+			Set(detail, "recipeRank", RankStars(detail.transform));
+			Set(detail, "cookTempertureText", Part<Text>(detail.transform, "Temperature"));
+			Set(detail, "fixedFoodText", Part<Text>(detail.transform, "FixedFood"));
+			Set(detail, "fixedFoodIcons", new[] { Part<Image>(detail.transform, "Food0"), Part<Image>(detail.transform, "Food1"), Part<Image>(detail.transform, "Food2"), Part<Image>(detail.transform, "Food3") });
+			return detail;
+		}
+
 		/// <summary>The main menu's dish page: the carried-dish grid, its detail window, the category tabs and the common canvas.</summary>
 		static MainMenuCookingListManager BuildDishMenu()
 		{
@@ -1284,11 +1278,7 @@ namespace Game.Tests
 			page.SetActive(false);
 			MainMenuCookingListManager manager = page.AddComponent<MainMenuCookingListManager>();
 
-			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(page.transform, "CommonCanvas");
-			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
-			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
-			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
-			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			MenuCommonCanvasSetter canvas = CommonCanvas(page.transform);
 			Set(manager, "commonCanvas", canvas);
 			Set(manager, "menuCookingObj", new GameObject("CookingObj"));
 
@@ -1400,14 +1390,7 @@ namespace Game.Tests
 			GameObject root = new GameObject("RecipeList");
 			root.SetActive(false);
 			RecipeListManager list = root.AddComponent<RecipeListManager>();
-			GameObject item = EngineHost.CreatePrefab("RecipeItem");
-			MenuItemElement element = item.AddComponent<MenuItemElement>();
-			Set(element, "textReference", new LocalizedTextReference(null, "#"));
-			Set(element, "nameText", Part<Text>(item.transform, "Name"));
-			Set(element, "image", item.AddComponent<Image>());
-			Set(element, "tagText", Part<Text>(item.transform, "Tag"));
-			Set(element, "tagImage", Part<Image>(item.transform, "TagImage"));
-			Set(element, "tagSprites", new Sprite[4]);
+			GameObject item = RecipeItem();
 			ListFrame(list, item);
 			Set(list, "moveObjParent", new GameObject("Move"));
 			Set(list, "cookScenePath", CookScene);
@@ -1417,11 +1400,7 @@ namespace Game.Tests
 			Set(sort, "sortText", sort.gameObject.AddComponent<Text>());
 			Set(sort, "sortOrder", new[] { MenuSortText.SortType.ID });
 			Set(list, "sortText", sort);
-			MenuCommonCanvasSetter canvas = Part<MenuCommonCanvasSetter>(root.transform, "CommonCanvas");
-			Set(canvas, "menuIcon", Part<Image>(canvas.transform, "MenuIcon"));
-			Set(canvas, "mainTitle", Part<LocalizedTextSetter>(canvas.transform, "MainTitle"));
-			Set(canvas, "subTitle", Part<LocalizedTextSetter>(canvas.transform, "SubTitle"));
-			Set(canvas, "inputUIChanger", Part<ControllerUIChanger>(canvas.transform, "Navi"));
+			MenuCommonCanvasSetter canvas = CommonCanvas(root.transform);
 			Set(list, "menuCommonCanvas", canvas);
 			GUIAnimationManager guiAnim = Part<GUIAnimationManager>(root.transform, "GuiAnim");
 			Set(guiAnim, "animControllers", new GUIAnimationController[0]);
@@ -1446,15 +1425,8 @@ namespace Game.Tests
 			Set(icons, "iconsInfo", new[] { new MenuTabIconInfo { id = "BaseRecipe" }, new MenuTabIconInfo { id = "LatestRecipe" }, new MenuTabIconInfo { id = "CafeRecipe" } });
 			Set(tabs, "iconsData", icons);
 			Set(list, "recipeTabIcon", tabs);
-			MenuRecipeDetail detail = Part<MenuRecipeDetail>(root.transform, "RecipeDetail");
+			MenuRecipeDetail detail = RecipeDetail(root.transform, "RecipeDetail");
 			Set(detail, "recipeListManager", list);
-			Set(detail, "textReference", new LocalizedTextReference(null, "#"));
-			Set(detail, "nameText", Part<Text>(detail.transform, "Name"));
-			Set(detail, "image", Part<Image>(detail.transform, "Image"));
-			Set(detail, "recipeRank", RankStars(detail.transform));
-			Set(detail, "cookTempertureText", Part<Text>(detail.transform, "Temperature"));
-			Set(detail, "fixedFoodText", Part<Text>(detail.transform, "FixedFood"));
-			Set(detail, "fixedFoodIcons", new[] { Part<Image>(detail.transform, "Food0"), Part<Image>(detail.transform, "Food1"), Part<Image>(detail.transform, "Food2"), Part<Image>(detail.transform, "Food3") });
 			Set(list, "recipeDetail", detail);
 			MenuFoodDetail food = Part<MenuFoodDetail>(root.transform, "FoodDetail");
 			food.enabled = false;

@@ -53,6 +53,26 @@ namespace Game.Tests
 			return list;
 		}
 
+		/// <summary>The key bindings of the running game: these keyboard keys, no game-pad buttons.</summary>
+		public static void KeyBindings(params KeyBind[] keys)
+		{
+			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
+			keyboard.list = keys;
+			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
+			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
+			gamePad.list = Array.ConvertAll(keys, bind => new KeyBind { action = bind.action, key = "None" });
+			Single<KeyBindConditionRepository>(r =>
+			{
+				Example.TitleScenes.Set(r, "gamePadKeybinds", new[] { gamePad });
+				Example.TitleScenes.Set(r, "windowsKeyBindList", keyboard);
+			});
+			Single<InputKeyRepository>(r =>
+			{
+				Example.TitleScenes.Set(r, "mouseKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+				Example.TitleScenes.Set(r, "gamePadKeyList", ScriptableObject.CreateInstance<InputKeyList>());
+			});
+		}
+
 		/// <summary>A child object carrying one component: a part of a screen.</summary>
 		public static T Part<T>(Transform parent, string name) where T : Component
 		{

@@ -250,25 +250,10 @@ namespace Game.Tests
 		/// <summary>The key bindings of the running game (keyboard: Backspace cancels).</summary>
 		static void BuildKeyBindings()
 		{
-			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
-			keyboard.list = new[]
-			{
+			KeyBindings(
 				new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" },
-				new KeyBind { action = "InfoAndRemove", key = "X" }, new KeyBind { action = "PageRight", key = "RightArrow" }, new KeyBind { action = "PageLeft", key = "LeftArrow" },
-			};
-			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
-			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
-			gamePad.list = Array.ConvertAll(keyboard.list, bind => new KeyBind { action = bind.action, key = "None" });
-			Single<KeyBindConditionRepository>(r =>
-			{
-				Set(r, "gamePadKeybinds", new[] { gamePad });
-				Set(r, "windowsKeyBindList", keyboard);
-			});
-			Single<InputKeyRepository>(r =>
-			{
-				Set(r, "mouseKeyList", ScriptableObject.CreateInstance<InputKeyList>());
-				Set(r, "gamePadKeyList", ScriptableObject.CreateInstance<InputKeyList>());
-			});
+				new KeyBind { action = "InfoAndRemove", key = "X" }, new KeyBind { action = "PageRight", key = "RightArrow" }, new KeyBind { action = "PageLeft", key = "LeftArrow" }
+			);
 		}
 
 		/// <summary>The daily result scene: its manager, the page controller, and the views of visitors, works, staff, voices, reputation, shortage and collection.</summary>

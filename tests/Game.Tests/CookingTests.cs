@@ -491,26 +491,11 @@ namespace Game.Tests
 			BuildPantry(k, 0);
 			GameObject common = new GameObject("Common");
 			common.AddComponent<OptionInfo>();
-			KeyBindList keyboard = ScriptableObject.CreateInstance<KeyBindList>();
-			keyboard.list = new[]
-			{
+			KeyBindings(
 				new KeyBind { action = "Action", key = "E" }, new KeyBind { action = "Decide", key = "Return" }, new KeyBind { action = "Cancel", key = "Backspace" },
 				new KeyBind { action = "Sort", key = "Z" }, new KeyBind { action = "MoveCursorUp", key = "UpArrow" }, new KeyBind { action = "MoveCursorDown", key = "DownArrow" },
-				new KeyBind { action = "MoveCursorRight", key = "RightArrow" }, new KeyBind { action = "MoveCursorLeft", key = "LeftArrow" },
-			};
-			KeyBindList gamePad = ScriptableObject.CreateInstance<KeyBindList>();
-			gamePad.keyList = ScriptableObject.CreateInstance<InputKeyList>();
-			gamePad.list = Array.ConvertAll(keyboard.list, bind => new KeyBind { action = bind.action, key = "None" });
-			Single<KeyBindConditionRepository>(r =>
-			{
-				Set(r, "gamePadKeybinds", new[] { gamePad });
-				Set(r, "windowsKeyBindList", keyboard);
-			});
-			Single<InputKeyRepository>(r =>
-			{
-				Set(r, "mouseKeyList", ScriptableObject.CreateInstance<InputKeyList>());
-				Set(r, "gamePadKeyList", ScriptableObject.CreateInstance<InputKeyList>());
-			});
+				new KeyBind { action = "MoveCursorRight", key = "RightArrow" }, new KeyBind { action = "MoveCursorLeft", key = "LeftArrow" }
+			);
 			Single<GameStartPrefabInstantiator>(g => Set(g, "finished", true));
 			Single<SceneSequencer>();
 			GameObject dialog = EngineHost.CreatePrefab("Dialog");

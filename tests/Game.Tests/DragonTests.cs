@@ -460,11 +460,9 @@ namespace Game.Tests
 			return dragon;
 		}
 
-		[Fact]
-		public void OrderDragonToCutGrass_ItCutsTheGrassAndDropsAFoodstuff()
+		/// <summary>The grass's drop point (a foodstuff at any hour, at least one when the dragon cuts it) and the fruit prefab it drops.</summary>
+		static FieldDropItemSpawnPoint GrassDropPoint(out GameObject fruit)
 		{
-			var dragon = FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
-			Status.ResetHealth();
 			var apple = SingletonMonoBehaviour<FoodstuffRepository>.Instance.FindAll()[0];
 			var grassPoint = ScriptableObject.CreateInstance<FieldDropItemSpawnPoint>();
 			grassPoint.spawnPoint = FieldActionTests.SpawnPoint(apple, 0, 24);
@@ -472,8 +470,18 @@ namespace Game.Tests
 			var list = ScriptableObject.CreateInstance<FieldDropItemSpawnPointList>();
 			list.list = new List<FieldDropItemSpawnPoint> { grassPoint };
 			FieldActionTests.Make<FieldDropItemConditionRepository>(("fieldDropItemSpawnPointList", list), ("dragonGrassFruitsSpawnNumMin", 1));
-			var fruit = EngineHost.CreatePrefab("Fruit");
+			fruit = EngineHost.CreatePrefab("Fruit");
 			fruit.AddComponent<FoodstuffSpawner>();
+			return grassPoint;
+		}
+
+		[Fact]
+		public void OrderDragonToCutGrass_ItCutsTheGrassAndDropsAFoodstuff()
+		{
+			var dragon = FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
+			Status.ResetHealth();
+			GameObject fruit;
+			var grassPoint = GrassDropPoint(out fruit);
 			var grass = FieldActionTests.PointObject("Grass", new Vector3(0.6f, 0f, 0f));
 			var param = grass.AddComponent<FieldDropItemParam>();
 			FieldActionTests.SetField(param, "spawnPoint", grassPoint);
@@ -554,15 +562,8 @@ namespace Game.Tests
 		{
 			var dragon = FieldWithDragon(new Vector3(-1.5f, 0f, 0f), BoyDragonPrefab());
 			Status.ResetHealth();
-			var apple = SingletonMonoBehaviour<FoodstuffRepository>.Instance.FindAll()[0];
-			var grassPoint = ScriptableObject.CreateInstance<FieldDropItemSpawnPoint>();
-			grassPoint.spawnPoint = FieldActionTests.SpawnPoint(apple, 0, 24);
-			grassPoint.dropperType = FieldDropItemSpawnPoint.DropperType.kGrass;
-			var list = ScriptableObject.CreateInstance<FieldDropItemSpawnPointList>();
-			list.list = new List<FieldDropItemSpawnPoint> { grassPoint };
-			FieldActionTests.Make<FieldDropItemConditionRepository>(("fieldDropItemSpawnPointList", list), ("dragonGrassFruitsSpawnNumMin", 1));
-			var fruit = EngineHost.CreatePrefab("Fruit");
-			fruit.AddComponent<FoodstuffSpawner>();
+			GameObject fruit;
+			var grassPoint = GrassDropPoint(out fruit);
 			var grass = new GameObject("WildGrass");
 			grass.transform.position = new Vector3(-1f, 0f, 2f);
 			FieldActionTests.SetField(grass.AddComponent<FieldDropItemParam>(), "spawnPoint", grassPoint);

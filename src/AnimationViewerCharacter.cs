@@ -520,14 +520,20 @@ namespace BRIMELIN
         }
 
         /// <summary>
-        /// Picks the first clip whose name contains the text rather than equals it, so Smile
-        /// matches SmileOn if that comes first; no match changes nothing.
+        /// Picks the clip whose name equals the text, else the first clip whose name contains it,
+        /// so Smile matches SmileOn if that comes first; no match changes nothing.
         /// </summary>
         void ChangeAnimation(Layer layer, string name)
         {
             LayerParam param = GetLayerParam(layer);
 
             string[] names = param.animationNames;
+            for (int i = 0; i < names.Length; ++i) {
+                if (names[i] == name) {
+                    ChangeAnimation(layer, i);
+                    return;
+                }
+            }
             for (int i = 0; i < names.Length; ++i) {
                 if (names[i].Contains(name)) {
                     ChangeAnimation(layer, i);
@@ -564,14 +570,14 @@ namespace BRIMELIN
         IEnumerator AutoLipSync()
         {
             while (true) {
-                if (isAutoLipSync) {
+                if (isAutoLipSync && GetLayerParam(Layer.Face).animationNames.Length > 0) {
                     LayerParam param = GetLayerParam(Layer.Face);
                     string name = param.animationNames[param.animationIndex];
                     if (name.EndsWith("On")) {
-                        name = name.Replace("On", "Off");
+                        name = name.Substring(0, name.Length - 2) + "Off";
                     }
                     else if (name.EndsWith("Off")) {
-                        name = name.Replace("Off", "On");
+                        name = name.Substring(0, name.Length - 3) + "On";
                     }
                     ChangeFace(name);
                 }
@@ -601,7 +607,7 @@ namespace BRIMELIN
             // A name already ending in On is kept, so the closing step still finds an On suffix to
             // turn into Off.
             if (name.EndsWith("Off")) {
-                name = name.Replace("Off", "On");
+                name = name.Substring(0, name.Length - 3) + "On";
             }
 
             ChangeFace(name);
@@ -609,7 +615,7 @@ namespace BRIMELIN
             yield return new WaitForSeconds(autoLipSyncInterval);
 
             if (name.EndsWith("On")) {
-                name = name.Replace("On", "Off");
+                name = name.Substring(0, name.Length - 2) + "Off";
             }
 
             ChangeFace(name);

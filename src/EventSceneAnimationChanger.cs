@@ -308,15 +308,15 @@ namespace BRIMELIN
 			
 			// A name ending in "On" also loads its "Off" counterpart, and the reverse holds too.
 			// For example, "SmileOn" loads "SmileOff" into "EventFaceClipOff" and "SmileOn" into
-			// "EventFaceClipOn". Replace swaps every occurrence in the name.
+			// "EventFaceClipOn". Only the suffix is swapped.
 			if (faceClipNameWithoutIndexStr.EndsWith("On"))
 			{
-				AnimationClip offClip = this.GetAnimationClip(Layer.Face, faceClipNameWithoutIndexStr.Replace("On", "Off"));
+				AnimationClip offClip = this.GetAnimationClip(Layer.Face, faceClipNameWithoutIndexStr.Substring(0, faceClipNameWithoutIndexStr.Length - 2) + "Off");
 				this.ChangeAnimationFace(newClip, offClip, true);
 			}
 			else if (faceClipNameWithoutIndexStr.EndsWith("Off"))
 			{
-				AnimationClip onClip = this.GetAnimationClip(Layer.Face, faceClipNameWithoutIndexStr.Replace("Off", "On"));
+				AnimationClip onClip = this.GetAnimationClip(Layer.Face, faceClipNameWithoutIndexStr.Substring(0, faceClipNameWithoutIndexStr.Length - 3) + "On");
 				this.ChangeAnimationFace(onClip, newClip, true);
 			}
 			else

@@ -18,6 +18,10 @@ namespace BRIMELIN
 		public void Play( string key )
 		{
 			AnimatorEffectController target = this.GetController();
+			if( target == null )
+			{
+				return;
+			}
 			target.PlayEffect( key );
 		}
 		
@@ -35,7 +39,7 @@ namespace BRIMELIN
 		/// </summary>
 		private AnimatorEffectController GetController()
 		{
-			if( this.layers == null )
+			if( this.layers == null || this.layers.Length == 0 )
 			{
 				return null;
 			}

@@ -16,7 +16,7 @@ namespace BRIMELIN
 			{
 				return;
 			}
-			GameObject.Instantiate (spawnParam.prefab, spawnParam.position, new Quaternion());
+			GameObject.Instantiate (spawnParam.prefab, spawnParam.position, Quaternion.identity);
 		}
 	}
 }

@@ -113,8 +113,8 @@ namespace BRIMELIN
 				
 				var magnitude = delta.magnitude;
 
-				if (magnitude < target.RangeMin * maxRangeScale ||
-				    magnitude > target.RangeMax * minRangeScale)
+				if (magnitude < target.RangeMin * minRangeScale ||
+				    magnitude > target.RangeMax * maxRangeScale)
 				{
 					continue;
 				}

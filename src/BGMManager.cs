@@ -106,8 +106,8 @@ namespace BRIMELIN
         bool envCryAudioPlaying = true;
 
         /// <summary>
-        /// Ramps the rate linearly over duration seconds, adding fixedDeltaTime once per frame. For
-        /// example, with duration 4 and fixedDeltaTime 0.02, the ramp takes 200 frames and reaches
+        /// Ramps the rate linearly over duration seconds, adding deltaTime once per frame. For
+        /// example, with duration 4 and deltaTime 0.02, the ramp takes 200 frames and reaches
         /// 0.5 after 100 of them. If duration is zero the loop is skipped and the rate jumps to the
         /// end value.
         /// </summary>
@@ -121,7 +121,7 @@ namespace BRIMELIN
                 float currentTime = 0f;
                 while (duration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.deltaTime;
                     envCryAudioVolumeRate = Mathf.Clamp01(currentTime / duration);
                     yield return null;
                 }
@@ -138,7 +138,7 @@ namespace BRIMELIN
                 float currentTime = 0f;
                 while (duration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.deltaTime;
                     // Counts down from 1, for example (4 - 1) / 4 = 0.75 one second into a
                     // 4-second fade.
                     envCryAudioVolumeRate = Mathf.Clamp01((duration - currentTime) / duration);
@@ -409,6 +409,11 @@ namespace BRIMELIN
                         }
                     }
                 }
+                if (!IsNightTime() && envCryAudioPlaying == false)
+                {
+                    StartCoroutine(EnvCryAudioVolumeFade(true, 4.0f));
+                    envCryAudioPlaying = true;
+                }
 
                 // At night the key depends on where the player is: the outdoor loop in the field,
                 // the indoor loop elsewhere.
@@ -464,7 +469,7 @@ namespace BRIMELIN
 
             #region
             // BGMエリア再生リクエスト待機カウント
-            if (playRequestDelay > 0.0f && currentArea != requestArea && !IsNightTime())
+            if (playRequestDelay > 0.0f && currentArea != requestArea && !IsNightTime() && !isPause)
             {
                 // The countdown only runs while a different area is requested and it is daytime,
                 // so at night it holds. For example, 1.0 seconds at 0.016 seconds per frame plays
@@ -573,6 +578,7 @@ namespace BRIMELIN
 
             isPause = false;
             isWeatherEnvUpdateSkip = false;
+            StopAllCoroutines();
             envCryAudioVolumeRate = 1.0f;
             envCryAudioPlaying = true;
         }

@@ -155,6 +155,11 @@ namespace UnityEngine
 			Coroutines.Stop(this, null, null, methodName);
 		}
 
+		public void StopAllCoroutines()
+		{
+			Coroutines.StopAll(this);
+		}
+
 		public void Invoke(string methodName, float time)
 		{
 			Invokes.Add(this, methodName, time, -1f);

@@ -115,9 +115,16 @@ public class BackgroundThread
 				break;
 			}
 
-			if( this.task.callback != null && this.task.args != null )
+			if( this.task.callback != null )
 			{
-				this.task.callback( this.task.args );
+				try
+				{
+					this.task.callback( this.task.args );
+				}
+				catch( System.Exception e )
+				{
+					Debug.LogException( e );
+				}
 			}
 			this.task.args		= null;
 			this.task.callback	= null;

@@ -39,6 +39,11 @@ namespace BRIMELIN.BehaviorDesigner
                 return TaskStatus.Failure;
             }
             var condition = SingletonMonoBehaviour<StaffConditionRepository>.Instance.Find(staff.staff);
+            if (condition.LastOperation == null)
+            {
+                Debug.LogError("DecisionServeDish LastOperation is null");
+                return TaskStatus.Failure;
+            }
 
             //料理を作る
             var cooking = SingletonMonoBehaviour<CookingServiceChef>.Instance.DoCookingOperation(condition.LastOperation.orderModify, order.orderDish);

@@ -28,7 +28,7 @@ namespace BRIMELIN.BehaviorDesigner
 				return TaskStatus.Failure;
 			}
 
-			if (npc.navigationSchedule == null)
+			if (npc.navigationSchedule == null && schedule.Value == null)
 			{
 				return TaskStatus.Failure;
 			}

@@ -28,6 +28,11 @@ namespace BRIMELIN.BehaviorDesigner
 
 			NpcNavigationSchedule schedule = npc.navigationSchedule;
 
+			if (schedule == null)
+			{
+				return TaskStatus.Failure;
+			}
+
 			if (state != null)
 			{
 				result.Value = schedule.FindTimeSlot(state);

@@ -21,6 +21,11 @@ namespace BRIMELIN.BehaviorDesigner
 		{
 			GameObject retObj = targetNpc.Value;
 
+			if (retObj == null)
+			{
+				return TaskStatus.Failure;
+			}
+
 			if (retObj == PlayableCafeWorks.Instance.gameObject)
 			{
 				return TaskStatus.Success;

@@ -24,7 +24,7 @@ namespace BRIMELIN.BehaviorDesigner
 			}
 			var effect = emotionEffect.Value.InstantiateEffect (gameObject);
 			var effectEntity = effect.GetComponent<EmotionEffectEntity> ();
-			effectEntity.SetLoop (false);
+			effectEntity.SetLoop (loop);
 			return TaskStatus.Success;
 		}
 	}

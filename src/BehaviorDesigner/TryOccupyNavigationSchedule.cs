@@ -18,7 +18,7 @@ namespace BRIMELIN.BehaviorDesigner
             Occupier occupier = GetComponent<Occupier>();
             if ( occupier == null ) { return TaskStatus.Failure; }
             if ( npc.character == null ) { return TaskStatus.Failure; }
-            if ( npc.navigationSchedule == null ) { return TaskStatus.Failure; }
+            if ( npc.navigationSchedule == null && schedule.Value == null ) { return TaskStatus.Failure; }
 
             NpcNavigationSchedule action = schedule.Value;
             if ( action == null) {

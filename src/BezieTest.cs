@@ -19,7 +19,7 @@ namespace BRIMELIN
             Debug.DrawLine( point, end, Color.blue );
 
             Vector3 prev = start;
-            for ( int i = 0; i < count; i++ )
+            for ( int i = 1; i <= count; i++ )
             {
                 float r = ((float)i / (float)count);
                 Vector3 pos = FieldAnimalBase.CalcBezierCurve( start, end, point, r );

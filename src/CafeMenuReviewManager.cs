@@ -58,6 +58,10 @@ namespace BRIMELIN
             {
                 float inputX = InputHelper.Horizontal.Current;
                 int num = orderList.Count;
+                if (num == 0)
+                {
+                    return;
+                }
                 
                 currentOrderIndex = (inputX >= 0f) ? ++currentOrderIndex : --currentOrderIndex;
                 // Adding num before the modulo wraps both ends: with 3 orders, left from 0 gives
@@ -79,6 +83,12 @@ namespace BRIMELIN
             // With no dish selected, the personal rating is hidden and the cursor is left where it
             // was.
             if (dish == null)
+            {
+                personalEvaluation.gameObject.SetActive(false);
+                return;
+            }
+
+            if (orderList == null || orderList.Count == 0)
             {
                 personalEvaluation.gameObject.SetActive(false);
                 return;

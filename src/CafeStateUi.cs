@@ -123,6 +123,10 @@ namespace BRIMELIN
 		private void SetAnimation()
 		{
 			AnimationType type = AnimationType.None;
+			if (state != State.Arrow && isActiveAndEnabled)
+			{
+				OnDisable();
+			}
 			fileNameSE = string.Empty;
 
 			switch (state)

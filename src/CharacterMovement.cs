@@ -27,7 +27,7 @@ namespace BRIMELIN
 		protected Animator animator;
 		protected float groundCheckDistance;
 		protected float forwardAnimValue;
-		protected float currentGravityScale;
+		protected float currentGravityScale = 1f;
 
 		public bool IsGrounded
 		{

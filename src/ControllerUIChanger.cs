@@ -47,17 +47,17 @@ namespace BRIMELIN
 			{
 				Text text = texts[i];
 				Image image = buttons[i];
-				Text text2 = keyNameTexts[i];
+				Text text2 = (keyNameTexts != null && i < keyNameTexts.Length) ? keyNameTexts[i] : null;
 				if (text == null || image == null)
 				{
 					continue;
 				}
 				text.rectTransform.sizeDelta = new Vector2(text.preferredWidth, text.preferredHeight);
-				if (text2.enabled)
+				if (text2 != null && text2.enabled)
 				{
 					text2.rectTransform.sizeDelta = new Vector2(text2.preferredWidth, text2.preferredHeight);
 				}
-				float num4 = (text2.enabled ? text2.rectTransform.sizeDelta.x : image.rectTransform.sizeDelta.x);
+				float num4 = ((text2 != null && text2.enabled) ? text2.rectTransform.sizeDelta.x : image.rectTransform.sizeDelta.x);
 				float x = text.rectTransform.sizeDelta.x;
 				Vector3 localPosition = image.rectTransform.localPosition;
 				localPosition.x = num2 + num4 / 2f;
@@ -115,7 +115,7 @@ namespace BRIMELIN
 				{
 					buttonImage[l].enabled = false;
 					buttonImage[l].sprite = null;
-					if (keyNameText != null && keyNameText[l] != null)
+					if (keyNameText != null && l < keyNameText.Length && keyNameText[l] != null)
 					{
 						keyNameText[l].enabled = true;
 						LocalizedTextSetter component = keyNameText[l].GetComponent<LocalizedTextSetter>();

@@ -93,6 +93,11 @@ namespace BRIMELIN
 			ConversationSequencer.OnFinished += ConversationOnFinished;
 		}
 
+		protected void OnDestroy() {
+			ConversationSequencer.OnStarted -= ConversationOnStarted;
+			ConversationSequencer.OnFinished -= ConversationOnFinished;
+		}
+
 		protected void Update() {
 			
 			if (currentConversationCamera == null) {

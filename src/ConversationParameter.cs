@@ -29,6 +29,10 @@ namespace BRIMELIN
 			TextParser.CallbackCalcExpression += CalcExpressionNotSetParam;
 		}
 
+		private void OnDestroy() {
+			TextParser.CallbackCalcExpression -= CalcExpressionNotSetParam;
+		}
+
 		public object CalcExpressionNotSetParam(string exp)
 		{
 			// Matching is exact and case-sensitive. "playerName", for example, falls through to

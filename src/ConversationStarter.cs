@@ -119,6 +119,13 @@ namespace BRIMELIN
 		private void OnDestroy()
 		{
 			ConversationSequencer.OnFinished -= ConversationOnFinished;
+
+			if(nonplayableBGMAssetBundles != null) {
+				foreach(var item in nonplayableBGMAssetBundles) {
+					item.Dispose();
+				}
+				nonplayableBGMAssetBundles.Clear();
+			}
 		}
 
 		private void UpdateStopConversation()

@@ -435,7 +435,7 @@ namespace BRIMELIN
 		/// </summary>
 		private void CheckNextNotes()
 		{
-			while( timing[notesCount] != 0 && timing[notesCount] - duration < audioSource.time )
+			while( notesCount < timing.Length && timing[notesCount] != 0 && timing[notesCount] - duration < audioSource.time )
 			{	// ノーツの次生成条件。
 				SpawnNotes();
 				notesCount++;
@@ -563,7 +563,7 @@ namespace BRIMELIN
 				this.keyCode[i] = key;
 				this.AddUseFoodSprite( key );
 				// ズレて聞こえるといけないので0.12f分だけ早くしておく。
-				this.timing[i] = float.Parse( valueText[1] ) - SElatency;
+				this.timing[i] = float.Parse( valueText[1], System.Globalization.CultureInfo.InvariantCulture ) - SElatency;
 				
 				i++;
 			}

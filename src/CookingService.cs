@@ -47,7 +47,7 @@ namespace BRIMELIN
 			if (dish.UsedHiddenFlavor != null && dish.UsedHiddenFlavor.Foodstuff != null) 
 			{
 				int flavoridx = dish.UsedFoodstuffs.Length;
-				items [flavoridx] = GetCompatibleFoodItem(dish.UsedHiddenFlavor, isPlayer, count);
+				items [flavoridx] = GetCompatibleFoodItem(dish.UsedHiddenFlavor, isPlayer, count, items);
 
 				if (items [flavoridx] == null) 
 				{
@@ -206,7 +206,7 @@ namespace BRIMELIN
 
 				if (foodstuff == null || foodstuff.Foodstuff == null) { continue; }
 				
-				StockLevel result = GetLevelOfFoodStuffEnough(foodstuff, false, checkedItems);
+				StockLevel result = GetLevelOfFoodStuffEnough(foodstuff, isPlayer, checkedItems);
 				// 類似の食品を検査対象に含める
 				checkedItems[i] = new ItemDataFoodstuff(foodstuff, 1);
 
@@ -228,7 +228,7 @@ namespace BRIMELIN
 
 			if (hasHiddenFlavor)
 			{
-				StockLevel result = GetLevelOfFoodStuffEnough(dish.UsedHiddenFlavor, false, checkedItems);
+				StockLevel result = GetLevelOfFoodStuffEnough(dish.UsedHiddenFlavor, isPlayer, checkedItems);
 
 				if (result == StockLevel.Shortage)
 				{

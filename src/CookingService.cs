@@ -194,7 +194,7 @@ namespace BRIMELIN
 		/// <returns></returns>
 		public static StockLevel IsFoodstuffsEnough(Dish dish, bool isPlayer = false)
 		{
-			var foodstuffs = dish.UsedFoodstuffs;
+			var foodstuffs = dish.UsedFoodstuffs ?? new ProducedFoodstuff[0];
 			var hiddenFlavor = dish.UsedHiddenFlavor;
 
 			StockLevel ret = StockLevel.Enough;

@@ -211,8 +211,8 @@ namespace BRIMELIN
 		
 		public LocalizedTextReference GetFoodstuffComment (Dish dish)
 		{
-			ProducedFoodstuff[] foodstuff = new ProducedFoodstuff[dish.UsedFoodstuffs.Length + 1];
-			for (int i = 0; i < dish.UsedFoodstuffs.Length; i++)
+			ProducedFoodstuff[] foodstuff = new ProducedFoodstuff[(dish.UsedFoodstuffs == null ? 0 : dish.UsedFoodstuffs.Length) + 1];
+			for (int i = 0; dish.UsedFoodstuffs != null && i < dish.UsedFoodstuffs.Length; i++)
 			{
 				foodstuff[i] = dish.UsedFoodstuffs[i];
 			}

@@ -79,11 +79,13 @@ namespace BRIMELIN
 			{
 				OnEnterButton(-1);
 				CloseSE();
+				return;
 			}
 			else if (InputHelper.GetButtonDown(InputAlias.Decide) || mouseOverlapMenuCursorSelector.PointClick(currentIndex))
 			{
 				OnEnterButton(currentIndex);
 				SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(SEPlayer.Channel.kStandard, SEPlayer.Key.kDecideMenuContents);
+				return;
 			}
 			else if (InputHelper.Horizontal.PressedInterval())
 			{

@@ -197,7 +197,13 @@ namespace BRIMELIN
 						}
 						else
 						{
-                            index = Mathf.Clamp( index, 0, buttons.Length - 1 );
+                            int clamped = Mathf.Clamp( index, 0, buttons.Length - 1 );
+                            if ( clamped != index )
+                            {
+                                index = currentIndex;
+                                break;
+                            }
+                            index = clamped;
 						}
 
 						if ( buttons[index].IsInteractable == true )

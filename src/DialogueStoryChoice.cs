@@ -95,6 +95,11 @@ public class DialogueStoryChoice : DialogueBase {
 			this.currentCursorIndex = diff;
 			topIndex -= diff;
 		}
+		else if (ViewButtonMax >= this.buttonList.Count) {
+			// ボタン群をスクロールしない場合はカーソルだけを移動する
+			this.currentCursorIndex = topIndex;
+			topIndex = 0;
+		}
 		this.SetParentPos(topIndex);
 
 		this.UpdateCursorPos();
@@ -103,7 +108,7 @@ public class DialogueStoryChoice : DialogueBase {
 	void Create() {
 		int num = this.dialogueElement.ButtonsText.Count;
 		int num2 = Mathf.Clamp(this.buttonSizeArray.Length, 0, ViewButtonMax);
-		int buttonSizeIndex = num >= num2 ? num2 - 1 : num;
+		int buttonSizeIndex = num >= num2 ? num2 - 1 : num - 1;
 		this.buttonSize = this.buttonSizeArray[buttonSizeIndex];
 
 		int num3 = Mathf.Clamp(num, 0, ViewButtonMax);

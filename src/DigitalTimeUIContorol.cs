@@ -51,6 +51,7 @@ public class DigitalTimeUIContorol : MonoBehaviour {
 
 		// 時間を12時間制に変換
 		hours = hours >= this.halfDayTime ? hours - this.halfDayTime : hours;
+		hours = hours == 0 ? this.halfDayTime : hours;
 
 		if (LocaleRepository.Language == "ja") {
 			// 2桁の0埋め文字列に変換する

@@ -371,6 +371,10 @@ namespace BRIMELIN {
 
 			StopCoroutine(stateCoroutine);
 			stateCoroutine = null;
+			if (state == State.FieldObjectSearch) {
+				dragonCharacterMovement.IsEnableFootIK = true;
+				isEnableControll = true;
+			}
 			state = State.None;
 			isRunning = false;
 
@@ -1114,7 +1118,7 @@ namespace BRIMELIN {
 			do {
 				navMeshAgent.stoppingDistance = moveDistance;
 				yield return null;
-			} while (navMeshAgent.remainingDistance >= moveDistance + 0.5f);
+			} while (navMeshAgent.pathPending || navMeshAgent.remainingDistance >= moveDistance + 0.5f);
 
 			playMaker.Fsm.Event("MoveInterestedObjectFinished");
 			isRunning = false;
@@ -1249,7 +1253,7 @@ namespace BRIMELIN {
 				isEnableControll = true;
 
 				if (phase == DragonStatus.DragonPhase.Baby) {
-					transform.rotation = Quaternion.Euler(-forward);
+					transform.rotation = Quaternion.LookRotation(-forward);
 				}
 
 				actionTarget = null;

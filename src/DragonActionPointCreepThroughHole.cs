@@ -57,6 +57,26 @@ namespace BRIMELIN
 			}
 		}
 
+		protected void OnDestroy()
+		{
+			if (!isRunning && !isRequestRemoveListener)
+			{
+				return;
+			}
+			DragonStatus dragonStatus = SingletonMonoBehaviour<DragonStatus>.Instance;
+			if (dragonStatus == null)
+			{
+				return;
+			}
+			DragonAIController dragonAIController = dragonStatus.GetCurrentDragonAIController();
+			if (dragonAIController != null)
+			{
+				dragonAIController.biteActionCallback.RemoveListener(OnDragonActionFinished);
+			}
+			isRunning = false;
+			isRequestRemoveListener = false;
+		}
+
 		private bool IsEnableAction()
 		{
 			if (SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragon() == null)

@@ -15,6 +15,18 @@ namespace BRIMELIN
 			}
 		}
 
+		protected void OnDestroy()
+		{
+			if ((bool)SingletonMonoBehaviour<DragonStatus>.Instance)
+			{
+				DragonAIController currentDragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();
+				if ((bool)currentDragonAIController)
+				{
+					currentDragonAIController.attackActionCallback.RemoveListener(OnDragonActionFinished);
+				}
+			}
+		}
+
 		protected void Update()
 		{
 			DragonAIController dragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();

@@ -15,7 +15,7 @@ namespace BRIMELIN
 			{
 				fieldDropItemCondition = SingletonMonoBehaviour<FieldDropItemConditionRepository>.Instance.GetCondition(component.SpawnPoint);
 			}
-			if (fieldDropItemCondition.IsEmptyFruitsForDragon())
+			if (fieldDropItemCondition != null && fieldDropItemCondition.IsEmptyFruitsForDragon())
 			{
 				return;
 			}

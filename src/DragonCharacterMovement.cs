@@ -924,8 +924,8 @@ namespace BRIMELIN
 				{
 					currentGravityScale += addGravityScale * Time.deltaTime * 2f;
 					currentGravityScale = Mathf.Min(currentGravityScale, maxGravityScale);
-					currentGravityScale = isFlying ? currentGravityScale * flyingGravityScaleRate : currentGravityScale;
-					Vector3 extraGravityForce = Physics.gravity * currentGravityScale - Physics.gravity;
+					float appliedGravityScale = isFlying ? currentGravityScale * flyingGravityScaleRate : currentGravityScale;
+					Vector3 extraGravityForce = Physics.gravity * appliedGravityScale - Physics.gravity;
 					rigidBody.AddForce(extraGravityForce);
 
 					if (isFlying)

@@ -336,6 +336,7 @@ namespace BRIMELIN
             // Enable無効化時は待機状態解除.
             this.isWait = false;
             this.isMotionUpdateRequest = false;
+            this.isRunning = false;
         }
 
         #region MonoBehaviour.
@@ -569,6 +570,11 @@ namespace BRIMELIN
             this.currentRideDragonMotion = RideDragonMotionType.None;
 
             this.isDragonControl = true;
+
+            if (this.fieldActionManager)
+            {
+                this.fieldActionManager.RemoveAllConnectedFieldAction();
+            }
 
             // シェーダーの値を戻す.
             waitTime = waitTimeMax;

@@ -92,7 +92,7 @@ namespace BRIMELIN
             var nextScale = new Vector3(1, 1, 1);
             foreach (var obj in layer.ChildList)
             {
-                iTween.Stop(gameObject);
+                iTween.Stop(obj);
 
                 if (isEnable)
                 {

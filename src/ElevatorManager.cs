@@ -40,6 +40,7 @@ namespace BRIMELIN
         public void SelectDestination( FieldActionElevator elevator, SelectedCallback callback )
         {
             var index = 0;
+            selectGroup = null;
                     
             foreach ( var group in elevatorGroups ){
                 if ( group.Elevators.IsNullOrEmpty() ){
@@ -61,6 +62,9 @@ namespace BRIMELIN
                 selectedCallback = callback;
 
                 CreateDialog( index );                
+            }
+            else if ( callback != null ){
+                callback.Invoke( null );
             }
         }
 

@@ -128,10 +128,14 @@ namespace BRIMELIN
             if (npc)
             {
                 bool existScene = npc.ExistPlayingScene;
-                // SetActive is called only when the state differs, not every frame.
-                if (root.gameObject.activeSelf != existScene)
+                // Renderers are toggled only when the state differs, not every frame.
+                foreach (var ps in particles)
                 {
-                    root.gameObject.SetActive(existScene);
+                    var psRenderer = ps.GetComponent<ParticleSystemRenderer>();
+                    if (psRenderer && psRenderer.enabled != existScene)
+                    {
+                        psRenderer.enabled = existScene;
+                    }
                 }
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Renderer family, MeshFilter, Light, ShadowCastingMode): values only,
+// Stand-in for the Unity engine (UnityEngine.Renderer family incl. ParticleSystemRenderer, MeshFilter, Light, ShadowCastingMode): values only,
 // nothing is drawn. Bounds come from the transform; `material` makes the renderer's own copy as in Unity.
 using UnityEngine.Rendering;
 
@@ -72,6 +72,10 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class ParticleSystemRenderer : Renderer
 	{
 	}
 

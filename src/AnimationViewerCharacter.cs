@@ -153,6 +153,11 @@ namespace BRIMELIN
         {
         }
 
+        void OnDisable()
+        {
+            isLipSyncOnce = false;
+        }
+
         void Update()
         {
             Layer layer = Layer.Base;

@@ -661,6 +661,8 @@ namespace BRIMELIN
 				this.autoLipSyncRoutine = null;
 			}
 
+			this.isLipSyncOnce = false;
+
 			if (this.animator)
 			{
 				if (this.animator.cullingMode != AnimatorCullingMode.CullUpdateTransforms)

@@ -81,7 +81,7 @@ namespace BRIMELIN
 			// material texture, and only that one is restored.
 			if (this.resetTargetRenderer == null) {
 				this.resetTargetRenderer = targetRenderer;
-				this.originTexture = targetRenderer.material.GetTexture(mainTextureName);
+				this.originTexture = targetRenderer.sharedMaterial.GetTexture(mainTextureName);
 			}
 			// A property block overrides the texture on this renderer without assigning a new
 			// material.

@@ -210,6 +210,7 @@ namespace BRIMELIN
             {
                 string anim = this.animInfo.AnimInfo[animIndex].cookAnim;
                 this.eventAnimationHelper.ChangeAnimation(anim);
+                this.PlayCookSE(animIndex);
                 {
                     float timer = 0f;
                     while (true)
@@ -237,6 +238,7 @@ namespace BRIMELIN
                             if (newAnim != oldAnim || newPos.name != oldPos.name)
                             {
                                 this.eventAnimationHelper.ChangeAnimation(newAnim, true, false);
+                                this.PlayCookSE(animIndex);
                             }
                             this.SetCharacterToAnimPos(animIndex);
                         }

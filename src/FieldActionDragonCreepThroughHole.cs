@@ -104,6 +104,16 @@ namespace BRIMELIN
             {
                 eventAnimationHelper.OnAnimationFinished -= OnPlayerActionFinished;
             }
+
+            DragonStatus dragonStatus = SingletonMonoBehaviour<DragonStatus>.Instance;
+            if (dragonStatus != null)
+            {
+                DragonAIController dragonAI = dragonStatus.GetCurrentDragonAIController();
+                if (dragonAI != null)
+                {
+                    dragonAI.biteActionCallback.RemoveListener(OnDragonActionFinished);
+                }
+            }
         }
 
         protected virtual void Update()

@@ -154,6 +154,11 @@ namespace BRIMELIN
 
         private void UpdateGuide()
         {
+            if (guide == null)
+            {
+                return;
+            }
+
             if (connectedAction)
             {
                 FieldActionGuide guideInfo = connectedAction.GetComponent<FieldActionGuide>();

@@ -182,6 +182,10 @@ namespace BRIMELIN
                     GameObject npc = eventAnimationHelper.Character;
                     PlayableCafeWorks.Instance.ReceiveOrderEmotion.InstantiateEffect(npc);
                 }
+                else
+                {
+                    IsRunning = false;
+                }
             }
             else if (IsEnableEndServing())
             {
@@ -197,6 +201,10 @@ namespace BRIMELIN
                     eventAnimationHelper.LookAtTarget(this.transform);
                     eventAnimationHelper.ServeStart("@ServeClean");
                     SEPlayer.Instance.PlayOneShot(SEPlayer.Channel.kStandard, SEPlayer.Key.kCafeSettleGet);
+                }
+                else
+                {
+                    IsRunning = false;
                 }
             }
         }

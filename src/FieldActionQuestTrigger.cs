@@ -24,7 +24,7 @@ namespace BRIMELIN
 					SingletonMonoBehaviour<SceneSequencer>.Instance.StartChangeScene(changeScene);
 				}
 			}
-			else
+			else if (!IsActive)
 			{
 				actived = false;
 			}

@@ -450,7 +450,7 @@ namespace BRIMELIN {
 
 		//ベジェ曲線
 		public static Vector3 CalcBezierCurve ( Vector3 start , Vector3 end , Vector3 point , float t ) {
-			return (1 - t) * (1 - t) * start + ( 1 - t ) * t * point + t * t * end;
+			return (1 - t) * (1 - t) * start + 2 * ( 1 - t ) * t * point + t * t * end;
 		}
 	}
 }

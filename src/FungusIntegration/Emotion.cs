@@ -59,7 +59,7 @@ namespace BRIMELIN.FungusIntegration
                 simpleSEPlayer.PlayOnStart = isPlayOnStartSE;
             }
 
-            if (!waitUntilFinished)
+            if (!waitUntilFinished || entity == null)
             {
                 Continue();
                 return;

@@ -16,7 +16,7 @@ namespace BRIMELIN.FungusIntegration
             GameObject speaker = SingletonMonoBehaviour<ConversationSequencer>.Instance.GetSpeakerObject();
             existPresentRecipe.Value = false;
 
-            Character character = SingletonMonoBehaviour<CharacterRollDefiner>.Instance.GetCharacterFromNpc(speaker);
+            Character character = speaker != null ? SingletonMonoBehaviour<CharacterRollDefiner>.Instance.GetCharacterFromNpc(speaker) : null;
             if (character == null)
             {
                 Continue();

@@ -9,7 +9,7 @@ namespace BRIMELIN.FungusIntegration
         {
             UnityEngine.GameObject speaker = SingletonMonoBehaviour<ConversationSequencer>.Instance.GetSpeakerObject();
 
-            Npc npc = speaker.GetComponent<Npc>();
+            Npc npc = speaker != null ? speaker.GetComponent<Npc>() : null;
             if (npc == null)
             {
                 Continue();

@@ -19,8 +19,8 @@ namespace BRIMELIN.FungusIntegration
         public override void OnEnter()
         {
             GameObject speaker = SingletonMonoBehaviour<ConversationSequencer>.Instance.GetSpeakerObject();
-            StaffEntity staff = speaker.GetComponent<StaffEntity>();
-            OrderContractor contractor = speaker.GetComponent<OrderContractor>();
+            StaffEntity staff = speaker != null ? speaker.GetComponent<StaffEntity>() : null;
+            OrderContractor contractor = speaker != null ? speaker.GetComponent<OrderContractor>() : null;
 
             if (staff == null)
             {

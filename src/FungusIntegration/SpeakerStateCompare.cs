@@ -13,7 +13,7 @@ namespace BRIMELIN.FungusIntegration
         {
             GameObject speaker = SingletonMonoBehaviour<ConversationSequencer>.Instance.GetSpeakerObject();
 
-            Npc npc = speaker.GetComponent<Npc>();
+            Npc npc = speaker != null ? speaker.GetComponent<Npc>() : null;
             if (npc == null)
             {
                 variable.Value = false;

@@ -89,14 +89,14 @@ namespace BRIMELIN
 
 		public void StartScale()
 		{
-			gameObject.transform.localScale = new Vector3(currentanimationData.scaleFrom.x, currentanimationData.scaleFrom.y);
+			gameObject.transform.localScale = new Vector3(currentanimationData.scaleFrom.x, currentanimationData.scaleFrom.y, gameObject.transform.localScale.z);
 		}
 
 		public void CompleteScale()
 		{
 			if (currentanimationData.loopType == iTween.LoopType.none)
 			{
-				gameObject.transform.localScale = new Vector3(currentanimationData.scaleTo.x, currentanimationData.scaleTo.y);
+				gameObject.transform.localScale = new Vector3(currentanimationData.scaleTo.x, currentanimationData.scaleTo.y, gameObject.transform.localScale.z);
 				isFinished = true;
 				currentanimationData = null;
 			}

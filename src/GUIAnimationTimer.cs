@@ -17,6 +17,7 @@ namespace BRIMELIN
 		{
 			controller.CheckGUIAnimation();
 			Show();
+			controller.ShowComplete.RemoveListener(Idle);
 			controller.ShowComplete.AddListener(Idle);
 		}
 

@@ -18,7 +18,7 @@ namespace BRIMELIN
         [SerializeField] LocalizedTextReference loadErrorMessage;
 
         bool inProcess = false;
-        bool finished = false;
+        volatile bool finished = false;
         string saveFileDirectory;
         string fileName;
         LoadedData loadedData;
@@ -104,6 +104,7 @@ namespace BRIMELIN
                     try
                     {
                         GameSavedata.Instance.LoadFromJson(this.loadedData.json);
+                        this.loadedFileName = this.loadedData.fileName;
                     }
                     catch (Exception e)
                     {

@@ -144,6 +144,7 @@ namespace BRIMELIN
                 {
                     WriteSaveDataToMemoryStream(stream);
                     SavefileWriter.Write(this.saveFileName, stream.GetBuffer());
+                    this.savedFileName = this.saveFileName;
                     this.success = true;
                 }
             }

@@ -156,7 +156,7 @@ namespace BRIMELIN
 			// オフセット値後の位置算出
 			var newPosition = headTransform.position + transform.TransformDirection(offset);
 
-			var distance = Vector3.Distance(newPosition, previousPosition);
+			var distance = Vector3.Distance(newPosition, currentPosition);
 
 			// しきい値の時、かつ頭位置の移動距離を超えていたら、頭位置の場所を更新
 			if (distance >= threshold || force)

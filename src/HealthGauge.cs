@@ -12,6 +12,8 @@ public class HealthGauge : MonoBehaviour {
 
 	private IEnumerator coroutine;
 
+	private bool isSecondAnim = false;
+
 	private bool isAnimationFinished = false;
 
 	public UnityEngine.UI.Image GaugeUI {
@@ -43,6 +45,10 @@ public class HealthGauge : MonoBehaviour {
 	}
 
 	public void StartGaugeAnim(float max, float from, float to, float time, bool isSecond = false) {
+		if (this.coroutine != null) {
+			base.StopCoroutine(this.coroutine);
+		}
+		this.isSecondAnim = isSecond;
 		this.coroutine = this.GaugeAnimation(max, from, to, time, isSecond);
 		base.StartCoroutine(this.coroutine);
 	}
@@ -52,7 +58,7 @@ public class HealthGauge : MonoBehaviour {
 			base.StopCoroutine(this.coroutine);
 			this.coroutine = null;
 		}
-		this.UpdateGauge(current, max, false);
+		this.UpdateGauge(current, max, this.isSecondAnim);
 		this.isAnimationFinished = true;
 	}
 

@@ -111,7 +111,9 @@ namespace BRIMELIN
 
         foodstuffAddedValueRatioDictionary = null;
         plantProductionDictionary  =null;
+        animalSpawnPointDictionary =null;
 	    staffOperationDictionary=null;
+	    staffDictionary=null;
 	    emotionEffectDictionary = null;
 
       }

@@ -76,6 +76,11 @@ namespace BRIMELIN
 		private int checkRewardProgress = -1;
 
 		/// <summary>
+		/// ロード直後の進行状況を報酬済みとして扱う.
+		/// </summary>
+		private bool syncRewardProgressOnLoad = false;
+
+		/// <summary>
 		/// アイテムインベントリを取得します.
 		/// </summary>
 		/// <value>アイテムが含まれるリスト.</value>
@@ -362,6 +367,11 @@ namespace BRIMELIN
 			QuestConditionRepository repo = SingletonMonoBehaviour<QuestConditionRepository>.Instance;
 			//クエストの進行状況を取得
 			int progress = repo.QuestMainProgress;
+			if( syncRewardProgressOnLoad ){
+				syncRewardProgressOnLoad	= false;
+				checkRewardProgress	= progress;
+				return;
+			}
 			if( checkRewardProgress == progress ){
 				return;
 			}
@@ -572,6 +582,7 @@ namespace BRIMELIN
 			Savedata.LoadDataList<ItemDataFoodstuff, ItemDataFoodstuffSavedata>( out stockFoodstuffList, savedata.stockFoodstuffList );
 			Savedata.LoadDataList<ItemDataDish, ItemDataDishSavedata>( out dishList, savedata.latestDishList );
 			Savedata.Load<ItemDataDragonManureSavedata, ItemDataDragonManure>( out dragonManure, savedata.dragonManure );
+			syncRewardProgressOnLoad	= true;
 		}
 
 		public System.Type GetSavedataType()

@@ -366,7 +366,7 @@ public abstract class ItemListVertical< T > : MonoBehaviour where T : MonoBehavi
     {
         int itemNo = sign >= 0 ? index - 1 : index + fadeNum;
 
-        if ( index + fadeNum >= menuItems.Length )
+        if ( itemNo < 0 || itemNo >= menuItems.Length )
         {
             return;
         }

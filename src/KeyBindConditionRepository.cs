@@ -640,7 +640,7 @@ namespace BRIMELIN
 
 		public System.Type GetSavedataType()
 		{
-			return typeof(FoodstuffConditionRepositorySavedata);
+			return typeof(KeyBindConditionRepositorySavedata);
 		}
 	}
 }

@@ -132,7 +132,7 @@ namespace BRIMELIN
 				originalLineSpacing = text.lineSpacing;
 				text.lineSpacing = 1f;
 			}
-			else if( originalLineSpacing > 1f )
+			else if( font == jpfont && originalLineSpacing > 1f )
 			{
 				text.lineSpacing = originalLineSpacing;
 			}

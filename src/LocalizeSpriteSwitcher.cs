@@ -52,6 +52,15 @@ namespace BRIMELIN
 				return;
 			}
 			
+			foreach( var info in infos )
+			{
+				if( LocaleRepository.Language == info.language )
+				{
+					titleImage.sprite = info.sprite;
+					return;
+				}
+			}
+
 			titleImage.sprite = enTitleSprite;
 		}
 	}

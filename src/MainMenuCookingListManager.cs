@@ -207,6 +207,12 @@ public class MainMenuCookingListManager : MonoBehaviour
 
     private void DialogueCallback ( int buttonIndex )
     {
+        // あげるボタンが無い場合は捨てるボタンが先頭になる
+        if ( buttonIndex >= 0 && MainProgressCheckerMulti.CheckWithin( giveDishDisableRange ) )
+        {
+            buttonIndex++;
+        }
+
         switch ( buttonIndex )
         {
             //　ドラゴンにアイテムをあげる

@@ -97,7 +97,10 @@ namespace BRIMELIN
             var renderers = GetComponentsInChildren<Renderer>();
             for (int i = 0; i < renderers.Length; ++i)
             {
-                matSet.Add(renderers[i].sharedMaterial);
+                if (renderers[i].sharedMaterial != null)
+                {
+                    matSet.Add(renderers[i].sharedMaterial);
+                }
             }
             if (matSet.Count > 0)
             {

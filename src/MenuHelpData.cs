@@ -70,6 +70,7 @@ namespace BRIMELIN
 		public bool IsWaitLoadImg { get { return isWaitLoadImg; } }
 
 		private string imgContentName;
+		private List<KeyValuePair<PageInfo, string>> imgPendingList = new List<KeyValuePair<PageInfo, string>>();
 
 
 
@@ -90,19 +91,23 @@ namespace BRIMELIN
 		{
 			if (!isWaitLoadImg && string.IsNullOrEmpty(imgContentName)) { return; }
 
-			StringBuilder sb = new StringBuilder();
-			sb.AppendFormat("{0:s}/{1:s}", AssetBundleName, imgContentName.ToLower());
+			foreach (var pending in imgPendingList)
+			{
+				StringBuilder sb = new StringBuilder();
+				sb.AppendFormat("{0:s}/{1:s}", AssetBundleName, pending.Value.ToLower());
 
-			var abr = SingletonMonoBehaviour<AssetBundleRepository>.Instance.Load(sb.ToString(), true);
+				var abr = SingletonMonoBehaviour<AssetBundleRepository>.Instance.Load(sb.ToString(), true);
 
-			var tmpInfo = pageList.LastOrDefault();
+				var tmpInfo = pending.Key ?? pageList.LastOrDefault();
 
-			string assetPath = Utility.GetAssetBundleAssetPath(sb.ToString(), "png");
-			Sprite sprite = abr.AssetBundle.LoadAsset<Sprite>(assetPath);
-			tmpInfo.spriteList.Add(sprite);
+				string assetPath = Utility.GetAssetBundleAssetPath(sb.ToString(), "png");
+				Sprite sprite = abr.AssetBundle.LoadAsset<Sprite>(assetPath);
+				tmpInfo.spriteList.Add(sprite);
 
-			abr.Dispose();
-			abr = null;
+				abr.Dispose();
+				abr = null;
+			}
+			imgPendingList.Clear();
 
 			isWaitLoadImg = false;
 		}
@@ -167,6 +172,7 @@ namespace BRIMELIN
 			{
 				isWaitLoadImg = true;
 				imgContentName = content;
+				imgPendingList.Add(new KeyValuePair<PageInfo, string>(pageList != null ? pageList.LastOrDefault() : null, content));
 				return true;
 			}
 			else if (tagType == "content")

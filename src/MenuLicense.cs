@@ -100,7 +100,7 @@ namespace BRIMELIN
 					float size = Mathf.Clamp(point.y, -250.0f, 250.0f);
 					rectScrollCenter.anchoredPosition = new Vector2(0.0f, size);
 					float content = size * -1 + 250.0f;
-					rectContent.anchoredPosition = new Vector2(0.0f, content / 500.0f * scrollRange);
+					rectContent.anchoredPosition = contentPositonSave = new Vector2(0.0f, content / 500.0f * scrollRange);
 
 				}
 			}

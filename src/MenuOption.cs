@@ -611,8 +611,10 @@ namespace BRIMELIN
                 return false;
             }
 
+            int oldSelectNo = SelectNo;
             SelectNo = selectIndex;
             SetCursol();
+            UpdateSpriteOption(SelectNo, oldSelectNo);
 
             return true;
         }

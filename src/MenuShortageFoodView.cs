@@ -20,6 +20,11 @@ namespace BRIMELIN
         private Dictionary<FoodstuffCategoryFirst, CookingService.StockLevel> dictionary = new Dictionary<FoodstuffCategoryFirst, CookingService.StockLevel>();
 
         /// <summary>
+        /// 生成済みの食材通知アイコン
+        /// </summary>
+        private List<GameObject> createdIcons = new List<GameObject>();
+
+        /// <summary>
         /// 食材通知アイコンの親オブジェクト
         /// </summary>
         [SerializeField]
@@ -97,6 +102,16 @@ namespace BRIMELIN
             List<Dish> dishList = SingletonMonoBehaviour<CafeMenu>.Instance.CloneList();
             Vector3 localPosition = Vector3.zero;
 
+            foreach (GameObject oldIcon in this.createdIcons)
+            {
+                if (oldIcon != null)
+                {
+                    GameObject.Destroy(oldIcon);
+                }
+            }
+            this.createdIcons.Clear();
+            this.dictionary.Clear();
+
             foreach (Dish dish in dishList)
             {
                 if (dish == null)
@@ -115,6 +130,7 @@ namespace BRIMELIN
                 CookingService.StockLevel level = dictionary[category];
                 Sprite flameSprite = (level != CookingService.StockLevel.Shortage) ? this.warningSprite : this.shortageSprite;
                 GameObject icon = GameObject.Instantiate(this.iconPrefab, this.parent, false);
+                this.createdIcons.Add(icon);
 
                 icon.transform.localPosition = localPosition;
 

@@ -42,6 +42,10 @@ namespace BRIMELIN
             }
             countUpText.enabled = true;
 
+            if (coroutine != null) {
+                StopCoroutine(coroutine);
+                coroutine = null;
+            }
             this.margin = margin;
             this.from = from;
             this.to = to;

@@ -11,6 +11,7 @@ namespace BRIMELIN
         public void SetIsActive(string key, bool isActive)
         {
             GameObject[] objs = GetObjectsFromKey(key);
+            if (objs == null) return;
             for (int i = 0; i < objs.Length; i++)
             {
                 objs[i].SetActive(isActive);

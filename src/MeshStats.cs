@@ -180,7 +180,7 @@ public class MeshStats : MonoBehaviour
 
     void GetMeshCount(GameObject obj, ref int verts, ref int tris)
     {
-        var meshes = GetMeshes(obj, false);
+        var meshes = GetMeshes(obj, true);
         foreach (var mesh in meshes)
         {
             verts += mesh.vertexCount;

@@ -237,9 +237,13 @@ namespace BRIMELIN
                 return -1;
             }
 
-            if (cursorSelectors[index].PointerDown)
+            for (int i = 0; i < cursorSelectors.Length; ++i)
             {
-                return index;
+                var menu = cursorSelectors[i];
+                if (menu != null && menu.CursorIndex == index && menu.PointerDown)
+                {
+                    return index;
+                }
             }
 
             return -1;

@@ -25,6 +25,7 @@ namespace BRIMELIN
 
             var letterbox = (Screen.height) - height * ratio1;
             var letterboxHeight = imageSize.y * ratio1;
+            if (letterboxHeight == 0f) return;
             var ratio2 = letterbox / letterboxHeight;
             var size = rect.sizeDelta;
              

@@ -101,7 +101,7 @@ namespace BRIMELIN
                     buttonImage[i].enabled = false;
                     buttonImage[i].sprite = null;
 
-                    if (keyNameText != null && keyNameText[i] != null)
+                    if (keyNameText != null && i < keyNameText.Length && keyNameText[i] != null)
                     {
                         keyNameText[i].enabled = true;
                         var setter = keyNameText[i].GetComponent<LocalizedTextSetter>();

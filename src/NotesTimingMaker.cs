@@ -69,7 +69,7 @@ namespace BRIMELIN
             int k = (int)key;
             float time = audioSource.time;
 
-            string note = k + "," + time;
+            string note = k + "," + time.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             notes.Add(note);
         }

@@ -541,7 +541,7 @@ namespace BRIMELIN
             else if (this.character != null && this.modelObject != null)
             {
                 UnityEngine.GameObject holder = this.character.GetCurrentHolder();
-                int length = holder.name.Length;
+                int length = UnityEngine.Mathf.Min(holder.name.Length, this.modelObject.name.Length);
                 string modelName = this.modelObject.name.Substring(0, length);
                 if (holder.name != modelName)
                 {
@@ -552,6 +552,11 @@ namespace BRIMELIN
                         this.modelObject = null;
                     }
                     this.modelObject = UnityEngine.Object.Instantiate(holder, this.transform) as UnityEngine.GameObject;
+                    MobSpawner spawner = modelObject.GetComponent<MobSpawner>();
+                    if (spawner)
+                    {
+                        modelObject = spawner.Spawn();
+                    }
                     this.modelObject.transform.position = this.transform.position;
                     this.modelObject.transform.rotation = this.transform.rotation;
                 }
@@ -1266,7 +1271,7 @@ namespace BRIMELIN
                         this.currentPoint = areaEntrance.appearancePoint;
                         this.transform.position = this.currentPoint.position;
                         this.ResetSpring();
-                        this.transform.rotation = UnityEngine.Quaternion.Inverse(this.currentPoint.rotation);
+                        this.transform.rotation = this.currentPoint.rotation;
                         if (this.currentPoint == this.moveTarget)
                         {
                             this.ChangeIdleAnimation();

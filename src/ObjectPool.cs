@@ -85,6 +85,10 @@ namespace BRIMELIN
             if (this.objects == null)
             {
                 Debug.LogError("ObjectPool.Despawn: objects is null.: " + Time.frameCount);
+                if (obj != null)
+                {
+                    GameObject.Destroy(obj);
+                }
                 return;
             }
             if (obj == null)

@@ -173,7 +173,7 @@ namespace BRIMELIN
 
             if (model.slider)
             {
-                this.slider.fillAmount = ((float)index / (float)this.maxValueIndex);
+                this.slider.fillAmount = ((float)valueIndex / (float)this.maxValueIndex);
             }
 
             // 値が変更されたかどうか

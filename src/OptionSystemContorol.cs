@@ -273,11 +273,13 @@ namespace BRIMELIN {
 
 		private void ExitScene() {
 			// オプション情報が変更されていたら
-			if (OnApplyOptions != null) {
+			{
 				OptionInfoSavedata savedata = SingletonMonoBehaviour<OptionInfo>.Instance.MakeSavedata();
 				if (!savedata.Equals(changeBeforeOptionInfo)) {
 					SingletonMonoBehaviour<OptionInfoSaveThread>.Instance.StartSave();
-					OnApplyOptions();
+					if (OnApplyOptions != null) {
+						OnApplyOptions();
+					}
 				}
 			}
 

@@ -56,6 +56,9 @@ namespace BRIMELIN
             //枠が足りなければ枠を空ける
             if(history.Count >= capacity) {
                 history.RemoveAt(0);
+                if(evaluatedIndex > 0) {
+                    evaluatedIndex--;
+                }
             }
 
             //最後の時間以上の場合はそのままおしりに

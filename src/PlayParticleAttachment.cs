@@ -70,7 +70,7 @@ namespace BRIMELIN {
 				return;
 			}
 
-			for ( int i = 0 ; i < particleList.Count ; i++ ) {
+			for ( int i = particleList.Count - 1 ; i >= 0 ; i-- ) {
 				var element = particleList[i];
 				//　パーティクルが破棄されていることを確認
 				if ( element.Particle != null ) {

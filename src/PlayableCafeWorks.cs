@@ -344,6 +344,9 @@ namespace BRIMELIN {
                             return true;
                         }
                     }
+                    orderContractor.ReleaseOrder(false);
+                    Debug.LogWarning("StartServing: customer is not found.");
+                    return false;
                 }
             }
             Debug.LogWarning("StartServing: TryTakeOrder is failure.");

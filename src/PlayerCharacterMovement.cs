@@ -318,8 +318,6 @@ namespace BRIMELIN {
             if (!isGrounded) {
                 currentGravityScale += addGravityScale * Time.deltaTime * 2.0f;
                 currentGravityScale = Mathf.Min(currentGravityScale, maxGravityScale);
-                float checkMaxSpeed = SceneSequencer.IsInField() ? fieldMaxMoveSpeed : cafeMaxMoveSpeed;
-                currentGravityScale = Mathf.Min(currentGravityScale, checkMaxSpeed);
                 var gravity = Physics.gravity * currentGravityScale - Physics.gravity;
                 rigidBody.AddForce(gravity);
                 groundCheckDistance = (rigidBody.velocity.y < 0) ? defaultGroundCheckDistance : airGroundCheckDistance;

@@ -18,6 +18,7 @@ namespace BRIMELIN.PlaymakerIntegration.Fungus
             if (!waitFadeOut)
             {
                 SingletonMonoBehaviour<TransitionFadeScreen>.Instance.StartFadeOut();
+                Finish();
                 return;
             }
             fadeOutFinished = false;

@@ -73,9 +73,9 @@ namespace BRIMELIN
                 currentProgress = questCondition.progress;
             }
 
-            var currentTask = targetQuest.GetCurrentTask(questCondition.progress);
+            var currentTask = (targetQuest != null) ? targetQuest.GetCurrentTask(questCondition.progress) : null;
 
-            GUILayout.Label(string.Format("Progress {0:00000}", currentTask.progress));
+            GUILayout.Label(string.Format("Progress {0:00000}", (currentTask != null) ? currentTask.progress : 0));
 
             GUILayout.BeginHorizontal();
 

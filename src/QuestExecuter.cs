@@ -285,7 +285,6 @@ namespace BRIMELIN
                     if (dish.Dish.Recipe == task.dish)
                     {
                         have += dish.Count;
-                        break;
                     }
                 }
                 if (have < task.dishNum)

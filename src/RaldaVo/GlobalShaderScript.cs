@@ -90,7 +90,8 @@ namespace RaldaVo
 			ReleaseTriCam();
 			ReleaseOutlineMaterial();
 			ReleaseCommandBuffer();
-			instance = null;
+			if (instance == this)
+				instance = null;
 		}
 
 		// リリース用
@@ -323,6 +324,8 @@ namespace RaldaVo
 			SetLightingParams();
 
 			SetHatchingParams();
+
+			valueChanged = true;
 		}
 
 		private void UpdateOutlineParams()

@@ -208,7 +208,7 @@ namespace RaldaVo
 			for (int i = 0; i < mrs.Length; ++i)
 			{
 				var mr = mrs[i];
-				var mf = mfs[i];
+				var mf = mr.GetComponent<MeshFilter>();
 				var mat = mr.sharedMaterial;
 				if (mat.shader.name.Contains("TBToon"))
 				{
@@ -239,7 +239,7 @@ namespace RaldaVo
 			for (int i = 0; i < mrs.Length; i++)
 			{
 				var mr = mrs[i];
-				var mf = mfs[i];
+				var mf = mr.GetComponent<MeshFilter>();
 				var mat = mr.sharedMaterial;
 				if (mat.shader.name.Contains("TBToon"))
 				{

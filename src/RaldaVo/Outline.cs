@@ -85,6 +85,12 @@ namespace RaldaVo
 
 			bool suceeded = obm.SetOutlineSegmentBuffer(b, segments);
 			bool suceeded2 =obm.SetOutlineSegmentLinkBuffer(c, links);
+			if (!suceeded || !suceeded2)
+			{
+				obm.ReleaseOutlineSegmentBuffer(b);
+				obm.ReleaseOutlineSegmentLinkBuffer(c);
+				return;
+			}
 			
 			segmentPtr = b;
 			linkPtr = c;

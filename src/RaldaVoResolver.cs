@@ -39,7 +39,7 @@ namespace BRIMELIN
         void OnDestroy()
         {
             // Uses Unity's object check, so a destroyed global script is skipped as well.
-            if (globalShaderScript)
+            if (globalShaderScript && globalShaderScript.MyCam == GetComponent<Camera>())
             {
                 globalShaderScript.MyCam = null;
             }

@@ -24,13 +24,18 @@ namespace BRIMELIN
         [SerializeField]
         private float waitInterval = 0.1f;
 
+        private Coroutine effectCoroutine;
+
         public void Splash()
         {
             SetAllScale(new Vector3(0.1f, 0.1f, 0.1f));
             SetPosRandom();
 
-            StopCoroutine(EffectStart());
-            StartCoroutine(EffectStart());
+            if (effectCoroutine != null)
+            {
+                StopCoroutine(effectCoroutine);
+            }
+            effectCoroutine = StartCoroutine(EffectStart());
         }
 
         private void Start()

@@ -418,7 +418,7 @@ namespace BRIMELIN {
 					if (info.IsCafeMenuRecipe) {
 						menuItems[i].SetTag(MenuItemElement.TagType.Cafe);
 					}
-					bool isEnable = currentRecipeType == RecipeType.BaseRecipe ? true : IsCookEnable();
+					bool isEnable = currentRecipeType == RecipeType.BaseRecipe ? true : info.IsCooking;
 					menuItems[i].SetNameTextColor(isEnable);
 				}
 			}

@@ -49,6 +49,11 @@ namespace BRIMELIN
 			}
 		}
 
+		void OnDestroy()
+		{
+			Destroy();
+		}
+
 		protected void Destroy()
 		{
 			/// 紐付いたNavigationAreaにこのRoomClipRectを関連付けを破棄させる

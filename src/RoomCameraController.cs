@@ -127,6 +127,10 @@ namespace BRIMELIN
 			{
 				cameraObj	= Camera.main;
 			}
+			if (cameraObj == null)
+			{
+				return;
+			}
 
 			/// レンジチェック(Gizmosのデプスチェックがうまく動かないため)
 			var clipDepth	= cameraObj.transform.position.z + targetClipDistance;

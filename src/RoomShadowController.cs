@@ -49,7 +49,7 @@ namespace BRIMELIN
 		{
 			var color	= Gizmos.color;
 
-			var currentPosition	= Camera.main.transform.position;
+			var currentPosition	= Camera.main ? Camera.main.transform.position : Vector3.zero;
 			var top	= new Vector3(0.0f, currentPosition.y + offsetYTop, 0.0f);
 			var bottom	= new Vector3(0.0f, currentPosition.y + offsetYBottom, 0.0f);
 

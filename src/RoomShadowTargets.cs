@@ -61,7 +61,7 @@ namespace BRIMELIN
 
 					var positionY	= renderer.transform.position.y;
 					var isVisible = boxBottom <= positionY && positionY <= boxTop;
-					renderer.shadowCastingMode	= (isForce || isVisible) ? UnityEngine.Rendering.ShadowCastingMode.On : UnityEngine.Rendering.ShadowCastingMode.Off;
+					renderer.shadowCastingMode	= (isForce || isVisible) ? originMode : UnityEngine.Rendering.ShadowCastingMode.Off;
 				}// foreach(var renderer in renderers)
 			}
 		}
@@ -88,10 +88,16 @@ namespace BRIMELIN
 				renderers	= GetComponentsInChildren<Renderer>();
 				if (renderers.IsNullOrEmpty() == false)
 				{
-					defaultCastingModes = new Dictionary<GameObject, UnityEngine.Rendering.ShadowCastingMode>(renderers.Length);
+					if (defaultCastingModes == null)
+					{
+						defaultCastingModes = new Dictionary<GameObject, UnityEngine.Rendering.ShadowCastingMode>(renderers.Length);
+					}
 					foreach(var renderer in renderers)
 					{
-						defaultCastingModes.Add(renderer.gameObject, renderer.shadowCastingMode);
+						if (defaultCastingModes.ContainsKey(renderer.gameObject) == false)
+						{
+							defaultCastingModes.Add(renderer.gameObject, renderer.shadowCastingMode);
+						}
 					}
 				}
 			}

@@ -27,6 +27,7 @@ namespace BRIMELIN
 				return;
 			}
 			
+			bool justFound = false;
 			if (ownerNpc == null)
 			{
 				if ( !GetNpc())
@@ -34,9 +35,10 @@ namespace BRIMELIN
 					return;
 				}
 				previousState = ownerNpc.state;
+				justFound = true;
 			}
 
-			if (ownerNpc.state == previousState)
+			if (!justFound && ownerNpc.state == previousState)
 			{
 				return;
 			}

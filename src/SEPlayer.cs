@@ -248,6 +248,7 @@ namespace BRIMELIN
         private AudioSource[] audioSources = new AudioSource[(int)Channel.kNum];
         private AudioSource[] loopAudioSources = new AudioSource[(int)LoopChannel.kNum];
         private float[] loopAudioVolumeFadeRate = new float[(int)LoopChannel.kNum];
+        private int[] loopPlayCount = new int[(int)LoopChannel.kNum];
         // オーディオクリップ
         private AudioClip[] audioClips = new AudioClip[(int)Key.kNum];
         // オーディオクリップ
@@ -435,11 +436,16 @@ namespace BRIMELIN
             {
                 float currentTime = 0.0f;
                 float firstVol = loopAudioVolumeFadeRate[loopAudioFadeRateIdx];
+                int playCount = loopPlayCount[loopAudioFadeRateIdx];
                 while (duration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.unscaledDeltaTime;
                     loopAudioVolumeFadeRate[loopAudioFadeRateIdx] = Mathf.Clamp01(firstVol * (duration - currentTime) / duration);
                     yield return null;
+                    if (loopPlayCount[loopAudioFadeRateIdx] != playCount)
+                    {
+                        yield break;
+                    }
                 }
             }
             audioSource.Stop();
@@ -460,7 +466,7 @@ namespace BRIMELIN
                 float currentTime = 0.0f;
                 while (duration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.unscaledDeltaTime;
                     loopAudioVolumeFadeRate[loopAudioFadeRateIdx] = Mathf.Clamp01(currentTime / duration);
                     yield return null;
                 }
@@ -477,7 +483,7 @@ namespace BRIMELIN
                 float firstVol = loopAudioVolumeFadeRate[loopAudioFadeRateIdx];
                 while (fadeOutDuration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.unscaledDeltaTime;
                     loopAudioVolumeFadeRate[loopAudioFadeRateIdx] = Mathf.Clamp01(firstVol * (fadeOutDuration - currentTime) / fadeOutDuration);
                     yield return null;
                 }
@@ -492,7 +498,7 @@ namespace BRIMELIN
                 float currentTime = 0.0f;
                 while (fadeInDuration > currentTime)
                 {
-                    currentTime += Time.fixedDeltaTime;
+                    currentTime += Time.unscaledDeltaTime;
                     loopAudioVolumeFadeRate[loopAudioFadeRateIdx] = Mathf.Clamp01(currentTime / fadeInDuration);
                     yield return null;
                 }
@@ -554,7 +560,7 @@ namespace BRIMELIN
                     break;
             }
 
-            PlayOneShot(channel, versionFileName);
+            PlayOneShot(audioSource, channel, versionFileName);
         }
 
 
@@ -829,10 +835,10 @@ namespace BRIMELIN
         public void PlayOneShot(AudioSource audioSource, Channel channel, Key key)
         {
             LoadAudioClip((int)key);
-            audioSources[(int)channel].volume = GetVolume(channel);
-            audioSources[(int)channel].loop = false;
+            audioSource.volume = GetVolume(channel);
+            audioSource.loop = false;
 
-            audioSources[(int)channel].PlayOneShot(audioClips[(int)key]);
+            audioSource.PlayOneShot(audioClips[(int)key]);
         }
 
         // 効果音の再生(ファイル名指定)
@@ -850,7 +856,10 @@ namespace BRIMELIN
         public void PlayOneShot(AudioSource audioSource, Channel volumeSourceChannel, string fileName)
         {
             //audioClipを保持していなかったらロード
-            LoadAudioClip(fileName);
+            if (!LoadAudioClip(fileName))
+            {
+                return;
+            }
 
             audioSource.volume = GetVolume(volumeSourceChannel);
             audioSource.loop = false;
@@ -864,10 +873,17 @@ namespace BRIMELIN
             audioSources[(int)channel].Stop();
         }
 
+        private void CancelLoopFadeout(LoopChannel channel)
+        {
+            loopPlayCount[(int)channel]++;
+            audioStopRequests.Remove(loopAudioSources[(int)channel].GetHashCode());
+        }
+
         // 効果音のループ再生
         public void PlayLoop(LoopChannel channel, Key key, float fadeDuration = 0.4f)
         {
             LoadAudioClip((int)key);
+            CancelLoopFadeout(channel);
 
             if (loopAudioSources[(int)channel].isPlaying)
             {
@@ -885,6 +901,7 @@ namespace BRIMELIN
         public void PlayLoopFadeIn(LoopChannel channel, Key key, float fadeInDuration = 0.4f, float fadeOutDuration = 0.4f)
         {
             LoadAudioClip((int)key);
+            CancelLoopFadeout(channel);
             if (loopAudioSources[(int)channel].isPlaying)
             {
                 StartCoroutine(FadeStopAndPlay(fadeInDuration, fadeOutDuration, loopAudioSources[(int)channel], audioClips[(int)key], (int)channel));
@@ -898,7 +915,11 @@ namespace BRIMELIN
         // 効果音のループ再生
         public void PlayLoop(LoopChannel channel, string fileName, float fadeDuration = 0.4f)
         {
-            LoadAudioClip(fileName);
+            if (!LoadAudioClip(fileName))
+            {
+                return;
+            }
+            CancelLoopFadeout(channel);
 
             if (loopAudioSources[(int)channel].isPlaying)
             {

@@ -143,7 +143,7 @@ namespace BRIMELIN
                 using (MemoryStream stream = new MemoryStream())
                 {
                     WriteSaveDataToMemoryStream(stream);
-                    SavefileWriter.Write(this.saveFileName, stream.GetBuffer());
+                    SavefileWriter.Write(this.saveFileName, stream.ToArray());
                     this.savedFileName = this.saveFileName;
                     this.success = true;
                 }

@@ -76,7 +76,7 @@ public class SaveThread : MonoBehaviour
 				DataChunk.WriteChunk(binaryWriter, "GAME", 0, gameDataBinary, DataChunk.Option.Compress, DataChunk.HashType.None);
 			}
 			
-			WriteBinaryToFile(saveFilePath, memoryStream.GetBuffer());
+			WriteBinaryToFile(saveFilePath, memoryStream.ToArray());
 		}
 	}
 	

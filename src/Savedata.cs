@@ -241,7 +241,7 @@ public class Savedata
 		
 		array = new T[ loadSize ];
 		
-		for(int i = 0; i < loadArray.Length; ++i)
+		for(int i = 0; i < loadArray.Length && i < loadSize; ++i)
 		{
 			if(loadArray[i] == null)
 			{

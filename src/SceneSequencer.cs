@@ -563,8 +563,8 @@ namespace BRIMELIN
 				float totalAllocated = (float)UnityEngine.Profiling.Profiler.GetTotalAllocatedMemory();
 				float totalReserved = (float)UnityEngine.Profiling.Profiler.GetTotalReservedMemory();
 				stringBuilder.AppendFormat("mono: {0:f1} / {1:f1} MB ({2:f1}%)\ntotal: {3:f1} / {4:f1} MB ({5:f1}%)\n",
-					monoUsed / 1f, monoHeap / 1f, monoUsed / monoHeap * 100f,
-					totalAllocated / 1f, totalReserved / 1f, totalAllocated / totalReserved * 100f);
+					monoUsed / (1024f * 1024f), monoHeap / (1024f * 1024f), monoUsed / monoHeap * 100f,
+					totalAllocated / (1024f * 1024f), totalReserved / (1024f * 1024f), totalAllocated / totalReserved * 100f);
 				Debug.Log(stringBuilder.ToString());
 			}
 

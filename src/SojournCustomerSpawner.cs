@@ -62,7 +62,7 @@ namespace BRIMELIN
             var list = spanList.list;
             for(int i = 1; i < list.Count; ++i)
             {
-                if(list[i-1].questMainProgress < questMainProgss && questMainProgss <= list[i].questMainProgress)
+                if(list[i-1].questMainProgress <= questMainProgss && questMainProgss < list[i].questMainProgress)
                 {
                     return list[i-1];
                 }
@@ -156,7 +156,7 @@ namespace BRIMELIN
             var elem = spanList.list;
             SojournSpan span = null;
             SojournSpan span2 = null;
-            for (int i = 0; i < elem.Count; ++i)
+            for (int i = 0; i < elem.Count - 1; ++i)
             {
                 if(elem[i].character == character)
                 {

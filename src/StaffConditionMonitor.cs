@@ -95,6 +95,10 @@ namespace BRIMELIN
                 
                 statusByLevel = staffCondition.GetStatus();
             }
+            else
+            {
+                experiencePoint = staffCondition.ExperiencePoint;
+            }
 
             StaffStatusByLevel nextStatusByLevel = staffCondition.staff.level.FindLevelStatus(statusByLevel.level + 1);
             GUILayout.Label(string.Format("/{1:0000}", staffCondition.ExperiencePoint, nextStatusByLevel.requirementExperiences));

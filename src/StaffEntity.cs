@@ -74,6 +74,10 @@ namespace BRIMELIN
         private void OnDestroy()
         {
             ConversationSequencer.OnFinished -= ConversationOnFinished;
+            if (!SingletonMonoBehaviour<SceneSequencer>.IsNullInstance)
+            {
+                SingletonMonoBehaviour<SceneSequencer>.Instance.OnDestroyedScenes -= OnDestroyedScenes;
+            }
         }
 
         /// <summary>

@@ -139,6 +139,7 @@ namespace BRIMELIN
 
             foodRank.gameObject.SetActive(false);
             this.flavorFlame.enabled = false;
+            this.flavorText.enabled = false;
 
             if (this.dishColorFlame)
             {

@@ -326,7 +326,7 @@ public class Umineko : FieldAnimalBase
 		float distance = Vector3.Distance( transform.position, center );
 		distance = Mathf.Clamp( distance, slopeDistanceMin, slopeDistanceMax );
 		distance = (distance-slopeDistanceMin)/(slopeDistanceMax-slopeDistanceMin);
-		var angle = 45.0f*(1.0f-distance);
+		var angle = slopeAngleMax*(1.0f-distance);
 
 		return angle;
 	}

@@ -29,7 +29,7 @@ public class Watabou : FieldAnimalBase
 
 		// ランダムな方向に移動する.
 		do {
-			moveFwd = new Vector3( (float)Random.Range(-1,1), 0.0f, (float)Random.Range(-1,1) );
+			moveFwd = new Vector3( Random.Range(-1.0f,1.0f), 0.0f, Random.Range(-1.0f,1.0f) );
 		}
 		while ( Vector3.Distance(Vector3.zero, moveFwd) < 0.05f );
 		degree = Random.Range(0.0f, 180.0f);

@@ -60,11 +60,12 @@ namespace BRIMELIN
                 }
                 var samplerChunk = riffChunk.Chunks.OfType<SamplerChunk>().FirstOrDefault();
                 {
-                    // True is returned as soon as a sampler chunk is present, whatever its loop
-                    // list holds.
+                    // True is returned only when a sampler chunk is present and its loop list
+                    // holds at least one loop.
                     if (samplerChunk != null)
                     {
                         var loopChunk = samplerChunk.SampleLoops.FirstOrDefault();
+                        if (loopChunk != null)
                         {
                             return true;
                         }

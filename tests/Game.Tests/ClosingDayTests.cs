@@ -179,6 +179,10 @@ namespace Game.Tests
 			Assert.Equal(10f, reputation.ReputationOld, 3);
 			Assert.Equal(3, reputation.VisitorCount);
 			Assert.Empty(OrderHistory.Instance.FindUnevaluateOrders());
+			// a full history drops its oldest order for the next one, which still waits for the next evaluation
+			Set(OrderHistory.Instance, "capacity", 3);
+			Ate(cafe.gourmet, cafe.stew, 40);
+			Assert.Single(OrderHistory.Instance.FindUnevaluateOrders());
 
 			// the result screen closes (MenuDailyResultManager.Close removes its scene)
 			SceneSequencer.RemoveScene(DailyResultScene);

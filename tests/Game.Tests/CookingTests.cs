@@ -1324,6 +1324,17 @@ namespace Game.Tests
 			NoExceptions();
 			Assert.Single(ItemInventory.Instance.DishList);
 			Assert.Single(menu.GetComponentInChildren<MenuPlayerDishList>().ItemInfoList);
+
+			// with giving held back by the progress, "throw away" is the only (first) button
+			menu.transform.Find("GiveRange").GetComponent<ProgressRangeHolder>().ranges = new[] { new ProgressRange { overProgress = 0, underProgress = int.MaxValue } };
+			Press(KeyCode.Return);
+			DialogueBase throwOnly = DialogueManager.Instance.GetLastItemInList();
+			Assert.NotSame(asked, throwOnly);
+			throwOnly.OnEnterButton(0);
+			EngineHost.Step();
+
+			NoExceptions();
+			Assert.Empty(ItemInventory.Instance.DishList);
 		}
 
 		// ---- job 2: produce and grade a dish ----

@@ -1503,6 +1503,9 @@ namespace Game.Tests
 			QuestTask story = Task(20000, QuestTask.TriggrType.IntoCafe, List("Story01", StoryPath));
 			Common(Task(10000), story, Task(30000), Task(90000));
 			story.nextScene = this.field;
+			// the story waits for the three stews, each cooked on its own
+			story.dish = stew;
+			story.dishNum = 3;
 			apple = Pantry(out grades);
 			Speakers();
 			ItemInventory.Instance.AddDish(new ItemDataDish(cooked(pie)));

@@ -407,6 +407,13 @@ namespace Game.Tests
 			EngineHost.Step(60);
 			Assert.True(Status.IsRide);
 			Assert.InRange(dragon.transform.position.y, -0.05f, 0.05f);
+
+			// without the descend key a flap's flight comes back down to the ground by itself
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(10);
+			FieldActionTests.Press(KeyCode.Space);
+			EngineHost.Step(600);
+			Assert.True(dragon.GetComponent<CharacterMovement>().IsGrounded, "at " + dragon.transform.position);
 		}
 
 		[Fact]

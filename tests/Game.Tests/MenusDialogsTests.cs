@@ -82,6 +82,7 @@ namespace Game.Tests
 			var texts = Table("Tips_Cafe", "<title>Cafe</title><content><text>Welcome to the cafe</text></content>",
 				"Tips_Menu", "<title>Menu</title><content><text>Open the menu</text></content>",
 				"Tips_Stock", "<title>Stock</title><content><text>Store your food</text></content>",
+				"Tips_Pages", "<title>Pages</title><content><img>First</img><text>One</text></content><content><img>Second</img><text>Two</text></content>",
 				"AllFragmentUnlocked_Message", "All the pieces!", "Dish_Stew", "Stew", "Dish_Salad", "Salad", "Dish_Cake", "Cake",
 				"StoryTitle_Meet", "First meeting", "StoryTitle_Cook", "Cooking together", "Gallery_Title", "Locked",
 				"StoryText_Meet", "They meet.", "StoryText_Cook", "They cook.", "Gallery_Text", "Not yet.",
@@ -557,12 +558,7 @@ namespace Game.Tests
 			repository.RegisterDisplayedTips(repository.Find(cafe));
 			repository.RegisterDisplayedTips(repository.Find(menu));
 
-			Tap(KeyCode.M);
-			EngineHost.Step(2);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			EngineHost.Step();
+			OpenHelpPage();
 			Assert.True(MenuPage("HelpPage").activeSelf);
 			Assert.Equal(new[] { "Cafe", "Menu" }, HelpListed());
 			Assert.Equal("Cafe", MenuPage("HelpPage").transform.Find("HelpFlame/Title").GetComponent<Text>().text);
@@ -587,12 +583,7 @@ namespace Game.Tests
 			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = list));
 			tips.SetActive(true);
 			foreach (var tip in list) HelpTipsConditionRepository.Instance.RegisterDisplayedTips(HelpTipsConditionRepository.Instance.Find(tip));
-			Tap(KeyCode.M);
-			EngineHost.Step(2);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.Return);
-			EngineHost.Step();
+			OpenHelpPage();
 			var page = MenuPage("HelpPage").transform;
 			var bar = page.Find("ScrollBar/Bar");
 			Vector3 top = bar.localPosition;
@@ -611,6 +602,47 @@ namespace Game.Tests
 			Tap(KeyCode.DownArrow);
 			EngineHost.Step(20);
 			Assert.Equal(top, bar.localPosition);
+		}
+
+		/// <summary>Opens the main menu and its help page from the field, as the player does.</summary>
+		static void OpenHelpPage()
+		{
+			Tap(KeyCode.M);
+			EngineHost.Step(2);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.DownArrow);
+			Tap(KeyCode.Return);
+			EngineHost.Step();
+		}
+
+		[Fact]
+		public void HelpTipOfSeveralPagesShowsTheImageOfEachPageOnItsPage()
+		{
+			Common();
+			Field();
+			var sprites = new List<Sprite>();
+			foreach (string name in new[] { "first", "second" })
+			{
+				string bundle = "menusprites/help/en/" + name;
+				sprites.Add(Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero));
+				AssetBundle.Register(AssetBundleEntity.GetPath(bundle), Utility.GetAssetBundleAssetPath(bundle, "png"), sprites[sprites.Count - 1]);
+			}
+			var tips = new GameObject("Tips");
+			tips.SetActive(false);
+			var pages = Tip("Tips_Pages", HelpTips.TriggerType.Generic);
+			Set(tips.AddComponent<HelpTipsConditionRepository>(), "tipsList", Asset<HelpTipsList>(l => l.list = new List<HelpTips> { pages }));
+			tips.SetActive(true);
+			HelpTipsConditionRepository.Instance.RegisterDisplayedTips(HelpTipsConditionRepository.Instance.Find(pages));
+
+			OpenHelpPage();
+			var flame = MenuPage("HelpPage").transform.Find("HelpFlame");
+			Assert.Equal("One", flame.Find("Context").GetComponent<Text>().text);
+			Assert.Same(sprites[0], flame.Find("Image").GetComponent<Image>().sprite);
+
+			Tap(KeyCode.E);
+			EngineHost.Step();
+			Assert.Equal("Two", flame.Find("Context").GetComponent<Text>().text);
+			Assert.Same(sprites[1], flame.Find("Image").GetComponent<Image>().sprite);
 		}
 
 		// ---------- 1. main menu: the items page (carried food by category) ----------

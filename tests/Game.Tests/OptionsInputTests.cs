@@ -896,6 +896,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AsiaBuildsShowTheSpriteOfTheChosenLanguage()
+		{
+			Common(region: BuildInformation.PublishRegion.Asia);
+			var jaLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			var enLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			var koLogo = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			var logoObject = new GameObject("Logo");
+			logoObject.SetActive(false);
+			var logo = logoObject.AddComponent<Image>();
+			logo.sprite = jaLogo;
+			Set(logoObject.AddComponent<LocalizeSpriteSwitcher>(), "infos", new[]
+			{
+				new LocalizeSpriteSwitcher.LocalizeInfo { language = "en", sprite = enLogo },
+				new LocalizeSpriteSwitcher.LocalizeInfo { language = "ko", sprite = koLogo },
+			});
+			logoObject.SetActive(true);
+			EngineHost.Step();
+			Assert.Same(jaLogo, logo.sprite);
+
+			Assert.True(LocaleRepository.ChangeLanguage("ko"));
+			Assert.Same(koLogo, logo.sprite);
+		}
+
+		[Fact]
 		public void EmptyTranslationFallsBackToTheDefaultLanguageAndUnknownCodesToTheDevice()
 		{
 			Common();

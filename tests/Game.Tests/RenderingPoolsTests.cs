@@ -552,6 +552,38 @@ namespace Game.Tests
 			Assert.InRange(first, 0.4f, 0.6f);
 			Assert.InRange(last - first, 0.45f, 0.6f);
 		}
+
+		[Fact]
+		public void NotesTimingMakerWritesTheTimeWithAPointWhereTheCultureUsesAComma()
+		{
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			System.Globalization.CultureInfo.CurrentCulture = comma;
+			try
+			{
+				var music = new GameObject("Music").AddComponent<AudioSource>();
+				music.clip = AudioClip.Create("Song", 44100 * 60, 1, 44100, false);
+				string name = "notes-" + System.Guid.NewGuid().ToString("N");
+				var maker = Build<NotesTimingMaker>(c => { Set(c, "audioSource", music); Set(c, "fileName", name); });
+				music.Play();
+				EngineHost.Step(30);
+				Key(KeyCode.LeftArrow);
+
+				maker.WriteNotesTiming();
+				string file = System.IO.Path.Combine(Application.dataPath, name + ".csv");
+				var lines = System.IO.File.ReadAllLines(file);
+				System.IO.File.Delete(file);
+				Assert.Single(lines);
+				string[] fields = lines[0].Split(',');
+				Assert.Equal(2, fields.Length);
+				Assert.InRange(float.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture), 0.4f, 0.6f);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
 	
 		[Fact]
 		public void NavMeshMoverSendsItsAgentToTheTargetOnItsKey()

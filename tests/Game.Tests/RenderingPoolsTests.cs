@@ -289,6 +289,8 @@ namespace Game.Tests
 			var above = Piece("Upstairs", 8f);
 			var noShadow = Piece("Rug", 5f);
 			noShadow.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+			var curtain = Piece("Curtain", 4.6f);
+			curtain.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.TwoSided;
 			room.AddComponent<RoomShadowTargets>();
 			EngineHost.Step(2);
 
@@ -300,6 +302,13 @@ namespace Game.Tests
 			EngineHost.Step();
 			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, near.shadowCastingMode);
 			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, above.shadowCastingMode);
+
+			// the next scenes start while the table casts none; back on its floor it casts again, the curtain two-sided
+			SceneSequencer.Instance.OnStartedScenes();
+			Camera.main.transform.position = new Vector3(0, 5, 0);
+			EngineHost.Step();
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.On, near.shadowCastingMode);
+			Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.TwoSided, curtain.shadowCastingMode);
 
 			UnityEngine.Object.Destroy(controller.gameObject);
 			EngineHost.Step();

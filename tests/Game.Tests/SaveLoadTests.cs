@@ -327,6 +327,7 @@ namespace Game.Tests
 			using (BinaryReader reader = new BinaryReader(File.OpenRead(KitFolder + "save0004.dat")))
 			{
 				DataChunk.ReadResult game = DataChunk.Read(reader, "GAME");
+				Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);   // the file ends with its last chunk
 				SaveTestConditionRepository.Instance.list.Clear();
 				SaveTestRoot.Instance.OnLoad(Savedata.FromJson<SaveTestConditionRepositorySavedata>(System.Text.Encoding.UTF8.GetString(game.data, 0, game.size)));
 			}

@@ -1273,6 +1273,11 @@ namespace Game.Tests
 			Assert.Same(cafe.seats[0], npc.currentPoint);
 			Assert.False(OccupiablePointConditionRepository.Instance.Occupied(counter));
 			Assert.True(OccupiablePointConditionRepository.Instance.Occupied(cafe.seats[0]));
+
+			// a story that brings the main progress to the next span's start ends the stay
+			QuestConditionRepository.Instance.QuestMainCondition.progress = 50;
+			NpcSystem.Instance.OnQuestConversationAfter();
+			Assert.Null(sojourn.SojournNpc);
 		}
 
 		static NpcNavigationScheduleSlot Slot(int fromHour, int toHour, NpcState state, NpcNavigationGroup group)

@@ -82,6 +82,10 @@ namespace Game.Tests
 			Assert.True(spark != null);
 			ObjectPoolManager.Preload(prefab, 2);
 			Assert.Equal(3, root.transform.childCount);
+			// given back after its pool was dropped, it goes too
+			ObjectPoolManager.Despawn(spark);
+			EngineHost.Step();
+			Assert.True(spark == null);
 			ObjectPoolManager.Destory();
 		}
 

@@ -1308,6 +1308,7 @@ namespace Game.Tests
 			gate.position = new Vector3(0, 0, 20);
 			bench.position = new Vector3(3, 0, 20);
 			bench.rotation = gate.rotation = Quaternion.identity;
+			gate.rotation = Quaternion.Euler(0, 90, 0);
 			cafe.entrance.links.Add(Link(cafe.entrance, door));
 			door.links.Add(Link(door, door));
 			gate.links = new List<NpcNavigationPointLink> { Link(gate, bench) };
@@ -1327,6 +1328,7 @@ namespace Game.Tests
 
 			StepUntil(() => npc.currentPoint == gate);
 			Assert.Equal(gate.position, npc.transform.position);
+			Assert.InRange(Quaternion.Angle(gate.rotation, npc.transform.rotation), 0f, 0.1f);   // facing as the appearance point
 			Assert.False(npc.ExistPlayingScene);
 			Assert.False(npc.GetComponent<NavMeshAgent>().enabled);
 			StepUntil(() => npc.state == arrived);

@@ -1012,6 +1012,27 @@ namespace Game.Tests
 			Assert.Equal("bgmfieldforest", BGMPlayer.Instance.GetComponent<AudioSource>().clip.name);
 		}
 
+		[Fact]
+		public void AreaMusicWaitsWhileTheMusicIsPausedAndStartsAfterTheResume()
+		{
+			var manager = FieldSound(12, WeatherType.Sunny);
+			var area = new GameObject("Forest");
+			area.AddComponent<BoxCollider>().isTrigger = true;
+			Set(area.AddComponent<AreaBGM>(), "area", BGMManager.Area.kFieldForest);
+			var player = new GameObject("Player");
+			player.tag = "Player";
+			player.AddComponent<CapsuleCollider>();
+			player.AddComponent<Rigidbody>().isKinematic = true;
+			EngineHost.Step(30);
+			manager.PauseBGM();
+			EngineHost.Step(60);
+			Assert.False(BGMPlayer.Instance.IsPlaying());
+			manager.ResumeBGM();
+			EngineHost.Step(40);
+			Assert.True(BGMPlayer.Instance.IsPlaying());
+			Assert.Equal("bgmfieldforest", BGMPlayer.Instance.GetComponent<AudioSource>().clip.name);
+		}
+
 		[Theory]
 		[InlineData(12, WeatherType.RainyStrongWind, SEPlayer.Key.kNone, SEPlayer.Key.kEnvWeatherRainAndWind)]
 		[InlineData(12, WeatherType.SunnyStrongWind, SEPlayer.Key.kNone, SEPlayer.Key.kEnvWeatherWind)]

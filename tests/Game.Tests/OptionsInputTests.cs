@@ -1062,6 +1062,15 @@ namespace Game.Tests
 			EngineHost.Step(300);
 			Assert.Equal(0f, cry.volume, 3);
 			Assert.Equal(0f, manager.EnvCryAudioVolumeRate, 3);
+
+			// an event scene that lasts until morning: the cries come back by day
+			SceneSequencer.Instance.IsEventScene = true;
+			EngineHost.Step(120);
+			GameTimer.Instance.ResetGameTimeHours(7);
+			EngineHost.Step(2);
+			SceneSequencer.Instance.IsEventScene = false;
+			EngineHost.Step(300);
+			Assert.Equal(1f, manager.EnvCryAudioVolumeRate, 3);
 		}
 
 		[Fact]

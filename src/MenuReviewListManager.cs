@@ -99,7 +99,7 @@ namespace BRIMELIN
 		private void ZoomElement(bool isZoom)
 		{
 			ReviewListElement currentElement = reviewList.GetCurrentElement();
-			if ((bool)currentElement)
+			if (currentElement)
 			{
 				currentElement.Zoom(isZoom);
 			}

@@ -26,7 +26,7 @@ namespace BRIMELIN.BehaviorDesigner
 			Order order = orderContractor.FindOrder();
 			if (order == null)
 			{
-				Debug.LogError((object)"Order is NULL");
+				Debug.LogError("Order is NULL");
 				return TaskStatus.Success;
 			}
 			StaffOperation operation = SingletonMonoBehaviour<StaffOperationEvaluator>.Instance.Evaluate(staff.staff, category, order);

@@ -14,25 +14,23 @@ namespace BRIMELIN.BehaviorDesigner
 
 		public override TaskStatus OnUpdate()
 		{
-			StaffEntity component = GetComponent<StaffEntity>();
-			OrderContractor component2 = GetComponent<OrderContractor>();
-			Npc component3 = GetComponent<Npc>();
-			if (component2.FindOrder() != null)
+			StaffEntity staffEntity = GetComponent<StaffEntity>();
+			OrderContractor orderContractor = GetComponent<OrderContractor>();
+			Npc npc = GetComponent<Npc>();
+			if (orderContractor.FindOrder() != null)
 			{
-				Debug.Log((object)"未処理のオーダーが残ったままになっています。");
+				Debug.Log("未処理のオーダーが残ったままになっています。");
 				return TaskStatus.Failure;
 			}
 			long maxWaitTime = 0L;
-			GameTime gameTime;
-			if ((Object)waitTime != (Object)null)
+			if (waitTime != null)
 			{
-				gameTime = waitTime.Time;
-				maxWaitTime = gameTime.Ticks;
+				maxWaitTime = waitTime.Time.Ticks;
 			}
-			NpcState npcState = component.TryReserveOrderAndUnoccupy(maxWaitTime);
-			if ((Object)npcState != (Object)null)
+			NpcState npcState = staffEntity.TryReserveOrderAndUnoccupy(maxWaitTime);
+			if (npcState != null)
 			{
-				component3.SetState(npcState);
+				npc.SetState(npcState);
 				return TaskStatus.Success;
 			}
 			return TaskStatus.Failure;

@@ -13,7 +13,7 @@ namespace BRIMELIN.BehaviorDesigner
 		public override TaskStatus OnUpdate()
 		{
 			OrderContractor component = GetComponent<OrderContractor>();
-			if ((Object)component == (Object)null)
+			if (component == null)
 			{
 				return TaskStatus.Failure;
 			}

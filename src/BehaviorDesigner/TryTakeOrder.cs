@@ -18,12 +18,12 @@ namespace BRIMELIN.BehaviorDesigner
 		{
 			OrderList value = orderList.Value;
 			OrderContractor component = GetComponent<OrderContractor>();
-			if ((Object)component == (Object)null)
+			if (component == null)
 			{
 				return TaskStatus.Failure;
 			}
 			long maxTranferCost = 0L;
-			if ((Object)waitTime != (Object)null)
+			if (waitTime != null)
 			{
 				maxTranferCost = waitTime.Time.Ticks;
 			}

@@ -101,15 +101,14 @@ namespace BRIMELIN
 			{
 				return;
 			}
-			bool flag = Random.Range(0f, 1f) < rareActionRate;
+			bool isRareAction = Random.Range(0f, 1f) < rareActionRate;
 			Transform transform = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragon().transform;
 			DragonAIController currentDragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();
 			Vector3 vector = playerController.transform.position - transform.position;
-			float num = 0f;
-			num = ((!SceneSequencer.IsInField()) ? friendshipCafeActionDistance[(int)SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase] : (flag ? friendshipRareActionDistance[(int)SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase] : friendshipActionDistance[(int)SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase]));
-			bool flag2 = vector.y < 0.5f;
+			float actionDistance = ((!SceneSequencer.IsInField()) ? friendshipCafeActionDistance[(int)SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase] : (isRareAction ? friendshipRareActionDistance[(int)SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase] : friendshipActionDistance[(int)SingletonMonoBehaviour<DragonStatus>.Instance.CurrentDragonPhase]));
+			bool isPlayerNotAbove = vector.y < 0.5f;
 			float magnitude = vector.magnitude;
-			if (flag2 && magnitude < num + friendshipActionMargin)
+			if (isPlayerNotAbove && magnitude < actionDistance + friendshipActionMargin)
 			{
 				dragonEventAnimationHelper.Setup(SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragon());
 				if (dragonEventAnimationHelper.IsInTransition())
@@ -125,7 +124,7 @@ namespace BRIMELIN
 					vector.y = 0f;
 					vector.Normalize();
 				}
-				vector *= num;
+				vector *= actionDistance;
 				playerController.GetComponent<Rigidbody>().MovePosition(new Vector3(transform.position.x, playerController.transform.position.y, transform.position.z) + vector);
 				playerController.IsEnableControll = false;
 				playerController.GetComponentInChildren<LookAtIK>().solver.IKPositionWeight = 0f;
@@ -135,7 +134,7 @@ namespace BRIMELIN
 				transform.GetComponentInChildren<LookAtIK>().solver.IKPositionWeight = 0f;
 				playerEventAnimationHelper.EventStart();
 				playerEventAnimationHelper.LookAtTarget(transform.transform);
-				if (flag && SceneSequencer.IsInField())
+				if (isRareAction && SceneSequencer.IsInField())
 				{
 					if (!IsOverYoung())
 					{
@@ -170,7 +169,7 @@ namespace BRIMELIN
 						dragonEventAnimationHelper.ChangeAnimation("@Friendship03", false, true, true, true);
 					}
 				}
-				else if (flag)
+				else if (isRareAction)
 				{
 					dragonEventAnimationHelper.ChangeAnimation("@Friendship02", false, true, true, true);
 				}

@@ -90,15 +90,15 @@ namespace BRIMELIN
 					else
 					{
 						SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(SEPlayer.Channel.kStandard, SEPlayer.Key.kDecideMenuContents);
-						string text = SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.FindKey(actionName, inputNo);
-						if (text == cInput.scanResultKeyName)
+						string currentKeyName = SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.FindKey(actionName, inputNo);
+						if (currentKeyName == cInput.scanResultKeyName)
 						{
 							RefreshUI();
 						}
 						else
 						{
-							string text2 = SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.FindAlreadyAssingedAction(cInput.scanResultKeyName, actionName, inputNo);
-							if (string.IsNullOrEmpty(text2))
+							string assignedActionName = SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.FindAlreadyAssingedAction(cInput.scanResultKeyName, actionName, inputNo);
+							if (string.IsNullOrEmpty(assignedActionName))
 							{
 								SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.ChangeKey(actionName, cInput.scanResultKeyName, inputNo);
 								RefreshUI();
@@ -107,11 +107,11 @@ namespace BRIMELIN
 							{
 								ConversationParameter instance = SingletonMonoBehaviour<ConversationParameter>.Instance;
 								LocalizedTextPath assignedActionNamePath = SingletonMonoBehaviour<KeyBindConditionRepository>.Instance.ActionNamePath;
-								instance.actionName = LocalizedTextRepository.Find(new LocalizedTextReference(assignedActionNamePath, text2));
-								string text3 = LocalizedTextRepository.Find(new LocalizedTextReference(naviFlameUI.SteamTextPath, "KeyBind_Confirm"));
-								string text4 = LocalizedTextRepository.Find(new LocalizedTextReference(naviFlameUI.MenuTextPath, "MenuDialog_Yes"));
-								string text5 = LocalizedTextRepository.Find(new LocalizedTextReference(naviFlameUI.MenuTextPath, "MenuDialog_No"));
-								SingletonMonoBehaviour<DialogueManager>.Instance.CreateHorizontalDialog(text3, text4, text5, 1, OnDialogFinished, Vector3.zero, DialogueManager.Timing.NoWait);
+								instance.actionName = LocalizedTextRepository.Find(new LocalizedTextReference(assignedActionNamePath, assignedActionName));
+								string confirmText = LocalizedTextRepository.Find(new LocalizedTextReference(naviFlameUI.SteamTextPath, "KeyBind_Confirm"));
+								string yesText = LocalizedTextRepository.Find(new LocalizedTextReference(naviFlameUI.MenuTextPath, "MenuDialog_Yes"));
+								string noText = LocalizedTextRepository.Find(new LocalizedTextReference(naviFlameUI.MenuTextPath, "MenuDialog_No"));
+								SingletonMonoBehaviour<DialogueManager>.Instance.CreateHorizontalDialog(confirmText, yesText, noText, 1, OnDialogFinished, Vector3.zero, DialogueManager.Timing.NoWait);
 							}
 						}
 					}
@@ -162,8 +162,8 @@ namespace BRIMELIN
 				this.text.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 				buttonBG.enabled = false;
 			}
-			string text = cInput.GetText(actionName, inputNo);
-			InputKey inputKey = SingletonMonoBehaviour<InputKeyRepository>.Instance.Find(text);
+			string keyText = cInput.GetText(actionName, inputNo);
+			InputKey inputKey = SingletonMonoBehaviour<InputKeyRepository>.Instance.Find(keyText);
 			if (inputKey != null && inputKey.sprite != null)
 			{
 				this.text.gameObject.SetActive(false);
@@ -173,14 +173,14 @@ namespace BRIMELIN
 			}
 			this.text.gameObject.SetActive(true);
 			image.gameObject.SetActive(false);
-			keyName.TextID = text;
+			keyName.TextID = keyText;
 			if (LocalizedTextRepository.Exist(keyName))
 			{
 				this.text.text = LocalizedTextRepository.Find(keyName);
 			}
 			else
 			{
-				this.text.text = text;
+				this.text.text = keyText;
 			}
 		}
 	}

@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The cafe service (issue 10): customers, orders, staff, seats and NPC movement, run by Npc and the
+	/// The cafe service: customers, orders, staff, seats and NPC movement, run by Npc and the
 	/// BehaviorDesigner stand-in over trees built here from the project's tasks, as the tree assets hold them.
 	/// </summary>
 	public class CafeServiceTests : EngineTest

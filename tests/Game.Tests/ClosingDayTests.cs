@@ -147,7 +147,7 @@ namespace Game.Tests
 			Assert.True(this.Exceptions.Count == 0, string.Join("\n", this.Exceptions));
 		}
 
-		// ---- job 1: close the day ----
+		// ---- close the day ----
 
 		[Fact]
 		public void WhenTheDayChangesTheOrdersAreEvaluatedTheResultIsShownAndClosingItResumesTheGame()
@@ -193,7 +193,7 @@ namespace Game.Tests
 			Assert.False(PauseManager.IsPaused);
 		}
 
-		// ---- job 1: the daily result screen ----
+		// ---- the daily result screen ----
 
 		static MenuTextCountUp Counter(Transform parent, string name)
 		{
@@ -490,7 +490,7 @@ namespace Game.Tests
 			Assert.Equal(7, GameTimer.Instance.GameTime.Hours);
 		}
 
-		// ---- job 2: the status screen ----
+		// ---- the status screen ----
 
 		[Fact]
 		public void TheStatusScreenShowsTodaysPlayerWorksCollectionTotalsStaffConditionAndReputation()
@@ -545,7 +545,7 @@ namespace Game.Tests
 			Assert.Equal("#Dragon", Shown(dragon, "dragonName"));
 		}
 
-		// ---- job 2: the rankings page ----
+		// ---- the rankings page ----
 
 		static MenuPointSetter Points(Transform parent, int count)
 		{
@@ -627,7 +627,7 @@ namespace Game.Tests
 			return ((Text)typeof(MenuRecipeDetail).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(detail)).text;
 		}
 
-		// ---- job 3: the cafe's dressing ----
+		// ---- the cafe's dressing ----
 
 		static CafeExterior Exterior(string file, int start, int end)
 		{

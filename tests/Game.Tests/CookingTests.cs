@@ -146,7 +146,7 @@ namespace Game.Tests
 			ItemInventory.Instance.AddFoodstuff(new ItemDataFoodstuff(new ProducedFoodstuff(k.carrot, k.addedValues[0]), stockCount), false);
 		}
 
-		// ---- job 1: cook through the timing minigame ----
+		// ---- cook through the timing minigame ----
 
 		const float JustX = 600f;
 
@@ -483,7 +483,7 @@ namespace Game.Tests
 			NoExceptions();
 		}
 
-		// ---- job 4: a recipe fragment picked up in the field ----
+		// ---- a recipe fragment picked up in the field ----
 
 		/// <summary>The resident singletons of the common scene that a field action reads, with the player's key bindings.</summary>
 		static void BuildField(Kitchen k)
@@ -630,7 +630,7 @@ namespace Game.Tests
 			Assert.True(point == null);
 		}
 
-		// ---- job 3: the cafe menu ----
+		// ---- the cafe menu ----
 
 		static RectTransform Cursor(Transform parent)
 		{
@@ -837,7 +837,7 @@ namespace Game.Tests
 			Assert.Null(CafeMenu.Instance[1]);
 		}
 
-		// ---- job 4: the recipe book ----
+		// ---- the recipe book ----
 
 		static MenuPointSetter Unvalued(Transform parent)
 		{
@@ -985,7 +985,7 @@ namespace Game.Tests
 			Assert.Null(CafeMenu.Instance[1]);
 		}
 
-		// ---- issue 12, job 2: the reviews of a menu dish ----
+		// ---- the reviews of a menu dish ----
 
 		[Fact]
 		public void TheReviewsOfTheSelectedMenuDishShowEachPastOrdersEvaluationInTurn()
@@ -1149,7 +1149,7 @@ namespace Game.Tests
 			Assert.Equal("#DishAdded5", dishName.text);
 		}
 
-		// ---- job 5: throw away a carried dish ----
+		// ---- throw away a carried dish ----
 
 		/// <summary>Stands for the dialog prefab: the test answers it as the player picks a button.</summary>
 		sealed class AnsweredDialogue : DialogueBase
@@ -1337,7 +1337,7 @@ namespace Game.Tests
 			Assert.Empty(ItemInventory.Instance.DishList);
 		}
 
-		// ---- job 2: produce and grade a dish ----
+		// ---- produce and grade a dish ----
 
 		[Fact]
 		public void ProducingADishGradesRankTasteMouthfeelAndBonusFromRateAndFoodstuffs()

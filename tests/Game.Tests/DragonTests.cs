@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The dragon (issue 14): its status kept by DragonStatus.Update over game time, its feeding and growth,
+	/// The dragon: its status kept by DragonStatus.Update over game time, its feeding and growth,
 	/// on the common singletons the field scene holds (built in FieldActionTests).
 	/// </summary>
 	public class DragonTests : EngineTest

@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The field actions (issue 13), driven from FieldActionManager and the action's Update reading
+	/// The field actions, driven from FieldActionManager and the action's Update reading
 	/// the Action button, on a field built in code as the scene would hold it.
 	/// </summary>
 	public class FieldActionTests : EngineTest

@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Menus, dialogs, help tips, achievements and the other screens (issue 17), driven through the
+	/// Menus, dialogs, help tips, achievements and the other screens, driven through the
 	/// game's input bindings and the engine loop.
 	/// </summary>
 	public class MenusDialogsTests : EngineTest

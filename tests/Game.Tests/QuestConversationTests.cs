@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Quests, conversations and story scenes (issue 16): QuestExecuter, ConversationSequencer and its FSM,
+	/// Quests, conversations and story scenes: QuestExecuter, ConversationSequencer and its FSM,
 	/// the Fungus commands and PlayMaker actions, on flowcharts and FSMs built here as their assets hold them.
 	/// </summary>
 	public class QuestConversationTests : EngineTest

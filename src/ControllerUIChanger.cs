@@ -40,32 +40,32 @@ namespace BRIMELIN
 
 		public static void AlignmentButtonUIs(Image[] buttons, Text[] keyNameTexts, Text[] texts, float preferredHeight = 0f)
 		{
-			float num = 36f;
-			float num2 = 0f;
-			int num3 = Mathf.Min(buttons.Length, texts.Length);
-			for (int i = 0; i < num3; i++)
+			float spacing = 36f;
+			float currentX = 0f;
+			int count = Mathf.Min(buttons.Length, texts.Length);
+			for (int i = 0; i < count; i++)
 			{
 				Text text = texts[i];
 				Image image = buttons[i];
-				Text text2 = (keyNameTexts != null && i < keyNameTexts.Length) ? keyNameTexts[i] : null;
+				Text keyNameText = (keyNameTexts != null && i < keyNameTexts.Length) ? keyNameTexts[i] : null;
 				if (text == null || image == null)
 				{
 					continue;
 				}
 				text.rectTransform.sizeDelta = new Vector2(text.preferredWidth, text.preferredHeight);
-				if (text2 != null && text2.enabled)
+				if (keyNameText != null && keyNameText.enabled)
 				{
-					text2.rectTransform.sizeDelta = new Vector2(text2.preferredWidth, text2.preferredHeight);
+					keyNameText.rectTransform.sizeDelta = new Vector2(keyNameText.preferredWidth, keyNameText.preferredHeight);
 				}
-				float num4 = ((text2 != null && text2.enabled) ? text2.rectTransform.sizeDelta.x : image.rectTransform.sizeDelta.x);
-				float x = text.rectTransform.sizeDelta.x;
+				float iconWidth = ((keyNameText != null && keyNameText.enabled) ? keyNameText.rectTransform.sizeDelta.x : image.rectTransform.sizeDelta.x);
+				float textWidth = text.rectTransform.sizeDelta.x;
 				Vector3 localPosition = image.rectTransform.localPosition;
-				localPosition.x = num2 + num4 / 2f;
+				localPosition.x = currentX + iconWidth / 2f;
 				image.rectTransform.localPosition = localPosition;
 				Vector3 localPosition2 = text.rectTransform.localPosition;
-				localPosition2.x = x / 2f + num4 / 2f;
+				localPosition2.x = textWidth / 2f + iconWidth / 2f;
 				text.rectTransform.localPosition = localPosition2;
-				num2 += num4 + x + num;
+				currentX += iconWidth + textWidth + spacing;
 			}
 		}
 

@@ -106,17 +106,17 @@ public class DialogueStoryChoice : DialogueBase {
 	}
 
 	void Create() {
-		int num = this.dialogueElement.ButtonsText.Count;
-		int num2 = Mathf.Clamp(this.buttonSizeArray.Length, 0, ViewButtonMax);
-		int buttonSizeIndex = num >= num2 ? num2 - 1 : num - 1;
+		int buttonCount = this.dialogueElement.ButtonsText.Count;
+		int buttonSizeCount = Mathf.Clamp(this.buttonSizeArray.Length, 0, ViewButtonMax);
+		int buttonSizeIndex = buttonCount >= buttonSizeCount ? buttonSizeCount - 1 : buttonCount - 1;
 		this.buttonSize = this.buttonSizeArray[buttonSizeIndex];
 
-		int num3 = Mathf.Clamp(num, 0, ViewButtonMax);
-		float paddingTopY = this.buttonSize.y / 2.0f * ( num3 - 1 );
-		float paddingInterval = this.buttonInterval / 2.0f * ( num3 - 1 );
+		int viewButtonCount = Mathf.Clamp(buttonCount, 0, ViewButtonMax);
+		float paddingTopY = this.buttonSize.y / 2.0f * ( viewButtonCount - 1 );
+		float paddingInterval = this.buttonInterval / 2.0f * ( viewButtonCount - 1 );
 		float firstButtonY = paddingTopY + paddingInterval;
 
-		for ( int i = 0; i < num; i++ ) {
+		for ( int i = 0; i < buttonCount; i++ ) {
 			GameObject gameObject = Instantiate<GameObject>( this.buttonPrefab, this.buttonsParent, false );
 
 			Vector3 localPosition = gameObject.transform.localPosition;

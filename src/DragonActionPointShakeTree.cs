@@ -9,7 +9,7 @@ namespace BRIMELIN
 		{
 			fieldActionShakeTree = GetComponent<FieldActionShakeTree>();
 			FieldDropItemParam component = GetComponent<FieldDropItemParam>();
-			if ((bool)component.SpawnPoint)
+			if (component.SpawnPoint)
 			{
 				fieldDropItemCondition = SingletonMonoBehaviour<FieldDropItemConditionRepository>.Instance.GetCondition(component.SpawnPoint);
 			}
@@ -17,10 +17,10 @@ namespace BRIMELIN
 
 		protected void OnDestroy()
 		{
-			if ((bool)SingletonMonoBehaviour<DragonStatus>.Instance)
+			if (SingletonMonoBehaviour<DragonStatus>.Instance)
 			{
 				DragonAIController currentDragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();
-				if ((bool)currentDragonAIController)
+				if (currentDragonAIController)
 				{
 					currentDragonAIController.attackActionCallback.RemoveListener(OnDragonActionFinished);
 				}
@@ -78,11 +78,11 @@ namespace BRIMELIN
 
 		public void OnDragonActionFinished()
 		{
-			if (fieldDropItemCondition != null && !fieldDropItemCondition.IsEmptyFruitsForDragon() && (bool)generateObject)
+			if (fieldDropItemCondition != null && !fieldDropItemCondition.IsEmptyFruitsForDragon() && generateObject)
 			{
-				float num = Random.Range(0f - generatePositionRandomRange.x, generatePositionRandomRange.x);
-				float num2 = Random.Range(0f - generatePositionRandomRange.z, generatePositionRandomRange.z);
-				Vector3 position = base.transform.position + generatePositionOffset + new Vector3(num, 0f, num2);
+				float offsetX = Random.Range(0f - generatePositionRandomRange.x, generatePositionRandomRange.x);
+				float offsetZ = Random.Range(0f - generatePositionRandomRange.z, generatePositionRandomRange.z);
+				Vector3 position = base.transform.position + generatePositionOffset + new Vector3(offsetX, 0f, offsetZ);
 				GameObject gameObject = Object.Instantiate(generateObject, position, base.transform.rotation);
 				gameObject.transform.SetParent(base.transform.parent);
 				FoodstuffSpawner component = gameObject.GetComponent<FoodstuffSpawner>();

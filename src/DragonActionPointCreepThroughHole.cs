@@ -18,11 +18,11 @@ namespace BRIMELIN
 				yield return null;
 			}
 			FieldDropItemParam component = GetComponent<FieldDropItemParam>();
-			if ((bool)component.SpawnPoint)
+			if (component.SpawnPoint)
 			{
 				fieldDropItemCondition = SingletonMonoBehaviour<FieldDropItemConditionRepository>.Instance.GetCondition(component.SpawnPoint);
 			}
-			if ((bool)component.GenerateObject)
+			if (component.GenerateObject)
 			{
 				generateObject = component.GenerateObject;
 			}
@@ -118,7 +118,7 @@ namespace BRIMELIN
 		public void OnDragonActionFinished()
 		{
 			DragonAIController currentDragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();
-			if (fieldDropItemCondition != null && !fieldDropItemCondition.IsEmptyFruitsForDragon() && (bool)generateObject)
+			if (fieldDropItemCondition != null && !fieldDropItemCondition.IsEmptyFruitsForDragon() && generateObject)
 			{
 				Vector3 position = base.transform.position;
 				GameObject gameObject = Object.Instantiate(generateObject, position, base.transform.rotation);

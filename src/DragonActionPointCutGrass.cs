@@ -11,7 +11,7 @@ namespace BRIMELIN
 		protected void Start()
 		{
 			FieldDropItemParam component = GetComponent<FieldDropItemParam>();
-			if ((bool)component.SpawnPoint)
+			if (component.SpawnPoint)
 			{
 				fieldDropItemCondition = SingletonMonoBehaviour<FieldDropItemConditionRepository>.Instance.GetCondition(component.SpawnPoint);
 			}
@@ -19,7 +19,7 @@ namespace BRIMELIN
 			{
 				return;
 			}
-			if ((bool)modelPrefab)
+			if (modelPrefab)
 			{
 				Object.Instantiate(modelPrefab, base.transform.position, base.transform.rotation, base.transform);
 			}
@@ -27,10 +27,10 @@ namespace BRIMELIN
 
 		protected void OnDestroy()
 		{
-			if ((bool)SingletonMonoBehaviour<DragonStatus>.CheckInstance)
+			if (SingletonMonoBehaviour<DragonStatus>.CheckInstance)
 			{
 				DragonAIController currentDragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();
-				if ((bool)currentDragonAIController)
+				if (currentDragonAIController)
 				{
 					currentDragonAIController.attackActionCallback.RemoveListener(OnDragonActionFinished);
 				}
@@ -122,7 +122,7 @@ namespace BRIMELIN
 			SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(SEPlayer.Channel.kStandard, SEPlayer.Key.kFieldMowing);
 			yield return new WaitForSeconds(0.2f);
 			DragonAIController currentDragonAIController = SingletonMonoBehaviour<DragonStatus>.Instance.GetCurrentDragonAIController();
-			if (fieldDropItemCondition != null && !fieldDropItemCondition.IsEmptyFruitsForDragon() && (bool)generateObject)
+			if (fieldDropItemCondition != null && !fieldDropItemCondition.IsEmptyFruitsForDragon() && generateObject)
 			{
 				Vector3 position = base.transform.position;
 				GameObject gameObject = Object.Instantiate(generateObject, position, base.transform.rotation);

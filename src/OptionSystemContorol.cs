@@ -273,13 +273,11 @@ namespace BRIMELIN {
 
 		private void ExitScene() {
 			// オプション情報が変更されていたら
-			{
-				OptionInfoSavedata savedata = SingletonMonoBehaviour<OptionInfo>.Instance.MakeSavedata();
-				if (!savedata.Equals(changeBeforeOptionInfo)) {
-					SingletonMonoBehaviour<OptionInfoSaveThread>.Instance.StartSave();
-					if (OnApplyOptions != null) {
-						OnApplyOptions();
-					}
+			OptionInfoSavedata savedata = SingletonMonoBehaviour<OptionInfo>.Instance.MakeSavedata();
+			if (!savedata.Equals(changeBeforeOptionInfo)) {
+				SingletonMonoBehaviour<OptionInfoSaveThread>.Instance.StartSave();
+				if (OnApplyOptions != null) {
+					OnApplyOptions();
 				}
 			}
 

@@ -994,10 +994,9 @@ namespace Game.Tests
 			return SEPlayer.Instance.GetPlayingKey(channel);
 		}
 
-		[Fact]
-		public void PlayerEnteringAnAreaStartsItsMusicAfterASecond()
+		/// <summary>A forest music area with the player standing in it.</summary>
+		static void PlayerInForestArea()
 		{
-			FieldSound(12, WeatherType.Sunny);
 			var area = new GameObject("Forest");
 			area.AddComponent<BoxCollider>().isTrigger = true;
 			Set(area.AddComponent<AreaBGM>(), "area", BGMManager.Area.kFieldForest);
@@ -1005,6 +1004,13 @@ namespace Game.Tests
 			player.tag = "Player";
 			player.AddComponent<CapsuleCollider>();
 			player.AddComponent<Rigidbody>().isKinematic = true;
+		}
+
+		[Fact]
+		public void PlayerEnteringAnAreaStartsItsMusicAfterASecond()
+		{
+			FieldSound(12, WeatherType.Sunny);
+			PlayerInForestArea();
 			EngineHost.Step(30);
 			Assert.False(BGMPlayer.Instance.IsPlaying());
 			EngineHost.Step(40);
@@ -1016,13 +1022,7 @@ namespace Game.Tests
 		public void AreaMusicWaitsWhileTheMusicIsPausedAndStartsAfterTheResume()
 		{
 			var manager = FieldSound(12, WeatherType.Sunny);
-			var area = new GameObject("Forest");
-			area.AddComponent<BoxCollider>().isTrigger = true;
-			Set(area.AddComponent<AreaBGM>(), "area", BGMManager.Area.kFieldForest);
-			var player = new GameObject("Player");
-			player.tag = "Player";
-			player.AddComponent<CapsuleCollider>();
-			player.AddComponent<Rigidbody>().isKinematic = true;
+			PlayerInForestArea();
 			EngineHost.Step(30);
 			manager.PauseBGM();
 			EngineHost.Step(60);

@@ -80,7 +80,7 @@ public class CafeEvaluator : SingletonMonoBehaviour<CafeEvaluator>
         var cs = new List<Character>();
         foreach (Order o in orders)
         {
-            if (!cs.Exists(x => x == o.customer))
+            if (o.customer != null && !cs.Exists(x => x == o.customer))
             {
                 cs.Add(o.customer);
             }
@@ -160,7 +160,10 @@ public class CafeEvaluator : SingletonMonoBehaviour<CafeEvaluator>
     public float EvaluatedPointToSatisfaction(Order order)
     {
         float satisfaction = EvaluatedPointToSatisfaction(order.evaluatedPoint);
-        satisfaction *= order.customer.customerType.satisfactionBonusRate;
+        if (order.customer != null)
+        {
+            satisfaction *= order.customer.customerType.satisfactionBonusRate;
+        }
         return satisfaction;
     }
 

@@ -729,9 +729,13 @@ namespace Game.Tests
 			Ate(cafe.regular, cafe.stew, 50);
 			Ate(cafe.regular, cafe.stew, 30);
 			Ate(cafe.gourmet, cafe.salad, 20);
+			// an order whose customer is unknown counts without a customer type's bonus
+			Ate(null, cafe.salad, 20);
 
 			CafeEvaluator.Instance.UpdateCharacterSatisfactionAndCafeRepuration(OrderHistory.Instance.FindUnevaluateOrders(), 90000);
 
+			// 5 + 3 + 4 + 2
+			Assert.Equal(14f, CafeReputation.Instance.DailyTotalOrderSatisfaction, 3);
 			// 8 capped at 5, 4 kept; average 4.5
 			Assert.Equal(5f, CharacterConditionRepository.Instance.Find(cafe.regular).Satisfaction, 3);
 			Assert.Equal(4f, CharacterConditionRepository.Instance.Find(cafe.gourmet).Satisfaction, 3);

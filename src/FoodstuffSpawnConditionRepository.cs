@@ -259,6 +259,11 @@ namespace BRIMELIN
 			// anything else.
 			FoodstuffSpawnConditionRepositorySavedata save = ld as FoodstuffSpawnConditionRepositorySavedata;
 
+			// A point's NewGame default is saved ahead of the conditions that Find added for it with
+			// a non-empty Id; those keep no Id in the save, so only the first entry of a point that
+			// has a default is loaded, into that default.
+			HashSet<FoodstuffSpawnPoint> loadedSpawnPoints = new HashSet<FoodstuffSpawnPoint>();
+
 			for ( int i = 0; i < save.foodstuffSpawnConditions.Count; i++ )
 			{
 				FoodstuffSpawnConditionSavedata foodstuffSpawnConditionSave = save.foodstuffSpawnConditions[i];
@@ -275,6 +280,12 @@ namespace BRIMELIN
 				// Rebuilds the empty-Id key so Find returns the condition NewGame made for this
 				// spawn point, and the saved values are written straight into that object.
 				FoodstuffSpawnKey key = new FoodstuffSpawnKey( spawnPoint, string.Empty );
+
+				if ( ( !foodstuffSpawnConditionDictionary.ContainsKey( key ) ) ||
+					( !loadedSpawnPoints.Add( spawnPoint ) ) )
+				{
+					continue;
+				}
 
 				FoodstuffSpawnCondition foodstuffSpawnCondition = Find( key );
 

@@ -155,6 +155,20 @@ namespace Game.Tests
 			Weather.Instance.IsFixedWeather = true;
 			DragonStatus.Instance.CurrentBodyColor = 2;
 			TimeSpan saved = GameTimer.Instance.GameTime;
+			// a field spawn point given manure, and a condition that a spawner made at run time added for the same point
+			FoodstuffSpawnPoint bush = Asset<FoodstuffSpawnPoint>("Bush");
+			GameObject field = new GameObject("Field");
+			field.SetActive(false);
+			FoodstuffSpawnConditionRepository spawns = field.AddComponent<FoodstuffSpawnConditionRepository>();
+			FoodstuffSpawnPointList points = ScriptableObject.CreateInstance<FoodstuffSpawnPointList>();
+			points.list.Add(bush);
+			Set(spawns, "foodstuffSpawnPointList", points);
+			PlantProductionList plants = ScriptableObject.CreateInstance<PlantProductionList>();
+			plants.list.Add(ScriptableObject.CreateInstance<PlantProduction>());
+			Set(spawns, "plantProductionList", plants);
+			field.SetActive(true);
+			spawns.Find(new FoodstuffSpawnKey(bush, string.Empty)).UseDragonManure();
+			spawns.Find(new FoodstuffSpawnKey(bush, "12345"));
 
 			Save(2);
 			Assert.True(GameSaveThread.Instance.Success);
@@ -180,6 +194,7 @@ namespace Game.Tests
 			Assert.Equal(12, RecipeConditionRepository.Instance.Find(omelette).ChefCookedCount);
 			Assert.Same(omelette, Assert.Single(ItemInventory.Instance.DishList).Dish.Recipe);
 			Assert.Equal(3, ItemInventory.Instance.DragonManure.Count);
+			Assert.Equal(1, spawns.Find(new FoodstuffSpawnKey(bush, string.Empty)).DragonManureCount);
 		}
 
 		[Fact]

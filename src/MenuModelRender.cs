@@ -47,7 +47,7 @@ namespace BRIMELIN
             }
 
             model.transform.localRotation = isDirectionFoward ? Quaternion.Euler(0f, 180f, 0f) : Quaternion.identity;
-            model.transform.SetParent(gameObject.transform);
+            model.transform.SetParent(gameObject.transform, !isLocal);
             Renderer[] renderer = model.GetComponentsInChildren<Renderer>();
             for (int i = 0; i < renderer.Length; i++)
             {

@@ -1746,6 +1746,8 @@ namespace Game.Tests
 			Set(manager, "commentCount", Label("Count", scene.transform));
 			var render = new GameObject("ModelRender").AddComponent<MenuModelRender>();
 			render.transform.SetParent(scene.transform);
+			// the renderer stands away from the screen, and the model goes to its place under it
+			render.transform.localPosition = new Vector3(0f, -100f, 0f);
 			var camera = new GameObject("ModelCamera");
 			camera.AddComponent<Camera>();
 			camera.SetActive(false);
